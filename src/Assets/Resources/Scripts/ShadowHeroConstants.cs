@@ -1,0 +1,9 @@
+public enum ShadowHeroAnimations
+{
+    EnterRise,
+    EnterFall,
+    EnterLand,
+    AttackLoop,
+    ExitStart,
+    ExitRise,
+}

@@ -1,0 +1,8 @@
+public enum SkillPointAnimations
+{
+    None,
+    Rise,
+    Apex,
+    Fall,
+    Idle
+}

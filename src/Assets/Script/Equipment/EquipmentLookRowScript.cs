@@ -1,0 +1,7 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+public class EquipmentLookRowScript : MonoBehaviour
+{ 
+	public List<EquipmentLookIconScript> iconList;
+}//EquipmentLookRowScript

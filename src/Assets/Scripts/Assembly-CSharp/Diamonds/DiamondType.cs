@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class DiamondType : MonoBehaviour {
+
+    public DiamondTransactionType diamondTransactionType;
+
+}

@@ -1,0 +1,7 @@
+public enum PrizeType
+{
+    None,
+    Type1,
+    Type2,
+    Type3
+}

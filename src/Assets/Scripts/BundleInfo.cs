@@ -1,0 +1,6 @@
+public class BundleInfo {
+	
+	protected static void GetVersionInfo() {}
+	
+	protected static void GetIdentifier() {}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class DungeonMonsterSprite : MonoBehaviour
+{
+	public DungeonMonsterLWFSprite dungeonMonsterLWFSprite;
+
+	void Start()
+	{
+		dungeonMonsterLWFSprite.PlayAnimation(DungeonMonsterAnimations.Idle);
+	}
+}

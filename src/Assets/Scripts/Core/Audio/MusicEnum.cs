@@ -1,0 +1,5 @@
+public enum MusicEnum
+{
+    MainMusic,
+    ClanDungeonMusic,
+}

@@ -1,0 +1,9 @@
+using Fyber.Json;
+
+
+public enum PayerStatus
+{
+	Cheap = 0,
+	Payer = 1,
+	Whale = 2
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+using OrbCreationExtensions;
+using GooglePlayGames;
+
+public enum Tab
+{
+    Closed = -1,
+    None,
+    TabPlayer,
+    TabHelper,
+    TabEquipment,
+    TabPet,
+    TabArtifact,
+    TabPerk
+}

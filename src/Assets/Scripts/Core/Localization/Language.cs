@@ -1,0 +1,19 @@
+public enum Language
+{
+    English,
+    ChineseTrad,
+    ChineseSimp,
+    Japanese,
+    Korean,
+    Danish,
+    Dutch,
+    French,
+    German,
+    Italian,
+    Norwegian,
+    Russian,
+    Spanish,
+    Swedish,
+    Turkish,
+    Portuguese
+}

@@ -1,0 +1,6 @@
+public enum QTEState
+{
+    Locked,
+    CoolDown,
+    Active
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public enum GHFont
+{
+	OpenSans,
+	Yuanti,
+	KoreanAdobeGothic,
+	RoWArialBlack,
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class ManaBottleDroppedItem : DroppedItem
+{
+    public ParticleSystem collectedPS;
+    
+    protected override void OnFlyCompletedAction()
+    {
+        Destroy(gameObject);
+    }
+}

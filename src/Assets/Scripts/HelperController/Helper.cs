@@ -1,0 +1,16 @@
+using UnityEngine;
+using GameDataEditor;
+
+public partial class Helper
+{
+	public HelperProjectile helperProjectile;
+
+	protected float lastUpdateTime = 0;
+	protected float nextAttackTimer = 0f;
+	protected float lastAttackTime = 0;
+
+
+
+
+	
+}

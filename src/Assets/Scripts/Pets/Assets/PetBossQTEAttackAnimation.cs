@@ -1,0 +1,70 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+
+public class PetBossQTEAttackAnimation : MonoBehaviour
+{
+	public tk2dSprite circleSprite;
+	public Vector3 circleSpriteEndScale;
+	public TrailRenderer lightning1;
+	public TrailRenderer lightning2;
+	public TrailRenderer lightning3;
+	public TrailRenderer lightning4;
+	public ParticleSystem electricityField;
+	public ParticleSystem sparks;
+
+	public float scaleTime = 0.5f;
+	public float fadeTime = 0.2f;
+	public float lightningDistance = 10.0f;
+	public float lightningTime = 0.25f;
+
+	void Start ()
+	{
+		circleSprite.scale = Vector3.zero;
+		StartCoroutine(ScaleCircle());
+		StartCoroutine(MoveLightning());
+	}
+
+	IEnumerator MoveLightning()
+	{
+		lightning1.gameObject.SetActive(true);
+		lightning2.gameObject.SetActive(true);
+		lightning3.gameObject.SetActive(true);
+		lightning4.gameObject.SetActive(true);
+		
+		float moveTimer = 0.0f;
+		while (moveTimer < lightningTime)
+		{
+			moveTimer += Time.deltaTime;
+			yield return null;
+			lightning1.transform.localPosition = Vector3.Lerp(Vector3.zero, Quaternion.AngleAxis(Random.Range(-12.0f, 12.0f), Vector3.forward) * (lightningDistance * new Vector3(1.0f, 0.0f, 0.0f)), 1.0f - moveTimer / lightningTime);
+			lightning2.transform.localPosition = Vector3.Lerp(Vector3.zero, Quaternion.AngleAxis(Random.Range(-12.0f, 12.0f), Vector3.forward) * (lightningDistance * new Vector3(0.0f, -1.0f, 0.0f)), 1.0f - moveTimer / lightningTime);
+			lightning3.transform.localPosition = Vector3.Lerp(Vector3.zero, Quaternion.AngleAxis(Random.Range(-12.0f, 12.0f), Vector3.forward) * (lightningDistance * new Vector3(-1.0f, 0.0f, 0.0f)), 1.0f - moveTimer / lightningTime);
+			lightning4.transform.localPosition = Vector3.Lerp(Vector3.zero, Quaternion.AngleAxis(Random.Range(-12.0f, 12.0f), Vector3.forward) * (lightningDistance * new Vector3(0.0f, 1.0f, 0.0f)), 1.0f - moveTimer / lightningTime);
+		}
+		yield return new WaitForSeconds(lightning1.time);
+		electricityField.Play();
+		sparks.Play();
+	}
+
+	IEnumerator ScaleCircle()
+	{
+		yield return new WaitForSeconds(lightningTime);
+		yield return new WaitForSeconds(lightning1.time);
+		float scaleTimer = 0.0f;
+		while (scaleTimer < scaleTime)
+		{
+			scaleTimer += Time.deltaTime;
+			yield return null;
+			circleSprite.scale = Vector3.Lerp(Vector3.zero, circleSpriteEndScale, scaleTimer / scaleTime);
+		}
+		scaleTimer = 0.0f;
+		while (scaleTimer < fadeTime)
+		{
+			scaleTimer += Time.deltaTime;
+			yield return null;
+			circleSprite.color = new Color(1.0f, 1.0f, 1.0f, (1.0f - scaleTimer / fadeTime) * 0.5f);
+		}
+	}
+}

@@ -1,0 +1,7 @@
+public enum SkillStatus
+{
+    Locked,
+    Ready,
+    Active,
+    OnCooldown
+}

@@ -1,0 +1,7 @@
+public enum SoundLevel
+{
+    Mute,
+    Low,
+    Medium,
+    High
+}

@@ -1,0 +1,8 @@
+public enum StageType
+{
+    None,
+    Main,
+    Tournament,
+    Dungeon,
+    ClanDungeon,
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class ShadowHeroSprite : MonoBehaviour
+{
+	public ShadowHeroLWFSprite shadowHeroLWFSprite;
+
+	void Start()
+	{
+		shadowHeroLWFSprite.PlayAnimation(ShadowHeroAnimations.AttackLoop);
+	}
+}

@@ -1,0 +1,9 @@
+public enum MonsterClass
+{
+    Normal,
+    Boss,
+    DungeonBoss,
+    Chesterson,
+    ManaMonster,
+    Tutorial
+}

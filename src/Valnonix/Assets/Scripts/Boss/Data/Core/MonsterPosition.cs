@@ -1,0 +1,8 @@
+public enum MonsterPosition
+{
+    Main,
+    Left,
+    Right,
+    LeftFar,
+    RightFar
+}
