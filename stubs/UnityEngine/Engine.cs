@@ -281,7 +281,7 @@ namespace UnityEngine
 
 		static bool Serialized(FieldInfo f)
 		{
-			if (f.IsStatic || f.IsInitOnly || f.IsLiteral || f.IsNotSerialized) return false;
+			if (f.IsStatic || f.IsInitOnly || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute), false)) return false;
 			return f.IsPublic || f.IsDefined(typeof(SerializeField), true);
 		}
 
@@ -301,7 +301,7 @@ namespace UnityEngine
 				Type ft = f.FieldType;
 				if (ft != typeof(GameObject) && !(typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && !ft.ContainsGenericParameters)) continue;
 				if (!Object.IsNull(f.GetValue(mb) as Object)) continue;
-				if (ft != typeof(GameObject) && (ft.IsAssignableFrom(type) || OnChain(mb.owner, ft))) continue;
+				if (ft != typeof(GameObject) && (ft.IsAssignableFrom(type) || (!typeof(Transform).IsAssignableFrom(ft) && OnChain(mb.owner, ft)))) continue;
 				GameObject child = new GameObject(f.Name);
 				child.xf.SetParent(mb.owner.xf, false);
 				object value;
@@ -626,7 +626,9 @@ namespace UnityEngine
 				foreach (object e in (IList)v) { object x = CopyValue(e, map, depth + 1); n.Add(x == Skip ? null : x); }
 				return n;
 			}
+#pragma warning disable SYSLIB0050
 			if (t.IsSerializable && !(v is IEnumerable))
+#pragma warning restore SYSLIB0050
 			{
 				object n = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
 				for (Type bt = t; bt != null && bt != typeof(object); bt = bt.BaseType)
