@@ -61,7 +61,7 @@ public delegate void OnEndpointUnavailableDelegate(string message);
 				throw new Exception("Server API needs to be initialized");
 			}
 
-			this.url = string.Format ("{0}{1}", "https://game-server.example", endpointPath);
+			this.url = string.Format ("{0}{1}", Environment.GetEnvironmentVariable ("GAME_SERVER_URL") ?? "https://game-server.example", endpointPath);
 			this.endpointPath = endpointPath;
 			this.data = new Dictionary<string, System.Object> ();
 			this.requestMethod = HTTPMethods.Post;
