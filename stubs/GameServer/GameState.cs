@@ -1,0 +1,124 @@
+// Stand-in for the game's server: the records it keeps in memory (players, clans, messages, tournaments, announcements).
+using System;
+using System.Collections.Generic;
+
+namespace GameServer
+{
+	public class Player
+	{
+		public string id;
+		public string adId;
+		public string authToken;
+		public string code;
+		public string displayName = string.Empty;
+		public string avatar = string.Empty;
+		public string countryCode = string.Empty;
+		public DateTime createdAt;
+		public DateTime lastUsed;
+		public bool isDeveloper;
+
+		// Known only once the player prestiged (or joined a tournament) on this server.
+		public int prestigeCount;
+		public int maxStage;
+		public int maxPrestigeStage;
+		public string saveString;
+		public string uploadedSave;
+		public string uploadedSaveDescription;
+
+		public string email;
+		public string password;
+		public string language;
+		public string facebookId;
+
+		public string clanCode;
+		public string role;
+		public List<object> equipmentSlots = new List<object>();
+		public int cratesShared;
+		public int totalClanQuests;
+		public int weeklyDungeonCount;
+		public DateTime lastDungeonContribution = DateTime.MinValue;
+
+		public int totalTournaments;
+		public int highestTournament;
+
+		public string deviceToken;
+		public string devicePlatform;
+		public string deviceLanguage;
+		public HashSet<string> reportedCheaters = new HashSet<string>();
+		public HashSet<int> collectedAnnouncements = new HashSet<int>();
+	}
+
+	public class ClanMessage
+	{
+		public long id;
+		public string type;
+		public string message;
+		public string playerFrom;
+		public string name;
+		public string role;
+		public string avatar;
+		public DateTime timestamp;
+	}
+
+	public class Clan
+	{
+		public string code;
+		public string name;
+		public string description;
+		public int minStage;
+		public string countryCode = string.Empty;
+		public bool isPrivate;
+		public string password = string.Empty;
+		public long icon;
+		public int level = 1;
+		public DateTime createdAt;
+		public List<string> members = new List<string>();
+		public List<ClanMessage> messages = new List<ClanMessage>();
+
+		// The clan dungeon (the clan ship's boss): its hit points for the current level and who hit it.
+		public int dungeonHP;
+		public DateTime dungeonStart;
+		public DateTime dungeonEnd;
+		public Dictionary<string, int> contributions = new Dictionary<string, int>();
+	}
+
+	public class TournamentEntry
+	{
+		public string playerId;
+		public int stage;
+		public DateTime joinedAt;
+		public bool claimed;
+	}
+
+	public class Tournament
+	{
+		public string id;
+		public string type;
+		public string prizeType;
+		public DateTime start;
+		public DateTime end;
+		public Dictionary<string, TournamentEntry> entries = new Dictionary<string, TournamentEntry>();
+	}
+
+	public class Announcement
+	{
+		public int id;
+		public string category;
+		public DateTime timestamp;
+		public string title = string.Empty;
+		public string description = string.Empty;
+		public string image = string.Empty;
+		public string reward = string.Empty;
+		public string clanCode;
+		public string name;
+		public string role;
+	}
+
+	public class GlobalEvent
+	{
+		public Dictionary<string, int> playerCounts = new Dictionary<string, int>();
+		public Dictionary<string, DateTime> lastTaskContribution = new Dictionary<string, DateTime>();
+		public HashSet<string> claimed = new HashSet<string>();
+		public int globalCount;
+	}
+}
