@@ -529,7 +529,8 @@ namespace GameServer
 		{
 			iClan.dungeonStart = iStart;
 			iClan.dungeonEnd = iStart.AddHours(dungeonLengthHours);
-			iClan.dungeonHP = DungeonGoal(iClan);
+			iClan.dungeonGoal = DungeonGoal(iClan);
+			iClan.dungeonHP = iClan.dungeonGoal;
 			iClan.contributions.Clear();
 		}
 
@@ -564,7 +565,7 @@ namespace GameServer
 				{ "end_time", FormatTime(iClan.dungeonEnd) },
 				{ "last_time_contributed", FormatTime(iPlayer.lastDungeonContribution == DateTime.MinValue ? new DateTime(2000, 1, 1) : iPlayer.lastDungeonContribution) },
 				{ "clan_level", iClan.level },
-				{ "clan_goal", DungeonGoal(iClan) },
+				{ "clan_goal", iClan.dungeonGoal },
 				{ "current_hp", Math.Max(0, iClan.dungeonHP) },
 				{ "dungeon_helpers", helpers },
 				{ "contributions", contributions }

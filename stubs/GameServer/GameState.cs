@@ -76,6 +76,7 @@ namespace GameServer
 		public List<ClanMessage> messages = new List<ClanMessage>();
 
 		// The clan dungeon (the clan ship's boss): its hit points for the current level and who hit it.
+		public int dungeonGoal;
 		public int dungeonHP;
 		public DateTime dungeonStart;
 		public DateTime dungeonEnd;

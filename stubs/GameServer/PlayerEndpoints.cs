@@ -78,7 +78,9 @@ namespace GameServer
 			player.code = NewPlayerCode();
 			player.createdAt = Now();
 			player.lastUsed = player.createdAt;
-			player.countryCode = RegionInfo.CurrentRegion.TwoLetterISORegionName;
+			// The real server finds the country from the address; on loopback the machine's own region stands for it.
+			string region = RegionInfo.CurrentRegion.TwoLetterISORegionName;
+			player.countryCode = region == "IV" ? string.Empty : region;
 			players[player.id] = player;
 			return player;
 		}

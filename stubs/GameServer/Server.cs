@@ -7,6 +7,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Threading;
 
@@ -81,6 +82,7 @@ namespace GameServer
 		private HttpListener listener;
 		private Thread thread;
 		private readonly object stateLock = new object();
+		private static readonly JsonSerializerOptions jsonOptions = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 		private readonly Dictionary<string, Func<Request, Dictionary<string, object>>> routes = new Dictionary<string, Func<Request, Dictionary<string, object>>>();
 
 		/// <summary>
@@ -198,7 +200,7 @@ namespace GameServer
 
 			try
 			{
-				byte[] bytes = Encoding.UTF8.GetBytes(JsonSerializer.Serialize(answer));
+				byte[] bytes = Encoding.UTF8.GetBytes(JsonSerializer.Serialize(answer, jsonOptions));
 				iContext.Response.StatusCode = status;
 				if (status != 200)
 					iContext.Response.StatusDescription = ((Dictionary<string, object>)answer["_error"])["message"].ToString().Replace('\r', ' ').Replace('\n', ' ');
