@@ -14,6 +14,8 @@ namespace GameServer
 		public string avatar = string.Empty;
 		public string countryCode = string.Empty;
 		public DateTime createdAt;
+		// A player this server's memory did not hold: registered before it started.
+		public bool adopted;
 		public DateTime lastUsed;
 		public bool isDeveloper;
 

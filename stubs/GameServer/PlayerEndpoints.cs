@@ -103,6 +103,7 @@ namespace GameServer
 			else if (!players.TryGetValue(id, out player))
 			{
 				player = NewPlayer(id, iRequest.GetString("ad_id"));
+				player.adopted = true;
 				player.authToken = string.IsNullOrEmpty(iRequest.token) ? player.authToken : iRequest.token;
 			}
 			else if (!string.IsNullOrEmpty(iRequest.token) && iRequest.token != player.authToken)
@@ -137,7 +138,8 @@ namespace GameServer
 			answer["player_id"] = iPlayer.id;
 			answer["auth_token"] = iPlayer.authToken;
 			answer["player_code"] = iPlayer.code;
-			answer["created_at"] = FormatTime(iPlayer.createdAt);
+			if (!iPlayer.adopted)
+				answer["created_at"] = FormatTime(iPlayer.createdAt);
 			answer["country_code"] = iPlayer.countryCode;
 			answer["display_name"] = iPlayer.displayName;
 			answer["is_developer"] = iPlayer.isDeveloper;
