@@ -43,6 +43,8 @@ namespace GameServer
 			routes["/account/import_stats"] = ImportStats;
 			routes["/account/import"] = ImportAccount;
 			routes["/purchase/validate"] = ValidatePurchase;
+			routes["/shop/check_holiday_bundle"] = CheckHolidayBundle;
+			routes["/shop/record_holiday_bundle_email"] = RecordHolidayBundleEmail;
 			routes["/notifications/set_device"] = SetDevice;
 		}
 
@@ -408,6 +410,21 @@ namespace GameServer
 		private Dictionary<string, object> ValidatePurchase(Request iRequest)
 		{
 			throw new ServerError(406, "Purchase not valid");
+		}
+
+		/// <summary>
+		/// The holiday bundle's email is asked for after a bundle purchase; with no valid purchase there is none.
+		/// </summary>
+		private Dictionary<string, object> CheckHolidayBundle(Request iRequest)
+		{
+			GetPlayer(iRequest);
+			throw new ServerError(409, "No holiday bundle purchase");
+		}
+
+		private Dictionary<string, object> RecordHolidayBundleEmail(Request iRequest)
+		{
+			GetPlayer(iRequest);
+			throw new ServerError(409, "No holiday bundle purchase");
 		}
 
 		private Dictionary<string, object> SetDevice(Request iRequest)
