@@ -12,7 +12,6 @@ namespace GameServer
 	{
 		private readonly Dictionary<string, Player> players = new Dictionary<string, Player>();
 		private readonly List<string> crashReports = new List<string>();
-		private readonly Random random = new Random();
 
 		// Relics for a prestige at a stage: the same rule and values as ServerVarsModel's defaults.
 		private const double relicFromStageBaseline = 75;
