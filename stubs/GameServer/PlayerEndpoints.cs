@@ -99,7 +99,7 @@ namespace GameServer
 				string adId = iRequest.GetString("ad_id");
 				player = players.Values.LastOrDefault(p => p.adId == adId && !string.IsNullOrEmpty(adId));
 				if (player == null)
-					throw new ServerError(401, "Unknown player");
+					throw new ServerError(404, "Unknown player");
 			}
 			else if (!players.TryGetValue(id, out player))
 			{
