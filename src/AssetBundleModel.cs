@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using RentaNia;
 using UnityEngine;
 using UnityEngine.Networking;
 

@@ -1,9 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using CodeStage.AntiCheat.ObscuredTypes;
-using PrestigeSpace;
-using TournamentSpace;
-using ServerSaveSpace;
 
 public class StageLogicController : Singleton<StageLogicController>, ISavable<ISavableGlobal>, ISavableGlobal, IServerSave
 {

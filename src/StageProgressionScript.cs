@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
-using CriWare;
-using SavageBalance;
 
 public class StageProgressionScript : Singleton<StageProgressionScript>
 {

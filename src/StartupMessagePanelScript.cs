@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
-using SavageBalance;
 
 public class StartupMessagePanelScript : PanelScript
 {

@@ -41,7 +41,7 @@ public class PetListItemScript : MonoBehaviour
 		Singleton<PetModel>.instance.CurrentPetChangedDelegate += CurrentPetChangedHandler;
 		Singleton<LocalizationModel>.instance.LanguageChangedDelegate += UpdateText;
 
-		petIcon.SetSprite( TeltaRel.GetEnumString(petID) );
+		petIcon.SetSprite( GHTool.GetEnumString(petID) );
 		newIcon.SetActive( iPetInfo.isNew );
 
 		CurrentPetChangedHandler( Singleton<PetModel>.instance.currentPet );
@@ -101,8 +101,8 @@ public class PetListItemScript : MonoBehaviour
 		Singleton<LocalizationModel>.instance.SetFont(petDamage, language);
 		Singleton<LocalizationModel>.instance.SetFont(petBonus, language);
 
-		this.petName.text = LocalizationModel.GetLocalizedString("PET_NAME_" + TeltaRel.GetEnumString(petInfo.ID));
-		this.petLevel.text = TeltaRel.Format( LocalizationModel.GetLocalizedString("LEVEL_SHORT"), "<#52B8F0>" + petInfo.level + "</color>" );
+		this.petName.text = LocalizationModel.GetLocalizedString("PET_NAME_" + GHTool.GetEnumString(petInfo.ID));
+		this.petLevel.text = GHTool.Format( LocalizationModel.GetLocalizedString("LEVEL_SHORT"), "<#52B8F0>" + petInfo.level + "</color>" );
 
 		if ( petInfo.statsDamage != 0 && petInfo.statsBonus != 0 )
 		{

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using GHUnityHelpers;
 using System.Collections;
 
 public class BackgroundModel : Singleton<BackgroundModel>, ISavable<ISavableGlobal>, ISavableGlobal

@@ -5,11 +5,20 @@ public enum FairyAnimations
     FlyBackward,
     BackwardToForward,
     Exit,
+    Exit_Left,
+    Exit_Right,
+    Turn_Left_To_Right,
+    Turn_Right_To_Left,
     FlyForward_Big,
     ForwardToBackward_Big,
     FlyBackward_Big,
     BackwardToForward_Big,
-    Exit_Big
+    Exit_Big,
+    Exit_Left_Big,
+    Exit_Right_Big,
+    Turn_Left_To_Right_Big,
+    Turn_Right_To_Left_Big,
+    Fat_Fly_Away
 }
 
 public enum FairyReward

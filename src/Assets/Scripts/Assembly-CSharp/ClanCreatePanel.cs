@@ -1,8 +1,6 @@
 using System;
-using FyberLitJson;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
-using GHDebug;
 using UnityEngine;
 using System.Linq;
 using TMPro;

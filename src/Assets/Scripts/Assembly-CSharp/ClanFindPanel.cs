@@ -1,6 +1,5 @@
 using System;
 using System.Text.RegularExpressions;
-using FyberLitJson;
 using UnityEngine;
 
 public class ClanFindPanel : PanelScript

@@ -1,4 +1,3 @@
-using GHDebug;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,4 +1,3 @@
-using GHDebug;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using GameEnums;
 using UnityEngine;
 
 public class ClanDungeonScript : MonoBehaviour
@@ -256,7 +255,7 @@ public class ClanDungeonScript : MonoBehaviour
 
     void TapEvent(int touchIndex, TouchType touchType, Vector3 worldPosition)
     {
-        if (touchType != TouchType.Press)
+        if (touchType != TouchType.Began)
         { return; }
 
         if (gameStarted)

@@ -1,5 +1,4 @@
 using UnityEngine;
-using LitJson;
 using TMPro;
 
 public class ClanDungeonStartTimeScript : MonoBehaviour

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using QuestSystem;
 using UnityEngine;
 
 public class DungeonPlayerAnimationStateHandler : StateHandler

@@ -120,7 +120,7 @@ public class ClanMemberInfoPanel : PanelScript
 	private void LoadProfileCustomizations()
 	{
 		Singleton<ClanController>.instance.LoadClanMemberCustomization(playerData, clanPlayer, clanPlayerStateHandler);
-		if (playerData.highestPetID != PetID.NONE)
+		if (playerData.highestPetID != PetID.None)
 		{
 			StartCoroutine(LoadPetCustomization(playerData.highestPetID));
 		}

@@ -757,7 +757,7 @@ public class MonsterController : Singleton<MonsterController> {
 		
 		Vector3 offset = new Vector3(randomOffsetX, offsetY, offsetAngle);
 	
-		if(damageType == DamageType.Tapping)
+		if(damageType == DamageType.Tap)
 		{
 			offset += new Vector3(0, 0, 0);
 			FadingTextQueue.ShowText(damage, offset, GHtk2dFont.TitanRed, Color.white, 1.2f, 0.25f, 3f);

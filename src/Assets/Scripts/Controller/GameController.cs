@@ -2,9 +2,6 @@ using System.Collections.Generic;
 using System;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using Prime31;
-using tapcore;
-using GHTracking;
 
 public class GameController : Singleton<GameController> {
     public Action SaveFileLoadedDelegate;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using FyberLitJson;
 using System;
 using System.Collections.Generic;
 

@@ -1,4 +1,3 @@
-using Fyber.Json;
 
 
 public enum PayerStatus

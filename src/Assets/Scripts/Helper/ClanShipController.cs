@@ -2,7 +2,6 @@ using System.Collections;
 using UnityEngine;
 using LWF;
 using LWF.CombinedMeshRenderer;
-using GameAssets.Clans;
 
 public struct Crate
 {

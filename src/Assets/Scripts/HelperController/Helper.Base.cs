@@ -1,5 +1,4 @@
 using UnityEngine;
-using GameDataEditor;
 using System.Collections.Generic;
 
 public partial class Helper : MonoBehaviour 

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-using Prime31;
-using GHTracking;
 
 public class GameModel : Singleton<GameModel>, ISavable<ISavableGlobal>, ISavableGlobal {
 	public static string gameName = "Tap Titans 2";

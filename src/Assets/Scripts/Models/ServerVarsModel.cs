@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System;
-using GHWrappers;
 
 public class ServerVarsModel : Singleton<ServerVarsModel>
 {

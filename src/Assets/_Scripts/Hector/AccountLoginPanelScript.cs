@@ -1,5 +1,4 @@
 using System.Text.RegularExpressions;
-using Hector.Enums;
 using UnityEngine;
 
 public class AccountLoginPanelScript : PanelScript

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using FyberPlugin;
-using Stores;
 
 public class AccountModel : Singleton<AccountModel>, ISavable<ISavableGlobal>, IServerSave
 {

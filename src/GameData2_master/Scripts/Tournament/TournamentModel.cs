@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using CodeStage.AntiCheat.ObscuredTypes;
-using FyberPlugin;
 using UnityEngine;
 
 public class TournamentModel : Singleton<TournamentModel>, ISavable<ISavableGlobal>, ISavableGlobal, IServerSave

@@ -27,10 +27,10 @@ public class PetInfoPanelScript : PanelScript
 
 		SetFonts();
 		
-		string petName = TeltaRel.GetEnumString(petID);
+		string petName = GHTool.GetEnumString(petID);
 		title.text = LocalizationModel.GetLocalizedString("PET_NAME_" + petName);
 		this.petName.text = LocalizationModel.GetLocalizedString("PET_NAME_" + petName);
-		this.petLevel.text = TeltaRel.Format( LocalizationModel.GetLocalizedString("LEVEL_SHORT"), "<#52B8F0>" + petInfo.level + "</color>" );
+		this.petLevel.text = GHTool.Format( LocalizationModel.GetLocalizedString("LEVEL_SHORT"), "<#52B8F0>" + petInfo.level + "</color>" );
 		description.text = LocalizationModel.GetLocalizedString("PET_DESCRIPTION_" + petName);
 		petImage.SetSprite(PetCollection, petName);
         
@@ -72,7 +72,7 @@ public class PetInfoPanelScript : PanelScript
             int nextLevel;
             float passivePercent;
             petInfo.GetNextLevelPassiveBonusMilestone(out nextLevel, out passivePercent);
-            passiveBonusLevelRequirement.text = TeltaRel.Format( 
+            passiveBonusLevelRequirement.text = GHTool.Format( 
                 LocalizationModel.GetLocalizedString("PASSIVE_BONUS_LEVEL_REQUIREMENT"), 
                 nextLevel, 
                 (int)(Math.Round( passivePercent, 2 ) * 100) 

@@ -117,7 +117,7 @@ public class DailyRewardPanelScript : PanelScript {
             Singleton<PanelModel>.instance.CreateAlertPanel(LocalizationModel.GetLocalizedString("DAILY_REWARD_EXPIRED"), LocalizationModel.GetLocalizedString("DAILY_REWARD_EXPIRED_TITLE"));
         }
 
-        if (LocalizationModel.currentLanguage == LocalizationEnum.Chinese) {
+        if (LocalizationModel.currentLanguage == Language.ChineseTrad) {
             timerText.alignment = TMPro.TextAlignmentOptions.Right;
         } else {
             timerText.alignment = TMPro.TextAlignmentOptions.Center;

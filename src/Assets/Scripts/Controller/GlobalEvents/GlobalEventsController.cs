@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using System;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using Prime31;
-using tapcore;
 
 public class GlobalEventsController : Singleton<GlobalEventsController> {
 

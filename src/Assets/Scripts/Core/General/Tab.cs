@@ -1,6 +1,4 @@
 using UnityEngine;
-using OrbCreationExtensions;
-using GooglePlayGames;
 
 public enum Tab
 {

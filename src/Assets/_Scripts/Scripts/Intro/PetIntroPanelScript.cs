@@ -31,7 +31,7 @@ public class PetIntroPanelScript : MonoBehaviour
 
 		Singleton<MonsterModel>.instance.canBeDamaged = false;
 
-		float newAspect = TeltaRel.ConvertBaseOnAspect(1);
+		float newAspect = GHTool.ConvertBaseOnAspect(1);
 		transform.localScale = new Vector3(newAspect, newAspect, newAspect);
 	}
 

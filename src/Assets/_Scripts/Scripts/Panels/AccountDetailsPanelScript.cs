@@ -30,7 +30,7 @@ public class AccountDetailsPanelScript : PanelScript
 				}
 				else
 				{
-					Singleton<PanelModel>.instance.CreateAlertPanel("ERROR", TeltaRel.Format(LocalizationModel.GetLocalizedString("NAME_INPUT_ERROR"), 2, 16));
+					Singleton<PanelModel>.instance.CreateAlertPanel("ERROR", GHTool.Format(LocalizationModel.GetLocalizedString("NAME_INPUT_ERROR"), 2, 16));
 				}
 			};
 		passwordButton.OnClick += () =>
@@ -103,6 +103,6 @@ public class AccountDetailsPanelScript : PanelScript
 		if(Singleton<AccountModel>.instance.isLinkedToFacebook)
 			Singleton<LocalizationModel>.instance.SetFontAndText(fbButtonText, language, "FACEBOOK_LINKED");
 		else
-			Singleton<LocalizationModel>.instance.SetFontAndText(fbButtonText, language, TeltaRel.ReplaceStringInString(LocalizationModel.GetLocalizedString("FACEBOOK_UNLINKED"), "{0}", "50<sprite=\"textSprites\" index=0>"));
+			Singleton<LocalizationModel>.instance.SetFontAndText(fbButtonText, language, GHTool.ReplaceStringInString(LocalizationModel.GetLocalizedString("FACEBOOK_UNLINKED"), "{0}", "50<sprite=\"textSprites\" index=0>"));
 	}
 }

@@ -1,6 +1,5 @@
 using UnityEngine;
 using TMPro;
-using GameDataEditor;
 
 public class TournamentRewardItem : MonoBehaviour {
 	public TextMeshPro label1;

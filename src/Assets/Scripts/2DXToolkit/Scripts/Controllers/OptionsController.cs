@@ -3,10 +3,10 @@ using System.Collections.Generic;
 
 public enum UpgradeAmount
 {
-    Upgrade1    = 0,
-    Upgrade10   = 1,
-    Upgrade100  = 2,
-    UpgradeMax  = 3
+    Upgrade1    = 1,
+    Upgrade10   = 10,
+    Upgrade100  = 100,
+    UpgradeMax  = -1
 };
 
 public class OptionsController : Singleton<OptionsController>, ISavable<ISavableGlobal>, ISavableGlobal, IServerSave

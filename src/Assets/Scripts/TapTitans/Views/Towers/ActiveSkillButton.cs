@@ -231,7 +231,7 @@ public class ActiveSkillButton : MonoBehaviour
 	private void ClosedScrollListHandler(Tab tab)
 	{
 		base.StopCoroutine("DelayHideManaCost");
-		if (tab == Tab.Closed || tab == Tab.TabUpgrade)
+		if (tab == Tab.Closed || tab == Tab.TabPlayer)
 		{
 			this.manaParent.SetActive(true);
 		}

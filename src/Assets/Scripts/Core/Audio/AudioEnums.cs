@@ -1,0 +1,11 @@
+public enum AudioGroupEnum
+{
+    SoundEffects,
+    Helpers,
+    Special,
+    DungeonSoundEffects
+}
+
+public enum AudioLevel
+{
+}

@@ -1,0 +1,12 @@
+public enum ActiveSkillID
+{
+    None,
+    BurstDamage,
+    CritBoost,
+    HelperBoost,
+    TapBoost,
+    ShadowClone,
+    HandOfMidas,
+    DoubleDamage,
+    PowerOfSwipe
+}

@@ -1,0 +1,16 @@
+public enum ChestAnimations
+{
+    NormalFall,
+    NormalOpen,
+    SpecialFall,
+    SpecialOpen
+}
+
+public enum DungeonMonsterAnimations
+{
+    Idle,
+    Hit1,
+    Hit2,
+    Hit3,
+    Death
+}

@@ -1,0 +1,30 @@
+public enum DroppedItemType
+{
+    coin,
+    diamond,
+    relic,
+    equipment
+}
+
+public enum BonusCoinsType
+{
+    SaleItem
+}
+
+public enum DiamondSourceType
+{
+    Unknown,
+    Achievement,
+    DailyReward,
+    Fairy,
+    SellEquipment,
+    Tournament
+}
+
+public enum DiamondTransactionType
+{
+    Local,
+    Server,
+    Achievement,
+    Fairy
+}

@@ -1,0 +1,13 @@
+public enum DamageType
+{
+    Tap,
+    TapCrit,
+    Helper,
+    Pet,
+    Splash,
+    Doom,
+    ActiveSkillHeavenlyStrike,
+    ActiveSkillShadowClone,
+    ActiveSkillFireGolem,
+    ActiveSkillMegaCoin
+}
