@@ -1,0 +1,6 @@
+public class TournamentBucketInfo
+{
+	public int bucketID;
+	public int startStage;
+	public int endStage;
+}

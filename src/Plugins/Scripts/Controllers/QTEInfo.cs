@@ -1,0 +1,6 @@
+public class QTEInfo
+{
+	public float cooldownTime;
+	public float randomness;
+	public float expireTime;
+}
