@@ -1,0 +1,18 @@
+namespace Debuggers
+{
+	/// <summary>
+	/// Debug output for the LWF code (imported there as DebugUtil)
+	/// </summary>
+	public static class DebugUtils
+	{
+		public static void Log(object message)
+		{
+			GHDebug.Log(message);
+		}
+
+		public static void LogError(object message)
+		{
+			GHDebug.LogError(message);
+		}
+	}
+}

@@ -1,0 +1,47 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Finds the one instance of a MonoBehaviour type: the registered one, or one already in the scene,
+/// or else a new one on its own GameObject
+/// </summary>
+public static class InstanceController
+{
+	private static Dictionary<Type, MonoBehaviour> instances = new Dictionary<Type, MonoBehaviour>();
+
+	public static void RegisterInstance(MonoBehaviour instance)
+	{
+		if (instance != null)
+		{
+			instances[instance.GetType()] = instance;
+		}
+	}
+
+	public static MonoBehaviour GetInstance(Type type)
+	{
+		MonoBehaviour instance;
+		if (instances.TryGetValue(type, out instance) && instance != null)
+		{
+			return instance;
+		}
+
+		instance = UnityEngine.Object.FindObjectOfType(type) as MonoBehaviour;
+		if (instance != null)
+		{
+			instances[type] = instance;
+			return instance;
+		}
+
+		// added while inactive and registered before its Awake runs, so that an Awake asking for it finds it
+		GameObject instanceGO = new GameObject(type.Name);
+		instanceGO.SetActive(false);
+		instance = instanceGO.AddComponent(type) as MonoBehaviour;
+		if (instance != null)
+		{
+			instances[type] = instance;
+		}
+		instanceGO.SetActive(true);
+		return instance;
+	}
+}
