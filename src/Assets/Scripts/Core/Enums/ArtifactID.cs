@@ -22,16 +22,5 @@ public enum ArtifactID
     Artifact19,
     Artifact20,
     Artifact21,
-    Artifact22,
-    Artifact23,
-    Artifact24,
-    Artifact25,
-    Artifact26,
-    Artifact27,
-    Artifact28,
-    Artifact29,
-    Artifact30,
-    Artifact31,
-    Artifact32,
-    Artifact33
+    Artifact22
 }

@@ -10,19 +10,12 @@ public enum AvatarID
     Avatar7,
     Avatar8,
     Avatar9,
-    Avatar10,
-    Avatar11,
-    Avatar12,
-    Avatar13,
-    Avatar14,
-    Avatar15,
-    Avatar16,
-    Avatar17,
-    Avatar18,
-    Avatar19,
-    Avatar20
+    Avatar10
 }
 
 public enum AvatarUnlockType
 {
+    Default,
+    ClanCrate,
+    Reward
 }

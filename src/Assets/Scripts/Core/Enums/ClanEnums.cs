@@ -37,15 +37,5 @@ public enum ClanIconID
     ClanIcon7,
     ClanIcon8,
     ClanIcon9,
-    ClanIcon10,
-    ClanIcon11,
-    ClanIcon12,
-    ClanIcon13,
-    ClanIcon14,
-    ClanIcon15,
-    ClanIcon16,
-    ClanIcon17,
-    ClanIcon18,
-    ClanIcon19,
-    ClanIcon20
+    ClanIcon10
 }
