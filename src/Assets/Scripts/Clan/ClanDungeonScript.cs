@@ -338,7 +338,7 @@ public class ClanDungeonScript : MonoBehaviour
     {
         if(iPlayer == 1)
         {
-            AudioPlayer ap = Singleton<AudioController>.instance.PlaySound(SoundEnum.BladeSlice5, AudioGroupEnum.DungeonSoundEffects);
+            AudioSource ap = Singleton<AudioController>.instance.PlaySound(SoundEnum.BladeSlice5, AudioGroupEnum.DungeonSoundEffects);
             ap.pitch = UnityEngine.Random.Range(0.8f, 1.5f);
             playerStateHandler.DoState("attacking", true);
             taps++;
@@ -757,7 +757,7 @@ public class ClanDungeonScript : MonoBehaviour
 
     IEnumerator ShowEndPanel()
     {
-        AudioPlayer ap = Singleton<AudioController>.instance.PlaySound(SoundEnum.CymbalRoll, AudioGroupEnum.DungeonSoundEffects);
+        AudioSource ap = Singleton<AudioController>.instance.PlaySound(SoundEnum.CymbalRoll, AudioGroupEnum.DungeonSoundEffects);
         ap.pitch = 1.3f;
         yield return new WaitForSeconds(1f);
 
