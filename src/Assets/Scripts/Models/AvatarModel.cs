@@ -46,7 +46,7 @@ public class AvatarModel : Singleton<AvatarModel>, ISavable<ISavableGlobal>, ISa
     private void ParseAvatarInfo()
     {
         InfoDoc infoDoc = InfoDocs.GetInfoDoc("AvatarInfo");
-        for (int row = 0; row < infoDoc.GetRowCount(); row++)
+        for (int row = 0; infoDoc != null && row < infoDoc.GetRowCount(); row++)
         {
             AvatarID ID;
             if (!infoDoc.TryGetCell<AvatarID>(row, "AvatarID", out ID) || ID == AvatarID.None)

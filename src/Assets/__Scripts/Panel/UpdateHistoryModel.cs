@@ -9,7 +9,7 @@ public class UpdateHistoryModel : Singleton<UpdateHistoryModel>
 	{
 		allUpdates = new List<KeyValuePair<string, string>>();
 		InfoDoc infoDoc = InfoDocs.GetInfoDoc("UpdateHistoryInfo");
-		for (int row = 0; row < infoDoc.GetRowCount(); row++)
+		for (int row = 0; infoDoc != null && row < infoDoc.GetRowCount(); row++)
 		{
 			string version;
 			string changes;

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 public class QTEModel : Singleton<QTEModel>
 {
 	public Dictionary<QTEType, QTEInfo> allQTEInfo { get; private set; }
+	//the talent that unlocks each quick-time event (none: always there)
+	private Dictionary<QTEType, TalentID> qteTalents;
 
 	private void Awake()
 	{
@@ -13,8 +15,9 @@ public class QTEModel : Singleton<QTEModel>
 	private void ParseQTEInfo()
 	{
 		allQTEInfo = new Dictionary<QTEType, QTEInfo>(GHComparers.QTETypeComparer);
+		qteTalents = new Dictionary<QTEType, TalentID>(GHComparers.QTETypeComparer);
 		InfoDoc infoDoc = InfoDocs.GetInfoDoc("QTEInfo");
-		for (int row = 0; row < infoDoc.GetRowCount(); row++)
+		for (int row = 0; infoDoc != null && row < infoDoc.GetRowCount(); row++)
 		{
 			QTEType type = QTEType.None;
 			if (!infoDoc.TryGetCell<QTEType>(row, "QTEType", out type) || type == QTEType.None)
@@ -22,12 +25,11 @@ public class QTEModel : Singleton<QTEModel>
 				continue;
 			}
 			QTEInfo info = new QTEInfo();
-			info.type = type;
-			info.talent = infoDoc.TryGetCellOrDefault(row, "Talent", TalentID.None);
 			info.cooldownTime = infoDoc.TryGetCellOrDefault(row, "CooldownTime", 0f);
 			info.expireTime = infoDoc.TryGetCellOrDefault(row, "ExpireTime", 0f);
 			info.randomness = infoDoc.TryGetCellOrDefault(row, "Randomness", 0f);
 			allQTEInfo[type] = info;
+			qteTalents[type] = infoDoc.TryGetCellOrDefault(row, "Talent", TalentID.None);
 		}
 	}
 
@@ -37,28 +39,19 @@ public class QTEModel : Singleton<QTEModel>
 		{
 			return false;
 		}
-		TalentID talent = allQTEInfo[type].talent;
+		TalentID talent = qteTalents[type];
 		return talent == TalentID.None || Singleton<SkillTreeModel>.instance.GetTalentLevel(talent) > 0;
 	}
 
 	public QTEType GetQTETypeFromTalent(TalentID talent)
 	{
-		foreach (QTEInfo info in allQTEInfo.Values)
+		foreach (KeyValuePair<QTEType, TalentID> pair in qteTalents)
 		{
-			if (talent != TalentID.None && info.talent == talent)
+			if (talent != TalentID.None && pair.Value == talent)
 			{
-				return info.type;
+				return pair.Key;
 			}
 		}
 		return QTEType.None;
 	}
-}
-
-public class QTEInfo
-{
-	public QTEType type;
-	public TalentID talent;
-	public float cooldownTime;
-	public float expireTime;
-	public float randomness;
 }

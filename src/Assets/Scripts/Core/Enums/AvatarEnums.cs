@@ -25,4 +25,7 @@ public enum AvatarID
 
 public enum AvatarUnlockType
 {
+    Default,
+    ClanCrate,
+    Reward
 }
