@@ -1,0 +1,44 @@
+using System.Collections.Generic;
+using System.Text;
+using TMPro;
+
+/// <summary>
+/// Shows the current tournament's leaderboard as the server sends it
+/// </summary>
+public class TournamentLeaderboardPanelScript : PanelScript
+{
+    public TextMeshPro leaderboardText;
+    public TextMeshPro rankText;
+
+    protected override void Awake()
+    {
+        base.Awake();
+        SetTitle("TOURNAMENT");
+        Singleton<TournamentModel>.instance.GetTournamentLeaderboard(ShowLeaderboard, (string error) => {
+            SetDescription(error);
+        });
+    }
+
+    void ShowLeaderboard(Dictionary<string, object> data)
+    {
+        if (this == null)
+        {
+            return;
+        }
+
+        StringBuilder rows = new StringBuilder();
+        List<object> players = data.ContainsKey("leaderboard") ? data["leaderboard"] as List<object> : null;
+        if (players != null)
+        {
+            foreach (object player in players)
+            {
+                Dictionary<string, object> playerDict = player as Dictionary<string, object>;
+                rows.AppendLine(GHTool.GetValueOrDefault("rank", playerDict, 0) + ". " + GHTool.GetValueOrEmpty<string>("name", playerDict) + "  " + GHTool.GetValueOrDefault("score", playerDict, 0));
+            }
+        }
+        leaderboardText.text = rows.ToString();
+
+        Dictionary<string, object> self = data.ContainsKey("player_self") ? data["player_self"] as Dictionary<string, object> : null;
+        rankText.text = GHTool.ReplaceStringInString(LocalizationModel.GetLocalizedString("RANK"), "{0}", GHTool.GetValueOrDefault("rank", self, 0).ToString());
+    }
+}
