@@ -197,3 +197,263 @@ public class DailyAchievementInfo {
     }
 
 }
+
+/// <summary>
+/// Achievements (tiers of requirements, each tier paying diamonds) and the daily achievement (a new one each day).
+/// Read from the AchievementInfo table (a row per tier: AchievementType, Requirement, DiamondReward)
+/// and the DailyAchievementInfo table (DailyAchievementType, Requirement, RewardType, RewardAmount).
+/// </summary>
+public class AchievementModel : Singleton<AchievementModel>, ISavable<ISavableGlobal>, ISavableGlobal {
+
+    public System.Action<AchievementType> UpdatedAchievementDelegate;
+    public System.Action UpdatedDailyAchievementDelegate;
+
+    private Dictionary<AchievementType, AchievementInfo> allAchievementInfos = new Dictionary<AchievementType, AchievementInfo>();
+    private Dictionary<DailyAchievementType, DailyAchievementInfo> allDailyAchievementInfos = new Dictionary<DailyAchievementType, DailyAchievementInfo>();
+
+    public DailyAchievementType currentDailyAchievement { get; private set; }
+    public double currentDailyAchievementProgress { get; private set; }
+    public double currentDailyAchievementTotal { get; private set; }
+    public System.DateTime dailyAchievmentExpireTime { get; private set; }
+    public bool dailyAchievementCollected { get; private set; }
+    public int dailyAchievementCollectedCount { get; private set; }
+    public bool newDailyAchievement { get; private set; }
+
+    public bool facebookLike = false;
+    public bool twitterFollow = false;
+
+    private void Awake() {
+        ParseAchievementInfos();
+        ParseDailyAchievementInfos();
+
+        Singleton<GameController>.instance.GameLoadedDelegate += CheckDailyAchievement;
+        Singleton<GameController>.instance.GameResumeDelegate += GameResumeHandler;
+    }
+
+    private void OnDestroy() {
+        Singleton<GameController>.instance.GameLoadedDelegate -= CheckDailyAchievement;
+        Singleton<GameController>.instance.GameResumeDelegate -= GameResumeHandler;
+    }
+
+    private void ParseAchievementInfos() {
+        Dictionary<AchievementType, List<ObscuredDouble>> requirements = new Dictionary<AchievementType, List<ObscuredDouble>>();
+        Dictionary<AchievementType, List<ObscuredInt>> rewards = new Dictionary<AchievementType, List<ObscuredInt>>();
+
+        InfoDoc infoDoc = InfoDocs.GetInfoDoc("AchievementInfo");
+        for (int row = 0; infoDoc != null && row < infoDoc.GetRowCount(); row++) {
+            AchievementType type;
+            double requirement;
+            int reward;
+            if (!infoDoc.TryGetCell<AchievementType>(row, "AchievementType", out type) || !infoDoc.TryGetCell<double>(row, "Requirement", out requirement)) {
+                continue;
+            }
+            infoDoc.TryGetCell<int>(row, "DiamondReward", out reward);
+
+            if (!requirements.ContainsKey(type)) {
+                requirements[type] = new List<ObscuredDouble>();
+                rewards[type] = new List<ObscuredInt>();
+            }
+            requirements[type].Add(requirement);
+            rewards[type].Add(reward);
+        }
+
+        foreach (AchievementType type in System.Enum.GetValues(typeof(AchievementType))) {
+            if (requirements.ContainsKey(type)) {
+                allAchievementInfos[type] = new AchievementInfo(type, requirements[type], rewards[type]);
+            }
+            else {
+                // no tiers in the table: the progress is still counted (the stats show it), it never completes
+                GHDebug.LogError("AchievementInfo has no tier for " + type);
+                allAchievementInfos[type] = new AchievementInfo(type, new List<ObscuredDouble>() { double.MaxValue }, new List<ObscuredInt>() { 0 });
+            }
+        }
+    }
+
+    private void ParseDailyAchievementInfos() {
+        InfoDoc infoDoc = InfoDocs.GetInfoDoc("DailyAchievementInfo");
+        for (int row = 0; infoDoc != null && row < infoDoc.GetRowCount(); row++) {
+            DailyAchievementType type;
+            int requirement;
+            DailyRewardType rewardType;
+            int rewardAmount;
+            if (!infoDoc.TryGetCell<DailyAchievementType>(row, "DailyAchievementType", out type) || !infoDoc.TryGetCell<int>(row, "Requirement", out requirement)) {
+                continue;
+            }
+            infoDoc.TryGetCell<DailyRewardType>(row, "RewardType", out rewardType);
+            infoDoc.TryGetCell<int>(row, "RewardAmount", out rewardAmount);
+
+            allDailyAchievementInfos[type] = new DailyAchievementInfo(type, requirement, rewardType, rewardAmount);
+        }
+    }
+
+    #region Achievements
+    public AchievementInfo GetAchievmentInfo(AchievementType iType) {
+        return allAchievementInfos[iType];
+    }
+
+    public void AddProgress(AchievementType iType, double iProgress) {
+        allAchievementInfos[iType].AddProgress(iProgress);
+    }
+
+    public void SetProgress(AchievementType iType, double iProgress, bool iForceToSet = false) {
+        allAchievementInfos[iType].SetProgress(iProgress, iForceToSet);
+    }
+
+    /// <summary>
+    /// Collects the current tier of the achievement; returns the diamonds it pays (the caller adds them).
+    /// </summary>
+    public int CollectAchievement(AchievementType iType) {
+        return allAchievementInfos[iType].CollectAchievement();
+    }
+
+    public int GetCollectableCount() {
+        int count = 0;
+        foreach (AchievementInfo info in allAchievementInfos.Values) {
+            if (info.status == AchievementStatus.ToBeCollected) {
+                count++;
+            }
+        }
+
+        if (!dailyAchievementCollected && allDailyAchievementInfos.Count > 0 && currentDailyAchievementProgress >= currentDailyAchievementTotal) {
+            count++;
+        }
+
+        return count;
+    }
+
+    public PanelScript CreateAchievementPanel() {
+        GameObject panelObject = Singleton<PanelModel>.instance.CreatePanel((GameObject)Resources.Load("Prefabs/AchievementPanelPrefab"), default(Vector2), "ACHIEVEMENTS");
+        PanelScript panelScript = panelObject.GetComponent<PanelScript>();
+
+        if (allDailyAchievementInfos.Count > 0) {
+            GameObject dailyItem = Instantiate((GameObject)Resources.Load("Prefabs/AchievementDailyListItem"), panelObject.transform.position, Quaternion.identity, panelObject.transform) as GameObject;
+            dailyItem.GetComponent<AchievementDailyListItem>().InitListItem();
+        }
+
+        foreach (AchievementType type in allAchievementInfos.Keys) {
+            GameObject item = Instantiate((GameObject)Resources.Load("Prefabs/AchievementListItem"), panelObject.transform.position, Quaternion.identity, panelObject.transform) as GameObject;
+            item.GetComponent<AchievementListItem>().InitListItem(type);
+        }
+
+        return panelScript;
+    }
+    #endregion
+
+    #region Daily achievement
+    private void GameResumeHandler(float iTimeElapsed) {
+        CheckDailyAchievement();
+    }
+
+    private void CheckDailyAchievement() {
+        if (allDailyAchievementInfos.Count > 0 && GHTime.currentTimeUTC >= dailyAchievmentExpireTime) {
+            PickNewDailyAchievement();
+        }
+    }
+
+    /// <summary>
+    /// Draws the day's achievement (another one than the last), to be done before the next midnight UTC.
+    /// </summary>
+    private void PickNewDailyAchievement() {
+        List<DailyAchievementType> types = new List<DailyAchievementType>(allDailyAchievementInfos.Keys);
+        if (types.Count > 1) {
+            types.Remove(currentDailyAchievement);
+        }
+
+        currentDailyAchievement = types[UnityEngine.Random.Range(0, types.Count)];
+        currentDailyAchievementProgress = 0;
+        currentDailyAchievementTotal = allDailyAchievementInfos[currentDailyAchievement].GetRequirment();
+        dailyAchievmentExpireTime = GHTime.currentTimeUTC.Date.AddDays(1);
+        dailyAchievementCollected = false;
+        newDailyAchievement = true;
+
+        if (UpdatedDailyAchievementDelegate != null && GameController.isGameLoaded) {
+            UpdatedDailyAchievementDelegate();
+        }
+    }
+
+    public void SetNewDailyAchievement(bool iIsNew) {
+        newDailyAchievement = iIsNew;
+    }
+
+    public void AddToDailyAchievement(DailyAchievementType iType, int iAmount) {
+        if (iType != currentDailyAchievement || dailyAchievementCollected || allDailyAchievementInfos.Count == 0
+            || currentDailyAchievementProgress >= currentDailyAchievementTotal) {
+            return;
+        }
+
+        currentDailyAchievementProgress = System.Math.Min(currentDailyAchievementProgress + iAmount, currentDailyAchievementTotal);
+
+        if (UpdatedDailyAchievementDelegate != null && GameController.isGameLoaded) {
+            UpdatedDailyAchievementDelegate();
+        }
+    }
+
+    public int GetDailyRewardAmount() {
+        if (!allDailyAchievementInfos.ContainsKey(currentDailyAchievement)) {
+            return 0;
+        }
+        return allDailyAchievementInfos[currentDailyAchievement].rewardAmount;
+    }
+
+    /// <summary>
+    /// Marks the day's achievement as collected after the server answered; the next one comes at iNextTime when given.
+    /// </summary>
+    public void CollectDailyAchievement(System.DateTime iNextTime, bool iRewarded) {
+        dailyAchievementCollected = true;
+        if (iNextTime != default(System.DateTime)) {
+            dailyAchievmentExpireTime = iNextTime;
+        }
+        if (iRewarded) {
+            dailyAchievementCollectedCount++;
+        }
+
+        if (UpdatedDailyAchievementDelegate != null) {
+            UpdatedDailyAchievementDelegate();
+        }
+    }
+    #endregion
+
+    #region ISavable
+    public void SaveToSaveDict(SaveDict<ISavableGlobal> saveDict) {
+        Dictionary<string, object> achievements = new Dictionary<string, object>();
+        foreach (AchievementInfo info in allAchievementInfos.Values) {
+            Dictionary<string, object> infoDict = new Dictionary<string, object>();
+            infoDict["progress"] = (double)info.progress;
+            infoDict["tier"] = (int)info.tier;
+            infoDict["status"] = (int)info.status;
+            achievements[info.type.ToString()] = infoDict;
+        }
+        saveDict["achievements"] = achievements;
+
+        saveDict["currentDailyAchievement"] = (int)currentDailyAchievement;
+        saveDict["currentDailyAchievementProgress"] = currentDailyAchievementProgress;
+        saveDict["currentDailyAchievementTotal"] = currentDailyAchievementTotal;
+        saveDict["dailyAchievmentExpireTime"] = dailyAchievmentExpireTime;
+        saveDict["dailyAchievementCollected"] = dailyAchievementCollected;
+        saveDict["dailyAchievementCollectedCount"] = dailyAchievementCollectedCount;
+        saveDict["newDailyAchievement"] = newDailyAchievement;
+        saveDict["facebookLike"] = facebookLike;
+        saveDict["twitterFollow"] = twitterFollow;
+    }
+
+    public void LoadFromSaveDict(SaveDict<ISavableGlobal> saveDict) {
+        Dictionary<string, object> achievements = saveDict.GetValueOrEmpty<Dictionary<string, object>>("achievements");
+        foreach (AchievementInfo info in allAchievementInfos.Values) {
+            Dictionary<string, object> infoDict = GHTool.GetValueOrEmpty<Dictionary<string, object>>(info.type.ToString(), achievements);
+            info.SetTier(GHTool.GetValueOrDefault<int>("tier", infoDict, 0));
+            info.SetStatus((AchievementStatus)GHTool.GetValueOrDefault<int>("status", infoDict, (int)AchievementStatus.InProgress));
+            info.SetProgress(GHTool.GetValueOrDefault<double>("progress", infoDict, 0), true);
+        }
+
+        currentDailyAchievement = (DailyAchievementType)saveDict.GetValueOrDefault("currentDailyAchievement", 0);
+        currentDailyAchievementProgress = saveDict.GetValueOrDefault("currentDailyAchievementProgress", 0d);
+        currentDailyAchievementTotal = saveDict.GetValueOrDefault("currentDailyAchievementTotal", 0d);
+        dailyAchievmentExpireTime = saveDict.GetValueOrDefault("dailyAchievmentExpireTime", System.DateTime.MinValue);
+        dailyAchievementCollected = saveDict.GetValueOrDefault("dailyAchievementCollected", false);
+        dailyAchievementCollectedCount = saveDict.GetValueOrDefault("dailyAchievementCollectedCount", 0);
+        newDailyAchievement = saveDict.GetValueOrDefault("newDailyAchievement", false);
+        facebookLike = saveDict.GetValueOrDefault("facebookLike", false);
+        twitterFollow = saveDict.GetValueOrDefault("twitterFollow", false);
+    }
+    #endregion
+}
