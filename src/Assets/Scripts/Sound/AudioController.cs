@@ -34,6 +34,13 @@ public class AudioController : Singleton<AudioController>
 
         Singleton<GameController>.instance.SaveFileLoadedDelegate += SaveFileLoadedHandler;
         Singleton<GameController>.instance.GameLoadedDelegate += MainGameSoundOn;
+
+        //first asked for once the game is already up
+        if (GameController.isGameLoaded)
+        {
+            SaveFileLoadedHandler();
+            MainGameSoundOn();
+        }
     }
 
     void OnDestroy()

@@ -27,6 +27,11 @@ public class HelperTabScript : Singleton<HelperTabScript>
 		Singleton<LocalizationModel>.instance.LanguageChangedDelegate += LanguageChanged;
 
 		loreBookButton.OnClick += LoreBookButtonClick;
+
+		if (GameController.isGameLoaded)
+		{
+			GameLoadedHandler();
+		}
 	}
 
 	void OnDestroy()
