@@ -59,11 +59,11 @@ public class PlayerModel : Singleton<PlayerModel>, ISavable<ISavableGlobal>, ISa
     #endregion
 
     #region Mana
-    private ObscuredDouble _currentMana = 0;
-    public double currentMana { get { return _currentMana; } }
-    public double currentManaCap { get; private set; }
+    private ObscuredFloat _currentMana = 0;
+    public float currentMana { get { return _currentMana; } }
+    public float currentManaCap { get; private set; }
     /// <summary>Mana regenerated per second</summary>
-    public double currentManaRegen { get; private set; }
+    public float currentManaRegen { get; private set; }
 
     private ObscuredInt manaPotionReceivedServer = 0;
     private ObscuredInt manaPotionReceivedLocal = 0;
@@ -735,8 +735,8 @@ public class PlayerModel : Singleton<PlayerModel>, ISavable<ISavableGlobal>, ISa
     #region Mana
     public void RefreshMana()
     {
-        double manaCap = Singleton<ActiveSkillModel>.instance.GetSkillManaCapAmount() + Singleton<BonusModel>.instance.GetBonus(BonusType.ManaPoolCap);
-        double manaRegen = (ServerVarsModel.manaRegenBaseInMinutes + Singleton<BonusModel>.instance.GetBonus(BonusType.ManaRegen)) / 60.0;
+        float manaCap = Singleton<ActiveSkillModel>.instance.GetSkillManaCapAmount() + (float)Singleton<BonusModel>.instance.GetBonus(BonusType.ManaPoolCap);
+        float manaRegen = (ServerVarsModel.manaRegenBaseInMinutes + (float)Singleton<BonusModel>.instance.GetBonus(BonusType.ManaRegen)) / 60f;
 
         if (manaCap != currentManaCap)
         {
@@ -761,14 +761,14 @@ public class PlayerModel : Singleton<PlayerModel>, ISavable<ISavableGlobal>, ISa
         }
     }
 
-    public void AddMana(double iAmount)
+    public void AddMana(float iAmount)
     {
         if (iAmount <= 0)
         {
             return;
         }
 
-        _currentMana = Math.Min(currentMana + iAmount, currentManaCap);
+        _currentMana = Mathf.Min(currentMana + iAmount, currentManaCap);
 
         if (ManaChangedDelegate != null)
         {
@@ -776,12 +776,12 @@ public class PlayerModel : Singleton<PlayerModel>, ISavable<ISavableGlobal>, ISa
         }
     }
 
-    public bool CheckEnoughMana(double iCost)
+    public bool CheckEnoughMana(float iCost)
     {
         return currentMana >= iCost;
     }
 
-    public bool UseMana(double iCost)
+    public bool UseMana(float iCost)
     {
         if (!CheckEnoughMana(iCost))
         {
@@ -903,7 +903,7 @@ public class PlayerModel : Singleton<PlayerModel>, ISavable<ISavableGlobal>, ISa
         diamondReceivedAchievement = saveDict.GetValueOrDefault("diamondReceivedAchievement", 0);
         diamondReceivedFairy = saveDict.GetValueOrDefault("diamondReceivedFairy", 0);
         diamondMaxFairy = saveDict.GetValueOrDefault("diamondMaxFairy", 0);
-        _currentMana = saveDict.GetValueOrDefault("currentMana", 0d);
+        _currentMana = saveDict.GetValueOrDefault("currentMana", 0f);
         manaPotionReceivedServer = saveDict.GetValueOrDefault("manaPotionReceivedServer", 0);
         manaPotionReceivedLocal = saveDict.GetValueOrDefault("manaPotionReceivedLocal", 0);
         manaPotionSpent = saveDict.GetValueOrDefault("manaPotionSpent", 0);
