@@ -159,12 +159,6 @@ public class PlayerModel : Singleton<PlayerModel>, ISavable<ISavableGlobal>, ISa
 
         RefreshDamage();
         RefreshMana();
-
-        if (GoldChangedDelegate != null) GoldChangedDelegate(gold);
-        if (DiamondChangedDelegate != null) DiamondChangedDelegate(Diamonds);
-        if (RelicChangedDelegate != null) RelicChangedDelegate(relics);
-        if (SkillPointChangedDelegate != null) SkillPointChangedDelegate(skillPoints);
-        if (LevelChangedDelegate != null) LevelChangedDelegate(level);
     }
 
     private void GameResumeHandler(float iTimeElapsed)
@@ -360,10 +354,9 @@ public class PlayerModel : Singleton<PlayerModel>, ISavable<ISavableGlobal>, ISa
         critMinMult = ServerVarsModel.playerCritMinMult * critMult;
         critMaxMult = ServerVarsModel.playerCritMaxMult * critMult;
 
-        bool changed = damage != currentDamage;
         currentDamage = damage;
 
-        if (changed && TapDamageChangedDelegate != null)
+        if (TapDamageChangedDelegate != null)
         {
             TapDamageChangedDelegate(currentDamage);
         }
