@@ -291,7 +291,7 @@ public class AchievementModel : Singleton<AchievementModel>, ISavable<ISavableGl
         return allAchievementInfos[iType];
     }
 
-    public void AddProgress(AchievementType iType, double iProgress) {
+    public void AddProgress(AchievementType iType, double iProgress = 1) {
         allAchievementInfos[iType].AddProgress(iProgress);
     }
 
