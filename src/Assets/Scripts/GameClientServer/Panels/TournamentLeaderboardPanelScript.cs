@@ -33,7 +33,7 @@ public class TournamentLeaderboardPanelScript : PanelScript
             foreach (object player in players)
             {
                 Dictionary<string, object> playerDict = player as Dictionary<string, object>;
-                rows.AppendLine(GHTool.GetValueOrDefault("rank", playerDict, 0) + ". " + GHTool.GetValueOrEmpty<string>("name", playerDict) + "  " + GHTool.GetValueOrDefault("score", playerDict, 0));
+                rows.AppendLine(GHTool.GetValueOrDefault("rank", playerDict, 0) + ". " + GHTool.GetValueOrDefault("name", playerDict, string.Empty) + "  " + GHTool.GetValueOrDefault("score", playerDict, 0));
             }
         }
         leaderboardText.text = rows.ToString();
