@@ -276,7 +276,7 @@ public class RewardModel : Singleton<RewardModel>
 	{
 		if (goldAmount > 0)
 		{
-			CoinsQueue.FlyInGame(goldAmount, Vector3.zero, BonusCoinsType.SaleItem);
+			CoinsQueue.FlyInGame(goldAmount, Vector3.zero);
 		}
 	}
 	#endregion

@@ -389,7 +389,7 @@ public class ClanController : Singleton<ClanController> {
                 {
                     for (int j = 0; j < clanMessage.globalEventsMessageIsPartOf.Count; ++j)
                     {
-                        GlobalEventsController.instance.GlobalEventTaskAddProgress(clanMessage.globalEventsMessageIsPartOf[j], GlobalEventTaskType.SpecificClanMessage, 1);
+                        GlobalEventsController.instance.GlobalEventTaskAddProgress(System.Linq.Enumerable.ElementAt(clanMessage.globalEventsMessageIsPartOf, j), GlobalEventTaskType.SpecificClanMessage, 1);
                     }
                 }
                 receivedClanMessages.Add(clanMessage);

@@ -6,11 +6,6 @@ public enum DroppedItemType
     equipment
 }
 
-public enum BonusCoinsType
-{
-    SaleItem
-}
-
 public enum DiamondSourceType
 {
     Unknown,
