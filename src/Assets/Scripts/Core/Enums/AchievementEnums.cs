@@ -46,4 +46,5 @@ public enum DailyAchievementType
 
 public enum DailyRewardType
 {
+    Diamonds
 }
