@@ -52,7 +52,7 @@ public class UILocationInfo : MonoBehaviour {
 			Pos_OUT = pos;
 	}
 
-	public Vector3 GetBakedPosition( bool isIn ){
+	public Vector3 GetBakedPosition( bool isIn = true ){
 		Vector3 pos = Vector3.zero;
 
 		float sizeY = 1f;

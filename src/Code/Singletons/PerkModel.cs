@@ -377,7 +377,7 @@ public class PerkModel : Singleton<PerkModel>, ISavable<ISavableGlobal>, ISavabl
 		return true;
 	}
 	private void UseClanMakeItRain(bool fromClan, string userName) {
-		List<GlobalEventType> activeGlobalEvents = Singleton<GlobalEventsModel>.instance.GetActiveInEffectGlobalEvents();
+		IEnumerable<GlobalEventType> activeGlobalEvents = Singleton<GlobalEventsModel>.instance.GetActiveInEffectGlobalEvents();
 		foreach(GlobalEventType currGlobalEvent in activeGlobalEvents) {
 			Singleton<GlobalEventsController>.instance.GlobalEventTaskAddProgress(currGlobalEvent, GlobalEventTaskType.ClanCratesSentReceived, 1); 
 		}

@@ -111,7 +111,7 @@ public class BonusModel : Singleton<BonusModel>
 	/// <param name="bonusType">Bonus type.</param>
 	/// <param name="value">Value.</param>
 	/// <param name="identifier">Identifier.</param>
-	public void ModifyBonus(BonusType bonusType, double value, string identifier, bool broadcastDelegate = true)
+	public void ModifyBonus(BonusType bonusType, double value, string identifier, bool dirty = true)
 	{
 		if (value <= 0)
 		{
@@ -139,7 +139,7 @@ public class BonusModel : Singleton<BonusModel>
 		allBonusContainers[identifier] = new BonusContainer(value, bonusType);
 		allBonusContainersPerType[bonusType].Add(identifier);
 
-		if (bonusUpdatedDelegate != null && GameController.isBonusModelLoaded && broadcastDelegate)
+		if (bonusUpdatedDelegate != null && GameController.isBonusModelLoaded && dirty)
 		{
 			bonusUpdatedDelegate(bonusType, GetBonus(bonusType));
 		}
@@ -149,7 +149,7 @@ public class BonusModel : Singleton<BonusModel>
 	/// Removes any bonus applied with this identifier
 	/// </summary>
 	/// <param name="identifier">Identifier.</param>
-	public void RemoveBonus(string identifier, bool broadcastDelegate = true)
+	public void RemoveBonus(string identifier, bool dirty = true)
 	{
 		if (allBonusContainers.ContainsKey(identifier))
 		{
@@ -167,7 +167,7 @@ public class BonusModel : Singleton<BonusModel>
 			allBonusContainers.Remove(identifier);
 			allBonusContainersPerType[container.type].Remove(identifier);
 
-			if (bonusUpdatedDelegate != null && GameController.isBonusModelLoaded && broadcastDelegate)
+			if (bonusUpdatedDelegate != null && GameController.isBonusModelLoaded && dirty)
 			{
 				bonusUpdatedDelegate(container.type, GetBonus(container.type));
 			}

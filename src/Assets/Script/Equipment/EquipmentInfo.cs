@@ -259,7 +259,7 @@ public class EquipmentInfo {
 	}//ToggleLock
 	
 	
-	public void Equip (bool iEquip)
+	public void Equip (bool iEquip = true)
 	{
 		hidden = false;
 		equipped = iEquip;

@@ -688,7 +688,7 @@ public class ServerAPI {
         request.Send(callback, sender: sender);
     }
 	
-    public static void ClanUpdateEquipment(List<int> equipmentSlots, RequestFinishedDelegate callback, object sender = null) {
+    public static void ClanUpdateEquipment(List<int> equipmentSlots, RequestFinishedDelegate callback = null, object sender = null) {
         ServerRequest request = new ServerRequest("/clan/update_equipment");
         request.AddData("ad_id", AccountModel.instance.adID);
         request.AddData("player_id", AccountModel.instance.playerID);

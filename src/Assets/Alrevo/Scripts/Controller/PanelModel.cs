@@ -400,7 +400,7 @@ public class PanelModel : Singleton<PanelModel> {
 		return panelScript;
 	}
 
-	public ClanMemberInfoPanel CreateMemberInfoPanel(ClanMember clanMember, bool showKickPromoteDemoteButtons, bool disableProfileClanButton = false)
+	public ClanMemberInfoPanel CreateMemberInfoPanel(ClanMember clanMember, bool showKickPromoteDemoteButtons = false, bool disableProfileClanButton = false)
 	{
 		GameObject panelObject = CreatePanel((GameObject)Resources.Load("Prefabs/ClanPrefabs/ClanMemberInfoPanel"), Vector3.zero, string.Empty, string.Empty, null, null, null);
 		ClanMemberInfoPanel panelScript = panelObject.GetComponent<ClanMemberInfoPanel>();
@@ -469,7 +469,7 @@ public class PanelModel : Singleton<PanelModel> {
 		return panelScript;
 	}
 
-    public ClanChatPanel CreateClanChatPanel(bool iCanPlay, DateTime iLastContribute, DateTime iStartTime)
+    public ClanChatPanel CreateClanChatPanel(bool iCanPlay = false, DateTime iLastContribute = default(DateTime), DateTime iStartTime = default(DateTime))
     {
         GameObject panelObject = CreatePanel((GameObject)Resources.Load("Prefabs/ClanPrefabs/ClanChatPanel"), Vector3.zero, string.Empty, string.Empty, null, null, null);
         ClanChatPanel panelScript = panelObject.GetComponent<ClanChatPanel>();

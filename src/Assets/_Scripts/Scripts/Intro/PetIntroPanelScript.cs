@@ -157,7 +157,7 @@ public class PetIntroPanelScript : MonoBehaviour
 				completeDelegate();
 			}
 
-			Singleton<BossTimerScript>.instance.StartTimer(30 + Singleton<BonusModel>.instance.GetBonus(BonusType.BossTimer), () =>
+			Singleton<BossTimerScript>.instance.StartTimer(30 + (float)Singleton<BonusModel>.instance.GetBonus(BonusType.BossTimer), () =>
 			{
 				Singleton<StageLogicController>.instance.currentStageLogic.ForfitBoss();
 			});

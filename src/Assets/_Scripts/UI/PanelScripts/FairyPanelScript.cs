@@ -46,7 +46,7 @@ public class FairyPanelScript : PanelScript
 
         if (videoReward == FairyReward.ActiveSkillHandMidas)
         {
-            float time = Singleton<ActiveSkillModel>.instance.GetSkillParsedInfo(ActiveSkillID.HandOfMidas).GetDuration();
+            float time = Singleton<ActiveSkillModel>.instance.GetSkillParsedInfo(ActiveSkillID.HandOfMidas).GetDuration(true);
             rewardString = LocalizationModel.GetLocalizedString("ACTIVE_SKILL_NAME_HandOfMidas");
             descString = LocalizationModel.GetLocalizedString("DURATION") + ": " + GHTool.ReplaceStringInString(LocalizationModel.GetLocalizedString("NUMBER_OF_SECONDS"), "{0}", time + "");
             iconName = "ActiveSkillHandMidas";

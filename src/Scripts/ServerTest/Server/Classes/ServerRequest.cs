@@ -185,9 +185,9 @@ public delegate void OnEndpointUnavailableDelegate(string message);
 		/// Same as Send with another arguments, just to be used in requests without a sender
 		/// </summary>
 		/// <param name="requestCallback">Request callback.</param>
-		public void Send (RequestFinishedDelegate requestCallback, bool onlySendIfSynced = true)
+		public void Send (RequestFinishedDelegate requestCallback, bool forceSend = false)
 		{
-			Send (requestCallback, null, onlySendIfSynced);
+			Send (requestCallback, null, !forceSend);
 		}
 
 		/// <summary>
@@ -196,9 +196,9 @@ public delegate void OnEndpointUnavailableDelegate(string message);
 		/// </summary>
 		/// <param name="cacheTime">Time to cache request (in seconds)</param>
 		/// <param name="forced">Forced (based on event time)</param>
-		public void UseCache(double cacheTime, bool forced = false)
+		public void UseCache(double cacheExpiresIn, bool forced = false)
 		{
-			this.cacheTime = cacheTime;
+			this.cacheTime = cacheExpiresIn;
 			this.forced = forced;
 		}
 			

@@ -368,7 +368,7 @@ public class LWFSprite : LWFObject {
 	}
 
 	// Functions that take string
-	public virtual void PlayAnimation(string anim, LWFAnimationClipType animType, int offset = 0, Action onAnimStart = null, Action onAnimEnd = null) {
+	public virtual void PlayAnimation(string anim, LWFAnimationClipType animType = LWFAnimationClipType.PlayOnce, int offset = 0, Action onAnimStart = null, Action onAnimEnd = null) {
 		var animInfo = GetLWFAnimationInfo(anim);
 		if (animInfo != null) {
 			var clip = new LWFAnimationClip(animInfo, animType, offset, onAnimStart, onAnimEnd, animInfo.eventList);
@@ -376,7 +376,7 @@ public class LWFSprite : LWFObject {
 		}
 	}
 
-	public virtual void QueueAnimation(string anim, LWFAnimationClipType animType, int offset = 0, Action onAnimStart = null, Action onAnimEnd = null) {
+	public virtual void QueueAnimation(string anim, LWFAnimationClipType animType = LWFAnimationClipType.PlayOnce, int offset = 0, Action onAnimStart = null, Action onAnimEnd = null) {
 		var animInfo = GetLWFAnimationInfo(anim);
 		if (animInfo != null) {
 			var clip = new LWFAnimationClip(animInfo, animType, offset, onAnimStart, onAnimEnd, animInfo.eventList);
@@ -417,7 +417,7 @@ public class LWFSprite : LWFObject {
 		playSpeed = speed;
 	}
 
-	public virtual void SetAnimationFrame(int frame, bool play) {
+	public virtual void SetAnimationFrame(int frame, bool play = true) {
 		if (lwf != null) {
 			if (play) {
 				lwf.rootMovie.GotoAndPlay(frame);

@@ -40,11 +40,11 @@ public class LWFSprite<T> : LWFSprite where T : IConvertible, IFormattable, ICom
 	}
 
 	// Functions that take enum
-	public virtual void PlayAnimation(T anim, LWFAnimationClipType animType, int offset = 0, System.Action onAnimStart = null, System.Action onAnimEnd = null) {
+	public virtual void PlayAnimation(T anim, LWFAnimationClipType animType = LWFAnimationClipType.PlayOnce, int offset = 0, System.Action onAnimStart = null, System.Action onAnimEnd = null) {
 		PlayAnimation(anim.GetEnumString(), animType, offset, onAnimStart, onAnimEnd);
 	}
 	
-	public virtual void QueueAnimation(T anim, LWFAnimationClipType animType, int offset = 0, System.Action onAnimStart = null, System.Action onAnimEnd = null) {
+	public virtual void QueueAnimation(T anim, LWFAnimationClipType animType = LWFAnimationClipType.PlayOnce, int offset = 0, System.Action onAnimStart = null, System.Action onAnimEnd = null) {
 		QueueAnimation(anim.GetEnumString(), animType, offset, onAnimStart, onAnimEnd);
 	}
 

@@ -54,7 +54,7 @@ public class EquipmentDropScript : UnityEngine.MonoBehaviour
 			instance.AddFailedDelay();
 		}
 
-		AccountModel.instance.SyncPlayer(closeClicked: true);
+		AccountModel.instance.SyncPlayer(forceSync: true);
 	}
 
 	private void AddFailedDelay()
