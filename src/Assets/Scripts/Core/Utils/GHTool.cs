@@ -148,13 +148,18 @@ public static class GHTool
 		return string.Empty;
 	}
 
-	private static Dictionary<Enum, string> enumStrings = new Dictionary<Enum, string>();
+	private static Dictionary<object, string> enumStrings = new Dictionary<object, string>();
 
 	/// <summary>
 	/// The name of the enum value (cached)
 	/// </summary>
-	public static string GetEnumString(this Enum value)
+	public static string GetEnumString(this object value)
 	{
+		if (value == null)
+		{
+			return string.Empty;
+		}
+
 		string enumString;
 		if (!enumStrings.TryGetValue(value, out enumString))
 		{
@@ -792,17 +797,18 @@ public static class GHTool
 
 	private static bool HasColor(Component component)
 	{
-		return component is tk2dBaseSprite || component is tk2dTextMesh || component is TMPro.TextMeshPro
-			|| component is SpriteRenderer || component is TextMesh;
+		return component is tk2dBaseSprite || component is tk2dTextMesh || component is TMPro.TMP_Text
+			|| component is SpriteRenderer || component is TextMesh || component is UnityEngine.UI.Graphic;
 	}
 
 	private static Color GetColor(Component component)
 	{
 		if (component is tk2dBaseSprite) { return ((tk2dBaseSprite)component).color; }
 		if (component is tk2dTextMesh) { return ((tk2dTextMesh)component).color; }
-		if (component is TMPro.TextMeshPro) { return ((TMPro.TextMeshPro)component).color; }
+		if (component is TMPro.TMP_Text) { return ((TMPro.TMP_Text)component).color; }
 		if (component is SpriteRenderer) { return ((SpriteRenderer)component).color; }
 		if (component is TextMesh) { return ((TextMesh)component).color; }
+		if (component is UnityEngine.UI.Graphic) { return ((UnityEngine.UI.Graphic)component).color; }
 		return Color.white;
 	}
 
@@ -810,9 +816,10 @@ public static class GHTool
 	{
 		if (component is tk2dBaseSprite) { ((tk2dBaseSprite)component).color = color; }
 		else if (component is tk2dTextMesh) { ((tk2dTextMesh)component).color = color; }
-		else if (component is TMPro.TextMeshPro) { ((TMPro.TextMeshPro)component).color = color; }
+		else if (component is TMPro.TMP_Text) { ((TMPro.TMP_Text)component).color = color; }
 		else if (component is SpriteRenderer) { ((SpriteRenderer)component).color = color; }
 		else if (component is TextMesh) { ((TextMesh)component).color = color; }
+		else if (component is UnityEngine.UI.Graphic) { ((UnityEngine.UI.Graphic)component).color = color; }
 	}
 
 	private static Dictionary<GameObject, Vector3> uiShownPositions = new Dictionary<GameObject, Vector3>();
