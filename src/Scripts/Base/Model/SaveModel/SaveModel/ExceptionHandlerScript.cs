@@ -6,7 +6,7 @@ public class ExceptionHandlerScript : Singleton<ExceptionHandlerScript>
     private HashSet<string> reportedExceptions = new HashSet<string>();
 
     /// <summary>
-    /// Logs the exception and reports it to the server once per message.
+    /// Logs the exception and reports it to the server once per message, with the save when the server asks for it.
     /// </summary>
     public void HandleException(string iMessage, string iStackTrace, LogType iType)
     {
@@ -18,12 +18,12 @@ public class ExceptionHandlerScript : Singleton<ExceptionHandlerScript>
         }
         reportedExceptions.Add(iMessage);
 
-        string traceback = iMessage + "\n" + iStackTrace;
+        ServerAPI.ReportCrash(iMessage + "\n" + iStackTrace, null);
+
         if (ServerVarsModel.sendSaveFileOnCrash && Singleton<SaveModel>.instance.allSaveFiles != null)
         {
-            traceback += "\n" + Singleton<SaveModel>.instance.GetSaveString(typeof(ISavableGlobal));
+            Singleton<SaveModel>.instance.UploadSaveToServer("Crash: " + iMessage);
         }
-        ServerAPI.ReportCrash(traceback, null);
     }
 
     /// <summary>
