@@ -12,7 +12,6 @@ namespace GameServer
 	{
 		private readonly Dictionary<string, Player> players = new Dictionary<string, Player>();
 		private readonly List<string> crashReports = new List<string>();
-		private readonly Random random = new Random();
 
 		// Relics for a prestige at a stage: the same rule and values as ServerVarsModel's defaults.
 		private const double relicFromStageBaseline = 75;
@@ -43,6 +42,8 @@ namespace GameServer
 			routes["/account/import_stats"] = ImportStats;
 			routes["/account/import"] = ImportAccount;
 			routes["/purchase/validate"] = ValidatePurchase;
+			routes["/shop/check_holiday_bundle"] = CheckHolidayBundle;
+			routes["/shop/record_holiday_bundle_email"] = RecordHolidayBundleEmail;
 			routes["/notifications/set_device"] = SetDevice;
 		}
 
@@ -98,11 +99,12 @@ namespace GameServer
 				string adId = iRequest.GetString("ad_id");
 				player = players.Values.LastOrDefault(p => p.adId == adId && !string.IsNullOrEmpty(adId));
 				if (player == null)
-					throw new ServerError(401, "Unknown player");
+					throw new ServerError(404, "Unknown player");
 			}
 			else if (!players.TryGetValue(id, out player))
 			{
 				player = NewPlayer(id, iRequest.GetString("ad_id"));
+				player.adopted = true;
 				player.authToken = string.IsNullOrEmpty(iRequest.token) ? player.authToken : iRequest.token;
 			}
 			else if (!string.IsNullOrEmpty(iRequest.token) && iRequest.token != player.authToken)
@@ -137,7 +139,8 @@ namespace GameServer
 			answer["player_id"] = iPlayer.id;
 			answer["auth_token"] = iPlayer.authToken;
 			answer["player_code"] = iPlayer.code;
-			answer["created_at"] = FormatTime(iPlayer.createdAt);
+			if (!iPlayer.adopted)
+				answer["created_at"] = FormatTime(iPlayer.createdAt);
 			answer["country_code"] = iPlayer.countryCode;
 			answer["display_name"] = iPlayer.displayName;
 			answer["is_developer"] = iPlayer.isDeveloper;
@@ -406,6 +409,21 @@ namespace GameServer
 		private Dictionary<string, object> ValidatePurchase(Request iRequest)
 		{
 			throw new ServerError(406, "Purchase not valid");
+		}
+
+		/// <summary>
+		/// The holiday bundle's email is asked for after a bundle purchase; with no valid purchase there is none.
+		/// </summary>
+		private Dictionary<string, object> CheckHolidayBundle(Request iRequest)
+		{
+			GetPlayer(iRequest);
+			throw new ServerError(409, "No holiday bundle purchase");
+		}
+
+		private Dictionary<string, object> RecordHolidayBundleEmail(Request iRequest)
+		{
+			GetPlayer(iRequest);
+			throw new ServerError(409, "No holiday bundle purchase");
 		}
 
 		private Dictionary<string, object> SetDevice(Request iRequest)
