@@ -211,9 +211,19 @@ public class PlayerModel : Singleton<PlayerModel>, ISavable<ISavableGlobal>, ISa
 
     private void StageChangedHandler(StageType iStageType)
     {
-        if (iStageType == StageType.Main && Singleton<StageLogicController>.instance.currentStage > maxStageReached)
+        UpdateMaxStageReached();
+    }
+
+    /// <summary>
+    /// The main stage (not a tournament's) counts toward the highest stage reached.
+    /// </summary>
+    private void UpdateMaxStageReached()
+    {
+        StageLogicController stageLogicController = Singleton<StageLogicController>.instance;
+        if (stageLogicController.currentStageLogic != null && stageLogicController.currentStageType == StageType.Main
+            && stageLogicController.currentStage > maxStageReached)
         {
-            maxStageReached = Singleton<StageLogicController>.instance.currentStage;
+            maxStageReached = stageLogicController.currentStage;
         }
     }
     #endregion
@@ -383,6 +393,7 @@ public class PlayerModel : Singleton<PlayerModel>, ISavable<ISavableGlobal>, ISa
 
     public int GetMaxStageReached()
     {
+        UpdateMaxStageReached();
         return maxStageReached;
     }
 
@@ -682,6 +693,7 @@ public class PlayerModel : Singleton<PlayerModel>, ISavable<ISavableGlobal>, ISa
     /// </summary>
     public int GetUncollectedSkillPoints()
     {
+        UpdateMaxStageReached();
         int earned = 0;
         if (maxStageReached >= ServerVarsModel.skillPointsStageMin)
         {
