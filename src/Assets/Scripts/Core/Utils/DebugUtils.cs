@@ -5,11 +5,6 @@ namespace Debuggers
 	/// </summary>
 	public static class DebugUtils
 	{
-		public static void Log(object message)
-		{
-			GHDebug.Log(message);
-		}
-
 		public static void LogError(object message)
 		{
 			GHDebug.LogError(message);
