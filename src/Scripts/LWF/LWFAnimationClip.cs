@@ -10,7 +10,8 @@ public enum LWFAnimationClipType : int
 }
 
 /// <summary>
-/// One animation clip queued on an LWFSprite: which frames, how it plays, and the events still to raise
+/// One animation to play on an LWFSprite: which frames, how (once, looped), from which offset,
+/// what to call when it starts and ends, and its events still to raise
 /// </summary>
 public class LWFAnimationClip
 {
@@ -21,22 +22,18 @@ public class LWFAnimationClip
 	public System.Action clipEndDelegate;
 	public System.Collections.Generic.Queue<LWFEventInfo> eventQueue;
 
-	public LWFAnimationClip(LWFAnimationInfo iAnimInfo, LWFAnimationClipType iClipType, int iOffset, System.Action iClipStart, System.Action iClipEnd, System.Collections.Generic.List<LWFEventInfo> iEventList)
+	public LWFAnimationClip(LWFAnimationInfo iAnimInfo, LWFAnimationClipType iClipType, int iOffset, System.Action iClipStartDelegate, System.Action iClipEndDelegate, System.Collections.Generic.List<LWFEventInfo> iEventList)
 	{
 		if (iAnimInfo == null)
 		{
-			DebugUtil.LogError("LWFAnimationClip without animation info");
+			DebugUtil.LogError("LWFAnimationClip: no animation info");
 		}
 
 		animInfo = iAnimInfo;
 		clipType = iClipType;
 		offset = iOffset;
-		clipStartDelegate = iClipStart;
-		clipEndDelegate = iClipEnd;
-
-		if (iEventList != null)
-		{
-			eventQueue = new System.Collections.Generic.Queue<LWFEventInfo>(iEventList);
-		}
+		clipStartDelegate = iClipStartDelegate;
+		clipEndDelegate = iClipEndDelegate;
+		eventQueue = iEventList != null ? new System.Collections.Generic.Queue<LWFEventInfo>(iEventList) : null;
 	}
 }
