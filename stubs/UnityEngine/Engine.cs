@@ -95,6 +95,8 @@ namespace UnityEngine
 			PlayerPrefs.ResetCache();
 			Resources.ResetCache();
 			Camera.ResetMain();
+			TouchScreenKeyboard.Close();
+			Analytics.Analytics.events.Clear();
 			Debug.logLines.Clear();
 		}
 
@@ -195,7 +197,7 @@ namespace UnityEngine
 			if (c is MonoBehaviour mb)
 			{
 				behaviours.Add(mb);
-				if (depth < WireDepth) Wire(mb, depth);
+				Wire(mb, depth);
 				if (go.activeInHierarchy) Wake(mb);
 			}
 			return c;
@@ -291,6 +293,9 @@ namespace UnityEngine
 				foreach (FieldInfo f in t.GetFields(AnyInstance)) yield return f;
 		}
 
+		// Serialized fields as the engine's loader leaves them: a missing object reference gets a child object
+		// (up to WireDepth levels), a null string is "", a null array or list is empty, a null serializable
+		// class of the game gets a new instance.
 		static void Wire(MonoBehaviour mb, int depth)
 		{
 			Type type = mb.GetType();
@@ -298,16 +303,28 @@ namespace UnityEngine
 			foreach (FieldInfo f in Fields(type, null))
 			{
 				if (!Serialized(f) || f.DeclaringType.Assembly == standIns) continue;
+				object current = f.GetValue(mb);
+				if (current is Object uo ? !Object.IsNull(uo) : current != null) continue;
 				Type ft = f.FieldType;
-				if (ft != typeof(GameObject) && !(typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && !ft.ContainsGenericParameters)) continue;
-				if (!Object.IsNull(f.GetValue(mb) as Object)) continue;
-				if (ft != typeof(GameObject) && (ft.IsAssignableFrom(type) || (!typeof(Transform).IsAssignableFrom(ft) && OnChain(mb.owner, ft)))) continue;
-				GameObject child = new GameObject(f.Name);
-				child.xf.SetParent(mb.owner.xf, false);
-				object value;
-				if (ft == typeof(GameObject)) { child.blank = true; value = child; }
-				else value = AddComponent(child, ft, depth + 1, false);
-				f.SetValue(mb, value);
+				object value = null;
+				if (ft == typeof(string)) value = "";
+				else if (ft.IsArray) value = Array.CreateInstance(ft.GetElementType(), 0);
+				else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) value = Activator.CreateInstance(ft);
+				else if (ft == typeof(GameObject) || (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && !ft.ContainsGenericParameters))
+				{
+					if (depth >= WireDepth) continue;
+					if (ft != typeof(GameObject) && (ft.IsAssignableFrom(type) || (!typeof(Transform).IsAssignableFrom(ft) && OnChain(mb.owner, ft)))) continue;
+					GameObject child = new GameObject(f.Name);
+					child.xf.SetParent(mb.owner.xf, false);
+					if (ft == typeof(GameObject)) { child.blank = true; value = child; }
+					else value = AddComponent(child, ft, depth + 1, false);
+				}
+				else if (ft.IsClass && ft.Assembly == type.Assembly && !ft.IsAbstract && !typeof(Delegate).IsAssignableFrom(ft) && !typeof(Object).IsAssignableFrom(ft) && ft.IsDefined(typeof(SerializableAttribute), false) && ft.GetConstructor(Type.EmptyTypes) != null)
+				{
+					try { value = Activator.CreateInstance(ft); }
+					catch (Exception ex) { Debug.LogException(ex is TargetInvocationException ? ex.InnerException : ex); }
+				}
+				if (value != null) f.SetValue(mb, value);
 			}
 		}
 
@@ -515,10 +532,9 @@ namespace UnityEngine
 		internal static AsyncOperation RequestScene(string name)
 		{
 			pendingScene = name;
-			bool loaded = false;
-			pendingOp = new AsyncOperation { doneWhen = () => loaded, progressOf = () => 0.9f };
-			AsyncOperation op = pendingOp;
-			op.doneWhen = () => !ReferenceEquals(pendingOp, op) || loaded;
+			AsyncOperation op = new AsyncOperation { progressOf = () => 0.9f };
+			op.doneWhen = () => !ReferenceEquals(pendingOp, op);
+			pendingOp = op;
 			return op;
 		}
 

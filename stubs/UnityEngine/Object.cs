@@ -68,7 +68,7 @@ namespace UnityEngine
 		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent); }
 		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Instantiate((Object)original, parent, worldPositionStays); }
 
-		// Only components of active objects in the scene are found, as in the engine.
+		// Only objects active in the scene are searched, as in the engine.
 		public static Object[] FindObjectsOfType(Type type)
 		{
 			List<Object> found = new List<Object>();
@@ -77,7 +77,7 @@ namespace UnityEngine
 				if (type == typeof(GameObject)) { if (go.activeInHierarchy) found.Add(go); continue; }
 				if (!go.activeInHierarchy) continue;
 				foreach (Component c in go.components)
-					if (type.IsInstanceOfType(c) && !(c is Behaviour b && !b.enabled)) found.Add(c);
+					if (type.IsInstanceOfType(c)) found.Add(c);
 			}
 			return found.ToArray();
 		}

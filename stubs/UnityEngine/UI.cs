@@ -78,6 +78,8 @@ namespace UnityEngine
 		public bool wasCanceled { get; set; }
 		public TouchScreenKeyboardType type { get; private set; }
 
+		internal static void Close() { current = null; }
+
 		TouchScreenKeyboard(string text, TouchScreenKeyboardType type) { this.text = text ?? ""; this.type = type; active = true; }
 
 		public static TouchScreenKeyboard Open(string text) { return Open(text, TouchScreenKeyboardType.Default); }
