@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using GameEnums;
 using UnityEngine;
 
 public class ClanDungeonScript : MonoBehaviour
@@ -256,7 +255,7 @@ public class ClanDungeonScript : MonoBehaviour
 
     void TapEvent(int touchIndex, TouchType touchType, Vector3 worldPosition)
     {
-        if (touchType != TouchType.Press)
+        if (touchType != TouchType.Began)
         { return; }
 
         if (gameStarted)
@@ -338,7 +337,7 @@ public class ClanDungeonScript : MonoBehaviour
     {
         if(iPlayer == 1)
         {
-            AudioPlayer ap = Singleton<AudioController>.instance.PlaySound(SoundEnum.BladeSlice5, AudioGroupEnum.DungeonSoundEffects);
+            AudioSource ap = Singleton<AudioController>.instance.PlaySound(SoundEnum.BladeSlice5, AudioGroupEnum.DungeonSoundEffects);
             ap.pitch = UnityEngine.Random.Range(0.8f, 1.5f);
             playerStateHandler.DoState("attacking", true);
             taps++;
@@ -757,7 +756,7 @@ public class ClanDungeonScript : MonoBehaviour
 
     IEnumerator ShowEndPanel()
     {
-        AudioPlayer ap = Singleton<AudioController>.instance.PlaySound(SoundEnum.CymbalRoll, AudioGroupEnum.DungeonSoundEffects);
+        AudioSource ap = Singleton<AudioController>.instance.PlaySound(SoundEnum.CymbalRoll, AudioGroupEnum.DungeonSoundEffects);
         ap.pitch = 1.3f;
         yield return new WaitForSeconds(1f);
 

@@ -1,0 +1,26 @@
+public enum ArtifactID
+{
+    None,
+    Artifact1,
+    Artifact2,
+    Artifact3,
+    Artifact4,
+    Artifact5,
+    Artifact6,
+    Artifact7,
+    Artifact8,
+    Artifact9,
+    Artifact10,
+    Artifact11,
+    Artifact12,
+    Artifact13,
+    Artifact14,
+    Artifact15,
+    Artifact16,
+    Artifact17,
+    Artifact18,
+    Artifact19,
+    Artifact20,
+    Artifact21,
+    Artifact22
+}
