@@ -2,70 +2,99 @@ using UnityEngine;
 using TMPro;
 
 /// <summary>
-/// The hero's list item in the player tab: level, tap damage, and the button that levels the hero up with gold
+/// The hero's row in the player tab: level, tap damage and the button that levels the hero up with gold
+/// (1, 10, 100 or as many levels as the gold pays for, as the options say).
 /// </summary>
 public class SwordMasterListItemScript : MonoBehaviour {
-    public tk2dUIItem button;
-    public tk2dSprite buttonSprite;
+
+    public TextMeshPro nameText;
     public TextMeshPro levelText;
     public TextMeshPro damageText;
+    public TextMeshPro costButtonText;
     public TextMeshPro buttonPromptText;
-    public TextMeshPro buttonCostText;
 
-    public int upgradeLevels { get; private set; }
+    public tk2dSprite buttonSprite;
+    public tk2dUIItem buyButton;
 
-    void Awake() {
-        button.OnClick += UpgradeButtonHandler;
+    private int upgradeLevels = 1;
+
+    private void Awake() {
+        buyButton.OnClick += OnBuyButtonPressed;
         Singleton<PlayerModel>.instance.GoldChangedDelegate += GoldChangedHandler;
         Singleton<PlayerModel>.instance.LevelChangedDelegate += LevelChangedHandler;
-        Singleton<OptionsController>.instance.UpgradeAmountChangedDelegate += FormatButton;
+        Singleton<PlayerModel>.instance.TapDamageChangedDelegate += TapDamageChangedHandler;
+        Singleton<OptionsController>.instance.UpgradeAmountChangedDelegate += FormatBuyButton;
+        Singleton<GameController>.instance.GameLoadedDelegate += FormatBuyButton;
+        Singleton<LocalizationModel>.instance.LanguageChangedDelegate += LanguageChanged;
     }
 
-    void OnDestroy() {
-        button.OnClick -= UpgradeButtonHandler;
-        if (Singleton<PlayerModel>.instance != null) {
-            Singleton<PlayerModel>.instance.GoldChangedDelegate -= GoldChangedHandler;
-            Singleton<PlayerModel>.instance.LevelChangedDelegate -= LevelChangedHandler;
-        }
-        if (Singleton<OptionsController>.instance != null) {
-            Singleton<OptionsController>.instance.UpgradeAmountChangedDelegate -= FormatButton;
-        }
+    private void OnDestroy() {
+        buyButton.OnClick -= OnBuyButtonPressed;
+        Singleton<PlayerModel>.instance.GoldChangedDelegate -= GoldChangedHandler;
+        Singleton<PlayerModel>.instance.LevelChangedDelegate -= LevelChangedHandler;
+        Singleton<PlayerModel>.instance.TapDamageChangedDelegate -= TapDamageChangedHandler;
+        Singleton<OptionsController>.instance.UpgradeAmountChangedDelegate -= FormatBuyButton;
+        Singleton<GameController>.instance.GameLoadedDelegate -= FormatBuyButton;
+        Singleton<LocalizationModel>.instance.LanguageChangedDelegate -= LanguageChanged;
     }
 
-    void GoldChangedHandler(double gold) {
-        FormatButton();
+    private void LanguageChanged(Language iLanguage) {
+        Singleton<LocalizationModel>.instance.SetFont(nameText);
+        Singleton<LocalizationModel>.instance.SetFont(levelText);
+        Singleton<LocalizationModel>.instance.SetFont(damageText);
+        Singleton<LocalizationModel>.instance.SetFont(costButtonText);
+        Singleton<LocalizationModel>.instance.SetFont(buttonPromptText);
+        nameText.text = LocalizationModel.GetLocalizedString("SWORDMASTER");
+
+        FormatBuyButton();
     }
 
-    void LevelChangedHandler(int level) {
-        FormatButton();
-    }
-
-    // Levels bought with one click: the chosen upgrade amount, or as many as the gold buys for "max"
-    void RefreshUpgradeLevels() {
-        PlayerModel player = Singleton<PlayerModel>.instance;
-        UpgradeAmount amount = Singleton<OptionsController>.instance.upgradeAmount;
-        upgradeLevels = amount == UpgradeAmount.UpgradeMax ? Mathf.Max(1, player.GetMaxNumUpgrades()) : (int)amount;
-    }
-
-    public void FormatButton() {
-        PlayerModel player = Singleton<PlayerModel>.instance;
-        RefreshUpgradeLevels();
-
-        double cost = player.GetUpgradeCost(upgradeLevels);
-        levelText.text = GHTool.Format(LocalizationModel.GetLocalizedString("LEVEL_SHORT"), player.level);
-        damageText.text = GHTool.ShowDoubleInShortString(player.currentDamage) + " " + LocalizationModel.GetLocalizedString("TAP_DAMAGE");
-        buttonPromptText.text = GHTool.Format(LocalizationModel.GetLocalizedString("LEVEL_UP_MULTIPLE"), upgradeLevels);
-        buttonCostText.text = GHTool.ShowDoubleInShortString(cost);
-        buttonSprite.SetSprite(player.gold >= cost ? "goldButtonBig" : "grayButtonBig");
-    }
-
-    void UpgradeButtonHandler() {
-        RefreshUpgradeLevels();
+    private void OnBuyButtonPressed() {
         if (Singleton<PlayerModel>.instance.UpgradePlayer(upgradeLevels)) {
             Singleton<AudioController>.instance.PlaySound(SoundEnum.Upgrade, AudioGroupEnum.SoundEffects);
         }
         else {
             Singleton<AudioController>.instance.PlaySound(SoundEnum.TapButton1, AudioGroupEnum.SoundEffects);
         }
+    }
+
+    private void GoldChangedHandler(double iGold) {
+        FormatBuyButton();
+    }
+
+    private void LevelChangedHandler(int iLevel) {
+        FormatBuyButton();
+    }
+
+    private void TapDamageChangedHandler(double iDamage) {
+        FormatBuyButton();
+    }
+
+    private int GetUpgradeLevels() {
+        switch (Singleton<OptionsController>.instance.upgradeAmount) {
+            case UpgradeAmount.Upgrade10:
+                return 10;
+            case UpgradeAmount.Upgrade100:
+                return 100;
+            case UpgradeAmount.UpgradeMax:
+                return Mathf.Max(1, Singleton<PlayerModel>.instance.GetMaxNumUpgrades());
+        }
+        return 1;
+    }
+
+    private void FormatBuyButton() {
+        PlayerModel playerModel = Singleton<PlayerModel>.instance;
+
+        upgradeLevels = GetUpgradeLevels();
+        double cost = playerModel.GetUpgradeCost(upgradeLevels);
+        double damageGain = playerModel.GetBaseDamage(playerModel.level + upgradeLevels) - playerModel.GetBaseDamage(playerModel.level);
+
+        levelText.text = GHTool.ReplaceStringInString(LocalizationModel.GetLocalizedString("LEVEL_SHORT"), "{0}", "<#52B8F0>" + playerModel.level + "</color>");
+        damageText.text = GHTool.ShowDoubleInShortString(playerModel.currentDamage) + " " + LocalizationModel.GetLocalizedString("TAP_DAMAGE");
+        buttonPromptText.text = LocalizationModel.GetLocalizedString("LEVEL_UP") + (upgradeLevels > 1 ? " x" + upgradeLevels : string.Empty)
+                                + "\n+" + GHTool.ShowDoubleInShortString(damageGain);
+        costButtonText.text = "<sprite=\"textSprites\" index=9>" + GHTool.ShowDoubleInShortString(cost);
+
+        buttonSprite.SetSprite(playerModel.gold >= cost ? "buttonBlueBig" : "grayButtonBig");
     }
 }
