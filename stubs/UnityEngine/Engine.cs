@@ -352,14 +352,41 @@ namespace UnityEngine
 				go.components[go.components.IndexOf(old)] = c;
 				if (c is MonoBehaviour mb)
 				{
-					behaviours[behaviours.IndexOf((MonoBehaviour)old)] = mb;
+					MonoBehaviour was = (MonoBehaviour)old;
+					behaviours[behaviours.IndexOf(was)] = mb;
 					foreach (Coroutine co in coroutines) if (co.owner == old) co.owner = mb;
 					foreach (InvokeEntry e in invokes) if (e.owner == old) e.owner = mb;
 					Wire(mb, 0);
+					// The object now holds a T from the start: what the base's Awake hooked up inside the object is
+					// undone and T's own Awake and OnEnable run instead.
+					if (was.awoken)
+					{
+						Unhook(go, was);
+						mb.awoken = mb.enableCalled = false;
+						if (go.activeInHierarchy) Wake(mb);
+					}
 				}
 				return c;
 			}
 			return AddComponent(go, type, 0, true);
+		}
+
+		// Removes, from the delegate fields of every component in the tree, the calls bound to `target`.
+		static void Unhook(GameObject go, object target)
+		{
+			foreach (Component c in go.components)
+				for (Type t = c.GetType(); t != null && t != typeof(Object); t = t.BaseType)
+					foreach (FieldInfo f in t.GetFields(AnyInstance))
+					{
+						if (f.IsStatic || !typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
+						Delegate d = f.GetValue(c) as Delegate;
+						if (d == null) continue;
+						Delegate kept = d;
+						foreach (Delegate one in d.GetInvocationList())
+							if (ReferenceEquals(one.Target, target)) kept = Delegate.Remove(kept, one);
+						if (kept != d) f.SetValue(c, kept);
+					}
+			foreach (Transform ch in go.xf.children) Unhook(ch.gameObject, target);
 		}
 
 		// ---- coroutines ----
