@@ -88,7 +88,7 @@ namespace UnityEngine
 			unscaledDeltaTime = dt;
 			unscaledTime += dt;
 			realtimeSinceStartup += dt;
-			deltaTime = Math.Min(dt, maximumDeltaTime) * scale;
+			deltaTime = dt * scale;
 			time += deltaTime;
 		}
 		internal static void LevelLoaded() { levelLoadTime = time; }

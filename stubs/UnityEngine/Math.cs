@@ -238,6 +238,21 @@ namespace UnityEngine
 			return q.normalized;
 		}
 
+		public static Quaternion FromToRotation(Vector3 from, Vector3 to)
+		{
+			Vector3 f = from.normalized, t = to.normalized;
+			float d = Vector3.Dot(f, t);
+			if (d > 0.999999f) return identity;
+			if (d < -0.999999f)
+			{
+				Vector3 axis = Vector3.Cross(Vector3.right, f);
+				if (axis.sqrMagnitude < 1e-6f) axis = Vector3.Cross(Vector3.up, f);
+				return AngleAxis(180f, axis);
+			}
+			Vector3 c = Vector3.Cross(f, t);
+			return new Quaternion(c.x, c.y, c.z, 1f + d).normalized;
+		}
+
 		public static float Angle(Quaternion a, Quaternion b)
 		{
 			float d = Math.Min(Math.Abs(Dot(a.normalized, b.normalized)), 1f);
