@@ -87,6 +87,7 @@ namespace UnityEngine
 			invokes.Clear();
 			destroyQueue.Clear();
 			pendingScene = null;
+			pendingOp = null;
 			phase = 0;
 			quitRequested = false;
 			openedUrls.Clear();
@@ -135,7 +136,7 @@ namespace UnityEngine
 		}
 
 		// Calls the method named `name` on mb (private too); false when there is none. Exceptions are logged.
-		internal static bool CallMessage(MonoBehaviour mb, string name, object[] args, bool any)
+		internal static bool CallMessage(MonoBehaviour mb, string name, object[] args)
 		{
 			MethodInfo m = Pick(mb.GetType(), name, args);
 			if (m == null) return false;

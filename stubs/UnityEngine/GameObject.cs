@@ -180,7 +180,7 @@ namespace UnityEngine
 		{
 			bool received = false;
 			foreach (Component c in components.ToArray())
-				if (c is MonoBehaviour mb && !mb.destroyed && Engine.CallMessage(mb, methodName, value == null ? null : new object[] { value }, true)) received = true;
+				if (c is MonoBehaviour mb && !mb.destroyed && Engine.CallMessage(mb, methodName, value == null ? null : new object[] { value })) received = true;
 			if (!received && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
