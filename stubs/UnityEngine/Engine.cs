@@ -41,6 +41,8 @@ namespace UnityEngine
 					if (r is IEnumerator e && Runs(mb)) StartCoroutine(mb, e, "Start");
 				}
 
+			Physics.Step();
+
 			phase++;
 			foreach (MonoBehaviour mb in behaviours.ToArray())
 				if (mb.started && Runs(mb)) Call(mb, "Update", null);
@@ -96,6 +98,7 @@ namespace UnityEngine
 			PlayerPrefs.ResetCache();
 			Resources.ResetCache();
 			Camera.ResetMain();
+			Physics.ResetContacts();
 			TouchScreenKeyboard.Close();
 			Analytics.Analytics.events.Clear();
 			Debug.logLines.Clear();

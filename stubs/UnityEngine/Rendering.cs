@@ -1,7 +1,7 @@
 // Stand-in for Unity's rendering, audio and physics components: Camera, Renderer (Mesh, Sprite, Trail, Line),
 // MeshFilter, TextMesh, ParticleSystem, AudioSource, Animator/Animation, Rigidbody, Collider (Box, Sphere),
 // Physics. They keep what is set on them; the camera maps screen to world for real (orthographic), and
-// Physics tests rays and sphere casts against the world bounds of active colliders.
+// Physics tests rays and sphere casts against the world bounds of active colliders and sends trigger messages.
 using System;
 using System.Collections.Generic;
 
@@ -493,6 +493,47 @@ namespace UnityEngine
 		{
 			return Raycast(ray.origin, ray.direction, maxDistance, layerMask);
 		}
+		// Trigger messages, as the physics step sends them: for each pair of overlapping colliders on different
+		// objects, at least one a trigger and at least one with a rigidbody, OnTriggerEnter on the first frame,
+		// OnTriggerStay while they overlap, OnTriggerExit when they part.
+		static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
+
+		internal static void Step()
+		{
+			List<Collider> all = new List<Collider>(Colliders(AllLayers));
+			if (all.Count < 2) { touching.Clear(); return; }
+			Bounds[] bounds = new Bounds[all.Count];
+			bool[] moving = new bool[all.Count];
+			for (int i = 0; i < all.Count; i++) { bounds[i] = all[i].bounds; moving[i] = all[i].attachedRigidbody != null; }
+			HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>();
+			for (int i = 0; i < all.Count; i++)
+				for (int j = i + 1; j < all.Count; j++)
+				{
+					Collider a = all[i], b = all[j];
+					if (a.gameObject == b.gameObject || !(a.isTrigger || b.isTrigger) || !(moving[i] || moving[j])) continue;
+					if (bounds[i].Intersects(bounds[j])) now.Add(a.GetInstanceID() < b.GetInstanceID() ? (a, b) : (b, a));
+				}
+			HashSet<(Collider, Collider)> before = touching;
+			touching = now;
+			foreach (var pair in now) Send(pair, before.Contains(pair) ? "OnTriggerStay" : "OnTriggerEnter");
+			foreach (var pair in before)
+				if (!now.Contains(pair) && pair.Item1 && pair.Item2 && pair.Item1.gameObject.activeInHierarchy && pair.Item2.gameObject.activeInHierarchy) Send(pair, "OnTriggerExit");
+		}
+
+		static void Send((Collider, Collider) pair, string message)
+		{
+			Tell(pair.Item1, pair.Item2, message);
+			Tell(pair.Item2, pair.Item1, message);
+		}
+		static void Tell(Collider to, Collider other, string message)
+		{
+			if (!to || !other) return;
+			foreach (Component c in to.gameObject.components.ToArray())
+				if (c is MonoBehaviour mb && !mb.destroyed) Engine.CallMessage(mb, message, new object[] { other });
+		}
+
+		internal static void ResetContacts() { touching.Clear(); }
+
 		public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers)
 		{
 			List<Collider> l = new List<Collider>();
