@@ -41,6 +41,8 @@ namespace UnityEngine
 					if (r is IEnumerator e && Runs(mb)) StartCoroutine(mb, e, "Start");
 				}
 
+			Physics.Step();
+
 			phase++;
 			foreach (MonoBehaviour mb in behaviours.ToArray())
 				if (mb.started && Runs(mb)) Call(mb, "Update", null);
@@ -87,6 +89,7 @@ namespace UnityEngine
 			invokes.Clear();
 			destroyQueue.Clear();
 			pendingScene = null;
+			pendingOp = null;
 			phase = 0;
 			quitRequested = false;
 			openedUrls.Clear();
@@ -95,6 +98,7 @@ namespace UnityEngine
 			PlayerPrefs.ResetCache();
 			Resources.ResetCache();
 			Camera.ResetMain();
+			Physics.ResetContacts();
 			TouchScreenKeyboard.Close();
 			Analytics.Analytics.events.Clear();
 			Debug.logLines.Clear();
@@ -135,7 +139,7 @@ namespace UnityEngine
 		}
 
 		// Calls the method named `name` on mb (private too); false when there is none. Exceptions are logged.
-		internal static bool CallMessage(MonoBehaviour mb, string name, object[] args, bool any)
+		internal static bool CallMessage(MonoBehaviour mb, string name, object[] args)
 		{
 			MethodInfo m = Pick(mb.GetType(), name, args);
 			if (m == null) return false;
@@ -352,14 +356,41 @@ namespace UnityEngine
 				go.components[go.components.IndexOf(old)] = c;
 				if (c is MonoBehaviour mb)
 				{
-					behaviours[behaviours.IndexOf((MonoBehaviour)old)] = mb;
+					MonoBehaviour was = (MonoBehaviour)old;
+					behaviours[behaviours.IndexOf(was)] = mb;
 					foreach (Coroutine co in coroutines) if (co.owner == old) co.owner = mb;
 					foreach (InvokeEntry e in invokes) if (e.owner == old) e.owner = mb;
 					Wire(mb, 0);
+					// The object now holds a T from the start: what the base's Awake hooked up inside the object is
+					// undone and T's own Awake and OnEnable run instead.
+					if (was.awoken)
+					{
+						Unhook(go, was);
+						mb.awoken = mb.enableCalled = false;
+						if (go.activeInHierarchy) Wake(mb);
+					}
 				}
 				return c;
 			}
 			return AddComponent(go, type, 0, true);
+		}
+
+		// Removes, from the delegate fields of every component in the tree, the calls bound to `target`.
+		static void Unhook(GameObject go, object target)
+		{
+			foreach (Component c in go.components)
+				for (Type t = c.GetType(); t != null && t != typeof(Object); t = t.BaseType)
+					foreach (FieldInfo f in t.GetFields(AnyInstance))
+					{
+						if (f.IsStatic || !typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
+						Delegate d = f.GetValue(c) as Delegate;
+						if (d == null) continue;
+						Delegate kept = d;
+						foreach (Delegate one in d.GetInvocationList())
+							if (ReferenceEquals(one.Target, target)) kept = Delegate.Remove(kept, one);
+						if (kept != d) f.SetValue(c, kept);
+					}
+			foreach (Transform ch in go.xf.children) Unhook(ch.gameObject, target);
 		}
 
 		// ---- coroutines ----
