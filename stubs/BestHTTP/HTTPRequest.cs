@@ -1,6 +1,6 @@
 // Stand-in for Best HTTP (BestHTTP): HTTPMethods, HTTPRequest and HTTPResponse. A request is sent for real through
-// HttpClient; its callback is queued and run on the game's frame loop, from a hidden object's Update, not on a pool
-// thread. When no answer comes (no connection, time-out) the callback gets a null response.
+// HttpClient; its callback is queued and run on the game's frame loop, from the Unity stand-in's frame hook, not on
+// a pool thread. When no answer comes (no connection, time-out) the callback gets a null response.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -139,19 +139,18 @@ namespace BestHTTP
 		}
 	}
 
-	// The hidden object that runs finished requests' callbacks on the frame loop.
-	public class HTTPUpdateDelegator : MonoBehaviour
+	// Runs finished requests' callbacks on the frame loop.
+	static class HTTPUpdateDelegator
 	{
-		static HTTPUpdateDelegator instance;
+		static bool hooked;
 		static readonly ConcurrentQueue<KeyValuePair<HTTPRequest, HTTPResponse>> finished = new ConcurrentQueue<KeyValuePair<HTTPRequest, HTTPResponse>>();
 
 		internal static void Ensure()
 		{
-			if (instance == null)
+			if (!hooked)
 			{
-				GameObject delegatorObject = new GameObject("~HTTPUpdateDelegator");
-				DontDestroyOnLoad(delegatorObject);
-				instance = delegatorObject.AddComponent<HTTPUpdateDelegator>();
+				hooked = true;
+				Engine.frameUpdate += Update;
 			}
 		}
 
@@ -160,7 +159,7 @@ namespace BestHTTP
 			finished.Enqueue(new KeyValuePair<HTTPRequest, HTTPResponse>(request, response));
 		}
 
-		void Update()
+		static void Update()
 		{
 			KeyValuePair<HTTPRequest, HTTPResponse> done;
 			while (finished.TryDequeue(out done))

@@ -1,6 +1,6 @@
 // Stand-in for LeanTween (LeanTween, LTDescr, LeanTweenType): tweens of a GameObject's position, local position,
-// scale, rotation and colour, and of plain values, stepped each frame by scaled time from a hidden object's
-// Update. Each reaches its end value and then calls its completion action.
+// scale, rotation and colour, and of plain values, stepped each frame by scaled time from the Unity stand-in's
+// frame hook (after the Update messages). Each reaches its end value and then calls its completion action.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -133,15 +133,14 @@ public class LTDescr
 public static class LeanTween
 {
 	static readonly List<LTDescr> tweens = new List<LTDescr>();
-	static LeanTweenRunner runner;
+	static bool hooked;
 
 	static LTDescr Add(GameObject gameObject, LTDescr.Kind kind, float time)
 	{
-		if (runner == null)
+		if (!hooked)
 		{
-			GameObject runnerObject = new GameObject("~LeanTween");
-			UnityEngine.Object.DontDestroyOnLoad(runnerObject);
-			runner = runnerObject.AddComponent<LeanTweenRunner>();
+			hooked = true;
+			Engine.frameUpdate += () => Step(Time.deltaTime);
 		}
 		LTDescr tween = new LTDescr();
 		tween.target = gameObject;
@@ -254,7 +253,7 @@ public static class LeanTween
 		}
 	}
 
-	internal static void Step(float deltaTime)
+	static void Step(float deltaTime)
 	{
 		foreach (LTDescr tween in tweens.ToArray())
 		{
@@ -291,14 +290,5 @@ public static class LeanTween
 				Debug.LogException(e);
 			}
 		}
-	}
-}
-
-// The hidden object whose Update steps the tweens.
-public class LeanTweenRunner : MonoBehaviour
-{
-	void Update()
-	{
-		LeanTween.Step(Time.deltaTime);
 	}
 }

@@ -1,5 +1,5 @@
 // Stand-in for More Effective Coroutines (MovementEffects.Timing): coroutines written as IEnumerator<float>,
-// run on the game's frames from a hidden Timing object's Update. A coroutine's first step runs at once; a value it
+// run on the game's frames from the Unity stand-in's frame hook (after the Update messages). A coroutine's first step runs at once; a value it
 // yields is the time (on Timing's clock, which follows scaled time) before which it is not stepped again, so
 // WaitForSeconds(t) pauses it for t seconds and 0 for one frame. Coroutines may carry a tag to kill them by.
 using System;
@@ -8,7 +8,7 @@ using UnityEngine;
 
 namespace MovementEffects
 {
-	public class Timing : MonoBehaviour
+	public class Timing
 	{
 		class Process
 		{
@@ -17,7 +17,7 @@ namespace MovementEffects
 			public float resumeTime;
 		}
 
-		static Timing instance;
+		static bool hooked;
 		static float localTime = 0f;
 		static readonly List<Process> processes = new List<Process>();
 
@@ -32,11 +32,10 @@ namespace MovementEffects
 			{
 				return null;
 			}
-			if (instance == null)
+			if (!hooked)
 			{
-				GameObject timingObject = new GameObject("~Timing");
-				DontDestroyOnLoad(timingObject);
-				instance = timingObject.AddComponent<Timing>();
+				hooked = true;
+				Engine.frameUpdate += Update;
 			}
 			Process process = new Process();
 			process.coroutine = coroutine;
@@ -81,7 +80,7 @@ namespace MovementEffects
 			process.resumeTime = process.coroutine.Current;
 		}
 
-		void Update()
+		static void Update()
 		{
 			localTime += Time.deltaTime;
 			foreach (Process process in processes.ToArray())

@@ -74,6 +74,14 @@ public abstract class tk2dBaseSprite : MonoBehaviour
 	{
 		return Collection.GetSpriteDefinition(spriteId);
 	}
+
+	// The local bounds of the current sprite at the sprite's scale.
+	public Bounds GetBounds()
+	{
+		tk2dSpriteDefinition def = GetCurrentSpriteDef();
+		Vector3 size = def != null ? def.size : Vector3.zero;
+		return new Bounds(Vector3.zero, new Vector3(size.x * scale.x, size.y * scale.y, size.z * scale.z));
+	}
 }
 
 public class tk2dSprite : tk2dBaseSprite
