@@ -465,7 +465,7 @@ namespace FullSerializer
 			{
 				foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if ((field.Attributes & FieldAttributes.NotSerialized) != 0 || field.IsDefined(typeof(CompilerGeneratedAttribute), false))
+					if (field.IsDefined(typeof(NonSerializedAttribute), false) || field.IsDefined(typeof(CompilerGeneratedAttribute), false))
 					{
 						continue;
 					}
