@@ -1,14 +1,15 @@
-// Stand-in for More Effective Coroutines (MovementEffects.Timing): coroutines written as IEnumerator<float>,
-// run on the game's frames from the Unity stand-in's frame hook (after the Update messages). A coroutine's first step runs at once; a value it
-// yields is the time (on Timing's clock, which follows scaled time) before which it is not stepped again, so
-// WaitForSeconds(t) pauses it for t seconds and 0 for one frame. Coroutines may carry a tag to kill them by.
+// Stand-in for More Effective Coroutines (MovementEffects.Timing): coroutines written as IEnumerator<float>, run on
+// the game's frames from the Unity stand-in's frame hook (after the Update messages). A coroutine's first step runs
+// at once; a value it yields is the time (on Timing's clock, which follows scaled time) before which it is not
+// stepped again, so WaitForSeconds(t) pauses it for t seconds and 0 for one frame. A coroutine may carry a tag to
+// kill it by.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
 
 namespace MovementEffects
 {
-	public class Timing
+	public static class Timing
 	{
 		class Process
 		{
