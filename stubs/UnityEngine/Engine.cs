@@ -87,6 +87,7 @@ namespace UnityEngine
 			invokes.Clear();
 			destroyQueue.Clear();
 			pendingScene = null;
+			pendingOp = null;
 			phase = 0;
 			quitRequested = false;
 			openedUrls.Clear();
@@ -95,6 +96,8 @@ namespace UnityEngine
 			PlayerPrefs.ResetCache();
 			Resources.ResetCache();
 			Camera.ResetMain();
+			TouchScreenKeyboard.Close();
+			Analytics.Analytics.events.Clear();
 			Debug.logLines.Clear();
 		}
 
@@ -133,7 +136,7 @@ namespace UnityEngine
 		}
 
 		// Calls the method named `name` on mb (private too); false when there is none. Exceptions are logged.
-		internal static bool CallMessage(MonoBehaviour mb, string name, object[] args, bool any)
+		internal static bool CallMessage(MonoBehaviour mb, string name, object[] args)
 		{
 			MethodInfo m = Pick(mb.GetType(), name, args);
 			if (m == null) return false;
@@ -195,7 +198,7 @@ namespace UnityEngine
 			if (c is MonoBehaviour mb)
 			{
 				behaviours.Add(mb);
-				if (depth < WireDepth) Wire(mb, depth);
+				Wire(mb, depth);
 				if (go.activeInHierarchy) Wake(mb);
 			}
 			return c;
@@ -291,6 +294,9 @@ namespace UnityEngine
 				foreach (FieldInfo f in t.GetFields(AnyInstance)) yield return f;
 		}
 
+		// Serialized fields as the engine's loader leaves them: a missing object reference gets a child object
+		// (up to WireDepth levels), a null string is "", a null array or list is empty, a null serializable
+		// class of the game gets a new instance.
 		static void Wire(MonoBehaviour mb, int depth)
 		{
 			Type type = mb.GetType();
@@ -298,16 +304,28 @@ namespace UnityEngine
 			foreach (FieldInfo f in Fields(type, null))
 			{
 				if (!Serialized(f) || f.DeclaringType.Assembly == standIns) continue;
+				object current = f.GetValue(mb);
+				if (current is Object uo ? !Object.IsNull(uo) : current != null) continue;
 				Type ft = f.FieldType;
-				if (ft != typeof(GameObject) && !(typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && !ft.ContainsGenericParameters)) continue;
-				if (!Object.IsNull(f.GetValue(mb) as Object)) continue;
-				if (ft != typeof(GameObject) && (ft.IsAssignableFrom(type) || (!typeof(Transform).IsAssignableFrom(ft) && OnChain(mb.owner, ft)))) continue;
-				GameObject child = new GameObject(f.Name);
-				child.xf.SetParent(mb.owner.xf, false);
-				object value;
-				if (ft == typeof(GameObject)) { child.blank = true; value = child; }
-				else value = AddComponent(child, ft, depth + 1, false);
-				f.SetValue(mb, value);
+				object value = null;
+				if (ft == typeof(string)) value = "";
+				else if (ft.IsArray) value = Array.CreateInstance(ft.GetElementType(), 0);
+				else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) value = Activator.CreateInstance(ft);
+				else if (ft == typeof(GameObject) || (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && !ft.ContainsGenericParameters))
+				{
+					if (depth >= WireDepth) continue;
+					if (ft != typeof(GameObject) && (ft.IsAssignableFrom(type) || (!typeof(Transform).IsAssignableFrom(ft) && OnChain(mb.owner, ft)))) continue;
+					GameObject child = new GameObject(f.Name);
+					child.xf.SetParent(mb.owner.xf, false);
+					if (ft == typeof(GameObject)) { child.blank = true; value = child; }
+					else value = AddComponent(child, ft, depth + 1, false);
+				}
+				else if (ft.IsClass && ft.Assembly == type.Assembly && !ft.IsAbstract && !typeof(Delegate).IsAssignableFrom(ft) && !typeof(Object).IsAssignableFrom(ft) && ft.IsDefined(typeof(SerializableAttribute), false) && ft.GetConstructor(Type.EmptyTypes) != null)
+				{
+					try { value = Activator.CreateInstance(ft); }
+					catch (Exception ex) { Debug.LogException(ex is TargetInvocationException ? ex.InnerException : ex); }
+				}
+				if (value != null) f.SetValue(mb, value);
 			}
 		}
 
@@ -335,14 +353,41 @@ namespace UnityEngine
 				go.components[go.components.IndexOf(old)] = c;
 				if (c is MonoBehaviour mb)
 				{
-					behaviours[behaviours.IndexOf((MonoBehaviour)old)] = mb;
+					MonoBehaviour was = (MonoBehaviour)old;
+					behaviours[behaviours.IndexOf(was)] = mb;
 					foreach (Coroutine co in coroutines) if (co.owner == old) co.owner = mb;
 					foreach (InvokeEntry e in invokes) if (e.owner == old) e.owner = mb;
 					Wire(mb, 0);
+					// The object now holds a T from the start: what the base's Awake hooked up inside the object is
+					// undone and T's own Awake and OnEnable run instead.
+					if (was.awoken)
+					{
+						Unhook(go, was);
+						mb.awoken = mb.enableCalled = false;
+						if (go.activeInHierarchy) Wake(mb);
+					}
 				}
 				return c;
 			}
 			return AddComponent(go, type, 0, true);
+		}
+
+		// Removes, from the delegate fields of every component in the tree, the calls bound to `target`.
+		static void Unhook(GameObject go, object target)
+		{
+			foreach (Component c in go.components)
+				for (Type t = c.GetType(); t != null && t != typeof(Object); t = t.BaseType)
+					foreach (FieldInfo f in t.GetFields(AnyInstance))
+					{
+						if (f.IsStatic || !typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
+						Delegate d = f.GetValue(c) as Delegate;
+						if (d == null) continue;
+						Delegate kept = d;
+						foreach (Delegate one in d.GetInvocationList())
+							if (ReferenceEquals(one.Target, target)) kept = Delegate.Remove(kept, one);
+						if (kept != d) f.SetValue(c, kept);
+					}
+			foreach (Transform ch in go.xf.children) Unhook(ch.gameObject, target);
 		}
 
 		// ---- coroutines ----
@@ -515,10 +560,9 @@ namespace UnityEngine
 		internal static AsyncOperation RequestScene(string name)
 		{
 			pendingScene = name;
-			bool loaded = false;
-			pendingOp = new AsyncOperation { doneWhen = () => loaded, progressOf = () => 0.9f };
-			AsyncOperation op = pendingOp;
-			op.doneWhen = () => !ReferenceEquals(pendingOp, op) || loaded;
+			AsyncOperation op = new AsyncOperation { progressOf = () => 0.9f };
+			op.doneWhen = () => !ReferenceEquals(pendingOp, op);
+			pendingOp = op;
 			return op;
 		}
 
