@@ -1,4 +1,4 @@
-// Stand-in for CodeStage Anti-Cheat Toolkit's ObscuredInt (CodeStage.AntiCheat.ObscuredTypes): holds a int
+// Stand-in for CodeStage Anti-Cheat Toolkit's ObscuredInt (CodeStage.AntiCheat.ObscuredTypes): holds an int
 // (no real obfuscation), converts implicitly to and from int, and keeps the crypto key it is given.
 using System;
 
