@@ -600,7 +600,6 @@ public static class GHTool
 	#region Animation
 
 	private const float DEFAULT_ANIMATION_TIME = 1f;
-	private const float MOVE_UI_TIME = 0.3f;
 
 	/// <summary>
 	/// Waits delay seconds (as a tween on the object, so that StopAnimation cancels it too), then calls onStart and starts the animation
@@ -822,56 +821,39 @@ public static class GHTool
 		else if (component is UnityEngine.UI.Graphic) { ((UnityEngine.UI.Graphic)component).color = color; }
 	}
 
-	private static Dictionary<GameObject, Vector3> uiShownPositions = new Dictionary<GameObject, Vector3>();
-
 	/// <summary>
-	/// Moves a UI element onto the screen (show) or off it past the nearest screen edge (hide).
-	/// The place it is in when first moved is where it shows.
+	/// Moves a UI element in (onto the screen) or out, to the places its UILocationInfo holds,
+	/// with its ease, duration and delay when animated
 	/// </summary>
-	public static void MoveUI(this GameObject go, bool show = true, bool animation = true, Action onStart = null, Action onComplete = null)
+	public static void MoveUI(this GameObject go, bool moveIn = true, bool animation = true, Action onStart = null, Action onComplete = null)
 	{
-		Vector3 shownPosition;
-		if (!uiShownPositions.TryGetValue(go, out shownPosition))
+		UILocationInfo uiInfo = go.GetComponent<UILocationInfo>();
+		if (uiInfo == null)
 		{
-			shownPosition = go.transform.position;
-			uiShownPositions[go] = shownPosition;
+			GHDebug.LogError(go.name + " has no UILocationInfo to move it by", go);
+			if (onStart != null)
+			{
+				onStart();
+			}
+			if (onComplete != null)
+			{
+				onComplete();
+			}
+			return;
 		}
 
-		Vector3 target = show ? shownPosition : GetOffScreenPosition(go, shownPosition);
+		uiInfo.SetIsIn(moveIn);
+		Vector3 target = uiInfo.GetBakedPosition(moveIn);
 
 		LeanTween.cancel(go);
-		MoveTo(go, target, animation ? MOVE_UI_TIME : 0f, 0f, LeanTweenType.easeInOutSine, onStart, onComplete);
-	}
-
-	private static Vector3 GetOffScreenPosition(GameObject go, Vector3 position)
-	{
-		// the camera that draws the object (the HUD has its own)
-		Camera camera = Camera.main;
-		Camera[] cameras = UnityEngine.Object.FindObjectsOfType<Camera>();
-		for (int i = 0; i < cameras.Length; i++)
+		if (animation)
 		{
-			if ((cameras[i].cullingMask & (1 << go.layer)) != 0)
-			{
-				camera = cameras[i];
-				break;
-			}
-		}
-
-		Vector3 center = camera != null ? camera.transform.position : Vector3.zero;
-		float halfHeight = camera != null ? camera.orthographicSize : SCREEN_WIDTH_UNITS / PHONE_ASPECT * 0.5f;
-		float halfWidth = camera != null ? halfHeight * camera.aspect : SCREEN_WIDTH_UNITS * 0.5f;
-
-		float dx = (position.x - center.x) / halfWidth;
-		float dy = (position.y - center.y) / halfHeight;
-		if (Mathf.Abs(dx) >= Mathf.Abs(dy))
-		{
-			position.x += (dx >= 0 ? 1f : -1f) * halfWidth * 2f;
+			MoveTo(go, target, uiInfo.animDuration, uiInfo.delay, moveIn ? uiInfo.easeInAnimation : uiInfo.easeOutAnimation, onStart, onComplete);
 		}
 		else
 		{
-			position.y += (dy >= 0 ? 1f : -1f) * halfHeight * 2f;
+			MoveTo(go, target, 0f, 0f, LeanTweenType.linear, onStart, onComplete);
 		}
-		return position;
 	}
 
 	/// <summary>
