@@ -710,7 +710,8 @@ public static class GHTool
 				go.transform.eulerAngles = to;
 				return null;
 			}
-			return LeanTween.rotate(go, to, time).setEase(easeType);
+			// through the angles between from and to (not the shortest way round)
+			return LeanTween.value(go, (float t) => { go.transform.eulerAngles = Vector3.LerpUnclamped(from, to, t); }, 0f, 1f, time).setEase(easeType);
 		});
 	}
 
