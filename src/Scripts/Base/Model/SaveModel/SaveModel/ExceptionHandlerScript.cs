@@ -1,18 +1,47 @@
 using System.Collections.Generic;
 using UnityEngine;
 
+/// <summary>
+/// Reports the game's exceptions to the server: those logged by the engine and those the game hands over.
+/// </summary>
 public class ExceptionHandlerScript : Singleton<ExceptionHandlerScript>
 {
     private HashSet<string> reportedExceptions = new HashSet<string>();
 
-    /// <summary>
-    /// Logs the exception and reports it to the server once per message, with the save when the server asks for it.
-    /// </summary>
+    private void Awake()
+    {
+        Application.logMessageReceived += LogMessageReceivedHandler;
+    }
+
+    private void OnDestroy()
+    {
+        Application.logMessageReceived -= LogMessageReceivedHandler;
+    }
+
+    private void LogMessageReceivedHandler(string iCondition, string iStackTrace, LogType iType)
+    {
+        if (iType == LogType.Exception)
+        {
+            ReportException(iCondition, iStackTrace);
+        }
+    }
+
     public void HandleException(string iMessage, string iStackTrace, LogType iType)
     {
         GHDebug.LogError(iType + ": " + iMessage + "\n" + iStackTrace);
 
-        if (iType != LogType.Exception || reportedExceptions.Contains(iMessage))
+        if (iType == LogType.Exception)
+        {
+            ReportException(iMessage, iStackTrace);
+        }
+    }
+
+    /// <summary>
+    /// Reports an exception to the server once per message, with the save when the server asks for it.
+    /// </summary>
+    private void ReportException(string iMessage, string iStackTrace)
+    {
+        if (reportedExceptions.Contains(iMessage))
         {
             return;
         }
