@@ -20,9 +20,18 @@ public class ExceptionHandlerScript : Singleton<ExceptionHandlerScript>
 
     private void LogMessageReceivedHandler(string iCondition, string iStackTrace, LogType iType)
     {
-        if (iType == LogType.Exception)
+        if (iType != LogType.Exception)
+        {
+            return;
+        }
+
+        // a log callback must not throw into the code that logged (e.g. before the server API is set up)
+        try
         {
             ReportException(iCondition, iStackTrace);
+        }
+        catch (System.Exception)
+        {
         }
     }
 
