@@ -164,6 +164,12 @@ namespace UnityEngine
 		public Color32[] GetPixels32(int miplevel) { return GetPixels32(); }
 		public void SetPixels32(Color32[] colors) { if (colors != null && colors.Length == pixels.Length) colors.CopyTo(pixels, 0); }
 		public void SetPixels32(Color32[] colors, int miplevel) { SetPixels32(colors); }
+		public void SetPixels32(int x, int y, int blockWidth, int blockHeight, Color32[] colors)
+		{
+			for (int j = 0; j < blockHeight; j++)
+				for (int i = 0; i < blockWidth; i++)
+					if (x + i >= 0 && y + j >= 0 && x + i < w && y + j < h && j * blockWidth + i < colors.Length) pixels[(y + j) * w + x + i] = colors[j * blockWidth + i];
+		}
 		public Color[] GetPixels() { return Array.ConvertAll(pixels, c => (Color)c); }
 		public void SetPixels(Color[] colors) { if (colors != null && colors.Length == pixels.Length) for (int i = 0; i < colors.Length; i++) pixels[i] = colors[i]; }
 		public Color GetPixel(int x, int y) { return x >= 0 && y >= 0 && x < w && y < h ? (Color)pixels[y * w + x] : Color.clear; }
