@@ -1,8 +1,10 @@
 // The start: does the Unity player's part and no more. It starts the game-server stand-in on 127.0.0.1
-// and points the game at it, creates the first scene's GameController through the game's own
-// Singleton<T>.instance, runs frames, feeds the input it reads as typed lines, and prints what the game shows.
+// and points the game at it, builds each scene's objects when the game loads that scene (there is no
+// scene data: a scene's objects are its singletons, made through the game's own InstanceController),
+// runs frames, feeds the input it reads as typed lines, and prints what the game shows.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 
@@ -11,15 +13,25 @@ public static class Program
     public static int Main(string[] args)
     {
         GameServer.Server server = new GameServer.Server();
-        server.Start();
-        Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.Url);
+        Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.Start());
+        Environment.SetEnvironmentVariable("ASSET_BUNDLE_URL", server.Url + "/assetbundles/");
 
-        GameController game = Singleton<GameController>.instance;
+        Run(Console.In, Console.Out);
+
+        server.Stop();
+        return 0;
+    }
+
+    // Boots the game from its first scene, then plays the typed lines until "quit", the end of the input,
+    // or the game quitting itself.
+    public static void Run(TextReader input, TextWriter output)
+    {
+        Boot();
         Engine.Frames(2);
-        Report();
+        Report(output);
 
         string line;
-        while (!Engine.quitRequested && (line = Console.ReadLine()) != null)
+        while (!Engine.quitRequested && (line = input.ReadLine()) != null)
         {
             string[] words = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
             if (words.Length == 0)
@@ -34,7 +46,7 @@ public static class Program
                     Engine.Frames(2);
                     break;
                 case "click":
-                    Click(words.Length > 1 ? words[1] : string.Empty);
+                    Click(words.Length > 1 ? words[1] : string.Empty, output);
                     Engine.Frames(1);
                     break;
                 case "key":
@@ -55,25 +67,53 @@ public static class Program
                     Engine.quitRequested = true;
                     break;
                 default:
-                    Console.WriteLine("host: commands are tap, click NAME, key KEYCODE, frames N, pause, resume, quit");
+                    output.WriteLine("host: commands are tap, click NAME, key KEYCODE, frames N, pause, resume, quit");
                     break;
             }
-            Report();
+            Report(output);
         }
 
         Engine.Quit();
-        Report();
-        server.Stop();
-        return 0;
+        Report(output);
+    }
+
+    // The game's first scene, as the Unity player loads it; each later scene is built when the game asks for it.
+    public static void Boot()
+    {
+        Engine.sceneLoaded -= BuildScene;
+        Engine.sceneLoaded += BuildScene;
+        BuildScene(Engine.sceneNames[0]);
+    }
+
+    // LoadingScene holds the loading screen; PlayScene every other singleton of the game.
+    static void BuildScene(string sceneName)
+    {
+        Type loadingScene = typeof(LoadingScene);
+        IEnumerable<Type> singletons = typeof(GameController).Assembly.GetTypes()
+            .Where(t => !t.IsAbstract && t.BaseType != null && t.BaseType.IsGenericType && t.BaseType.GetGenericTypeDefinition() == typeof(Singleton<>));
+        List<Type> sceneTypes = sceneName == "LoadingScene" ? new List<Type> { loadingScene } : singletons.Where(t => t != loadingScene).ToList();
+
+        List<GameObject> sceneObjects = new List<GameObject>();
+        foreach (Type type in sceneTypes)
+        {
+            GameObject go = new GameObject(type.Name);
+            go.SetActive(false);
+            InstanceController.RegisterInstance((MonoBehaviour)go.AddComponent(type));
+            sceneObjects.Add(go);
+        }
+        foreach (GameObject go in sceneObjects)
+        {
+            go.SetActive(true);
+        }
     }
 
     // Clicks the first active tk2dUIItem whose object has that name.
-    static void Click(string name)
+    static void Click(string name, TextWriter output)
     {
         tk2dUIItem item = UnityEngine.Object.FindObjectsOfType<tk2dUIItem>().FirstOrDefault(i => i.gameObject.name == name && i.gameObject.activeInHierarchy);
         if (item == null)
         {
-            Console.WriteLine("host: no active button named " + name);
+            output.WriteLine("host: no active button named " + name);
             return;
         }
         item.SimulateClick();
@@ -81,23 +121,23 @@ public static class Program
 
     static int logLinesShown = 0;
 
-    static void Report()
+    static void Report(TextWriter output)
     {
         List<string> log = Debug.logLines;
-        for (; logLinesShown < log.Count; logLinesShown++)
+        for (logLinesShown = Math.Min(logLinesShown, log.Count); logLinesShown < log.Count; logLinesShown++)
         {
-            Console.WriteLine("log: " + log[logLinesShown]);
+            output.WriteLine("log: " + log[logLinesShown]);
         }
 
         if (!GameController.isGameLoaded)
         {
-            Console.WriteLine("status: loading");
+            output.WriteLine("status: loading");
             return;
         }
 
         PlayerModel player = Singleton<PlayerModel>.instance;
         StageLogicController stage = Singleton<StageLogicController>.instance;
-        Console.WriteLine("status: stage " + (int)stage.currentStage + ", kills " + stage.enemyKillCount + "/" + stage.GetMonsterCount()
+        output.WriteLine("status: stage " + (int)stage.currentStage + ", kills " + stage.enemyKillCount + "/" + stage.GetMonsterCount()
             + ", gold " + GHTool.ShowDoubleInShortString(player.gold) + ", diamonds " + player.Diamonds + ", hero level " + player.level);
     }
 }

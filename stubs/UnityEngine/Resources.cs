@@ -78,7 +78,7 @@ namespace UnityEngine
 
 		public static Object Load(string path, Type type)
 		{
-			if (path == null) return null;
+			if (string.IsNullOrEmpty(path)) return null;
 			if (type == null) type = typeof(Object);
 			string file = FindFile(path);
 			if (type == typeof(GameObject)) return Prefab(path);
