@@ -119,6 +119,12 @@ public static class Program
         item.SimulateClick();
     }
 
+    // Asked without making a GameController: before the play scene there is none.
+    public static bool IsGameLoaded()
+    {
+        return UnityEngine.Object.FindObjectOfType<GameController>() != null && GameController.isGameLoaded;
+    }
+
     static int logLinesShown = 0;
 
     static void Report(TextWriter output)
@@ -129,7 +135,7 @@ public static class Program
             output.WriteLine("log: " + log[logLinesShown]);
         }
 
-        if (!GameController.isGameLoaded)
+        if (!IsGameLoaded())
         {
             output.WriteLine("status: loading");
             return;

@@ -27,8 +27,9 @@ public class GameFixture : IDisposable
     {
         Engine.Reset();
         Application.identifier = GameModel.bundleIdentifier;
+        Application.logMessageReceived += (c, s, t) => { if (t == LogType.Exception) System.IO.File.AppendAllText("/tmp/stacks.txt", c + "\n" + s + "\n"); }; // DEBUG
         Program.Boot();
-        FramesUntil(() => GameController.isGameLoaded, 600);
+        FramesUntil(Program.IsGameLoaded, 600);
     }
 
     public static bool FramesUntil(Func<bool> done, int maxFrames)
