@@ -177,7 +177,7 @@ namespace GameServer
 					{ "rank", i + 1 },
 					{ "player_code", p.code },
 					{ "name", p.displayName },
-					{ "stage", ranking[i].stage },
+					{ "score", ranking[i].stage },
 					{ "country_code", p.countryCode }
 				};
 				if (!string.IsNullOrEmpty(p.avatar))
@@ -187,7 +187,7 @@ namespace GameServer
 					self = row;
 			}
 			Dictionary<string, object> answer = TournamentFields(tournament);
-			answer["players"] = list;
+			answer["leaderboard"] = list;
 			answer["player_self"] = self;
 			return answer;
 		}
@@ -215,6 +215,7 @@ namespace GameServer
 			tournament.entries[player.id].claimed = true;
 			if (player.highestTournament == 0 || rank < player.highestTournament)
 				player.highestTournament = rank;
+			player.diamondReceivedServer += PrizeDiamonds(rank);
 			return new Dictionary<string, object> {
 				{ "rank", rank },
 				{ "rewards", new List<object> { Reward("diamonds", PrizeDiamonds(rank)) } }

@@ -1,4 +1,4 @@
-// Stand-in for the game's server: the records it keeps in memory (players, clans, messages, tournaments, announcements).
+// Stand-in for the game's server: the records it keeps in memory (players and their inventories, clans, messages, tournaments, announcements).
 using System;
 using System.Collections.Generic;
 
@@ -48,6 +48,61 @@ namespace GameServer
 		public string deviceLanguage;
 		public HashSet<string> reportedCheaters = new HashSet<string>();
 		public HashSet<int> collectedAnnouncements = new HashSet<int>();
+
+		// Balances the server hands out and checks: relics, diamonds, skill points, perks, chest tokens.
+		public double relics;
+		public int diamondReceivedServer;
+		public int diamondSpentServer;
+		public int diamondReceivedFairy;
+		public int skillPointsReceived;
+		public int skillPointsSpent;
+		public int skillPointsStageCollected;
+		public Dictionary<string, int> perksReceived = new Dictionary<string, int>();
+		public int chestTokens;
+
+		// Inventories: artifacts, pets, equipment by backpack slot, looks, skill tree, helper weapons.
+		public Dictionary<string, OwnedArtifact> artifacts = new Dictionary<string, OwnedArtifact>();
+		public Dictionary<string, int> petLevels = new Dictionary<string, int>();
+		public DateTime petLastCollect = DateTime.MinValue;
+		public SortedDictionary<int, OwnedEquipment> equipment = new SortedDictionary<int, OwnedEquipment>();
+		public HashSet<string> equipmentLooks = new HashSet<string>();
+		public int maxEquipmentStage;
+		public int totalEquipmentCollected;
+		public Dictionary<string, int> skillLevels = new Dictionary<string, int>();
+		public Dictionary<string, int> helperWeapons = new Dictionary<string, int>();
+
+		// Daily reward, daily achievement, fat fairy and the shop of the day.
+		public int dailyRewardDay;
+		public DateTime dailyRewardLastCollect = DateTime.MinValue;
+		public DateTime dailyAchievementLastCollect = DateTime.MinValue;
+		public DateTime fatFairyLastReward = DateTime.MinValue;
+		public List<ShopSlot> shop = new List<ShopSlot>();
+		public string[] shopChestIds = new string[3];
+		public DateTime shopExpire = DateTime.MinValue;
+	}
+
+	public class OwnedArtifact
+	{
+		public string id;
+		public int level;
+		public double relicsSpent;
+	}
+
+	public class OwnedEquipment
+	{
+		public int slot;
+		public string equipmentId;
+		public int level;
+		public string lookId;
+	}
+
+	public class ShopSlot
+	{
+		public string itemType;
+		public string item;
+		public double level;
+		public int cost;
+		public int countLeft;
 	}
 
 	public class ClanMessage

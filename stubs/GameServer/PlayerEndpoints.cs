@@ -275,15 +275,34 @@ namespace GameServer
 		/// </summary>
 		private Dictionary<string, object> PrestigeAnswer(Player iPlayer, int iStage, int iPrestigeCount)
 		{
+			double relics = RelicsForStage(iStage);
+			iPlayer.relics += relics;
+			iPlayer.skillPointsReceived += SkillPointsFromPrestige(iPlayer, iStage);
 			iPlayer.prestigeCount = Math.Max(iPlayer.prestigeCount, iPrestigeCount) + 1;
 			iPlayer.maxStage = Math.Max(iPlayer.maxStage, iStage);
 			iPlayer.maxPrestigeStage = Math.Max(iPlayer.maxPrestigeStage, iStage);
 			return new Dictionary<string, object> {
 				{ "start_stage", 1 },
-				{ "relics_received_prestige", RelicsForStage(iStage) },
+				{ "relics_received_prestige", relics },
 				{ "prestige_count", iPlayer.prestigeCount },
 				{ "max_prestige_stage", iPlayer.maxPrestigeStage }
 			};
+		}
+
+		/// <summary>
+		/// Skill points for a prestige at a stage: the rule of the game's PrestigeModel.GetSkillPointsFromPrestige
+		/// (one at skillPointsPrestigeMin, then one every skillPointsPrestigeDelta stages above the best prestige stage).
+		/// </summary>
+		private int SkillPointsFromPrestige(Player iPlayer, int iStage)
+		{
+			int min = (int)Var("skillPointsPrestigeMin", 50);
+			int delta = (int)Var("skillPointsPrestigeDelta", 50);
+			int maxStage = Math.Max(iPlayer.maxStage, iStage);
+			if (maxStage < min)
+				return 0;
+			if (iPlayer.maxPrestigeStage < min)
+				return (maxStage - min) / delta + 1;
+			return Math.Max(0, (maxStage - iPlayer.maxPrestigeStage + ((iPlayer.maxPrestigeStage - min) % delta)) / delta);
 		}
 
 		private Dictionary<string, object> Prestige(Request iRequest)

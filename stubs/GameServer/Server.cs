@@ -97,13 +97,18 @@ namespace GameServer
 			AddPlayerRoutes();
 			AddClanRoutes();
 			AddEventRoutes();
+			AddItemRoutes();
+			AddRewardRoutes();
 		}
 
 		/// <summary>
 		/// Starts listening on 127.0.0.1 at the given port (a free one when 0) and returns the base address.
+		/// The game's data tables are read from infoDocs (by default Resources/InfoDocs next to the program).
 		/// </summary>
-		public string Start(int port = 0)
+		public string Start(int port = 0, string infoDocs = null)
 		{
+			infoDocsFolder = infoDocs ?? Path.Combine(AppContext.BaseDirectory, "Resources", "InfoDocs");
+			tables.Clear();
 			if (port == 0)
 			{
 				TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
