@@ -117,15 +117,57 @@ namespace GameServer
 			return iTournament.entries.Values.OrderByDescending(e => e.stage).ThenBy(e => e.joinedAt).ToList();
 		}
 
-		private static int PrizeDiamonds(int iRank)
+		/// <summary>
+		/// The tournament bracket of a stage: the TournamentBucketInfo row whose StartStage..EndStage holds it
+		/// (TournamentModel.CalculateBucketIDFromStage).
+		/// </summary>
+		private int TournamentBracket(int iStage)
 		{
-			if (iRank == 1)
-				return 100;
-			if (iRank <= 3)
-				return 50;
-			if (iRank <= 10)
-				return 25;
-			return 10;
+			foreach (Dictionary<string, string> row in Table("TournamentBucketInfo"))
+				if (iStage >= CellNumber(row, "StartStage") && iStage <= CellNumber(row, "EndStage"))
+					return (int)CellNumber(row, "BucketID", 1);
+			return 1;
+		}
+
+		/// <summary>
+		/// A rank's prizes: the NewPrizeInfoDoc row of the tournament's prize type and the player's bracket whose
+		/// StartRank..EndRank holds the rank, as RewardModel.ProcessRewards reads them.
+		/// </summary>
+		private List<object> TournamentPrizes(Player iPlayer, Tournament iTournament, TournamentEntry iEntry, int iRank, List<int> iSalvage)
+		{
+			List<object> rewards = new List<object>();
+			Dictionary<string, string> prize = Table("NewPrizeInfoDoc").FirstOrDefault(r => Cell(r, "PrizeType") == iTournament.prizeType
+				&& (int)CellNumber(r, "TournamentBracket") == iEntry.bracket && iRank >= CellNumber(r, "StartRank") && iRank <= CellNumber(r, "EndRank"));
+			if (prize == null)
+				return rewards;
+			int diamonds = (int)CellNumber(prize, "Diamonds");
+			if (diamonds > 0)
+			{
+				iPlayer.diamondReceivedServer += diamonds;
+				rewards.Add(Reward("diamonds", diamonds));
+			}
+			int titanPoints = (int)CellNumber(prize, "TitanPoint");
+			if (titanPoints > 0)
+				rewards.Add(Reward("titan_points", titanPoints));
+			int skillPoints = (int)CellNumber(prize, "SkillPoint");
+			if (skillPoints > 0)
+			{
+				iPlayer.skillPointsReceived += skillPoints;
+				rewards.Add(Reward("skill_point", skillPoints));
+			}
+			int salvaged = 0;
+			for (int i = 0; i < (int)CellNumber(prize, "Equipment"); i++)
+				rewards.Add(EquipmentReward(iPlayer, RandomEquipmentRow(0), EquipmentLevel(iPlayer.maxStage), iSalvage, ref salvaged));
+			if (salvaged > 0)
+				rewards.Add(Reward("equipment_salvage_diamonds", salvaged));
+			// A premium weapon upgrade has no reward kind of its own in RewardModel: it goes out as a helper weapon.
+			for (int i = 0; i < (int)CellNumber(prize, "Weapon") + (int)CellNumber(prize, "PremiumWeapon"); i++)
+				rewards.Add(WeaponReward(iPlayer));
+			for (int i = 0; i < (int)CellNumber(prize, "Pet"); i++)
+				rewards.Add(RewardItem("pet", GivePet(iPlayer, RandomPet(), 1)));
+			for (int i = 0; i < (int)CellNumber(prize, "Perk"); i++)
+				rewards.Add(PerkReward(iPlayer, Pick(rewardPerks), 1));
+			return rewards;
 		}
 
 		/// <summary>
@@ -142,10 +184,12 @@ namespace GameServer
 			entry.playerId = player.id;
 			entry.stage = (int)answer["start_stage"];
 			entry.joinedAt = Now();
+			entry.bracket = TournamentBracket(player.maxStage);
 			tournament.entries[player.id] = entry;
 			player.totalTournaments++;
 			foreach (KeyValuePair<string, object> field in TournamentFields(tournament))
 				answer[field.Key] = field.Value;
+			answer["tournament_bracket"] = entry.bracket;
 			return answer;
 		}
 
@@ -215,10 +259,9 @@ namespace GameServer
 			tournament.entries[player.id].claimed = true;
 			if (player.highestTournament == 0 || rank < player.highestTournament)
 				player.highestTournament = rank;
-			player.diamondReceivedServer += PrizeDiamonds(rank);
 			return new Dictionary<string, object> {
 				{ "rank", rank },
-				{ "rewards", new List<object> { Reward("diamonds", PrizeDiamonds(rank)) } }
+				{ "rewards", TournamentPrizes(player, tournament, tournament.entries[player.id], rank, SalvageList(iRequest)) }
 			};
 		}
 

@@ -144,6 +144,7 @@ namespace GameServer
 	{
 		public string playerId;
 		public int stage;
+		public int bracket = 1;
 		public DateTime joinedAt;
 		public bool claimed;
 	}
