@@ -72,9 +72,10 @@ namespace GameServer
 		// Artifacts: the next one costs floor(n * artifactCostBase^n) relics, n the count owned after it
 		// (ArtifactModel.RefreshNextArtifactCost); a level costs round(CostCoef * level^CostExpo) (ArtifactInfo).
 
+		// The game holds the artifact variables as floats: the server computes with the same values.
 		private double ArtifactCostBase()
 		{
-			return Var("artifactCostBase", 1.31);
+			return (float)Var("artifactCostBase", 1.31);
 		}
 
 		private double NextArtifactCost(Player iPlayer)
@@ -172,8 +173,8 @@ namespace GameServer
 				throw new ServerError(406, "Artifact not owned");
 			int n = player.artifacts.Count;
 			double b = ArtifactCostBase();
-			double totalRelicsSpent = (n * Math.Pow(b, n) + (n + 1) * Math.Pow(b, n + 1)) * Var("artifactSalvageCostBaseScale", 10);
-			int cost = Math.Min(Convert.ToInt32(Math.Pow(Var("artifactSalvagePowerBase", 3.2), Math.Log(totalRelicsSpent, Var("artifactSalvageLogBase", 8)))) + (int)Var("minimumSalvageCost", 43), (int)Var("maximumSalvageCost", 5000));
+			double totalRelicsSpent = (n * Math.Pow(b, n) + (n + 1) * Math.Pow(b, n + 1)) * (float)Var("artifactSalvageCostBaseScale", 10);
+			int cost = Math.Min(Convert.ToInt32(Math.Pow((float)Var("artifactSalvagePowerBase", 3.2), Math.Log(totalRelicsSpent, (float)Var("artifactSalvageLogBase", 8)))) + (int)Var("minimumSalvageCost", 43), (int)Var("maximumSalvageCost", 5000));
 			if (DiamondBalance(player, iRequest) < cost)
 				throw new ServerError(409, "Not enough diamonds");
 			double relics = Math.Floor(n * Math.Pow(b, n)) + artifact.relicsSpent;
