@@ -259,7 +259,11 @@ namespace GameServer
 			clans[clan.code] = clan;
 			AddMember(clan, player, "Leader");
 			StartDungeon(clan, Now());
-			return ClanFields(clan, true);
+			// The game has spent createClanCost diamonds of the server's count; it takes the server's counts back.
+			player.diamondSpentServer += (int)Var("createClanCost", 200);
+			Dictionary<string, object> answer = ClanFields(clan, true);
+			AddDiamondFields(player, answer);
+			return answer;
 		}
 
 		private Dictionary<string, object> ClanConfigure(Request iRequest)

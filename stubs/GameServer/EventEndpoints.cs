@@ -342,7 +342,17 @@ namespace GameServer
 			int index = news.reward.IndexOf(':');
 			double amount;
 			if (index > 0 && double.TryParse(news.reward.Substring(index + 1), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out amount))
-				rewards.Add(Reward(news.reward.Substring(0, index), amount));
+			{
+				string type = news.reward.Substring(0, index);
+				rewards.Add(Reward(type, amount));
+				// The balances the server keeps count what it hands out.
+				if (type == "diamonds")
+					player.diamondReceivedServer += (int)amount;
+				else if (type == "relics")
+					player.relics += amount;
+				else if (type == "skill_point")
+					player.skillPointsReceived += (int)amount;
+			}
 			return new Dictionary<string, object> { { "rewards", rewards } };
 		}
 
