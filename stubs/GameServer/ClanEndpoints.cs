@@ -418,15 +418,18 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// The members' equipped looks. The server keeps only the equipped slot numbers the game sends, not which
-		/// look each slot holds, so each member's list is empty and the game keeps the default looks.
+		/// The members' equipped looks: the pieces of the backpack slots each member sent as equipped, with their
+		/// category from EquipmentInfo and the look chosen for them.
 		/// </summary>
 		private Dictionary<string, object> ClanEquipment(Request iRequest)
 		{
 			Clan clan = MyClan(GetPlayer(iRequest));
 			List<object> list = Members(clan).Select(p => (object)new Dictionary<string, object> {
 				{ "player_code", p.code },
-				{ "equipment", new List<object>() }
+				{ "equipment", IntList(p.equipmentSlots).Where(slot => p.equipment.ContainsKey(slot)).Select(slot => (object)new Dictionary<string, object> {
+					{ "EquipmentCategory", Cell(FindRow("EquipmentInfo", "EquipmentID", p.equipment[slot].equipmentId), "EquipmentCategory") },
+					{ "LookID", p.equipment[slot].lookId }
+				}).ToList() }
 			}).ToList();
 			return new Dictionary<string, object> { { "players", list } };
 		}
