@@ -98,13 +98,44 @@ public static class Program
         {
             GameObject go = new GameObject(type.Name);
             go.SetActive(false);
-            InstanceController.RegisterInstance((MonoBehaviour)go.AddComponent(type));
+            MonoBehaviour singleton = (MonoBehaviour)go.AddComponent(type);
+            SetSceneData(singleton);
+            InstanceController.RegisterInstance(singleton);
             sceneObjects.Add(go);
         }
         foreach (GameObject go in sceneObjects)
         {
             go.SetActive(true);
         }
+    }
+
+    // The lists that the scene holds and that the game's code cannot go without: the serialized-field wiring
+    // leaves lists empty (DESIGN.md), so the player puts in as many entries as the code indexes.
+    static void SetSceneData(MonoBehaviour singleton)
+    {
+        int tabs = Enum.GetValues(typeof(Tab)).Length - 1;
+        if (singleton is MenuBar menuBar)
+        {
+            menuBar.notificationCircles = Children<CircleCountScript>(menuBar, "notificationCircle", tabs);
+            menuBar.tabButtonSprites = Children<tk2dSlicedSprite>(menuBar, "tabButton", tabs);
+            menuBar.tabButtonIcons = Children<tk2dSprite>(menuBar, "tabButtonIcon", tabs);
+        }
+        else if (singleton is StageProgressionScript stageProgression)
+        {
+            stageProgression.stageFillerColors = Enumerable.Repeat(Color.white, Enum.GetValues(typeof(BackgroundType)).Length - 1).ToList();
+        }
+    }
+
+    static T[] Children<T>(MonoBehaviour parent, string name, int count) where T : Component
+    {
+        T[] children = new T[count];
+        for (int i = 0; i < count; i++)
+        {
+            GameObject child = new GameObject(name + (i + 1));
+            child.transform.SetParent(parent.transform, false);
+            children[i] = child.AddComponent<T>();
+        }
+        return children;
     }
 
     // Clicks the first active tk2dUIItem whose object has that name.

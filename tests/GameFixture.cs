@@ -27,7 +27,6 @@ public class GameFixture : IDisposable
     {
         Engine.Reset();
         Application.identifier = GameModel.bundleIdentifier;
-        Application.logMessageReceived += (c, s, t) => { if (t == LogType.Exception) System.IO.File.AppendAllText("/tmp/stacks.txt", c + "\n" + s + "\n"); }; // DEBUG
         Program.Boot();
         FramesUntil(Program.IsGameLoaded, 600);
     }

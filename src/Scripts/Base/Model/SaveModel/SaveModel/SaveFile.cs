@@ -194,7 +194,7 @@ public class TypedSaveFile<ISavableDerivedType> : SaveFile where ISavableDerived
         getSaveDictMethods = new Dictionary<Type, MethodInfo>();
         loadSaveDictMethods = new Dictionary<Type, MethodInfo>();
 
-        Type iSavableType = typeof(ISavableDerivedType);
+        Type iSavableType = typeof(ISavable<ISavableDerivedType>);
         Assembly assembly = iSavableType.Assembly;
         IEnumerable<Type> savableTypes = assembly.GetTypes().Where(t => iSavableType.IsAssignableFrom(t) && t.IsClass);
 
