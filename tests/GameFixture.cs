@@ -25,6 +25,11 @@ public class GameFixture : IDisposable
 
     public void Boot()
     {
+        string stacks = Environment.GetEnvironmentVariable("GAME_TEST_STACKS");
+        if (stacks != null)
+        {
+            Application.logMessageReceived += (condition, stackTrace, type) => { if (type == LogType.Exception) File.AppendAllText(stacks, condition + "\n" + stackTrace + "\n"); };
+        }
         Engine.Reset();
         Application.identifier = GameModel.bundleIdentifier;
         Program.Boot();
