@@ -1,6 +1,6 @@
-// Stand-in for Unity's Application, Time, Debug, PlayerPrefs, QualitySettings, SystemInfo, SceneManager and
-// Analytics: plain values for the device (an Android phone, English), a log the host can read, and
-// PlayerPrefs kept in a file under Application.persistentDataPath.
+// Stand-in for Unity's Application, Time, Debug, PlayerPrefs, QualitySettings, SceneManager and Analytics:
+// plain values for the device (an Android phone, English), a log the host can read, and PlayerPrefs kept in a
+// file under Application.persistentDataPath.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -8,11 +8,7 @@ using System.Text.Json;
 
 namespace UnityEngine
 {
-	public enum RuntimePlatform
-	{
-		OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11,
-		LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17
-	}
+	public enum RuntimePlatform { OSXPlayer = 1, WindowsPlayer = 2, IPhonePlayer = 8, Android = 11 }
 
 	public enum SystemLanguage
 	{
@@ -23,7 +19,6 @@ namespace UnityEngine
 	}
 
 	public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
-	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 
 	public static class Application
 	{
@@ -32,6 +27,7 @@ namespace UnityEngine
 		public static event LogCallback logMessageReceived;
 		internal static void RaiseLog(string condition, string stackTrace, LogType type) { logMessageReceived?.Invoke(condition, stackTrace, type); }
 
+		/// <summary>~/.local/share/TapGame, or the folder named by GAME_DATA_PATH.</summary>
 		public static string persistentDataPath
 		{
 			get
@@ -43,25 +39,17 @@ namespace UnityEngine
 				return p;
 			}
 		}
-		public static string temporaryCachePath { get { string p = Path.Combine(persistentDataPath, "cache"); Directory.CreateDirectory(p); return p; } }
-		public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); } }
 		public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 		public static bool isEditor { get { return false; } }
 		public static bool isPlaying { get { return true; } }
-		public static bool isMobilePlatform { get { return true; } }
 		public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
 		public static int targetFrameRate { get; set; } = -1;
-		public static bool runInBackground { get; set; }
-		public static string version { get; set; } = "1.0";
-		public static string bundleIdentifier { get { return identifier; } }
 		public static string identifier { get; set; } = "com.tapgame";
-		public static string productName { get; set; } = "TapGame";
-		public static string companyName { get; set; } = "";
-		public static string unityVersion { get { return "5.6.0f3"; } }
-		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
 
+		/// <summary>Recorded in Engine.openedUrls.</summary>
 		public static void OpenURL(string url) { Engine.openedUrls.Add(url); }
+		/// <summary>Sets Engine.quitRequested: the host stops.</summary>
 		public static void Quit() { Engine.quitRequested = true; }
 	}
 
@@ -69,33 +57,22 @@ namespace UnityEngine
 	{
 		static float scale = 1f;
 		public static float deltaTime { get; private set; }
-		public static float unscaledDeltaTime { get; private set; }
 		public static float time { get; private set; }
 		public static float unscaledTime { get; private set; }
-		public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
 		public static float realtimeSinceStartup { get; private set; }
 		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float fixedTime { get { return time; } }
-		public static float smoothDeltaTime { get { return deltaTime; } }
-		public static float maximumDeltaTime { get; set; } = 0.3333333f;
 		public static int frameCount { get; private set; }
 		public static float timeScale { get { return scale; } set { scale = value < 0 ? 0 : value; } }
-		static float levelLoadTime;
 
 		internal static void Advance(float dt)
 		{
 			frameCount++;
-			unscaledDeltaTime = dt;
 			unscaledTime += dt;
 			realtimeSinceStartup += dt;
 			deltaTime = dt * scale;
 			time += deltaTime;
 		}
-		internal static void LevelLoaded() { levelLoadTime = time; }
-		internal static void ResetTime()
-		{
-			scale = 1f; deltaTime = unscaledDeltaTime = time = unscaledTime = realtimeSinceStartup = levelLoadTime = 0; frameCount = 0;
-		}
+		internal static void ResetTime() { scale = 1f; deltaTime = time = unscaledTime = realtimeSinceStartup = 0; frameCount = 0; }
 	}
 
 	// The log: every line is kept in Debug.logLines (and raised as Application.logMessageReceived); nothing is printed.
@@ -103,7 +80,6 @@ namespace UnityEngine
 	{
 		public static readonly List<string> logLines = new List<string>();
 		public static bool isDebugBuild { get { return false; } }
-		public static bool developerConsoleVisible { get; set; }
 
 		static void Add(LogType type, object message, string stack)
 		{
@@ -112,43 +88,30 @@ namespace UnityEngine
 			Application.RaiseLog(text, stack ?? "", type);
 		}
 		public static void Log(object message) { Add(LogType.Log, message, null); }
-		public static void Log(object message, Object context) { Add(LogType.Log, message, null); }
-		public static void LogFormat(string format, params object[] args) { Add(LogType.Log, string.Format(format, args), null); }
 		public static void LogWarning(object message) { Add(LogType.Warning, message, null); }
-		public static void LogWarning(object message, Object context) { Add(LogType.Warning, message, null); }
-		public static void LogWarningFormat(string format, params object[] args) { Add(LogType.Warning, string.Format(format, args), null); }
 		public static void LogError(object message) { Add(LogType.Error, message, null); }
 		public static void LogError(object message, Object context) { Add(LogType.Error, message, null); }
-		public static void LogErrorFormat(string format, params object[] args) { Add(LogType.Error, string.Format(format, args), null); }
 		public static void LogException(Exception exception) { Add(LogType.Exception, exception == null ? null : exception.GetType().Name + ": " + exception.Message, exception?.StackTrace); }
 		public static void LogException(Exception exception, Object context) { LogException(exception); }
-		public static void Assert(bool condition) { if (!condition) Add(LogType.Assert, "Assertion failed", null); }
-		public static void Assert(bool condition, object message) { if (!condition) Add(LogType.Assert, message, null); }
-		public static void DrawLine(Vector3 start, Vector3 end) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f) { }
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f) { }
-		public static void Break() { }
 	}
 
 	// Kept in memory and written to <persistentDataPath>/PlayerPrefs.json on every Set and on Save.
 	public static class PlayerPrefs
 	{
-		static Dictionary<string, string[]> values;   // key -> [type, value]
+		static Dictionary<string, string> values;
 
 		static string FilePath { get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"); } }
 
-		static Dictionary<string, string[]> Values
+		static Dictionary<string, string> Values
 		{
 			get
 			{
 				if (values == null)
 				{
-					values = new Dictionary<string, string[]>();
+					values = new Dictionary<string, string>();
 					try
 					{
-						if (File.Exists(FilePath))
-							values = JsonSerializer.Deserialize<Dictionary<string, string[]>>(File.ReadAllText(FilePath)) ?? values;
+						if (File.Exists(FilePath)) values = JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(FilePath)) ?? values;
 					}
 					catch (Exception ex) { Debug.LogException(ex); }
 				}
@@ -156,25 +119,9 @@ namespace UnityEngine
 			}
 		}
 
-		static void Set(string key, string type, string value) { Values[key] = new[] { type, value }; Save(); }
-		static string Get(string key, string type)
-		{
-			string[] v;
-			return Values.TryGetValue(key, out v) && v[0] == type ? v[1] : null;
-		}
-
-		public static void SetString(string key, string value) { Set(key, "s", value ?? ""); }
-		public static void SetInt(string key, int value) { Set(key, "i", value.ToString(System.Globalization.CultureInfo.InvariantCulture)); }
-		public static void SetFloat(string key, float value) { Set(key, "f", value.ToString("R", System.Globalization.CultureInfo.InvariantCulture)); }
+		public static void SetString(string key, string value) { Values[key] = value ?? ""; Save(); }
 		public static string GetString(string key) { return GetString(key, ""); }
-		public static string GetString(string key, string defaultValue) { return Get(key, "s") ?? defaultValue; }
-		public static int GetInt(string key) { return GetInt(key, 0); }
-		public static int GetInt(string key, int defaultValue) { string v = Get(key, "i"); return v == null ? defaultValue : int.Parse(v, System.Globalization.CultureInfo.InvariantCulture); }
-		public static float GetFloat(string key) { return GetFloat(key, 0f); }
-		public static float GetFloat(string key, float defaultValue) { string v = Get(key, "f"); return v == null ? defaultValue : float.Parse(v, System.Globalization.CultureInfo.InvariantCulture); }
-		public static bool HasKey(string key) { return Values.ContainsKey(key); }
-		public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
-		public static void DeleteAll() { Values.Clear(); Save(); }
+		public static string GetString(string key, string defaultValue) { string v; return Values.TryGetValue(key, out v) ? v : defaultValue; }
 		public static void Save()
 		{
 			try { File.WriteAllText(FilePath, JsonSerializer.Serialize(Values)); }
@@ -186,74 +133,35 @@ namespace UnityEngine
 	public static class QualitySettings
 	{
 		public static int vSyncCount { get; set; } = 1;
-		public static int antiAliasing { get; set; }
-		public static int GetQualityLevel() { return 0; }
-		public static void SetQualityLevel(int index) { }
-	}
-
-	public static class SystemInfo
-	{
-		public static string deviceUniqueIdentifier { get; set; } = Guid.NewGuid().ToString("N");
-		public static string deviceModel { get { return "Stand-in Phone"; } }
-		public static string deviceName { get { return "Stand-in Phone"; } }
-		public static string operatingSystem { get { return "Android OS 7.0 / API-24"; } }
-		public static int systemMemorySize { get { return 2048; } }
-	}
-
-	public static class Handheld
-	{
-		public static void Vibrate() { }
 	}
 }
 
 namespace UnityEngine.SceneManagement
 {
-	public enum LoadSceneMode { Single, Additive }
-
-	public struct Scene
-	{
-		public string name { get; internal set; }
-		public int buildIndex { get { return Engine.sceneNames.IndexOf(name); } }
-		public bool isLoaded { get { return name != null; } }
-		public bool IsValid() { return name != null; }
-	}
-
+	// The old scene's objects go at the end of the frame; Engine.sceneLoaded then lets the host build the new one.
 	public static class SceneManager
 	{
-		static string active = "";
-		internal static void SetActive(string name) { active = name; Time.LevelLoaded(); }
-		public static Scene GetActiveScene() { return new Scene { name = active }; }
-		public static int sceneCount { get { return 1; } }
-
-		// The old scene's objects go at the end of the frame; Engine.sceneLoaded then lets the host build the new one.
 		public static void LoadScene(string sceneName) { Engine.RequestScene(sceneName); }
-		public static void LoadScene(string sceneName, LoadSceneMode mode) { Engine.RequestScene(sceneName); }
-		public static void LoadScene(int sceneBuildIndex) { Engine.RequestScene(NameOf(sceneBuildIndex)); }
+		public static void LoadScene(int sceneBuildIndex) { Engine.RequestScene(sceneBuildIndex >= 0 && sceneBuildIndex < Engine.sceneNames.Count ? Engine.sceneNames[sceneBuildIndex] : sceneBuildIndex.ToString()); }
 		public static AsyncOperation LoadSceneAsync(string sceneName) { return Engine.RequestScene(sceneName); }
-		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) { return Engine.RequestScene(sceneName); }
-		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) { return Engine.RequestScene(NameOf(sceneBuildIndex)); }
-		static string NameOf(int index) { return index >= 0 && index < Engine.sceneNames.Count ? Engine.sceneNames[index] : index.ToString(); }
 	}
 }
 
 namespace UnityEngine.Analytics
 {
-	public enum AnalyticsResult { Ok, NotInitialized, AnalyticsDisabled, TooManyItems, SizeLimitReached, TooManyRequests, InvalidData, UnsupportedPlatform }
-
-	// Unity Analytics: events are kept in a list that can be read.
+	// Unity Analytics: the events are kept in a list that can be read.
 	public static class Analytics
 	{
 		public static readonly List<string> events = new List<string>();
-		public static AnalyticsResult CustomEvent(string customEventName) { events.Add(customEventName); return AnalyticsResult.Ok; }
-		public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
+		public static void CustomEvent(string customEventName, IDictionary<string, object> eventData)
 		{
-			events.Add(customEventName + (eventData == null ? "" : " " + JsonSerializer.Serialize(eventData)));
-			return AnalyticsResult.Ok;
+			List<string> data = new List<string>();
+			if (eventData != null) foreach (var kv in eventData) data.Add(kv.Key + "=" + kv.Value);
+			events.Add(customEventName + " " + string.Join(",", data));
 		}
-		public static AnalyticsResult Transaction(string productId, decimal amount, string currency, string receiptPurchaseData, string signature)
+		public static void Transaction(string productId, decimal amount, string currency, string receiptPurchaseData, string signature)
 		{
 			events.Add("Transaction " + productId + " " + amount + " " + currency);
-			return AnalyticsResult.Ok;
 		}
 	}
 }

@@ -22,8 +22,6 @@ namespace UnityEngine
 		public static List<string> sceneNames = new List<string> { "LoadingScene", "PlayScene" };
 		/// <summary>Raised after SceneManager.LoadScene has cleared the old scene: the host creates the new scene's objects.</summary>
 		public static event Action<string> sceneLoaded;
-		/// <summary>Raised once a frame after the Update messages (for other stand-ins that run on frames).</summary>
-		public static event Action frameUpdate;
 
 		public static void Frames(int n, float deltaTime = 1f / 60f) { for (int i = 0; i < n; i++) Frame(deltaTime); }
 
@@ -46,8 +44,6 @@ namespace UnityEngine
 			phase++;
 			foreach (MonoBehaviour mb in behaviours.ToArray())
 				if (mb.started && Runs(mb)) Call(mb, "Update", null);
-
-			try { frameUpdate?.Invoke(); } catch (Exception ex) { Debug.LogException(ex); }
 
 			RunInvokes();
 			RunCoroutines(false);
@@ -473,10 +469,6 @@ namespace UnityEngine
 			foreach (InvokeEntry e in invokes) if (e.owner == (object)owner && (method == null || e.method == method)) e.cancelled = true;
 			invokes.RemoveAll(e => e.cancelled);
 		}
-		internal static bool IsInvoking(MonoBehaviour owner, string method)
-		{
-			return invokes.Exists(e => !e.cancelled && e.owner == (object)owner && (method == null || e.method == method));
-		}
 		static void RunInvokes()
 		{
 			foreach (InvokeEntry e in invokes.ToArray())
@@ -576,11 +568,8 @@ namespace UnityEngine
 			pendingScene = null;
 			foreach (GameObject go in objects.ToArray())
 				if (!go.destroyed && go.xf.parentXf == null && !go.dontDestroyOnLoad && !go.isAsset) DestroyNow(go);
-			SceneManagement.SceneManager.SetActive(name);
-			AsyncOperation op = pendingOp;
 			pendingOp = null;
 			try { sceneLoaded?.Invoke(name); } catch (Exception ex) { Debug.LogException(ex); }
-			if (op != null) op.RaiseCompleted();
 		}
 
 		// ---- Instantiate ----

@@ -16,7 +16,6 @@ namespace UnityEngine
 
 		public string tag { get; set; } = "Untagged";
 		public int layer { get; set; }
-		public bool isStatic { get; set; }
 
 		public GameObject() : this("New Game Object") { }
 		public GameObject(string name)
@@ -27,18 +26,12 @@ namespace UnityEngine
 			components.Add(xf);
 			Engine.Register(this);
 		}
-		public GameObject(string name, params Type[] components) : this(name)
-		{
-			foreach (Type t in components) AddComponent(t);
-		}
-
 		internal GameObject(string name, bool asset) : this(name) { isAsset = asset; }
 
 		public GameObject gameObject { get { return this; } }
 		public Transform transform { get { return xf; } }
 
 		public bool activeSelf { get { return selfActive; } }
-		public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
 		public bool activeInHierarchy
 		{
 			get
@@ -57,27 +50,8 @@ namespace UnityEngine
 			Engine.ActiveChanged(this, was);
 		}
 
-		public static GameObject CreatePrimitive(PrimitiveType type)
-		{
-			GameObject go = new GameObject(type.ToString());
-			go.AddComponent<MeshFilter>();
-			go.AddComponent<MeshRenderer>();
-			go.AddComponent<BoxCollider>();
-			return go;
-		}
-
-		// ---- components ----
 		public Component AddComponent(Type type) { return Engine.AddComponent(this, type, 0, false); }
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
-		public Component AddComponent(string className)
-		{
-			foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
-			{
-				Type t = asm.GetType(className);
-				if (t != null && typeof(Component).IsAssignableFrom(t)) return AddComponent(t);
-			}
-			return null;
-		}
 
 		internal Component Find(Type type)
 		{
@@ -92,140 +66,42 @@ namespace UnityEngine
 			return c;
 		}
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in components) if (!c.destroyed && c.GetType().Name == type) return c;
-			return null;
-		}
 
-		public Component[] GetComponents(Type type)
+		public T[] GetComponents<T>()
 		{
-			List<Component> l = new List<Component>();
-			foreach (Component c in components) if (!c.destroyed && type.IsInstanceOfType(c)) l.Add(c);
+			List<T> l = new List<T>();
+			foreach (Component c in components) if (!c.destroyed && c is T t) l.Add(t);
 			return l.ToArray();
 		}
-		public T[] GetComponents<T>() { List<T> l = new List<T>(); GetComponents(l); return l.ToArray(); }
-		public void GetComponents<T>(List<T> results)
-		{
-			results.Clear();
-			foreach (Component c in components) if (!c.destroyed && c is T t) results.Add(t);
-		}
 
-		public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
-		public Component GetComponentInChildren(Type type, bool includeInactive)
+		public Component GetComponentInChildren(Type type)
 		{
-			Component c = FindInChildren(type, includeInactive);
+			Component c = FindInChildren(type);
 			if (c == null && blank && !destroyed) c = Engine.AddToBlank(this, type);
 			return c;
 		}
-		Component FindInChildren(Type type, bool includeInactive)
+		// Depth first over the active objects (a prefab's objects count as active).
+		Component FindInChildren(Type type)
 		{
-			if (!includeInactive && !activeInHierarchy && !isAssetTree) return null;
+			if (!activeInHierarchy && !(selfActive && xf.root.gameObject.isAsset)) return null;
 			Component c = Find(type);
 			if (c != null) return c;
 			foreach (Transform ch in xf.children)
 			{
-				if (!includeInactive && !ch.gameObject.activeSelf) continue;
-				c = ch.gameObject.FindInChildren(type, includeInactive);
+				c = ch.gameObject.FindInChildren(type);
 				if (c != null) return c;
 			}
 			return null;
 		}
-		bool isAssetTree { get { return xf.root.gameObject.isAsset && selfActive; } }
-		public T GetComponentInChildren<T>() { return (T)(object)GetComponentInChildren(typeof(T), false); }
-		public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
+		public T GetComponentInChildren<T>() { return (T)(object)GetComponentInChildren(typeof(T)); }
 
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive) { List<T> l = new List<T>(); GetComponentsInChildren(includeInactive, l); return l.ToArray(); }
-		public void GetComponentsInChildren<T>(List<T> results) { results.Clear(); GetComponentsInChildren(false, results); }
-		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
+		public T[] GetComponentsInChildren<T>(bool includeInactive) { List<T> l = new List<T>(); Collect(includeInactive, l); return l.ToArray(); }
+		void Collect<T>(bool includeInactive, List<T> results)
 		{
 			if (!includeInactive && !selfActive) return;
 			foreach (Component c in components) if (!c.destroyed && c is T t) results.Add(t);
-			foreach (Transform ch in xf.children) ch.gameObject.GetComponentsInChildren(includeInactive, results);
-		}
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-		{
-			List<Component> l = new List<Component>();
-			GetComponentsInChildren(includeInactive, l);
-			return l.FindAll(c => type.IsInstanceOfType(c)).ToArray();
-		}
-
-		public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
-		public Component GetComponentInParent(Type type)
-		{
-			for (Transform t = xf; t != null; t = t.parent)
-			{
-				Component c = t.gameObject.Find(type);
-				if (c != null) return c;
-			}
-			return null;
-		}
-		public T[] GetComponentsInParent<T>(bool includeInactive = false)
-		{
-			List<T> l = new List<T>();
-			for (Transform t = xf; t != null; t = t.parent)
-				if (includeInactive || t.gameObject.activeSelf)
-					foreach (Component c in t.gameObject.components) if (!c.destroyed && c is T x) l.Add(x);
-			return l.ToArray();
-		}
-
-		public bool CompareTag(string tag) { return this.tag == tag; }
-
-		// ---- messages ----
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options)
-		{
-			bool received = false;
-			foreach (Component c in components.ToArray())
-				if (c is MonoBehaviour mb && !mb.destroyed && Engine.CallMessage(mb, methodName, value == null ? null : new object[] { value })) received = true;
-			if (!received && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			for (Transform t = xf; t != null; t = t.parent) t.gameObject.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-		}
-		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			if (!activeInHierarchy) return;
-			SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
-			foreach (Transform ch in xf.children.ToArray()) ch.gameObject.BroadcastMessage(methodName, parameter, options);
-		}
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
-
-		// ---- finding ----
-		public static GameObject Find(string name)
-		{
-			if (name == null) return null;
-			if (name.Contains("/"))
-			{
-				string[] parts = name.TrimStart('/').Split(new[] { '/' }, 2);
-				foreach (GameObject go in Engine.LiveObjects())
-					if (go.xf.parent == null && go.activeInHierarchy && go.name == parts[0])
-					{
-						Transform t = go.xf.Find(parts[1]);
-						if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
-					}
-				return null;
-			}
-			foreach (GameObject go in Engine.LiveObjects())
-				if (go.activeInHierarchy && go.name == name) return go;
-			return null;
-		}
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			foreach (GameObject go in Engine.LiveObjects()) if (go.activeInHierarchy && go.tag == tag) return go;
-			return null;
-		}
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			List<GameObject> l = new List<GameObject>();
-			foreach (GameObject go in Engine.LiveObjects()) if (go.activeInHierarchy && go.tag == tag) l.Add(go);
-			return l.ToArray();
+			foreach (Transform ch in xf.children) ch.gameObject.Collect(includeInactive, results);
 		}
 	}
 }

@@ -6,15 +6,12 @@ namespace UnityEngine
 {
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 	public enum DeviceOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, FaceUp, FaceDown }
-	public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5, Landscape = 3 }
+	public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5 }
 
 	public struct Touch
 	{
 		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
-		public float deltaTime { get; set; }
-		public int tapCount { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 
@@ -24,24 +21,16 @@ namespace UnityEngine
 		static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
 		static readonly HashSet<KeyCode> keysUp = new HashSet<KeyCode>();
 		static readonly List<Vector2> queuedTaps = new List<Vector2>();
-		
 		static Touch[] current = new Touch[0];
 		static int nextFinger;
 
-		public static bool multiTouchEnabled { get; set; } = true;
-		public static bool touchSupported { get { return true; } }
 		public static bool mousePresent { get { return false; } }
 		public static DeviceOrientation deviceOrientation { get { return DeviceOrientation.Portrait; } }
 		public static Vector3 mousePosition { get; private set; }
-		public static bool anyKey { get { return keysDown.Count > 0 || current.Length > 0; } }
-		public static bool anyKeyDown { get { return keysDown.Count > 0 || System.Array.Exists(current, t => t.phase == TouchPhase.Began); } }
-		public static Vector3 acceleration { get { return new Vector3(0, -1, 0); } }
 
 		public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
 		public static bool GetKey(KeyCode key) { return keysDown.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return keysUp.Contains(key); }
-		public static bool GetButtonDown(string name) { return false; }
-		public static float GetAxis(string name) { return 0f; }
 
 		public static int touchCount { get { return current.Length; } }
 		public static Touch[] touches { get { return (Touch[])current.Clone(); } }
@@ -70,13 +59,11 @@ namespace UnityEngine
 				{
 					Touch e = t;
 					e.phase = TouchPhase.Ended;
-					e.deltaPosition = Vector2.zero;
 					now.Add(e);
 				}
 			foreach (Vector2 p in queuedTaps)
 			{
-				now.Add(new Touch { fingerId = nextFinger++ % 10, position = p, phase = TouchPhase.Began, tapCount = 1, deltaTime = Time.deltaTime });
-				mousePosition = new Vector3(p.x, p.y, 0);
+				now.Add(new Touch { fingerId = nextFinger++ % 10, position = p, phase = TouchPhase.Began });
 			}
 			queuedTaps.Clear();
 			current = now.ToArray();
@@ -98,32 +85,18 @@ namespace UnityEngine
 		public const int SystemSetting = -2;
 	}
 
-	public struct Resolution { public int width, height, refreshRate; }
-
 	public static class Screen
 	{
 		public static int width { get; set; } = 640;
 		public static int height { get; set; } = 1136;
-		public static float dpi { get { return 326f; } }
 		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
 		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-		public static bool fullScreen { get; set; } = true;
-		public static bool autorotateToPortrait { get; set; } = true;
-		public static bool autorotateToPortraitUpsideDown { get; set; }
-		public static bool autorotateToLandscapeLeft { get; set; }
-		public static bool autorotateToLandscapeRight { get; set; }
-		public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
-		public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
 	}
 
 	public enum KeyCode
 	{
-		None = 0, Backspace = 8, Tab = 9, Clear = 12, Return = 13, Pause = 19, Escape = 27, Space = 32,
+		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
 		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-		Delete = 127, UpArrow = 273, DownArrow, RightArrow, LeftArrow, Insert, Home, End, PageUp, PageDown,
-		F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
-		RightShift = 303, LeftShift, RightControl, LeftControl, RightAlt, LeftAlt,
-		Mouse0 = 323, Mouse1, Mouse2, Menu = 319
+		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z
 	}
 }
