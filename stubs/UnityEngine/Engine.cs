@@ -22,6 +22,8 @@ namespace UnityEngine
 		public static List<string> sceneNames = new List<string> { "LoadingScene", "PlayScene" };
 		/// <summary>Raised after SceneManager.LoadScene has cleared the old scene: the host creates the new scene's objects.</summary>
 		public static event Action<string> sceneLoaded;
+		/// <summary>Raised once a frame after the Update messages (for other stand-ins that run on frames).</summary>
+		public static event Action frameUpdate;
 
 		public static void Frames(int n, float deltaTime = 1f / 60f) { for (int i = 0; i < n; i++) Frame(deltaTime); }
 
@@ -44,6 +46,8 @@ namespace UnityEngine
 			phase++;
 			foreach (MonoBehaviour mb in behaviours.ToArray())
 				if (mb.started && Runs(mb)) Call(mb, "Update", null);
+
+			try { frameUpdate?.Invoke(); } catch (Exception ex) { Debug.LogException(ex); }
 
 			RunInvokes();
 			RunCoroutines(false);
