@@ -88,7 +88,9 @@ namespace UnityEngine
 			Application.RaiseLog(text, stack ?? "", type);
 		}
 		public static void Log(object message) { Add(LogType.Log, message, null); }
+		public static void Log(object message, Object context) { Add(LogType.Log, message, null); }
 		public static void LogWarning(object message) { Add(LogType.Warning, message, null); }
+		public static void LogWarning(object message, Object context) { Add(LogType.Warning, message, null); }
 		public static void LogError(object message) { Add(LogType.Error, message, null); }
 		public static void LogError(object message, Object context) { Add(LogType.Error, message, null); }
 		public static void LogException(Exception exception) { Add(LogType.Exception, exception == null ? null : exception.GetType().Name + ": " + exception.Message, exception?.StackTrace); }

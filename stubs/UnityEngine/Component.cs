@@ -48,9 +48,10 @@ namespace UnityEngine
 		internal bool awoken, started, enableCalled;
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine, null); }
-		public Coroutine StartCoroutine(string methodName)
+		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
+		public Coroutine StartCoroutine(string methodName, object value)
 		{
-			object r = Engine.CallMethod(this, methodName, null);
+			object r = Engine.CallMethod(this, methodName, value == null ? null : new object[] { value });
 			IEnumerator e = r as IEnumerator;
 			if (e == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
 			return Engine.StartCoroutine(this, e, methodName);

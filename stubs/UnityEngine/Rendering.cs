@@ -59,6 +59,7 @@ namespace UnityEngine
 	public class SpriteRenderer : Renderer
 	{
 		public Sprite sprite { get; set; }
+		public Color color { get; set; } = Color.white;
 	}
 
 	public class TrailRenderer : Renderer

@@ -74,7 +74,7 @@ namespace UnityEngine
 		// type gives that component of the prefab; any other asset type a blank placeholder of that type.
 		public static Object Load(string path, Type type)
 		{
-			if (path == null) return null;
+			if (string.IsNullOrEmpty(path)) return null;
 			if (type == typeof(GameObject)) return Prefab(path);
 			if (typeof(Component).IsAssignableFrom(type)) return Prefab(path).GetComponent(type);
 			if (type == typeof(TextAsset) || type == typeof(Object))
@@ -117,6 +117,12 @@ namespace UnityEngine
 		public Texture2D(int width, int height) { Resize(width, height); }
 		public Color32[] GetPixels32() { return (Color32[])pixels.Clone(); }
 		public void SetPixels32(Color32[] colors) { if (colors != null && colors.Length == pixels.Length) colors.CopyTo(pixels, 0); }
+		public void SetPixels32(int x, int y, int blockWidth, int blockHeight, Color32[] colors)
+		{
+			for (int j = 0; j < blockHeight; j++)
+				for (int i = 0; i < blockWidth; i++)
+					if (x + i >= 0 && y + j >= 0 && x + i < width && y + j < height && j * blockWidth + i < colors.Length) pixels[(y + j) * width + x + i] = colors[j * blockWidth + i];
+		}
 		public bool Resize(int width, int height) { this.width = width; this.height = height; pixels = new Color32[Math.Max(0, width * height)]; return true; }
 		public void Apply() { }
 	}

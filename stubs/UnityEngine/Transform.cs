@@ -49,6 +49,12 @@ namespace UnityEngine
 		static float Div(float a, float b) { return b == 0 ? 0 : a / b; }
 		public void Rotate(Vector3 eulers) { localRotation = localRot * Quaternion.Euler(eulers); }
 		public void Rotate(Vector3 axis, float angle) { localRotation = localRot * Quaternion.AngleAxis(angle, axis); }
+		public void RotateAround(Vector3 point, Vector3 axis, float angle)
+		{
+			Quaternion q = Quaternion.AngleAxis(angle, axis);
+			position = point + q * (position - point);
+			rotation = q * rotation;
+		}
 
 		// ---- hierarchy ----
 		public Transform parent { get { return parentXf; } set { SetParent(value, true); } }

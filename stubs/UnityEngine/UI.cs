@@ -50,6 +50,12 @@ namespace UnityEngine.EventSystems
 		}
 		public GameObject currentSelectedGameObject { get; private set; }
 		public void SetSelectedGameObject(GameObject selected) { currentSelectedGameObject = selected; }
+		public void SetSelectedGameObject(GameObject selected, BaseEventData pointer) { currentSelectedGameObject = selected; }
+	}
+
+	public class BaseEventData
+	{
+		public BaseEventData(EventSystem eventSystem) { }
 	}
 }
 
@@ -117,6 +123,7 @@ namespace UnityEngine.UI
 	public class LayoutElement : MonoBehaviour
 	{
 		public float minHeight { get; set; } = -1;
+		public float preferredHeight { get; set; } = -1;
 	}
 
 	public class VerticalLayoutGroup : MonoBehaviour
@@ -124,7 +131,7 @@ namespace UnityEngine.UI
 		public RectOffset padding { get; set; } = new RectOffset();
 	}
 
-	// Preferred height: the largest of a Text's measured height and a LayoutElement's min height on the object;
+	// Preferred height: the largest of a Text's measured height and a LayoutElement's min and preferred heights;
 	// a vertical group adds up its active children and its padding; with none of these, the rect's height.
 	public static class LayoutUtility
 	{
@@ -135,7 +142,7 @@ namespace UnityEngine.UI
 			Text text = rect.GetComponent<Text>();
 			if (text != null && text.enabled) best = text.preferredHeight;
 			LayoutElement le = rect.GetComponent<LayoutElement>();
-			if (le != null && le.enabled) best = Math.Max(best, le.minHeight);
+			if (le != null && le.enabled) best = Math.Max(best, Math.Max(le.minHeight, le.preferredHeight));
 			VerticalLayoutGroup vg = rect.GetComponent<VerticalLayoutGroup>();
 			if (vg != null && vg.enabled)
 			{

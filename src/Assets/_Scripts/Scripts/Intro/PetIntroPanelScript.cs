@@ -31,7 +31,7 @@ public class PetIntroPanelScript : MonoBehaviour
 
 		Singleton<MonsterModel>.instance.canBeDamaged = false;
 
-		float newAspect = TeltaRel.ConvertBaseOnAspect(1);
+		float newAspect = GHTool.ConvertBaseOnAspect(1);
 		transform.localScale = new Vector3(newAspect, newAspect, newAspect);
 	}
 
@@ -157,7 +157,7 @@ public class PetIntroPanelScript : MonoBehaviour
 				completeDelegate();
 			}
 
-			Singleton<BossTimerScript>.instance.StartTimer(30 + Singleton<BonusModel>.instance.GetBonus(BonusType.BossTimer), () =>
+			Singleton<BossTimerScript>.instance.StartTimer(30 + (float)Singleton<BonusModel>.instance.GetBonus(BonusType.BossTimer), () =>
 			{
 				Singleton<StageLogicController>.instance.currentStageLogic.ForfitBoss();
 			});
