@@ -45,7 +45,8 @@ namespace UnityEngine
 		public static bool isPlaying { get { return true; } }
 		public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
 		public static int targetFrameRate { get; set; } = -1;
-		public static string identifier { get; set; } = "com.tapgame";
+		// The identifier the game is built under (project settings, which are not here; GameModel.bundleIdentifier names it).
+		public static string identifier { get; set; } = "com.example.taptitans2";
 
 		/// <summary>Recorded in Engine.openedUrls.</summary>
 		public static void OpenURL(string url) { Engine.openedUrls.Add(url); }

@@ -53,8 +53,7 @@ namespace UnityEngine
 		{
 			object r = Engine.CallMethod(this, methodName, value == null ? null : new object[] { value });
 			IEnumerator e = r as IEnumerator;
-			if (e == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
-			return Engine.StartCoroutine(this, e, methodName);
+			return e == null ? null : Engine.StartCoroutine(this, e, methodName);
 		}
 		public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutines(this, c => c.Runs(routine)); }
 		public void StopCoroutine(Coroutine routine) { Engine.StopCoroutines(this, c => c == routine); }

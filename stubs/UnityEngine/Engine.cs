@@ -297,8 +297,8 @@ namespace UnityEngine
 				foreach (FieldInfo f in t.GetFields(AnyInstance)) yield return f;
 		}
 
-		// Serialized fields as the engine's loader leaves them: a missing object reference gets a child object
-		// (up to WireDepth levels), a null string is "", a null array or list is empty, a null serializable
+		// Serialized fields as the engine's loader leaves them: a missing object reference gets a blank child
+		// object (up to WireDepth levels), a null string is "", a null array or list is empty, a null serializable
 		// class of the game gets a new instance.
 		static void Wire(MonoBehaviour mb, int depth)
 		{
@@ -322,8 +322,8 @@ namespace UnityEngine
 					if (ft != typeof(GameObject) && (ft.IsAssignableFrom(type) || (!typeof(Transform).IsAssignableFrom(ft) && OnChain(mb.owner, ft)))) continue;
 					GameObject child = new GameObject(f.Name);
 					child.xf.SetParent(mb.owner.xf, false);
-					if (ft == typeof(GameObject)) { child.blank = true; value = child; }
-					else value = AddComponent(child, ft, depth + 1, false);
+					child.blank = true;
+					value = ft == typeof(GameObject) ? child : (object)AddComponent(child, ft, depth + 1, false);
 				}
 				else if (ft.IsClass && ft.Assembly == type.Assembly && !ft.IsAbstract && !typeof(Delegate).IsAssignableFrom(ft) && !typeof(Object).IsAssignableFrom(ft) && ft.IsDefined(typeof(SerializableAttribute), false) && ft.GetConstructor(Type.EmptyTypes) != null)
 				{

@@ -21,6 +21,7 @@ namespace UnityEngine
 				return Encoding.UTF8.GetString(data, skip, data.Length - skip);
 			}
 		}
+		public override string ToString() { return text; }
 	}
 
 	public class ResourceRequest : AsyncOperation

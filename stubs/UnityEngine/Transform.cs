@@ -96,7 +96,7 @@ namespace UnityEngine
 		public void SetAsFirstSibling() { SetSiblingIndex(0); }
 		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
 
-		// "a/b/c": a path of child names.
+		// "a/b/c": a path of child names. A blank object (no scene data) gets a blank child for a missing name.
 		public Transform Find(string n)
 		{
 			if (n == null) return null;
@@ -106,6 +106,12 @@ namespace UnityEngine
 				if (part.Length == 0) continue;
 				Transform next = null;
 				foreach (Transform c in t.children) if (c.name == part) { next = c; break; }
+				if (next == null && t.owner.blank)
+				{
+					GameObject child = new GameObject(part) { blank = true };
+					child.xf.SetParent(t, false);
+					next = child.xf;
+				}
 				if (next == null) return null;
 				t = next;
 			}
