@@ -316,7 +316,7 @@ namespace UnityEngine
 				else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) value = Activator.CreateInstance(ft);
 				else if (ft == typeof(GameObject) || (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && !ft.ContainsGenericParameters))
 				{
-					Component own = ft == typeof(GameObject) || ft.IsAssignableFrom(type) ? null : mb.owner.components.Find(c => ft.IsInstanceOfType(c) && !c.destroyed);
+					Component own = ft == typeof(GameObject) || ft.IsAssignableFrom(type) || typeof(Transform).IsAssignableFrom(ft) ? null : mb.owner.components.Find(c => ft.IsInstanceOfType(c) && !c.destroyed);
 					if (own != null) { f.SetValue(mb, own); continue; }
 					if (depth >= WireDepth) continue;
 					if (ft != typeof(GameObject) && (ft.IsAssignableFrom(type) || (!typeof(Transform).IsAssignableFrom(ft) && OnChain(mb.owner, ft)))) continue;
