@@ -297,8 +297,8 @@ namespace UnityEngine
 				foreach (FieldInfo f in t.GetFields(AnyInstance)) yield return f;
 		}
 
-		// Serialized fields as the engine's loader leaves them: a missing object reference gets a blank child
-		// object (up to WireDepth levels), a null string is "", a null array or list is empty, a null serializable
+		// Serialized fields as the engine's loader leaves them: a missing component reference gets the object's own
+		// component of that type, or else (like a GameObject reference) a blank child object (up to WireDepth levels), a null string is "", a null array or list is empty, a null serializable
 		// class of the game gets a new instance.
 		static void Wire(MonoBehaviour mb, int depth)
 		{
