@@ -298,8 +298,9 @@ namespace UnityEngine
 		}
 
 		// Serialized fields as the engine's loader leaves them: a missing component reference gets the object's own
-		// component of that type, or else (like a GameObject reference) a blank child object (up to WireDepth levels), a null string is "", a null array or list is empty, a null serializable
-		// class of the game gets a new instance.
+		// component of that type, or else (like a GameObject reference) a blank child object (up to WireDepth
+		// levels); a null string is "", a null array or list is empty, a null serializable class of the game gets
+		// a new instance.
 		static void Wire(MonoBehaviour mb, int depth)
 		{
 			Type type = mb.GetType();
