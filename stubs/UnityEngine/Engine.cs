@@ -297,9 +297,10 @@ namespace UnityEngine
 				foreach (FieldInfo f in t.GetFields(AnyInstance)) yield return f;
 		}
 
-		// Serialized fields as the engine's loader leaves them: a missing object reference gets a child object
-		// (up to WireDepth levels), a null string is "", a null array or list is empty, a null serializable
-		// class of the game gets a new instance.
+		// Serialized fields as the engine's loader leaves them: a missing component reference gets the object's own
+		// component of that type, or else (like a GameObject reference) a blank child object (up to WireDepth
+		// levels); a null string is "", a null array or list is empty, a null serializable class of the game gets
+		// a new instance.
 		static void Wire(MonoBehaviour mb, int depth)
 		{
 			Type type = mb.GetType();
@@ -316,14 +317,14 @@ namespace UnityEngine
 				else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) value = Activator.CreateInstance(ft);
 				else if (ft == typeof(GameObject) || (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && !ft.ContainsGenericParameters))
 				{
-					Component own = ft == typeof(GameObject) || ft.IsAssignableFrom(type) ? null : mb.owner.components.Find(c => ft.IsInstanceOfType(c) && !c.destroyed);
+					Component own = ft == typeof(GameObject) || ft.IsAssignableFrom(type) || typeof(Transform).IsAssignableFrom(ft) ? null : mb.owner.components.Find(c => ft.IsInstanceOfType(c) && !c.destroyed);
 					if (own != null) { f.SetValue(mb, own); continue; }
 					if (depth >= WireDepth) continue;
 					if (ft != typeof(GameObject) && (ft.IsAssignableFrom(type) || (!typeof(Transform).IsAssignableFrom(ft) && OnChain(mb.owner, ft)))) continue;
 					GameObject child = new GameObject(f.Name);
 					child.xf.SetParent(mb.owner.xf, false);
-					if (ft == typeof(GameObject)) { child.blank = true; value = child; }
-					else value = AddComponent(child, ft, depth + 1, false);
+					child.blank = true;
+					value = ft == typeof(GameObject) ? child : (object)AddComponent(child, ft, depth + 1, false);
 				}
 				else if (ft.IsClass && ft.Assembly == type.Assembly && !ft.IsAbstract && !typeof(Delegate).IsAssignableFrom(ft) && !typeof(Object).IsAssignableFrom(ft) && ft.IsDefined(typeof(SerializableAttribute), false) && ft.GetConstructor(Type.EmptyTypes) != null)
 				{
@@ -475,10 +476,6 @@ namespace UnityEngine
 			foreach (InvokeEntry e in invokes) if (e.owner == (object)owner && (method == null || e.method == method)) e.cancelled = true;
 			invokes.RemoveAll(e => e.cancelled);
 		}
-		internal static bool IsInvoking(MonoBehaviour owner, string method)
-		{
-			return invokes.Exists(e => !e.cancelled && e.owner == (object)owner && (method == null || e.method == method));
-		}
 		static void RunInvokes()
 		{
 			foreach (InvokeEntry e in invokes.ToArray())
@@ -578,11 +575,8 @@ namespace UnityEngine
 			pendingScene = null;
 			foreach (GameObject go in objects.ToArray())
 				if (!go.destroyed && go.xf.parentXf == null && !go.dontDestroyOnLoad && !go.isAsset) DestroyNow(go);
-			SceneManagement.SceneManager.SetActive(name);
-			AsyncOperation op = pendingOp;
 			pendingOp = null;
 			try { sceneLoaded?.Invoke(name); } catch (Exception ex) { Debug.LogException(ex); }
-			if (op != null) op.RaiseCompleted();
 		}
 
 		// ---- Instantiate ----
