@@ -33,6 +33,12 @@ public static class InstanceController
 			return instance;
 		}
 
+		// one the scene held and that was destroyed since is gone, as in the engine (LoadingScene after loading)
+		if (instances.ContainsKey(type))
+		{
+			return null;
+		}
+
 		// added while inactive and registered before its Awake runs, so that an Awake asking for it finds it
 		GameObject instanceGO = new GameObject(type.Name);
 		instanceGO.SetActive(false);

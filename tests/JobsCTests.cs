@@ -1,0 +1,122 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Artifacts, prestige, pets, equipment and fairies, played through the game's own buttons and models.
+[Collection("game")]
+public class JobsCTests
+{
+    readonly GameFixture game;
+
+    public JobsCTests(GameFixture game)
+    {
+        this.game = game;
+    }
+
+    static T Find<T>() where T : UnityEngine.Object
+    {
+        return UnityEngine.Object.FindObjectOfType<T>();
+    }
+
+    // The hero reaches the prestige level and the stage, then prestiges through the prestige panel and its warning.
+    // The art is missing, so the hero's prestige animation never ends: the test brings the end it would bring.
+    static void PrestigeAt(int stage)
+    {
+        PlayerModel player = Singleton<PlayerModel>.instance;
+        int levels = Math.Max(0, ServerVarsModel.prestigeLevelReq - player.level);
+        player.AddGold(player.GetUpgradeCost(player.level, levels));
+        player.UpgradePlayer(levels);
+        Singleton<StageLogicController>.instance.currentStage = stage;
+
+        Singleton<PanelModel>.instance.CreatePrestigePanel().yesButton.SimulateClick();
+        Engine.Frame();
+        Find<PrestigeWarningPanelScript>().yesButton.SimulateClick();
+        Assert.True(GameFixture.FramesUntil(() =>
+        {
+            Singleton<PlayerController>.instance.stateHandler.OnCallbackTriggered(PlayerAnimationStateHandler.CallbackActions.Prestige);
+            return !Singleton<PrestigeModel>.instance.isPrestiging;
+        }, 600));
+        GameFixture.FramesUntil(() => GameController.isGameLoaded && RelicsQueue.instance.GetComponentsInChildren<DroppedItem>().Length == 0, 600);
+        Engine.Frames(120);
+    }
+
+    // The player taps the reward screen: once to reveal each reward, then again to collect it.
+    static void CollectRewards()
+    {
+        Assert.True(GameFixture.FramesUntil(() =>
+        {
+            MultiAnimationScreen screen = Find<MultiAnimationScreen>();
+            if (screen != null)
+            {
+                screen.darkScreen.SimulateClick();
+            }
+            return screen == null;
+        }, 1200));
+    }
+
+    [Fact]
+    public void PrestigeResetsTheRunForRelics()
+    {
+        PlayerModel player = Singleton<PlayerModel>.instance;
+        double relics = player.relics;
+        int prestiges = Singleton<PrestigeModel>.instance.GetPrestigeCount();
+
+        PrestigeAt(200);
+
+        Assert.Equal(1, (int)Singleton<StageLogicController>.instance.currentStage);
+        Assert.Equal(1, player.level);
+        Assert.Equal(prestiges + 1, Singleton<PrestigeModel>.instance.GetPrestigeCount());
+        Assert.Equal(200, Singleton<PrestigeModel>.instance.maxPrestigeStageCount);
+        Assert.Equal(relics + 46, Math.Round(player.relics));
+        Assert.Null(Find<PrestigePanelScript>());
+        Assert.Null(Find<PrestigeWarningPanelScript>());
+    }
+
+    [Fact]
+    public void PrestigeBelowTheLevelRequirementDoesNothing()
+    {
+        PlayerModel player = Singleton<PlayerModel>.instance;
+        Assert.True(player.level < ServerVarsModel.prestigeLevelReq);
+        Singleton<StageLogicController>.instance.currentStage = 150;
+        Singleton<PrestigeModel>.instance.Prestige();
+        Assert.False(Singleton<PrestigeModel>.instance.isPrestiging);
+        Engine.Frames(30);
+        Assert.Equal(150, (int)Singleton<StageLogicController>.instance.currentStage);
+        Singleton<StageLogicController>.instance.currentStage = 1;
+    }
+
+    [Fact]
+    public void ArtifactIsDiscoveredAndUpgradedWithRelics()
+    {
+        ArtifactModel artifacts = Singleton<ArtifactModel>.instance;
+        PlayerModel player = Singleton<PlayerModel>.instance;
+        if (player.relics < 20)
+        {
+            PrestigeAt(200);
+        }
+        int owned = artifacts.unlockedArtifactCount;
+        double relics = Math.Round(player.relics);
+        double cost = artifacts.nextArtifactCost;
+
+        Singleton<ArtifactListScript>.instance.buyButton.SimulateClick();
+        Engine.Frame();
+        ConfirmDiscoverArtifactPanelScript confirm = Find<ConfirmDiscoverArtifactPanelScript>();
+        Assert.NotNull(confirm);
+        confirm.discoverButton.SimulateClick();
+        Assert.True(GameFixture.FramesUntil(() => artifacts.unlockedArtifactCount == owned + 1, 300));
+        Engine.Frames(2);
+        Assert.Null(Find<ConfirmDiscoverArtifactPanelScript>());
+        Assert.Equal(relics - cost, player.relics);
+        CollectRewards();
+        Assert.Equal(owned + 1, UnityEngine.Object.FindObjectsOfType<ArtifactListItemScript>().Length);
+
+        ArtifactInfo artifact = artifacts.GetAllUnlockedArtifactInfos().First(a => a.level == 1);
+        double upgradeCost = Math.Ceiling(artifact.upgradeCost);
+        relics = Math.Floor(player.relics);
+        artifacts.UpgradeArtifact(artifact.artifactID);
+        Assert.Equal(2, (int)artifact.level);
+        Assert.Equal(relics - upgradeCost, Math.Floor(player.relics));
+        Assert.True(GameFixture.FramesUntil(() => artifact.savedLevel == 2, 600));
+    }
+}
