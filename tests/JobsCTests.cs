@@ -119,4 +119,47 @@ public class JobsCTests
         Assert.Equal(relics - upgradeCost, Math.Floor(player.relics));
         Assert.True(GameFixture.FramesUntil(() => artifact.savedLevel == 2, 600));
     }
+
+    // The equipment chest waits at the stage: tapping it collects the pieces dropped since the last collection
+    // (its drop animation has no art, so the test makes the call the tap makes).
+    [Fact]
+    public void EquipmentIsCollectedEquippedAndSalvaged()
+    {
+        EquipmentModel equipment = Singleton<EquipmentModel>.instance;
+        PlayerModel player = Singleton<PlayerModel>.instance;
+        int before = equipment.GetBackpackCount();
+        Singleton<StageLogicController>.instance.currentStage = Math.Max(player.GetMaxStageReached(), ServerVarsModel.equipmentStageMin) + 2 * ServerVarsModel.equipmentStageDelta;
+        Assert.True(equipment.GetUncollectedEquipments() >= 2);
+
+        Singleton<EquipmentController>.instance.AddEquipment();
+        Assert.True(GameFixture.FramesUntil(() => equipment.GetBackpackCount() > before, 300));
+        CollectRewards();
+        Assert.Equal(0, equipment.GetUncollectedEquipments());
+
+        EquipmentInfo worn = equipment.GetBackpackEquipment().Last();
+        Singleton<EquipmentController>.instance.EquipEquipment(worn);
+        Assert.True(worn.equipped);
+        Assert.Same(worn, equipment.GetEquippedInfo(worn.category));
+
+        EquipmentInfo spare = equipment.GetBackpackEquipment().First(e => !e.equipped);
+        int count = equipment.GetBackpackCount();
+        int diamonds = player.Diamonds;
+        EquipmentSalvagePanel panel = Singleton<PanelModel>.instance.CreateEquipmentSalvagePanel();
+        panel.InitPanel(spare);
+        panel.yesButton.SimulateClick();
+        Assert.True(GameFixture.FramesUntil(() => equipment.GetBackpackCount() == count - 1, 300));
+        Assert.True(GameFixture.FramesUntil(() => player.Diamonds == diamonds + spare.GetDiamondsForFeeding(), 300));
+        Assert.Equal(-1, equipment.GetBackpackIndex(spare.uniqueID));
+
+        // What is worn cannot be salvaged: the panel offers no salvage and the call does nothing.
+        panel = Singleton<PanelModel>.instance.CreateEquipmentSalvagePanel();
+        panel.InitPanel(worn);
+        Assert.False(panel.yesButton.gameObject.activeSelf);
+        panel.bigCloseButton.SimulateClick();
+        Singleton<EquipmentController>.instance.FeedEquipment(worn);
+        Engine.Frames(30);
+        Assert.Equal(count - 1, equipment.GetBackpackCount());
+        Assert.NotEqual(-1, equipment.GetBackpackIndex(worn.uniqueID));
+        Singleton<StageLogicController>.instance.currentStage = 1;
+    }
 }
