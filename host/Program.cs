@@ -124,14 +124,6 @@ public static class Program
         {
             stageProgression.stageFillerColors = Enumerable.Repeat(Color.white, Enum.GetValues(typeof(BackgroundType)).Length - 1).ToList();
         }
-        else if (singleton is RewardAnimationController rewards)
-        {
-            // The reward screen's prefab (not in the scene): its reward holds a sprite collection for each of the six
-            // kinds RewardPS.SpriteCollection names.
-            rewards.multiAnimationScreenPrefab.SetActive(false);
-            RewardPS reward = rewards.multiAnimationScreenPrefab.GetComponent<MultiAnimationScreen>().rewardPSPrefab.GetComponent<RewardPS>();
-            reward.spriteCollections = Children<tk2dSpriteCollectionData>(reward, "spriteCollection", 6);
-        }
     }
 
     static T[] Children<T>(MonoBehaviour parent, string name, int count) where T : Component
