@@ -27,7 +27,6 @@ public class BackgroundController : Singleton<BackgroundController>
 
 		GameObject backgroundObject = Instantiate(Resources.Load("Prefabs/Backgrounds/" + GHTool.GetEnumString(iType))) as GameObject;
 		backgroundObject.transform.SetParent(transform, false);
-		backgroundObject.transform.position = Singleton<BackgroundModel>.instance.GetBackgroundPos();
 		currentBackground = backgroundObject.GetComponent<BackgroundScript>();
 		currentBackgroundType = iType;
 	}
@@ -35,7 +34,8 @@ public class BackgroundController : Singleton<BackgroundController>
 	//a helper stands on a platform: it rises once and stays
 	public void SetPlatformAvailable(PlatformPosition iPosition)
 	{
-		if (currentBackground != null)
+		//a background shows the platforms it has
+		if (currentBackground != null && (iPosition == PlatformPosition.All || (int)iPosition < currentBackground.platforms.Length))
 		{
 			currentBackground.SetPlatformAvailable(iPosition, platformRisePS);
 		}
