@@ -475,10 +475,6 @@ namespace UnityEngine
 			foreach (InvokeEntry e in invokes) if (e.owner == (object)owner && (method == null || e.method == method)) e.cancelled = true;
 			invokes.RemoveAll(e => e.cancelled);
 		}
-		internal static bool IsInvoking(MonoBehaviour owner, string method)
-		{
-			return invokes.Exists(e => !e.cancelled && e.owner == (object)owner && (method == null || e.method == method));
-		}
 		static void RunInvokes()
 		{
 			foreach (InvokeEntry e in invokes.ToArray())
@@ -578,11 +574,8 @@ namespace UnityEngine
 			pendingScene = null;
 			foreach (GameObject go in objects.ToArray())
 				if (!go.destroyed && go.xf.parentXf == null && !go.dontDestroyOnLoad && !go.isAsset) DestroyNow(go);
-			SceneManagement.SceneManager.SetActive(name);
-			AsyncOperation op = pendingOp;
 			pendingOp = null;
 			try { sceneLoaded?.Invoke(name); } catch (Exception ex) { Debug.LogException(ex); }
-			if (op != null) op.RaiseCompleted();
 		}
 
 		// ---- Instantiate ----
