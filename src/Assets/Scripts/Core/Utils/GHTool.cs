@@ -602,38 +602,25 @@ public static class GHTool
 	private const float DEFAULT_ANIMATION_TIME = 1f;
 
 	/// <summary>
-	/// Waits delay seconds (as a tween on the object, so that StopAnimation cancels it too), then calls onStart and starts the animation
+	/// Waits delay seconds (as a tween on the object, so that StopAnimation cancels it too), then calls onStart and
+	/// starts the animation; createTween gives null when it has set the end values at once (no time)
 	/// </summary>
-	private static void StartAnimation(GameObject go, float time, float delay, Action onStart, Action onComplete, Action<float> setAnimationStart, Func<LTDescr> createTween)
+	private static void StartAnimation(GameObject go, float delay, Action onStart, Action onComplete, Func<LTDescr> createTween)
 	{
 		Action start = () => {
-			if (setAnimationStart != null)
-			{
-				setAnimationStart(0f);
-			}
 			if (onStart != null)
 			{
 				onStart();
 			}
 
-			if (time <= 0f)
-			{
-				if (setAnimationStart != null)
-				{
-					setAnimationStart(1f);
-				}
-				createTween();
-				if (onComplete != null)
-				{
-					onComplete();
-				}
-				return;
-			}
-
 			LTDescr tween = createTween();
-			if (onComplete != null)
+			if (tween != null)
 			{
 				tween.setOnComplete(onComplete);
+			}
+			else if (onComplete != null)
+			{
+				onComplete();
 			}
 		};
 
@@ -655,7 +642,7 @@ public static class GHTool
 
 	public static void MoveTo(this GameObject go, Vector3 to, float time = DEFAULT_ANIMATION_TIME, float delay = 0f, LeanTweenType easeType = LeanTweenType.linear, Action onStart = null, Action onComplete = null)
 	{
-		StartAnimation(go, time, delay, onStart, onComplete, null, () => {
+		StartAnimation(go, delay, onStart, onComplete, () => {
 			if (time <= 0f)
 			{
 				go.transform.position = to;
@@ -673,7 +660,7 @@ public static class GHTool
 
 	public static void MoveToLocal(this GameObject go, Vector3 to, float time = DEFAULT_ANIMATION_TIME, float delay = 0f, LeanTweenType easeType = LeanTweenType.linear, Action onStart = null, Action onComplete = null)
 	{
-		StartAnimation(go, time, delay, onStart, onComplete, null, () => {
+		StartAnimation(go, delay, onStart, onComplete, () => {
 			if (time <= 0f)
 			{
 				go.transform.localPosition = to;
@@ -691,7 +678,7 @@ public static class GHTool
 
 	public static void ScaleTo(this GameObject go, Vector3 to, float time = DEFAULT_ANIMATION_TIME, float delay = 0f, LeanTweenType easeType = LeanTweenType.linear, Action onStart = null, Action onComplete = null)
 	{
-		StartAnimation(go, time, delay, onStart, onComplete, null, () => {
+		StartAnimation(go, delay, onStart, onComplete, () => {
 			if (time <= 0f)
 			{
 				go.transform.localScale = to;
@@ -704,7 +691,7 @@ public static class GHTool
 	public static void Rotate(this GameObject go, Vector3 from, Vector3 to, float time = DEFAULT_ANIMATION_TIME, float delay = 0f, LeanTweenType easeType = LeanTweenType.linear, Action onStart = null, Action onComplete = null)
 	{
 		go.transform.eulerAngles = from;
-		StartAnimation(go, time, delay, onStart, onComplete, null, () => {
+		StartAnimation(go, delay, onStart, onComplete, () => {
 			if (time <= 0f)
 			{
 				go.transform.eulerAngles = to;
@@ -717,7 +704,7 @@ public static class GHTool
 
 	public static void RotateToLocal(this GameObject go, Vector3 to, float time = DEFAULT_ANIMATION_TIME, float delay = 0f, LeanTweenType easeType = LeanTweenType.linear, Action onStart = null, Action onComplete = null)
 	{
-		StartAnimation(go, time, delay, onStart, onComplete, null, () => {
+		StartAnimation(go, delay, onStart, onComplete, () => {
 			if (time <= 0f)
 			{
 				go.transform.localEulerAngles = to;
@@ -761,20 +748,15 @@ public static class GHTool
 			}
 		};
 
-		Action<float> setAnimationStart = (t) => {
-			if (t <= 0f)
+		StartAnimation(go, delay, onStart, onComplete, () => {
+			for (int i = 0; i < coloured.Count; i++)
 			{
-				for (int i = 0; i < coloured.Count; i++)
-				{
-					startColors[i] = from.HasValue ? from.Value : GetColor(coloured[i]);
-				}
+				startColors[i] = from.HasValue ? from.Value : GetColor(coloured[i]);
 			}
-			setColors(t);
-		};
 
-		StartAnimation(go, time, delay, onStart, onComplete, setAnimationStart, () => {
 			if (time <= 0f)
 			{
+				setColors(1f);
 				return null;
 			}
 			return LeanTween.value(go, setColors, 0f, 1f, time);
