@@ -45,8 +45,9 @@ namespace UnityEngine
 		public static bool isPlaying { get { return true; } }
 		public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
 		public static int targetFrameRate { get; set; } = -1;
-		// The identifier the game is built under (project settings, which are not here; GameModel.bundleIdentifier names it).
-		public static string identifier { get; set; } = "com.example.taptitans2";
+		// The package this build runs under: a plain name of the stand-in's, not the game's own package, so the
+		// game's package check (LoadingScene.CheckIdentifier) stays in force; only a test's own call sets it.
+		public static string identifier { get; set; } = "com.tapgame";
 
 		/// <summary>Recorded in Engine.openedUrls.</summary>
 		public static void OpenURL(string url) { Engine.openedUrls.Add(url); }

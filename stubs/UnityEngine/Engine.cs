@@ -29,6 +29,8 @@ namespace UnityEngine
 
 		public static void Frame(float deltaTime = 1f / 60f)
 		{
+			// after Application.Quit the player runs no more frames
+			if (quitRequested) return;
 			Time.Advance(deltaTime);
 			Input.BeginFrame();
 

@@ -25,8 +25,6 @@ namespace UnityEngine
 			if (!Uri.TryCreate(url, UriKind.Absolute, out uri)) { error = "Invalid URL"; return; }
 			if (uri.IsFile)
 			{
-				// the asset bundles shipped in StreamingAssets are art, which is not here: such a file reads as empty
-				if (!File.Exists(uri.LocalPath) && Path.GetFullPath(uri.LocalPath).StartsWith(Path.GetFullPath(Application.streamingAssetsPath))) { status = 200; return; }
 				try { data = File.ReadAllBytes(uri.LocalPath); status = 200; headers["Content-Length"] = data.Length.ToString(); }
 				catch (Exception) { error = "Couldn't open file " + uri.LocalPath; }
 				return;
