@@ -25,9 +25,13 @@ public class GameFixture : IDisposable
 
     public void Boot()
     {
+        string stacks = Environment.GetEnvironmentVariable("GAME_TEST_STACKS");
+        if (stacks != null)
+        {
+            Application.logMessageReceived += (condition, stackTrace, type) => { if (type == LogType.Exception) File.AppendAllText(stacks, condition + "\n" + stackTrace + "\n"); };
+        }
         Engine.Reset();
         Application.identifier = GameModel.bundleIdentifier;
-        Application.logMessageReceived += (c, s, t) => { if (t == LogType.Exception) System.IO.File.AppendAllText("/tmp/stacks.txt", c + "\n" + s + "\n"); }; // DEBUG
         Program.Boot();
         FramesUntil(Program.IsGameLoaded, 600);
     }

@@ -45,6 +45,8 @@ namespace UnityEngine
 		public static bool isPlaying { get { return true; } }
 		public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
 		public static int targetFrameRate { get; set; } = -1;
+		// The package this build runs under: a plain name of the stand-in's, not the game's own package, so the
+		// game's package check (LoadingScene.CheckIdentifier) stays in force; only a test's own call sets it.
 		public static string identifier { get; set; } = "com.tapgame";
 
 		/// <summary>Recorded in Engine.openedUrls.</summary>
