@@ -259,7 +259,11 @@ namespace GameServer
 			clans[clan.code] = clan;
 			AddMember(clan, player, "Leader");
 			StartDungeon(clan, Now());
-			return ClanFields(clan, true);
+			// The game has spent createClanCost diamonds of the server's count; it takes the server's counts back.
+			player.diamondSpentServer += (int)Var("createClanCost", 200);
+			Dictionary<string, object> answer = ClanFields(clan, true);
+			AddDiamondFields(player, answer);
+			return answer;
 		}
 
 		private Dictionary<string, object> ClanConfigure(Request iRequest)
@@ -414,15 +418,18 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// The members' equipped looks. The server keeps only the equipped slot numbers the game sends, not which
-		/// look each slot holds, so each member's list is empty and the game keeps the default looks.
+		/// The members' equipped looks: the pieces of the backpack slots each member sent as equipped, with their
+		/// category from EquipmentInfo and the look chosen for them.
 		/// </summary>
 		private Dictionary<string, object> ClanEquipment(Request iRequest)
 		{
 			Clan clan = MyClan(GetPlayer(iRequest));
 			List<object> list = Members(clan).Select(p => (object)new Dictionary<string, object> {
 				{ "player_code", p.code },
-				{ "equipment", new List<object>() }
+				{ "equipment", IntList(p.equipmentSlots).Where(slot => p.equipment.ContainsKey(slot)).Select(slot => (object)new Dictionary<string, object> {
+					{ "EquipmentCategory", Cell(FindRow("EquipmentInfo", "EquipmentID", p.equipment[slot].equipmentId), "EquipmentCategory") },
+					{ "LookID", p.equipment[slot].lookId }
+				}).ToList() }
 			}).ToList();
 			return new Dictionary<string, object> { { "players", list } };
 		}
