@@ -91,7 +91,7 @@ public static class Program
         Type loadingScene = typeof(LoadingScene);
         IEnumerable<Type> singletons = typeof(GameController).Assembly.GetTypes()
             .Where(t => !t.IsAbstract && t.BaseType != null && t.BaseType.IsGenericType && t.BaseType.GetGenericTypeDefinition() == typeof(Singleton<>));
-        List<Type> sceneTypes = sceneName == "LoadingScene" ? new List<Type> { loadingScene } : singletons.Where(t => t != loadingScene).ToList();
+        List<Type> sceneTypes = sceneName == "LoadingScene" ? new List<Type> { loadingScene } : singletons.Where(t => t != loadingScene).Concat(sceneQueues).ToList();
 
         List<GameObject> sceneObjects = new List<GameObject>();
         foreach (Type type in sceneTypes)
@@ -109,6 +109,9 @@ public static class Program
         }
     }
 
+    // Objects of the play scene that are no Singleton<T> (they find themselves through InstanceController) but hold scene data.
+    static readonly Type[] sceneQueues = { typeof(CoinsQueue) };
+
     // The lists that the scene holds and that the game's code cannot go without: the serialized-field wiring
     // leaves lists empty (DESIGN.md), so the player puts in as many entries as the code indexes.
     static void SetSceneData(MonoBehaviour singleton)
@@ -119,10 +122,47 @@ public static class Program
             menuBar.notificationCircles = Children<CircleCountScript>(menuBar, "notificationCircle", tabs);
             menuBar.tabButtonSprites = Children<tk2dSlicedSprite>(menuBar, "tabButton", tabs);
             menuBar.tabButtonIcons = Children<tk2dSprite>(menuBar, "tabButtonIcon", tabs);
+            // the tutorials dim and lock the tab buttons: each has a collider, a sprite and an icon
+            foreach (tk2dUIItem tabButton in new[] { menuBar.tab1TabButton, menuBar.tab2TabButton, menuBar.tab3TabButton, menuBar.tab4TabButton, menuBar.tab5TabButton, menuBar.tab6TabButton })
+            {
+                tabButton.gameObject.AddComponent<BoxCollider>();
+                tabButton.gameObject.AddComponent<tk2dSlicedSprite>();
+                Child<tk2dSprite>(tabButton.transform, "Icon");
+            }
         }
         else if (singleton is StageProgressionScript stageProgression)
         {
             stageProgression.stageFillerColors = Enumerable.Repeat(Color.white, Enum.GetValues(typeof(BackgroundType)).Length - 1).ToList();
+        }
+        else if (singleton is HUD hud)
+        {
+            // the buttons that the HUD slides in and out; the offline and cheater gold buttons wait outside
+            foreach (tk2dUIItem button in new[] { hud.tournamentButton, hud.dailyRewardButton, hud.inactiveGoldButton, hud.cheaterGoldButton, hud.eggsButton, hud.announcementButton })
+            {
+                button.gameObject.AddComponent<UILocationInfo>().moveInOnStart = button != hud.inactiveGoldButton && button != hud.cheaterGoldButton;
+            }
+            hud.cheaterGoldButton.gameObject.AddComponent<CheaterGoldButtonScript>();
+        }
+        else if (singleton is PlayerController playerController)
+        {
+            // the hero's effect pools: their templates hold an animation, below the depth that the wiring reaches
+            foreach (LWFQueue queue in playerController.GetComponentsInChildren<LWFQueue>(true))
+            {
+                queue.prefab.sprite = Child<LWFSprite>(queue.prefab.transform, "sprite");
+            }
+        }
+        else if (singleton is CoinsQueue coinsQueue)
+        {
+            UnityEngine.Object.DestroyImmediate(coinsQueue.prefab.gameObject);
+            coinsQueue.prefab = Child<CoinDroppedItem>(coinsQueue.transform, "prefab");
+        }
+        else if (singleton is StatsDisplayScript statsDisplay)
+        {
+            CircleSkillFiller filler = statsDisplay.petAttackProgressFiller;
+            foreach (GameObject semiCircle in new[] { filler.skillSemiCircle1, filler.skillSemiCircle2, filler.blockerSemiCircle })
+            {
+                Child<tk2dSprite>(semiCircle.transform, "sprite");
+            }
         }
     }
 
@@ -136,6 +176,14 @@ public static class Program
             children[i] = child.AddComponent<T>();
         }
         return children;
+    }
+
+    // A child that the scene's object holds and that the code finds by name.
+    static T Child<T>(Transform parent, string name) where T : Component
+    {
+        GameObject child = new GameObject(name);
+        child.transform.SetParent(parent, false);
+        return child.AddComponent<T>();
     }
 
     // Clicks the first active tk2dUIItem whose object has that name.
