@@ -70,8 +70,13 @@ public class CombatTests
         Thread.Sleep(350);
 
         double hp = Monster.GetMonsterCurrentHP();
+        List<double> tapDamage = new List<double>();
+        Action<double, DamageType> damageDealt = (damage, type) => { if (type == DamageType.Tap) tapDamage.Add(damage); };
+        Stage.DamageDealtToMonsterDelegate += damageDealt;
         Tap();
-        Assert.True(Monster.GetMonsterCurrentHP() < hp);
+        Stage.DamageDealtToMonsterDelegate -= damageDealt;
+        Assert.Equal(new[] { Player.currentDamage }, tapDamage);
+        Assert.Equal(Math.Max(0, hp - Player.currentDamage), Monster.GetMonsterCurrentHP());
 
         TapToDeath();
         Engine.Frames(10);
@@ -99,5 +104,119 @@ public class CombatTests
         Assert.Equal(0, Stage.enemyKillCount);
         Assert.False(Stage.isBossBattle);
         Assert.False(Singleton<BossTimerScript>.instance.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void ATapIsSometimesCriticalAndHitsHarder()
+    {
+        int crits = 0;
+        for (int i = 0; i < 5000; i++)
+        {
+            bool isCrit;
+            double damage = Player.GetPlayerDamage(out isCrit);
+            if (isCrit)
+            {
+                crits++;
+                Assert.InRange(damage, Player.currentDamage * Player.critMinMult * 0.999, Player.currentDamage * Player.critMaxMult * 1.001);
+            }
+            else
+            {
+                Assert.Equal(Player.currentDamage, damage);
+            }
+        }
+        Assert.True(Player.critMinMult > 1);
+        Assert.InRange(crits, 5000 * Player.critChance / 2, 5000 * Player.critChance * 2);
+    }
+
+    [Fact]
+    public void TheBossComesOnlyAfterAFullWaveAndIsForfeitedByTimeOrByLeaving()
+    {
+        FreshWave();
+        int stage = Stage.currentStage;
+        BossButtonScript bossButton = Singleton<BossButtonScript>.instance;
+
+        bossButton.button.SimulateClick();
+        Stage.currentStageLogic.SpawnBoss();
+        Assert.False(Stage.isBossBattle);
+
+        // a full wave (as a save brings it back): the button engages the boss
+        Stage.currentStageLogic.SetKillCount(Stage.GetMonsterCount());
+        Assert.True(bossButton.button.SimulateClick());
+        Assert.True(Stage.isBossBattle);
+        Assert.Equal(MonsterClass.Boss, Monster.GetCurrentMonsterClass());
+        float duration = Singleton<BossTimerScript>.instance.duration;
+        Assert.Equal(30 + Singleton<BonusModel>.instance.GetBonus(BonusType.BossTimer), duration, 3);
+
+        // time runs out: the boss is forfeited, the stage stays, the wave stays full
+        Engine.Frames((int)duration - 1, 1f);
+        Assert.True(Stage.isBossBattle);
+        Engine.Frames(3, 1f);
+        Assert.False(Stage.isBossBattle);
+        Assert.False(Singleton<BossTimerScript>.instance.gameObject.activeSelf);
+        Assert.Equal(stage, (int)Stage.currentStage);
+        Assert.Equal(MonsterClass.Normal, Monster.GetCurrentMonsterClass());
+        Assert.True(Stage.currentStageLogic.CanSpawnBoss());
+
+        // after a forfeit the next kill brings no boss on its own
+        Thread.Sleep(350);
+        TapToDeath();
+        Assert.False(Stage.isBossBattle);
+
+        // engaged again and left with the same button
+        Assert.True(bossButton.button.SimulateClick());
+        Assert.True(Stage.isBossBattle);
+        Assert.True(bossButton.button.SimulateClick());
+        Assert.False(Stage.isBossBattle);
+        Assert.Equal(stage, (int)Stage.currentStage);
+    }
+
+    [Fact]
+    public void TheHeroLevelsUpWithGoldAndNotWithout()
+    {
+        OptionsController options = Singleton<OptionsController>.instance;
+        UpgradeAmount upgradeAmount = options.upgradeAmount;
+        SwordMasterListItemScript hero = Singleton<PlayerTabScript>.instance.playerListItem;
+        try
+        {
+            options.SetNumUpgrades(UpgradeAmount.Upgrade1);
+            Player.SpendGold(Player.gold);
+            int level = Player.level;
+            double damage = Player.currentDamage;
+            double cost = Player.GetUpgradeCost(1);
+
+            Assert.Equal("grayButtonBig", hero.buttonSprite.GetCurrentSpriteDef().name);
+            hero.buyButton.SimulateClick();
+            Assert.Equal(level, Player.level);
+
+            Player.AddGold(cost + 5);
+            Assert.Equal("buttonBlueBig", hero.buttonSprite.GetCurrentSpriteDef().name);
+            hero.buyButton.SimulateClick();
+            Assert.Equal(level + 1, Player.level);
+            Assert.Equal(5, Player.gold, 6);
+            Assert.True(Player.currentDamage > damage);
+            Assert.Contains(">" + (level + 1) + "<", hero.levelText.text);
+            Assert.Equal("grayButtonBig", hero.buttonSprite.GetCurrentSpriteDef().name);
+
+            // ten at a time: the gold for nine buys nothing, for ten it buys ten
+            options.SetNumUpgrades(UpgradeAmount.Upgrade10);
+            Player.SpendGold(Player.gold);
+            Player.AddGold(Player.GetUpgradeCost(9));
+            hero.buyButton.SimulateClick();
+            Assert.Equal(level + 1, Player.level);
+            Player.AddGold(Player.GetUpgradeCost(10) - Player.gold);
+            hero.buyButton.SimulateClick();
+            Assert.Equal(level + 11, Player.level);
+            Assert.Equal(0, Player.gold, 6);
+
+            // as many as the gold pays for
+            options.SetNumUpgrades(UpgradeAmount.UpgradeMax);
+            Player.AddGold(Player.GetUpgradeCost(3));
+            hero.buyButton.SimulateClick();
+            Assert.Equal(level + 14, Player.level);
+        }
+        finally
+        {
+            options.SetNumUpgrades(upgradeAmount);
+        }
     }
 }
