@@ -82,6 +82,7 @@ public static class Program
     {
         Engine.sceneLoaded -= BuildScene;
         Engine.sceneLoaded += BuildScene;
+        SetPrefabData();
         BuildScene(Engine.sceneNames[0]);
     }
 
@@ -91,7 +92,7 @@ public static class Program
         Type loadingScene = typeof(LoadingScene);
         IEnumerable<Type> singletons = typeof(GameController).Assembly.GetTypes()
             .Where(t => !t.IsAbstract && t.BaseType != null && t.BaseType.IsGenericType && t.BaseType.GetGenericTypeDefinition() == typeof(Singleton<>));
-        List<Type> sceneTypes = sceneName == "LoadingScene" ? new List<Type> { loadingScene } : singletons.Where(t => t != loadingScene).ToList();
+        List<Type> sceneTypes = sceneName == "LoadingScene" ? new List<Type> { loadingScene } : singletons.Where(t => t != loadingScene).Concat(sceneQueues).ToList();
 
         List<GameObject> sceneObjects = new List<GameObject>();
         foreach (Type type in sceneTypes)
@@ -109,6 +110,9 @@ public static class Program
         }
     }
 
+    // Objects of the play scene that are no Singleton<T> (they find themselves through InstanceController) but hold scene data.
+    static readonly Type[] sceneQueues = { typeof(DiamondsQueue) };
+
     // The lists that the scene holds and that the game's code cannot go without: the serialized-field wiring
     // leaves lists empty (DESIGN.md), so the player puts in as many entries as the code indexes.
     static void SetSceneData(MonoBehaviour singleton)
@@ -120,10 +124,28 @@ public static class Program
             menuBar.tabButtonSprites = Children<tk2dSlicedSprite>(menuBar, "tabButton", tabs);
             menuBar.tabButtonIcons = Children<tk2dSprite>(menuBar, "tabButtonIcon", tabs);
         }
+        else if (singleton is RewardAnimationController rewardAnimation)
+        {
+            rewardAnimation.multiAnimationScreenPrefab = Resources.Load<GameObject>("Prefabs/MultiAnimationScreen");
+        }
+        else if (singleton is DiamondsQueue diamondsQueue)
+        {
+            diamondsQueue.prefab.gameObject.AddComponent<DiamondType>();
+        }
         else if (singleton is StageProgressionScript stageProgression)
         {
             stageProgression.stageFillerColors = Enumerable.Repeat(Color.white, Enum.GetValues(typeof(BackgroundType)).Length - 1).ToList();
         }
+    }
+
+    // The lists that the panels' prefabs hold, put in the prefab as loaded by path, so that every panel made from it has them.
+    static void SetPrefabData()
+    {
+        DailyRewardPanelScript dailyReward = Resources.Load<GameObject>("Prefabs/DailyRewardPanelPrefab").GetComponent<DailyRewardPanelScript>();
+        dailyReward.DailyRewardSlots = Children<DailyRewardSlot>(dailyReward, "dailyRewardSlot", dailyReward.numDailySlots).Select(s => s.gameObject).ToArray();
+
+        RewardPS rewardPS = Resources.Load<GameObject>("Prefabs/MultiAnimationScreen").GetComponent<MultiAnimationScreen>().rewardPSPrefab.GetComponent<RewardPS>();
+        rewardPS.spriteCollections = Children<tk2dSpriteCollectionData>(rewardPS, "spriteCollection", typeof(RewardPS).GetNestedType("SpriteCollection", System.Reflection.BindingFlags.NonPublic).GetEnumValues().Length);
     }
 
     static T[] Children<T>(MonoBehaviour parent, string name, int count) where T : Component
