@@ -144,7 +144,17 @@ public static class Program
         DailyRewardPanelScript dailyReward = Resources.Load<GameObject>("Prefabs/DailyRewardPanelPrefab").GetComponent<DailyRewardPanelScript>();
         dailyReward.DailyRewardSlots = Children<DailyRewardSlot>(dailyReward, "dailyRewardSlot", dailyReward.numDailySlots).Select(s => s.gameObject).ToArray();
 
+        ShopPanelScript shop = Resources.Load<GameObject>("Prefabs/ShopPanelPrefab").GetComponent<ShopPanelScript>();
+        shop.shopPanelItems = Children<ShopPanelItemScript>(shop, "shopPanelItem", 6);
+
+        ShopChestInfoPanelScript chestInfo = Resources.Load<GameObject>("Prefabs/ShopChestInfoPanelPrefab").GetComponent<ShopChestInfoPanelScript>();
+        chestInfo.itemGOs = Children<Transform>(chestInfo, "item", 4).Select(t => t.gameObject).ToArray();
+        chestInfo.itemDescTexts = Children<TMPro.TextMeshPro>(chestInfo, "itemDesc", 4);
+        chestInfo.itemCountTexts = Children<TMPro.TextMeshPro>(chestInfo, "itemCount", 4);
+        chestInfo.itemIcons = Children<tk2dSprite>(chestInfo, "itemIcon", 4);
+
         RewardPS rewardPS = Resources.Load<GameObject>("Prefabs/MultiAnimationScreen").GetComponent<MultiAnimationScreen>().rewardPSPrefab.GetComponent<RewardPS>();
+        rewardPS.whiteImageSprite.gameObject.AddComponent<CircleCropScript>();
         rewardPS.spriteCollections = Children<tk2dSpriteCollectionData>(rewardPS, "spriteCollection", typeof(RewardPS).GetNestedType("SpriteCollection", System.Reflection.BindingFlags.NonPublic).GetEnumValues().Length);
     }
 
