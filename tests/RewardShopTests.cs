@@ -20,6 +20,12 @@ public class RewardShopTests
         foreach (string line in Debug.logLines.Skip(from)) output.WriteLine(line);
     }
 
+    // How many requests the game sent to this endpoint so far.
+    static int Requests(string iPath)
+    {
+        return Debug.logLines.Count(l => l.StartsWith("[Server Request:") && l.Contains(iPath + "?"));
+    }
+
     // Runs frames while the reward screens show, tapping each one's dark screen as the player does, until done.
     static bool SeeRewards(System.Func<bool> done)
     {
@@ -109,11 +115,11 @@ public class RewardShopTests
 
         // not done yet: nothing is asked of the server
         int diamonds = player.Diamonds;
-        int requests = Debug.logLines.Count(l => l.Contains("/rewards/daily_achievement"));
+        int requests = Requests("/rewards/daily_achievement");
         achievements.AddToDailyAchievement(today, (int)achievements.currentDailyAchievementTotal - 1);
         item.collectButton.SimulateClick();
         Engine.Frames(30);
-        Assert.Equal(requests, Debug.logLines.Count(l => l.Contains("/rewards/daily_achievement")));
+        Assert.Equal(requests, Requests("/rewards/daily_achievement"));
         Assert.False(achievements.dailyAchievementCollected);
 
         achievements.AddToDailyAchievement(today, 5);
@@ -175,6 +181,84 @@ public class RewardShopTests
         Assert.True(Singleton<EquipmentModel>.instance.GetBackpackCount() > equipment);
         Assert.Equal("Sold Out", shop.shopPanelItems[0].costText.text);
         Assert.False(shop.shopPanelItems[0].itemBuyButton.enabled);
+        CloseAll<PanelScript>();
+    }
+
+    [Fact]
+    public void ShopItemNeedsTheDiamondsThenSellsOut()
+    {
+        PlayerModel player = Singleton<PlayerModel>.instance;
+        ShopPanelScript shop = OpenShop();
+        ShopItemInfo offer = Singleton<ShopModel>.instance.shopItemInfoList[3];
+        Assert.NotEqual(ShopItemID.Chests, offer.shopItemID);
+        player.SpendDiamonds(player.Diamonds, DiamondTransactionType.Local);
+        player.AddDiamonds(offer.cost - 1, DiamondTransactionType.Local);
+        int purchases = Requests("/shop/purchase");
+
+        // one diamond short: no purchase, the panel to buy diamonds instead
+        shop.shopPanelItems[3].itemBuyButton.SimulateClick();
+        Engine.Frames(2);
+        ShopItemInfoPanelScript info = Object.FindObjectOfType<ShopItemInfoPanelScript>();
+        info.itemBuyButton.SimulateClick();
+        Engine.Frames(30);
+        Assert.NotNull(Object.FindObjectOfType<FundingPanelScript>());
+        Assert.Equal(offer.cost - 1, player.Diamonds);
+        Assert.Equal(purchases, Requests("/shop/purchase"));
+        Assert.Equal(1, Singleton<ShopModel>.instance.shopItemInfoList[3].itemsLeft);
+        CloseAll<FundingPanelScript>();
+
+        player.AddDiamonds(1, DiamondTransactionType.Local);
+        info.itemBuyButton.SimulateClick();
+        Assert.Equal(0, player.Diamonds);
+        Assert.True(SeeRewards(() => Singleton<ShopModel>.instance.shopItemInfoList[3].itemsLeft == 0 && Object.FindObjectsOfType<MultiAnimationScreen>().Length == 0));
+        Assert.Equal(0, player.Diamonds);
+        Engine.Frames(2);
+        Assert.Null(Object.FindObjectOfType<ShopItemInfoPanelScript>());
+        Assert.Equal("Sold Out", shop.shopPanelItems[3].costText.text);
+        CloseAll<PanelScript>();
+    }
+
+    // Buys a pack on the panel's button and returns the alert the game shows when it did not go through.
+    static AlertPanelScript BuyPackAndSeeAlert(tk2dUIItem buyButton)
+    {
+        int alerts = Object.FindObjectsOfType<AlertPanelScript>().Length;
+        buyButton.SimulateClick();
+        GameFixture.FramesUntil(() => Object.FindObjectsOfType<AlertPanelScript>().Length > alerts && !Singleton<ScreenBlocker>.instance.dimBlocker.activeSelf, 600);
+        return Object.FindObjectsOfType<AlertPanelScript>().LastOrDefault();
+    }
+
+    [Fact]
+    public void BankPackIsNotBoughtUnpaidNorOnARefusedReceipt()
+    {
+        PlayerModel player = Singleton<PlayerModel>.instance;
+        int diamonds = player.Diamonds;
+        Singleton<HUD>.instance.optionsButton.SimulateClick();
+        Engine.Frames(2);
+        Object.FindObjectOfType<OptionsPanelScript>().bankButton.SimulateClick();
+        Engine.Frames(2);
+        IAPPanelSlotScript[] packs = Object.FindObjectsOfType<IAPPanelSlotScript>();
+        Assert.Equal(6, packs.Length);
+        IAPPanelSlotScript pack = packs[0];
+        string product = GHTool.GetEnumString(pack.iapItem);
+
+        // the store answers that nothing was paid
+        int validations = Requests("/purchase/validate");
+        AlertPanelScript alert = BuyPackAndSeeAlert(pack.buyButton);
+        Assert.NotNull(alert);
+        Assert.False(Stores.StoreBilling.purchases.Last().paid);
+        Assert.Equal(validations, Requests("/purchase/validate"));
+        Assert.Equal(diamonds, player.Diamonds);
+        alert.yesButton.SimulateClick();
+
+        // paid, but the server does not accept the receipt
+        Stores.StoreBilling.AnswerPaidFor(product);
+        alert = BuyPackAndSeeAlert(pack.buyButton);
+        Assert.NotNull(alert);
+        Assert.True(Stores.StoreBilling.purchases.Last().paid);
+        Assert.Equal(validations + 1, Requests("/purchase/validate"));
+        Assert.Equal(diamonds, player.Diamonds);
+        Assert.Equal(PayerStatus.Cheap, Singleton<IAPModel>.instance.payerStatus);
+        Assert.False(Singleton<ScreenBlocker>.instance.dimBlocker.activeSelf);
         CloseAll<PanelScript>();
     }
 }
