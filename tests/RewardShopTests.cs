@@ -261,4 +261,70 @@ public class RewardShopTests
         Assert.False(Singleton<ScreenBlocker>.instance.dimBlocker.activeSelf);
         CloseAll<PanelScript>();
     }
+    // What the server holds of this player, asked as the game asks it.
+    static ServerResponse Profile()
+    {
+        ServerResponse profile = null;
+        ServerAPI.PlayerProfile(r => profile = r, true);
+        Assert.True(GameFixture.FramesUntil(() => profile != null, 600));
+        return profile;
+    }
+
+    static tk2dUIItem AvatarSlot(AvatarID avatar)
+    {
+        return Object.FindObjectsOfType<AvatarSelectRowScript>().SelectMany(r => r.GetComponentsInChildren<tk2dUIItem>())
+            .First(i => i.GetComponent<tk2dSprite>().GetCurrentSpriteDef().name == GHTool.GetEnumString(avatar));
+    }
+
+    [Fact]
+    public void EditPlayerSavesTheNameAndAvatarOnTheServer()
+    {
+        EditPlayerPanelScript panel = Singleton<PanelModel>.instance.CreateEditPlayerPanel();
+        Engine.Frames(2);
+        AvatarID avatar = AvatarModel.instance.currentAvatar == AvatarID.Avatar3 ? AvatarID.Avatar4 : AvatarID.Avatar3;
+        panel.avatarSelectButton.SimulateClick();
+        Assert.True(panel.avatarSelectPanel.activeSelf);
+        AvatarSlot(avatar).SimulateClick();
+        Assert.Equal(avatar, AvatarModel.instance.currentAvatar);
+        panel.avatarCloseButton.SimulateClick();
+        panel.displayNameInputField.Text = "Tapper";
+        panel.saveButton.SimulateClick();
+        Assert.True(GameFixture.FramesUntil(() => Object.FindObjectOfType<EditPlayerPanelScript>() == null, 600));
+        Engine.Frames(30);
+        Assert.Equal("Tapper", AccountModel.instance.displayName);
+        Assert.Equal(avatar, AvatarModel.instance.currentAvatar);
+        ServerResponse profile = Profile();
+        Assert.Equal("Tapper", profile.GetString("name"));
+        Assert.Equal(GHTool.GetEnumString(avatar), profile.GetString("current_avatar"));
+    }
+
+    [Fact]
+    public void EditPlayerRefusesABadNameAndForgetsAnUnsavedAvatar()
+    {
+        string name = AccountModel.instance.displayName;
+        AvatarID avatar = AvatarModel.instance.currentAvatar;
+        EditPlayerPanelScript panel = Singleton<PanelModel>.instance.CreateEditPlayerPanel();
+        Engine.Frames(2);
+        int renames = Requests("/player/change_name");
+        foreach (string bad in new[] { "A", "   ", "ABCDEFGHIJKLMNOPQ" })
+        {
+            int alerts = Object.FindObjectsOfType<AlertPanelScript>().Length;
+            panel.displayNameInputField.Text = bad;
+            panel.saveButton.SimulateClick();
+            Engine.Frames(2);
+            Assert.Equal(alerts + 1, Object.FindObjectsOfType<AlertPanelScript>().Length);
+            Assert.Equal(name, AccountModel.instance.displayName);
+            CloseAll<AlertPanelScript>();
+        }
+        Assert.Equal(renames, Requests("/player/change_name"));
+        Assert.NotNull(Object.FindObjectOfType<EditPlayerPanelScript>());
+
+        panel.avatarSelectButton.SimulateClick();
+        AvatarSlot(avatar == AvatarID.Avatar5 ? AvatarID.Avatar6 : AvatarID.Avatar5).SimulateClick();
+        Assert.NotEqual(avatar, AvatarModel.instance.currentAvatar);
+        panel.smallCloseButton.SimulateClick();
+        Engine.Frames(2);
+        Assert.Null(Object.FindObjectOfType<EditPlayerPanelScript>());
+        Assert.Equal(avatar, AvatarModel.instance.currentAvatar);
+    }
 }
