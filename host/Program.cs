@@ -153,6 +153,9 @@ public static class Program
         chestInfo.itemCountTexts = Children<TMPro.TextMeshPro>(chestInfo, "itemCount", 4);
         chestInfo.itemIcons = Children<tk2dSprite>(chestInfo, "itemIcon", 4);
 
+        BundlePanelScript bundle = Resources.Load<GameObject>("Prefabs/BundlePanelPrefab").GetComponent<BundlePanelScript>();
+        bundle.textArray = Children<TMPro.TextMeshPro>(bundle, "text", 7);
+
         RewardPS rewardPS = Resources.Load<GameObject>("Prefabs/MultiAnimationScreen").GetComponent<MultiAnimationScreen>().rewardPSPrefab.GetComponent<RewardPS>();
         rewardPS.whiteImageSprite.gameObject.AddComponent<CircleCropScript>();
         rewardPS.spriteCollections = Children<tk2dSpriteCollectionData>(rewardPS, "spriteCollection", typeof(RewardPS).GetNestedType("SpriteCollection", System.Reflection.BindingFlags.NonPublic).GetEnumValues().Length);

@@ -26,6 +26,12 @@ public class RewardShopTests
         return Debug.logLines.Count(l => l.StartsWith("[Server Request:") && l.Contains(iPath + "?"));
     }
 
+    // How many answers to this endpoint the game received so far.
+    static int Responses(string iPath)
+    {
+        return Debug.logLines.Count(l => l.Contains("[ServerResponse:") && l.Contains(iPath + "?"));
+    }
+
     // Runs frames while the reward screens show, tapping each one's dark screen as the player does, until done.
     static bool SeeRewards(System.Func<bool> done)
     {
@@ -326,5 +332,40 @@ public class RewardShopTests
         Engine.Frames(2);
         Assert.Null(Object.FindObjectOfType<EditPlayerPanelScript>());
         Assert.Equal(avatar, AvatarModel.instance.currentAvatar);
+    }
+
+    [Fact]
+    public void BundleIsNotBoughtUnpaid()
+    {
+        int diamonds = Singleton<PlayerModel>.instance.Diamonds;
+        BundlePanelScript bundle = Singleton<PanelModel>.instance.CreateBundlePanel();
+        Engine.Frames(2);
+        Assert.Equal("$99.99", bundle.priceText.text);
+        Assert.NotNull(BuyPackAndSeeAlert(bundle.buyButton));
+        Assert.Equal("special1", Stores.StoreBilling.purchases.Last().productId);
+        Assert.False(Stores.StoreBilling.purchases.Last().paid);
+        Assert.Equal(diamonds, Singleton<PlayerModel>.instance.Diamonds);
+        Assert.NotNull(Object.FindObjectOfType<BundlePanelScript>());
+        CloseAll<PanelScript>();
+    }
+
+    [Fact]
+    public void ChestTokensClaimNoChestTheServerDoesNotCount()
+    {
+        ChestTokenModel tokens = Singleton<ChestTokenModel>.instance;
+        int equipment = Singleton<EquipmentModel>.instance.GetBackpackCount();
+        int claims = Responses("/rewards/collect_chest");
+
+        // enough tokens here, none on the server: the chest is refused
+        tokens.SetNumberOfTokens(ServerVarsModel.dailyRewardChestTokenCost);
+        Assert.True(GameFixture.FramesUntil(() => Responses("/rewards/collect_chest") > claims, 600));
+        Assert.Contains("error_code=409", Debug.logLines.Last(l => l.Contains("[ServerResponse:") && l.Contains("/rewards/collect_chest?")));
+        Engine.Frames(60);
+        Assert.Empty(Object.FindObjectsOfType<MultiAnimationScreen>());
+        Assert.Equal(equipment, Singleton<EquipmentModel>.instance.GetBackpackCount());
+
+        // the next sync brings the server's count
+        AccountModel.instance.SyncPlayer(true);
+        Assert.True(GameFixture.FramesUntil(() => tokens.numChestTokens == 0, 600));
     }
 }

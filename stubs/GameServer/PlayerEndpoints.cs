@@ -160,6 +160,7 @@ namespace GameServer
 			answer["prestige_count"] = iPlayer.prestigeCount;
 			answer["max_prestige_stage"] = iPlayer.maxPrestigeStage;
 			answer["clan_code"] = iPlayer.clanCode ?? string.Empty;
+			answer["chest_tokens"] = iPlayer.chestTokens;
 			AddTournamentFields(iPlayer, answer);
 			return answer;
 		}
