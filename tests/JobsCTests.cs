@@ -162,4 +162,20 @@ public class JobsCTests
         Assert.NotEqual(-1, equipment.GetBackpackIndex(worn.uniqueID));
         Singleton<StageLogicController>.instance.currentStage = 1;
     }
+
+    // A fairy flies in; tapping it drops a chest that opens on the ground and spills its coins.
+    [Fact]
+    public void TappedFairyDropsItsCoins()
+    {
+        PlayerModel player = Singleton<PlayerModel>.instance;
+        FairyController fairies = Singleton<FairyController>.instance;
+        fairies.SpawnFairy(FairyReward.DropCoins, 60f);
+        FairyScript fairy = Find<FairyScript>();
+        double gold = player.gold;
+        double reward = fairies.GetFairyGoldAmount();
+        Assert.True(reward > 0);
+
+        Assert.True(GameFixture.FramesUntil(() => { fairy.fairyButton.SimulateClick(); return fairy.fairyLWFSprite == null || !fairy.fairyButton.enabled || Find<FairyRewardBarScript>() != null; }, 600));
+        Assert.True(GameFixture.FramesUntil(() => Math.Round(player.gold - gold) >= Math.Round(reward) - 1, 1200), "gold " + (player.gold - gold) + " of " + reward);
+    }
 }
