@@ -110,8 +110,9 @@ public static class Program
         }
     }
 
-    // Objects of the play scene that are no Singleton<T> (they find themselves through InstanceController) but hold scene data.
-    static readonly Type[] sceneQueues = { typeof(CoinsQueue), typeof(DiamondsQueue) };
+    // Objects of the play scene that are no Singleton<T> (they find themselves through InstanceController) but hold scene
+    // data, and the pet tab, which nothing asks for but its own buttons.
+    static readonly Type[] sceneQueues = { typeof(CoinsQueue), typeof(DiamondsQueue), typeof(PetTabScript) };
 
     // The lists that the scene holds and that the game's code cannot go without: the serialized-field wiring
     // leaves lists empty (DESIGN.md), so the player puts in as many entries as the code indexes.

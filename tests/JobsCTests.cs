@@ -178,4 +178,44 @@ public class JobsCTests
         Assert.True(GameFixture.FramesUntil(() => { fairy.fairyButton.SimulateClick(); return fairy.fairyLWFSprite == null || !fairy.fairyButton.enabled || Find<FairyRewardBarScript>() != null; }, 600));
         Assert.True(GameFixture.FramesUntil(() => Math.Round(player.gold - gold) >= Math.Round(reward) - 1, 1200), "gold " + (player.gold - gold) + " of " + reward);
     }
+
+    // Eggs come every few hours: the server's clock runs nine hours ahead for two, and the pet model counts them
+    // from a collection nine hours ago. The egg button hatches both; the reward screen levels the pets; one is used.
+    [Fact]
+    public void EggsHatchIntoPetsThatAreUsed()
+    {
+        PetModel pets = Singleton<PetModel>.instance;
+        if (!pets.StartedGivingPets())
+        {
+            pets.StartGivingPets();
+        }
+        int levels = pets.GetUnlockedPetsInfoListByLevel().Sum(p => p.level);
+        game.server.clockShift = TimeSpan.FromHours(9);
+        try
+        {
+            pets.Test_SetSetLastEggCollectionTime(GHTime.currentTimeUTC.AddHours(-9));
+            Assert.True(GameFixture.FramesUntil(() => pets.NumberOfEggs == PetModel.MAX_NUMBER_OF_EGGS, 180));
+            Find<PetTabScript>().eggSlotsButton.SimulateClick();
+            Assert.True(GameFixture.FramesUntil(() => pets.NumberOfEggs == 0, 300));
+            CollectRewards();
+        }
+        finally
+        {
+            game.server.clockShift = TimeSpan.Zero;
+        }
+        Assert.Equal(levels + PetModel.MAX_NUMBER_OF_EGGS, pets.GetUnlockedPetsInfoListByLevel().Sum(p => p.level));
+
+        PetInfo pet = pets.GetUnlockedPetsInfoListByLevel().First();
+        pets.SetCurrentPet(pet.ID);
+        Assert.Equal(pet.ID, pets.currentPet);
+        Assert.True(pets.currentDamage > 0);
+
+        // No egg is waiting now: the button collects nothing.
+        pets.Test_SetSetLastEggCollectionTime(GHTime.currentTimeUTC);
+        Engine.Frames(70);
+        Assert.Equal(0, pets.NumberOfEggs);
+        Find<PetTabScript>().eggSlotsButton.SimulateClick();
+        Engine.Frames(30);
+        Assert.Equal(levels + PetModel.MAX_NUMBER_OF_EGGS, pets.GetUnlockedPetsInfoListByLevel().Sum(p => p.level));
+    }
 }

@@ -293,9 +293,14 @@ namespace GameServer
 			return iDefault;
 		}
 
+		/// <summary>
+		/// How far the server's clock runs ahead of the real one: a test lets hours pass with it (pet eggs).
+		/// </summary>
+		public TimeSpan clockShift;
+
 		private DateTime Now()
 		{
-			return DateTime.UtcNow;
+			return DateTime.UtcNow + clockShift;
 		}
 	}
 }
