@@ -20,6 +20,11 @@ public class RewardShopTests
         foreach (string line in Debug.logLines.Skip(from)) output.WriteLine(line);
     }
 
+    static T Find<T>() where T : Object
+    {
+        return (T)Object.FindObjectOfType(typeof(T));
+    }
+
     // How many requests the game sent to this endpoint so far.
     static int Requests(string iPath)
     {
@@ -50,7 +55,7 @@ public class RewardShopTests
         int diamonds = player.Diamonds;
         Singleton<HUD>.instance.dailyRewardButtonScript.dailyRewardButton.SimulateClick();
         Engine.Frames(2);
-        DailyRewardPanelScript panel = Object.FindObjectOfType<DailyRewardPanelScript>();
+        DailyRewardPanelScript panel = Find<DailyRewardPanelScript>();
         Assert.NotNull(panel);
         Assert.True(panel.collectButton.SimulateClick());
         Assert.True(SeeRewards(() => player.Diamonds >= diamonds + 10));
@@ -67,7 +72,7 @@ public class RewardShopTests
         Assert.Equal(1, Singleton<DailyRewardModel>.instance.dailyRewardDayNumberLastCollected);
         panel.smallCloseButton.SimulateClick();
         Engine.Frames(2);
-        Assert.Null(Object.FindObjectOfType<DailyRewardPanelScript>());
+        Assert.Null(Find<DailyRewardPanelScript>());
     }
 
     [Fact]
@@ -116,7 +121,7 @@ public class RewardShopTests
         DailyAchievementType today = achievements.currentDailyAchievement;
         Singleton<PlayerTabScript>.instance.achievementsButton.SimulateClick();
         Engine.Frames(2);
-        AchievementDailyListItem item = Object.FindObjectOfType<AchievementDailyListItem>();
+        AchievementDailyListItem item = Find<AchievementDailyListItem>();
         Assert.NotNull(item);
 
         // not done yet: nothing is asked of the server
@@ -154,10 +159,12 @@ public class RewardShopTests
     }
 
     // Opens the shop from the HUD and waits for the day's offers.
+    // The shop opens once its tutorial ran (when the player reaches ServerVarsModel.unlockStageShop).
     static ShopPanelScript OpenShop()
     {
-        Singleton<HUD>.instance.shopButton.SimulateClick();
-        ShopPanelScript shop = Object.FindObjectOfType<ShopPanelScript>();
+        Singleton<TutorialModel>.instance.ActivateTutorial(TutorialID.Shop);
+        Assert.True(Singleton<HUD>.instance.shopButton.SimulateClick());
+        ShopPanelScript shop = Find<ShopPanelScript>();
         Assert.True(GameFixture.FramesUntil(() => Singleton<ShopModel>.instance.shopItemInfoList.Count == 6 && shop.shopContentGO.activeSelf, 600));
         Engine.Frames(2);
         return shop;
@@ -177,13 +184,13 @@ public class RewardShopTests
 
         shop.shopPanelItems[0].itemBuyButton.SimulateClick();
         Engine.Frames(2);
-        ShopChestInfoPanelScript chest = Object.FindObjectOfType<ShopChestInfoPanelScript>();
+        ShopChestInfoPanelScript chest = Find<ShopChestInfoPanelScript>();
         Assert.NotNull(chest);
         chest.buyButton.SimulateClick();
         Assert.Equal(diamonds - offer.cost, player.Diamonds);
         Assert.True(SeeRewards(() => Singleton<ShopModel>.instance.shopItemInfoList[0].itemsLeft == 0 && Object.FindObjectsOfType<MultiAnimationScreen>().Length == 0));
         Assert.Equal(diamonds - offer.cost, player.Diamonds);
-        Assert.Null(Object.FindObjectOfType<ShopChestInfoPanelScript>());
+        Assert.Null(Find<ShopChestInfoPanelScript>());
         Assert.True(Singleton<EquipmentModel>.instance.GetBackpackCount() > equipment);
         Assert.Equal("Sold Out", shop.shopPanelItems[0].costText.text);
         Assert.False(shop.shopPanelItems[0].itemBuyButton.enabled);
@@ -204,10 +211,10 @@ public class RewardShopTests
         // one diamond short: no purchase, the panel to buy diamonds instead
         shop.shopPanelItems[3].itemBuyButton.SimulateClick();
         Engine.Frames(2);
-        ShopItemInfoPanelScript info = Object.FindObjectOfType<ShopItemInfoPanelScript>();
+        ShopItemInfoPanelScript info = Find<ShopItemInfoPanelScript>();
         info.itemBuyButton.SimulateClick();
         Engine.Frames(30);
-        Assert.NotNull(Object.FindObjectOfType<FundingPanelScript>());
+        Assert.NotNull(Find<FundingPanelScript>());
         Assert.Equal(offer.cost - 1, player.Diamonds);
         Assert.Equal(purchases, Requests("/shop/purchase"));
         Assert.Equal(1, Singleton<ShopModel>.instance.shopItemInfoList[3].itemsLeft);
@@ -219,7 +226,7 @@ public class RewardShopTests
         Assert.True(SeeRewards(() => Singleton<ShopModel>.instance.shopItemInfoList[3].itemsLeft == 0 && Object.FindObjectsOfType<MultiAnimationScreen>().Length == 0));
         Assert.Equal(0, player.Diamonds);
         Engine.Frames(2);
-        Assert.Null(Object.FindObjectOfType<ShopItemInfoPanelScript>());
+        Assert.Null(Find<ShopItemInfoPanelScript>());
         Assert.Equal("Sold Out", shop.shopPanelItems[3].costText.text);
         CloseAll<PanelScript>();
     }
@@ -240,7 +247,7 @@ public class RewardShopTests
         int diamonds = player.Diamonds;
         Singleton<HUD>.instance.optionsButton.SimulateClick();
         Engine.Frames(2);
-        Object.FindObjectOfType<OptionsPanelScript>().bankButton.SimulateClick();
+        Find<OptionsPanelScript>().bankButton.SimulateClick();
         Engine.Frames(2);
         IAPPanelSlotScript[] packs = Object.FindObjectsOfType<IAPPanelSlotScript>();
         Assert.Equal(6, packs.Length);
@@ -295,7 +302,7 @@ public class RewardShopTests
         panel.avatarCloseButton.SimulateClick();
         panel.displayNameInputField.Text = "Tapper";
         panel.saveButton.SimulateClick();
-        Assert.True(GameFixture.FramesUntil(() => Object.FindObjectOfType<EditPlayerPanelScript>() == null, 600));
+        Assert.True(GameFixture.FramesUntil(() => Find<EditPlayerPanelScript>() == null, 600));
         Engine.Frames(30);
         Assert.Equal("Tapper", AccountModel.instance.displayName);
         Assert.Equal(avatar, AvatarModel.instance.currentAvatar);
@@ -323,14 +330,14 @@ public class RewardShopTests
             CloseAll<AlertPanelScript>();
         }
         Assert.Equal(renames, Requests("/player/change_name"));
-        Assert.NotNull(Object.FindObjectOfType<EditPlayerPanelScript>());
+        Assert.NotNull(Find<EditPlayerPanelScript>());
 
         panel.avatarSelectButton.SimulateClick();
         AvatarSlot(avatar == AvatarID.Avatar5 ? AvatarID.Avatar6 : AvatarID.Avatar5).SimulateClick();
         Assert.NotEqual(avatar, AvatarModel.instance.currentAvatar);
         panel.smallCloseButton.SimulateClick();
         Engine.Frames(2);
-        Assert.Null(Object.FindObjectOfType<EditPlayerPanelScript>());
+        Assert.Null(Find<EditPlayerPanelScript>());
         Assert.Equal(avatar, AvatarModel.instance.currentAvatar);
     }
 
@@ -345,7 +352,7 @@ public class RewardShopTests
         Assert.Equal("special1", Stores.StoreBilling.purchases.Last().productId);
         Assert.False(Stores.StoreBilling.purchases.Last().paid);
         Assert.Equal(diamonds, Singleton<PlayerModel>.instance.Diamonds);
-        Assert.NotNull(Object.FindObjectOfType<BundlePanelScript>());
+        Assert.NotNull(Find<BundlePanelScript>());
         CloseAll<PanelScript>();
     }
 

@@ -85,12 +85,12 @@ public abstract class tk2dBaseSprite : MonoBehaviour
 }
 
 // A sprite is drawn by the mesh renderer that the engine adds with it.
-[RequireComponent(typeof(MeshRenderer), typeof(MeshFilter))]
+[RequireComponent(typeof(MeshRenderer))]
 public class tk2dSprite : tk2dBaseSprite
 {
 }
 
-[RequireComponent(typeof(MeshRenderer), typeof(MeshFilter))]
+[RequireComponent(typeof(MeshRenderer))]
 public class tk2dSlicedSprite : tk2dBaseSprite
 {
 	[SerializeField]
