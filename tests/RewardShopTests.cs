@@ -81,6 +81,8 @@ public class RewardShopTests
         PlayerModel player = Singleton<PlayerModel>.instance;
         AchievementModel achievements = Singleton<AchievementModel>.instance;
         AchievementInfo info = achievements.GetAchievmentInfo(AchievementType.Chesterson);
+        if (info.status == AchievementStatus.ToBeCollected)
+            achievements.CollectAchievement(AchievementType.Chesterson);
         int tier = info.tier;
         int reward = info.GetCurrentTierDiamondReward();
         Singleton<PlayerTabScript>.instance.achievementsButton.SimulateClick();
@@ -127,10 +129,14 @@ public class RewardShopTests
         // not done yet: nothing is asked of the server
         int diamonds = player.Diamonds;
         int requests = Requests("/rewards/daily_achievement");
-        achievements.AddToDailyAchievement(today, (int)achievements.currentDailyAchievementTotal - 1);
-        item.collectButton.SimulateClick();
-        Engine.Frames(30);
-        Assert.Equal(requests, Requests("/rewards/daily_achievement"));
+        int left = (int)(achievements.currentDailyAchievementTotal - achievements.currentDailyAchievementProgress);
+        if (left > 1)
+        {
+            achievements.AddToDailyAchievement(today, left - 1);
+            item.collectButton.SimulateClick();
+            Engine.Frames(30);
+            Assert.Equal(requests, Requests("/rewards/daily_achievement"));
+        }
         Assert.False(achievements.dailyAchievementCollected);
 
         achievements.AddToDailyAchievement(today, 5);
