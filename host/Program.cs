@@ -128,6 +128,10 @@ public static class Program
         {
             rewardAnimation.multiAnimationScreenPrefab = Resources.Load<GameObject>("Prefabs/MultiAnimationScreen");
         }
+        else if (singleton is HUD hud)
+        {
+            hud.dailyRewardButtonScript.dailyRewardButton.gameObject.AddComponent<UILocationInfo>();
+        }
         else if (singleton is DiamondsQueue diamondsQueue)
         {
             diamondsQueue.prefab.gameObject.AddComponent<DiamondType>();

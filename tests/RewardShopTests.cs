@@ -53,7 +53,8 @@ public class RewardShopTests
     {
         PlayerModel player = Singleton<PlayerModel>.instance;
         int diamonds = player.Diamonds;
-        Singleton<HUD>.instance.dailyRewardButtonScript.dailyRewardButton.SimulateClick();
+        tk2dUIItem button = Singleton<HUD>.instance.dailyRewardButtonScript.dailyRewardButton;
+        Assert.True(button.SimulateClick());
         Engine.Frames(2);
         DailyRewardPanelScript panel = Find<DailyRewardPanelScript>();
         Assert.NotNull(panel);
@@ -63,6 +64,7 @@ public class RewardShopTests
         Assert.Equal(diamonds + 10, player.Diamonds);
         Assert.Equal(DailyRewardState.COLLECTED_TODAY, Singleton<DailyRewardModel>.instance.GetCollected());
         Assert.Equal(1, Singleton<DailyRewardModel>.instance.dailyRewardDayNumberLastCollected);
+        Assert.False(button.GetComponent<UILocationInfo>().isIn);
 
         // collected today: the button is off, and the handler asks the server nothing more
         Assert.False(panel.collectButton.SimulateClick());
