@@ -186,6 +186,7 @@ public class RewardShopTests
         ShopItemInfo offer = Singleton<ShopModel>.instance.shopItemInfoList[0];
         Assert.Equal(ShopItemID.Chests, offer.shopItemID);
         Assert.Equal(1, offer.itemsLeft);
+        Assert.Equal(Vector3.one * 0.8f, shop.shopPanelItems[0].chest.transform.localScale);
         player.AddDiamonds(offer.cost, DiamondTransactionType.Local);
         int diamonds = player.Diamonds;
         int equipment = Singleton<EquipmentModel>.instance.GetBackpackCount();
