@@ -142,7 +142,8 @@ public static class Program
         }
     }
 
-    // The lists that the panels' prefabs hold, put in the prefab as loaded by path, so that every panel made from it has them.
+    // What the panels' prefabs hold and their code cannot go without (lists, a component on a child), put in the
+    // prefab as loaded by path, so that every panel made from it has them. The shop shows its six offers of the day.
     static void SetPrefabData()
     {
         DailyRewardPanelScript dailyReward = Resources.Load<GameObject>("Prefabs/DailyRewardPanelPrefab").GetComponent<DailyRewardPanelScript>();
