@@ -136,6 +136,10 @@ public static class Program
         {
             rewardAnimation.multiAnimationScreenPrefab = Resources.Load<GameObject>("Prefabs/MultiAnimationScreen");
         }
+        else if (singleton is HUD hud)
+        {
+            hud.dailyRewardButtonScript.dailyRewardButton.gameObject.AddComponent<UILocationInfo>();
+        }
         else if (singleton is DiamondsQueue diamondsQueue)
         {
             diamondsQueue.prefab.gameObject.AddComponent<DiamondType>();
@@ -176,7 +180,8 @@ public static class Program
         }
     }
 
-    // The lists that the panels' prefabs hold, put in the prefab as loaded by path, so that every panel made from it has them.
+    // What the panels' prefabs hold and their code cannot go without (lists, a component on a child), put in the
+    // prefab as loaded by path, so that every panel made from it has them. The shop shows its six offers of the day.
     static void SetPrefabData()
     {
         DailyRewardPanelScript dailyReward = Resources.Load<GameObject>("Prefabs/DailyRewardPanelPrefab").GetComponent<DailyRewardPanelScript>();
