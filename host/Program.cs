@@ -136,10 +136,6 @@ public static class Program
         {
             rewardAnimation.multiAnimationScreenPrefab = Resources.Load<GameObject>("Prefabs/MultiAnimationScreen");
         }
-        else if (singleton is HUD hud)
-        {
-            hud.dailyRewardButtonScript.dailyRewardButton.gameObject.AddComponent<UILocationInfo>();
-        }
         else if (singleton is DiamondsQueue diamondsQueue)
         {
             diamondsQueue.prefab.gameObject.AddComponent<DiamondType>();
@@ -156,6 +152,7 @@ public static class Program
                 button.gameObject.AddComponent<UILocationInfo>().moveInOnStart = button != hud.inactiveGoldButton && button != hud.cheaterGoldButton;
             }
             hud.cheaterGoldButton.gameObject.AddComponent<CheaterGoldButtonScript>();
+            hud.dailyRewardButtonScript.dailyRewardButton.gameObject.AddComponent<UILocationInfo>();
         }
         else if (singleton is PlayerController playerController)
         {
