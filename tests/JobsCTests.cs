@@ -118,6 +118,12 @@ public class JobsCTests
         Assert.Equal(2, (int)artifact.level);
         Assert.Equal(relics - upgradeCost, Math.Floor(player.relics));
         Assert.True(GameFixture.FramesUntil(() => artifact.savedLevel == 2, 600));
+
+        // Without the relics the upgrade is refused.
+        player.SpendRelics(Math.Floor(player.relics));
+        artifacts.UpgradeArtifact(artifact.artifactID);
+        Assert.Equal(2, (int)artifact.level);
+        Assert.Equal(0, Math.Floor(player.relics));
     }
 
     // The equipment chest waits at the stage: tapping it collects the pieces dropped since the last collection
@@ -179,18 +185,18 @@ public class JobsCTests
         Assert.True(GameFixture.FramesUntil(() => Math.Round(player.gold - gold) >= Math.Round(reward) - 1, 1200), "gold " + (player.gold - gold) + " of " + reward);
     }
 
-    // Eggs come every few hours: the server's clock runs nine hours ahead for two, and the pet model counts them
-    // from a collection nine hours ago. The egg button hatches both; the reward screen levels the pets; one is used.
-    [Fact]
-    public void EggsHatchIntoPetsThatAreUsed()
+    // Eggs come every few hours: the server's clock runs nine more hours ahead for two, and the pet model counts them
+    // from a collection nine hours ago. The egg button hatches both and the reward screen levels the pets.
+    static int hatches;
+
+    static void HatchEggs(GameFixture game)
     {
         PetModel pets = Singleton<PetModel>.instance;
         if (!pets.StartedGivingPets())
         {
             pets.StartGivingPets();
         }
-        int levels = pets.GetUnlockedPetsInfoListByLevel().Sum(p => p.level);
-        game.server.clockShift = TimeSpan.FromHours(9);
+        game.server.clockShift = TimeSpan.FromHours(9 * ++hatches);
         try
         {
             pets.Test_SetSetLastEggCollectionTime(GHTime.currentTimeUTC.AddHours(-9));
@@ -203,6 +209,14 @@ public class JobsCTests
         {
             game.server.clockShift = TimeSpan.Zero;
         }
+    }
+
+    [Fact]
+    public void EggsHatchIntoPetsThatAreUsed()
+    {
+        PetModel pets = Singleton<PetModel>.instance;
+        int levels = pets.GetUnlockedPetsInfoListByLevel().Sum(p => p.level);
+        HatchEggs(game);
         Assert.Equal(levels + PetModel.MAX_NUMBER_OF_EGGS, pets.GetUnlockedPetsInfoListByLevel().Sum(p => p.level));
 
         PetInfo pet = pets.GetUnlockedPetsInfoListByLevel().First();
@@ -217,5 +231,151 @@ public class JobsCTests
         Find<PetTabScript>().eggSlotsButton.SimulateClick();
         Engine.Frames(30);
         Assert.Equal(levels + PetModel.MAX_NUMBER_OF_EGGS, pets.GetUnlockedPetsInfoListByLevel().Sum(p => p.level));
+    }
+
+    // The panel made by the last click of a button, among those already open.
+    static T NewPanel<T>(Action click) where T : PanelScript
+    {
+        T[] before = UnityEngine.Object.FindObjectsOfType<T>();
+        click();
+        Engine.Frame();
+        return UnityEngine.Object.FindObjectsOfType<T>().Single(p => !before.Contains(p));
+    }
+
+    // Salvaging an artifact costs diamonds: without them the player is offered diamonds and keeps the artifact;
+    // with them the artifact goes and its relics come back.
+    [Fact]
+    public void ArtifactSalvageNeedsDiamondsAndGivesRelicsBack()
+    {
+        ArtifactModel artifacts = Singleton<ArtifactModel>.instance;
+        PlayerModel player = Singleton<PlayerModel>.instance;
+        if (artifacts.unlockedArtifactCount == 0)
+        {
+            if (player.relics < 2)
+            {
+                PrestigeAt(200);
+            }
+            artifacts.BuyArtifact();
+            Assert.True(GameFixture.FramesUntil(() => artifacts.unlockedArtifactCount == 1, 300));
+            CollectRewards();
+        }
+        ArtifactInfo artifact = artifacts.GetAllUnlockedArtifactInfos().First();
+        int cost = artifacts.GetSalvageCost(artifact.artifactID);
+        double back = artifacts.GetSalvageAmount(artifact.artifactID);
+        double relics = Math.Round(player.relics);
+        player.SpendDiamonds(player.Diamonds, DiamondTransactionType.Local);
+
+        ArtifactInfoPanel info = Singleton<PanelModel>.instance.CreateArtifactInfoPanel(artifact.artifactID);
+        Assert.Equal(cost.ToString(), info.salvageButtonCostText.text);
+        AlertPanelScript confirm = NewPanel<AlertPanelScript>(() => info.salvageButton.SimulateClick());
+        PanelScript funding = NewPanel<PanelScript>(() => confirm.yesButton.SimulateClick());
+        Engine.Frames(30);
+        Assert.True(artifact.isUnlocked);
+        Assert.Equal(relics, Math.Round(player.relics));
+        Assert.Equal(0, player.Diamonds);
+        funding.smallCloseButton.SimulateClick();
+
+        player.AddDiamonds(cost, DiamondTransactionType.Local);
+        confirm = NewPanel<AlertPanelScript>(() => info.salvageButton.SimulateClick());
+        confirm.yesButton.SimulateClick();
+        Assert.True(GameFixture.FramesUntil(() => !artifact.isUnlocked, 300));
+        Engine.Frames(2);
+        Assert.Equal(relics + back, Math.Round(player.relics));
+        Assert.Equal(0, player.Diamonds);
+        Assert.Null(Find<ArtifactInfoPanel>());
+    }
+
+    // A pet of the player's is out (the pet tutorial done) and a fresh monster of the wave can take blows.
+    static void PetOnAFreshWave(GameFixture game)
+    {
+        PetModel pets = Singleton<PetModel>.instance;
+        StageLogicController stage = Singleton<StageLogicController>.instance;
+        MonsterModel monster = Singleton<MonsterModel>.instance;
+        if (pets.GetUnlockedPetsInfoListByLevel().Count == 0)
+        {
+            HatchEggs(game);
+        }
+        Singleton<TutorialModel>.instance.CompleteTutorial(TutorialID.PetTab);
+        pets.SetCurrentPet(pets.GetUnlockedPetsInfoListByLevel().First().ID);
+        if (stage.isBossBattle)
+        {
+            stage.currentStageLogic.ForfitBoss();
+        }
+        GameFixture.FramesUntil(() => !stage.currentStageLogic.isPlayingDeathAnimation, 300);
+        stage.currentStageLogic.SetStage(stage.currentStage);
+        // a new monster takes blows only once its kill animation time (real time) has passed
+        GameFixture.FramesUntil(() => (DateTime.Now - monster.GetCurrentMonsterSpawnTime()).TotalSeconds > ServerVarsModel.killAnimationTime, 600);
+    }
+
+    static void TapScreen()
+    {
+        Engine.Tap(new Vector2(Screen.width / 2f, Screen.height / 2f));
+        Engine.Frames(2);
+    }
+
+    // The pet strikes the monster once every so many taps; the hero is held back so that only the pet's blows count.
+    [Fact]
+    public void PetStrikesAfterTaps()
+    {
+        PetModel pets = Singleton<PetModel>.instance;
+        StageLogicController stage = Singleton<StageLogicController>.instance;
+        MonsterModel monster = Singleton<MonsterModel>.instance;
+        PetOnAFreshWave(game);
+
+        Singleton<PlayerController>.instance.SetCanAttack(false);
+        try
+        {
+            double hp = monster.GetMonsterCurrentHP();
+            for (int i = 0; i < pets.GetTapCountToAttack() - 1; i++)
+            {
+                TapScreen();
+            }
+            Assert.Equal(hp, monster.GetMonsterCurrentHP());
+            TapScreen();
+            Assert.Equal(Math.Max(0, hp - pets.GetNormalAttack()), monster.GetMonsterCurrentHP(), 6);
+        }
+        finally
+        {
+            Singleton<PlayerController>.instance.SetCanAttack(true);
+        }
+    }
+
+    // The pet's quick-time event comes after its cooldown: taps charge the pet, then a tap on the pet unleashes its
+    // big blow. Once the event has expired, a tap on the pet does nothing.
+    [Fact]
+    public void PetQuickTimeEventChargesThenStrikes()
+    {
+        PetModel pets = Singleton<PetModel>.instance;
+        MonsterModel monster = Singleton<MonsterModel>.instance;
+        PetController petController = Singleton<PetController>.instance;
+        PetOnAFreshWave(game);
+        QTEInfo qte = Singleton<QTEModel>.instance.allQTEInfo[QTEType.PetAttack];
+        Singleton<PlayerController>.instance.SetCanAttack(false);
+        try
+        {
+            bool ready = false;
+            Singleton<QTEController>.instance.OnQTEReady += type => ready |= type == QTEType.PetAttack;
+            // at the latest one cooldown and one expiry from now, in quarter-second frames
+            for (int i = 0; i < (qte.cooldownTime * (1 + qte.randomness) + qte.expireTime + 1) * 4 && !ready; i++)
+            {
+                Engine.Frame(0.25f);
+            }
+            System.IO.File.WriteAllText("/tmp/jc/dbg.txt", "n " + Singleton<QTEModel>.instance.allQTEInfo.Count + " cd " + qte.cooldownTime + " r " + qte.randomness + " unl " + Singleton<QTEModel>.instance.IsQTEUnlocked(QTEType.PetAttack) + " cds " + ((System.Collections.IDictionary)typeof(QTEController).GetField("allCooldowns", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Singleton<QTEController>.instance)).Count + " ex " + ((System.Collections.IDictionary)typeof(QTEController).GetField("allExpires", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Singleton<QTEController>.instance)).Count + " t " + Time.time);
+            Assert.True(ready);
+            for (int i = 0; i < petController.mashQTENumTaps; i++)
+            {
+                TapScreen();
+            }
+            GameFixture.FramesUntil(() => (DateTime.Now - monster.GetCurrentMonsterSpawnTime()).TotalSeconds > ServerVarsModel.killAnimationTime, 600);
+            double hp = monster.GetMonsterCurrentHP();
+            Vector3 onPet = petController.petButton.transform.position;
+            petController.petButton.TouchAction(0, TouchType.Began, onPet);
+            petController.petButton.TouchAction(0, TouchType.Ended, onPet);
+            Assert.Equal(Math.Max(0, hp - pets.GetQTEBigAttack()), monster.GetMonsterCurrentHP(), 6);
+        }
+        finally
+        {
+            Singleton<PlayerController>.instance.SetCanAttack(true);
+        }
     }
 }
