@@ -124,9 +124,38 @@ public static class Program
         {
             stageProgression.stageFillerColors = Enumerable.Repeat(Color.white, Enum.GetValues(typeof(BackgroundType)).Length - 1).ToList();
         }
+        else if (singleton is HUD hud)
+        {
+            foreach (ActiveSkillID id in CastSkills())
+            {
+                Children<ActiveSkillButton>(hud.activeSkillButtonsGO.transform, "ActiveSkillButton" + id, 1)[0].activeSkillID = id;
+            }
+        }
+        else if (singleton is PlayerTabScript playerTab)
+        {
+            foreach (ActiveSkillID id in CastSkills())
+            {
+                Children<ActiveSkillListItemScript>(playerTab, "ActiveSkillListItem" + id, 1)[0].id = id;
+            }
+        }
+        else if (singleton is HelperTabScript helperTab)
+        {
+            // The list item prefab holds one skill slot per skill of the helper that has the most.
+            InfoDoc skills = InfoDocs.GetInfoDoc("HelperSkillInfo");
+            int slots = Enumerable.Range(0, skills.GetRowCount()).GroupBy(row => skills.GetCellString(row, "Owner")).Max(g => g.Count());
+            helperTab.listItemPrefab = (GameObject)Resources.Load("Prefabs/HelperPanelListItem");
+            HelperPanelListItem item = helperTab.listItemPrefab.GetComponent<HelperPanelListItem>();
+            item.helperSkillSlots = Children<HelperSkillSlot>(item, "HelperSkillSlot", slots);
+        }
     }
 
-    static T[] Children<T>(MonoBehaviour parent, string name, int count) where T : Component
+    // The skills cast from the HUD's buttons; DoubleDamage and PowerOfSwipe come from perks.
+    static IEnumerable<ActiveSkillID> CastSkills()
+    {
+        return Enum.GetValues(typeof(ActiveSkillID)).Cast<ActiveSkillID>().Where(id => id != ActiveSkillID.None && id != ActiveSkillID.DoubleDamage && id != ActiveSkillID.PowerOfSwipe);
+    }
+
+    static T[] Children<T>(Component parent, string name, int count) where T : Component
     {
         T[] children = new T[count];
         for (int i = 0; i < count; i++)
