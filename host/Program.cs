@@ -107,6 +107,15 @@ public static class Program
         {
             go.SetActive(true);
         }
+        if (sceneName != "LoadingScene")
+        {
+            // The play scene's coin queue drops coins: its prefab holds a CoinDroppedItem.
+            CoinsQueue coins = (CoinsQueue)InstanceController.GetInstance(typeof(CoinsQueue));
+            GameObject coin = new GameObject("CoinDroppedItem");
+            coin.SetActive(false);
+            coin.transform.SetParent(coins.transform, false);
+            coins.prefab = coin.AddComponent<CoinDroppedItem>();
+        }
     }
 
     // The lists that the scene holds and that the game's code cannot go without: the serialized-field wiring
@@ -137,6 +146,11 @@ public static class Program
             {
                 Children<ActiveSkillListItemScript>(playerTab, "ActiveSkillListItem" + id, 1)[0].id = id;
             }
+        }
+        else if (singleton is PanelModel panelModel)
+        {
+            // Not a scene object: the panel is kept here once CreateSkillTreePanel has made it.
+            panelModel.skillTreePanel = null;
         }
         else if (singleton is HelperTabScript helperTab)
         {

@@ -88,4 +88,64 @@ public class JobsBTests
         Assert.True(GameFixture.FramesUntil(() => info.status == SkillStatus.Ready, 600));
         Dump();
     }
+
+    // The server's own record of the game's player (the stand-in keeps it private): a test's own set-up call.
+    GameServer.Player ServerPlayer()
+    {
+        var players = (System.Collections.Generic.Dictionary<string, GameServer.Player>)typeof(GameServer.Server)
+            .GetField("players", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(game.server);
+        lock (players) return players.Values.Single();
+    }
+
+    // The skill tree panel prefab holds one talent button per talent.
+    static void BuildSkillTreePrefab()
+    {
+        SkillTreePanelScript prefab = ((GameObject)Resources.Load("Prefabs/SkillTreePanel")).GetComponent<SkillTreePanelScript>();
+        if (prefab.skillTreeButtons.Length > 0) return;
+        prefab.skillTreeButtons = System.Enum.GetValues(typeof(TalentID)).Cast<TalentID>().Where(t => t != TalentID.None).Select(t =>
+        {
+            GameObject button = new GameObject("Talent" + t);
+            button.transform.SetParent(prefab.mainContainer.transform, false);
+            button.AddComponent<TalentItemScript>().skillTreeID = t;
+            return button.AddComponent<tk2dUIItem>();
+        }).ToArray();
+    }
+
+    [Fact]
+    public void SpendSkillPointOnTalent()
+    {
+        ServerPlayer().skillPointsReceived += 3;
+        Singleton<SkillTreeModel>.instance.SyncSkillTree();
+        Assert.True(GameFixture.FramesUntil(() => player.skillPoints >= 3, 300));
+        int points = player.skillPoints;
+        BuildSkillTreePrefab();
+        Assert.True(Singleton<PlayerTabScript>.instance.skillTreeButton.SimulateClick());
+        SkillTreePanelScript panel = Singleton<PanelModel>.instance.skillTreePanel;
+        Assert.NotNull(panel);
+        panel.ClickAtIndex((int)TalentID.PetQTE);
+        Assert.True(panel.upgradeButton.SimulateClick());
+        Dump();
+        Assert.Equal(points - 1, player.skillPoints);
+        Assert.True(GameFixture.FramesUntil(() => Singleton<SkillTreeModel>.instance.GetTalentLevel(TalentID.PetQTE) == 1, 600));
+        Assert.Equal(1, ServerPlayer().skillLevels["PetQTE"]);
+        Assert.Equal(points - 1, player.skillPoints);
+        panel.DestroyPanel();
+        Engine.Frames(2);
+    }
+
+    [Fact]
+    public void MakeItRainBoughtWithDiamondsRainsGold()
+    {
+        PerkModel perks = Singleton<PerkModel>.instance;
+        int cost = perks.GetPerkCost(PerkID.MakeItRain);
+        player.AddDiamonds(cost, DiamondTransactionType.Local);
+        int diamonds = player.Diamonds;
+        double gold = player.gold;
+        double rain = perks.GetTotalMakeItRainAmount();
+        Assert.True(perks.UsePerk(PerkID.MakeItRain));
+        Assert.Equal(diamonds - cost, player.Diamonds);
+        bool rained = GameFixture.FramesUntil(() => player.gold >= gold + rain * 0.99, 2400);
+        Dump();
+        Assert.True(rained);
+    }
 }
