@@ -94,7 +94,7 @@ public class JobsBTests
     {
         var players = (System.Collections.Generic.Dictionary<string, GameServer.Player>)typeof(GameServer.Server)
             .GetField("players", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(game.server);
-        lock (players) return players.Values.Single();
+        return players.Values.Single();
     }
 
     // The skill tree panel prefab holds one talent button per talent.
@@ -147,5 +147,143 @@ public class JobsBTests
         bool rained = GameFixture.FramesUntil(() => player.gold >= gold + rain * 0.99, 2400);
         Dump();
         Assert.True(rained);
+    }
+
+    static void NoGold()
+    {
+        player.SpendGold(player.gold, true);
+    }
+
+    [Fact]
+    public void HelperHireAndSkillNeedGold()
+    {
+        HelperID id = helpers.GetHelperIDFromUnlockOrder(2);
+        HelperInfo info = helpers.GetHelperInfo(id);
+        HelperPanelListItem item = Singleton<HelperTabScript>.instance.GetHelperListItem(id);
+        NoGold();
+        item.buyButton.SimulateClick();
+        Assert.Equal(0, (int)info.level);
+        Assert.Equal(0, player.gold);
+
+        HelperSkillInfo skill = info.helperSkills.OrderBy(k => k.requiredLevel).First();
+        player.AddGold(info.GetUpgradeCost(skill.requiredLevel));
+        Assert.True(helpers.UpgradeHelper(id, skill.requiredLevel));
+        Assert.Equal(skill, info.GetListOfBuyableSkills().First());
+        NoGold();
+        item.buyButton.SimulateClick();
+        Assert.False(skill.isUnlocked);
+        Assert.Equal(skill.requiredLevel, (int)info.level);
+
+        double cost = skill.GetUnlockCost();
+        double bonus = Singleton<BonusModel>.instance.GetBonus(skill.bonusType);
+        player.AddGold(cost);
+        item.buyButton.SimulateClick();
+        Assert.True(skill.isUnlocked);
+        Assert.Equal(0, player.gold, 3);
+        Assert.NotEqual(bonus, Singleton<BonusModel>.instance.GetBonus(skill.bonusType));
+
+        item.listItemButton.SimulateClick();
+        HelperInfoPanel panel = Object.FindObjectsOfType<HelperInfoPanel>().Single();
+        Assert.Contains(skill.requiredLevel.ToString(), panel.levelText.text);
+        panel.DestroyPanel();
+        Engine.Frames(2);
+    }
+
+    [Fact]
+    public void HelperWeaponFromServerMakesSkillsFree()
+    {
+        HelperID id = helpers.GetHelperIDFromUnlockOrder(3);
+        HelperSkillInfo skill = helpers.GetHelperInfo(id).helperSkills.First();
+        double dps = helpers.GetHelperInfo(id).GetDPS(1);
+        Assert.True(skill.GetUnlockCost() > 0);
+        ServerPlayer().helperWeapons[id.ToString()] = 1;
+        helpers.SyncToServer(new System.Collections.Generic.Dictionary<string, object> { { "helper_weapon_sync_sum", helpers.allHelperWeaponLevels.Values.Sum() + 1 } });
+        Assert.True(GameFixture.FramesUntil(() => helpers.GetHelperWeaponLevel(id) == 1, 300));
+        Assert.Equal(0, skill.GetUnlockCost());
+        Assert.True(helpers.GetHelperInfo(id).GetDPS(1) > dps);
+    }
+
+    [Fact]
+    public void SkillRefusedWithoutManaAndManaRegenerates()
+    {
+        ActiveSkillInfo info = UnlockSkill(ActiveSkillID.BurstDamage);
+        skills.ResetSkillCooldown(ActiveSkillID.BurstDamage);
+        GameFixture.FramesUntil(() => info.status == SkillStatus.Ready, 600);
+        player.UseMana(player.currentMana);
+        Assert.True(player.currentManaRegen > 0);
+        Singleton<HUD>.instance.GetActiveSkillButton(ActiveSkillID.BurstDamage).button.SimulateClick();
+        Assert.Equal(SkillStatus.Ready, info.status);
+        Engine.Frames(60);
+        Assert.Equal(player.currentManaRegen, player.currentMana, 2);
+    }
+
+    [Fact]
+    public void ManaPotionRefillsManaAndResetsCooldowns()
+    {
+        ActiveSkillInfo info = UnlockSkill(ActiveSkillID.HelperBoost);
+        PerkModel perks = Singleton<PerkModel>.instance;
+        player.RefillMana();
+        perks.AddPerkCredit(PerkID.ManaPotion);
+        int potions = perks.GetPerkCredits(PerkID.ManaPotion);
+        Assert.False(perks.UsePerk(PerkID.ManaPotion));
+        Assert.Equal(potions, perks.GetPerkCredits(PerkID.ManaPotion));
+
+        Assert.True(skills.ActivateSkill(ActiveSkillID.HelperBoost) || info.status == SkillStatus.Active);
+        info.activeTimer = 0;
+        Assert.True(GameFixture.FramesUntil(() => info.status == SkillStatus.OnCooldown, 60));
+        player.UseMana(10);
+        int diamonds = player.Diamonds;
+        Assert.True(perks.UsePerk(PerkID.ManaPotion));
+        Assert.Equal(potions - 1, perks.GetPerkCredits(PerkID.ManaPotion));
+        Assert.Equal(diamonds, player.Diamonds);
+        Assert.Equal(player.currentManaCap, player.currentMana);
+        Assert.Equal(SkillStatus.Ready, info.status);
+    }
+
+    [Fact]
+    public void TalentNeedsItsRequirementAndServerRefusalRefunds()
+    {
+        BuildSkillTreePrefab();
+        Singleton<PlayerTabScript>.instance.skillTreeButton.SimulateClick();
+        SkillTreePanelScript panel = Singleton<PanelModel>.instance.skillTreePanel;
+        panel.ClickAtIndex((int)TalentID.PetGoldQTE);
+        Assert.False(panel.upgradeButton.GetComponent<BoxCollider>().enabled);
+
+        // Points the game counts that the server never gave: the server refuses, the game gives them back.
+        player.AddSkillPoints(1);
+        int points = player.skillPoints;
+        panel.ClickAtIndex((int)TalentID.Fairy);
+        int level = Singleton<SkillTreeModel>.instance.GetTalentLevel(TalentID.Fairy);
+        int spent = ServerPlayer().skillPointsSpent;
+        panel.upgradeButton.SimulateClick();
+        Assert.Equal(points - 1, player.skillPoints);
+        Assert.True(GameFixture.FramesUntil(() => player.skillPoints == points, 600));
+        Assert.Equal(level, Singleton<SkillTreeModel>.instance.GetTalentLevel(TalentID.Fairy));
+        Assert.Equal(spent, ServerPlayer().skillPointsSpent);
+        AlertPanelScript alert = Object.FindObjectsOfType<AlertPanelScript>().Single();
+        Assert.Equal(LocalizationModel.GetLocalizedString("SKILL_TREE_SERVER_ERROR1"), alert.description.text);
+        alert.DestroyPanel();
+        panel.DestroyPanel();
+        Engine.Frames(2);
+    }
+
+    [Fact]
+    public void PerkCreditIsUsedBeforeDiamondsAndNothingWithoutEither()
+    {
+        PerkModel perks = Singleton<PerkModel>.instance;
+        player.SpendDiamonds(player.Diamonds, DiamondTransactionType.Local);
+        Assert.Equal(0, perks.GetPerkCredits(PerkID.DoubleDamage));
+        Assert.False(perks.UsePerk(PerkID.DoubleDamage));
+        Assert.Equal(SkillStatus.Ready, skills.GetSkillInfo(ActiveSkillID.DoubleDamage).status);
+
+        perks.AddPerkCredit(PerkID.DoubleDamage);
+        double damage = Singleton<BonusModel>.instance.GetBonus(BonusType.AllDamage);
+        Assert.True(perks.UsePerk(PerkID.DoubleDamage));
+        Assert.Equal(0, perks.GetPerkCredits(PerkID.DoubleDamage));
+        Assert.Equal(SkillStatus.Active, skills.GetSkillInfo(ActiveSkillID.DoubleDamage).status);
+        Assert.Equal(damage * 2, Singleton<BonusModel>.instance.GetBonus(BonusType.AllDamage), 6);
+        player.AddDiamonds(perks.GetPerkCost(PerkID.DoubleDamage), DiamondTransactionType.Local);
+        Assert.False(perks.UsePerk(PerkID.DoubleDamage));
+        Assert.Equal(perks.GetPerkCost(PerkID.DoubleDamage), player.Diamonds);
     }
 }
