@@ -129,6 +129,18 @@ public class JobsBTests
         Assert.True(GameFixture.FramesUntil(() => Singleton<SkillTreeModel>.instance.GetTalentLevel(TalentID.PetQTE) == 1, 600));
         Assert.Equal(1, ServerPlayer().skillLevels["PetQTE"]);
         Assert.Equal(points - 1, player.skillPoints);
+
+        // Reset: costs diamonds, the talents go back to 0 and the points come back.
+        int resetCost = Singleton<SkillTreeModel>.instance.GetCurrentResetCost();
+        player.AddDiamonds(resetCost, DiamondTransactionType.Local);
+        int diamonds = player.Diamonds;
+        Assert.True(panel.resetButton.SimulateClick());
+        AlertPanelScript confirm = Object.FindObjectsOfType<AlertPanelScript>().Single();
+        Assert.True(confirm.yesButton.SimulateClick());
+        Assert.True(GameFixture.FramesUntil(() => Singleton<SkillTreeModel>.instance.GetTalentLevel(TalentID.PetQTE) == 0, 600));
+        Assert.Equal(diamonds - resetCost, player.Diamonds);
+        Assert.Equal(points, player.skillPoints);
+        Assert.Empty(ServerPlayer().skillLevels);
         panel.DestroyPanel();
         Engine.Frames(2);
     }
