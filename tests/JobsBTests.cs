@@ -122,12 +122,14 @@ public class JobsBTests
         Assert.True(Singleton<PlayerTabScript>.instance.skillTreeButton.SimulateClick());
         SkillTreePanelScript panel = Singleton<PanelModel>.instance.skillTreePanel;
         Assert.NotNull(panel);
-        panel.ClickAtIndex((int)TalentID.PetQTE);
+        double bonus = Singleton<BonusModel>.instance.GetBonus(BonusType.MeleeHelperDamage);
+        panel.ClickAtIndex((int)TalentID.MeleeHelperDmg);
         Assert.True(panel.upgradeButton.SimulateClick());
         Dump();
         Assert.Equal(points - 1, player.skillPoints);
-        Assert.True(GameFixture.FramesUntil(() => Singleton<SkillTreeModel>.instance.GetTalentLevel(TalentID.PetQTE) == 1, 600));
-        Assert.Equal(1, ServerPlayer().skillLevels["PetQTE"]);
+        Assert.True(GameFixture.FramesUntil(() => Singleton<SkillTreeModel>.instance.GetTalentLevel(TalentID.MeleeHelperDmg) == 1, 600));
+        Assert.Equal(1, ServerPlayer().skillLevels["MeleeHelperDmg"]);
+        Assert.Equal(bonus * 1.1, Singleton<BonusModel>.instance.GetBonus(BonusType.MeleeHelperDamage), 6);
         Assert.Equal(points - 1, player.skillPoints);
 
         // Reset: costs diamonds, the talents go back to 0 and the points come back.
@@ -137,12 +139,13 @@ public class JobsBTests
         Assert.True(panel.resetButton.SimulateClick());
         AlertPanelScript confirm = Object.FindObjectsOfType<AlertPanelScript>().Single();
         Assert.True(confirm.yesButton.SimulateClick());
-        Assert.True(GameFixture.FramesUntil(() => Singleton<SkillTreeModel>.instance.GetTalentLevel(TalentID.PetQTE) == 0, 600));
+        Assert.True(GameFixture.FramesUntil(() => Singleton<SkillTreeModel>.instance.GetTalentLevel(TalentID.MeleeHelperDmg) == 0, 600));
+        Assert.Equal(bonus, Singleton<BonusModel>.instance.GetBonus(BonusType.MeleeHelperDamage), 6);
         Assert.Equal(diamonds - resetCost, player.Diamonds);
         Assert.Equal(points, player.skillPoints);
         Assert.Empty(ServerPlayer().skillLevels);
         panel.DestroyPanel();
-        Engine.Frames(2);
+        Assert.True(GameFixture.FramesUntil(() => Singleton<PanelModel>.instance.skillTreePanel == null, 600));
     }
 
     [Fact]
@@ -259,24 +262,30 @@ public class JobsBTests
         Singleton<PlayerTabScript>.instance.skillTreeButton.SimulateClick();
         SkillTreePanelScript panel = Singleton<PanelModel>.instance.skillTreePanel;
         panel.ClickAtIndex((int)TalentID.PetGoldQTE);
-        Assert.False(panel.upgradeButton.GetComponent<BoxCollider>().enabled);
+        Assert.False(panel.upgradeButton.SimulateClick());
 
         // Points the game counts that the server never gave: the server refuses, the game gives them back.
+        GameServer.Player server = ServerPlayer();
+        int received = server.skillPointsReceived;
+        server.skillPointsReceived = server.skillPointsSpent;
         player.AddSkillPoints(1);
         int points = player.skillPoints;
-        panel.ClickAtIndex((int)TalentID.Fairy);
-        int level = Singleton<SkillTreeModel>.instance.GetTalentLevel(TalentID.Fairy);
-        int spent = ServerPlayer().skillPointsSpent;
+        panel.ClickAtIndex((int)TalentID.BurstSkillBoost);
+        int level = Singleton<SkillTreeModel>.instance.GetTalentLevel(TalentID.BurstSkillBoost);
+        int spent = server.skillPointsSpent;
         panel.upgradeButton.SimulateClick();
         Assert.Equal(points - 1, player.skillPoints);
         Assert.True(GameFixture.FramesUntil(() => player.skillPoints == points, 600));
-        Assert.Equal(level, Singleton<SkillTreeModel>.instance.GetTalentLevel(TalentID.Fairy));
-        Assert.Equal(spent, ServerPlayer().skillPointsSpent);
+        Assert.Equal(level, Singleton<SkillTreeModel>.instance.GetTalentLevel(TalentID.BurstSkillBoost));
+        Assert.Equal(spent, server.skillPointsSpent);
         AlertPanelScript alert = Object.FindObjectsOfType<AlertPanelScript>().Single();
         Assert.Equal(LocalizationModel.GetLocalizedString("SKILL_TREE_SERVER_ERROR1"), alert.description.text);
         alert.DestroyPanel();
         panel.DestroyPanel();
-        Engine.Frames(2);
+        Assert.True(GameFixture.FramesUntil(() => Singleton<PanelModel>.instance.skillTreePanel == null, 600));
+        server.skillPointsReceived = received;
+        Singleton<SkillTreeModel>.instance.SyncSkillTree();
+        Engine.Frames(10);
     }
 
     [Fact]

@@ -59,10 +59,11 @@ public class tk2dUIItem : MonoBehaviour
 		}
 	}
 
-	// Stand-in only: a finger pressing and lifting on this item, if it is enabled and active.
+	// Stand-in only: a finger pressing and lifting on this item, if it is enabled and active and its collider,
+	// if it has one, is enabled (touches reach an item through its collider).
 	public bool SimulateClick()
 	{
-		if (!enabled || !gameObject.activeInHierarchy)
+		if (!enabled || !gameObject.activeInHierarchy || Array.Exists(GetComponents<Collider>(), c => !c.enabled))
 		{
 			return false;
 		}
