@@ -128,6 +128,14 @@ public static class Program
             menuBar.notificationCircles = Children<CircleCountScript>(menuBar, "notificationCircle", tabs);
             menuBar.tabButtonSprites = Children<tk2dSlicedSprite>(menuBar, "tabButton", tabs);
             menuBar.tabButtonIcons = Children<tk2dSprite>(menuBar, "tabButtonIcon", tabs);
+            // The perk tab's content: its tab script and one list item per perk.
+            PerkTabScript perkTab = menuBar.content6.gameObject.AddComponent<PerkTabScript>();
+            foreach (PerkID id in Enum.GetValues(typeof(PerkID)).Cast<PerkID>().Where(p => p != PerkID.None))
+            {
+                PerkListItemScript perk = Children<PerkListItemScript>(menuBar.content6, "PerkListItem" + id, 1)[0];
+                perk.perkID = id;
+                perk.perkTab = perkTab;
+            }
         }
         else if (singleton is StageProgressionScript stageProgression)
         {

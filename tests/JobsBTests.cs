@@ -148,6 +148,17 @@ public class JobsBTests
         Assert.True(GameFixture.FramesUntil(() => Singleton<PanelModel>.instance.skillTreePanel == null, 600));
     }
 
+    // The perk tab's list item for a perk: its button asks to confirm, and yes uses the perk.
+    static void BuyPerkFromTab(PerkID id)
+    {
+        Singleton<MenuBar>.instance.tab6TabButton.SimulateClick();
+        PerkListItemScript item = Object.FindObjectsOfType<PerkListItemScript>().Single(p => p.perkID == id);
+        Assert.Contains(Singleton<PerkModel>.instance.GetPerkCost(id).ToString(), item.perkCostText.text);
+        Assert.True(item.perkButton.SimulateClick());
+        Assert.True(Object.FindObjectsOfType<AlertPanelScript>().Single().yesButton.SimulateClick());
+        Singleton<MenuBar>.instance.SwitchTab(Tab.Closed, false);
+    }
+
     [Fact]
     public void MakeItRainBoughtWithDiamondsRainsGold()
     {
@@ -157,11 +168,10 @@ public class JobsBTests
         int diamonds = player.Diamonds;
         double gold = player.gold;
         double rain = perks.GetTotalMakeItRainAmount();
-        Assert.True(perks.UsePerk(PerkID.MakeItRain));
+        BuyPerkFromTab(PerkID.MakeItRain);
         Assert.Equal(diamonds - cost, player.Diamonds);
-        bool rained = GameFixture.FramesUntil(() => player.gold >= gold + rain * 0.99, 2400);
-        Dump();
-        Assert.True(rained);
+        Assert.EndsWith(" " + player.Diamonds, Object.FindObjectsOfType<PerkTabScript>().Single().diamondText.text);
+        Assert.True(GameFixture.FramesUntil(() => player.gold >= gold + rain * 0.99, 2400));
     }
 
     static void NoGold()
