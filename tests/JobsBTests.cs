@@ -253,9 +253,13 @@ public class JobsBTests
         Assert.False(perks.UsePerk(PerkID.ManaPotion));
         Assert.Equal(potions, perks.GetPerkCredits(PerkID.ManaPotion));
 
-        Assert.True(skills.ActivateSkill(ActiveSkillID.HelperBoost) || info.status == SkillStatus.Active);
+        // While Helper Boost is active the helpers deal more damage.
+        double helperDamage = Singleton<BonusModel>.instance.GetBonus(BonusType.AllHelperDamage);
+        Assert.True(skills.ActivateSkill(ActiveSkillID.HelperBoost));
+        Assert.True(Singleton<BonusModel>.instance.GetBonus(BonusType.AllHelperDamage) > helperDamage);
         info.activeTimer = 0;
         Assert.True(GameFixture.FramesUntil(() => info.status == SkillStatus.OnCooldown, 60));
+        Assert.Equal(helperDamage, Singleton<BonusModel>.instance.GetBonus(BonusType.AllHelperDamage), 6);
         player.UseMana(10);
         int diamonds = player.Diamonds;
         Assert.True(perks.UsePerk(PerkID.ManaPotion));
