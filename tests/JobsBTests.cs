@@ -84,6 +84,10 @@ public class JobsBTests
         Assert.True(button.button.SimulateClick());
         Assert.Equal(SkillStatus.Active, info.status);
         Assert.Equal(mana - manaCost, player.currentMana, 1);
+        // No upgrade while the skill is active.
+        player.AddGold(info.cost);
+        Object.FindObjectsOfType<ActiveSkillListItemScript>().First(i => i.id == ActiveSkillID.BurstDamage).buyButton.SimulateClick();
+        Assert.Equal(1, info.level);
         Assert.True(GameFixture.FramesUntil(() => info.status == SkillStatus.OnCooldown, 600));
         Assert.True(GameFixture.FramesUntil(() => info.status == SkillStatus.Ready, 600));
         Dump();
@@ -320,5 +324,37 @@ public class JobsBTests
         player.AddDiamonds(perks.GetPerkCost(PerkID.DoubleDamage), DiamondTransactionType.Local);
         Assert.False(perks.UsePerk(PerkID.DoubleDamage));
         Assert.Equal(perks.GetPerkCost(PerkID.DoubleDamage), player.Diamonds);
+    }
+
+    [Fact]
+    public void SkillLockedBelowItsHeroLevel()
+    {
+        ActiveSkillInfo info = skills.GetSkillInfo(ActiveSkillID.ShadowClone);
+        Assert.True(player.level < info.unlockLevel);
+        player.AddGold(info.cost);
+        double gold = player.gold;
+        Object.FindObjectsOfType<ActiveSkillListItemScript>().First(i => i.id == ActiveSkillID.ShadowClone).buyButton.SimulateClick();
+        Assert.Equal(0, info.level);
+        Assert.Equal(gold, player.gold);
+        player.RefillMana();
+        float mana = player.currentMana;
+        Singleton<HUD>.instance.GetActiveSkillButton(ActiveSkillID.ShadowClone).button.SimulateClick();
+        Assert.Equal(SkillStatus.Locked, info.status);
+        Assert.Equal(mana, player.currentMana);
+    }
+
+    [Fact]
+    public void PowerOfSwipeSwipesWhileActive()
+    {
+        PerkModel perks = Singleton<PerkModel>.instance;
+        ActiveSkillInfo info = skills.GetSkillInfo(ActiveSkillID.PowerOfSwipe);
+        perks.AddPerkCredit(PerkID.PowerOfSwipe);
+        Assert.True(perks.UsePerk(PerkID.PowerOfSwipe));
+        Assert.Equal(0, perks.GetPerkCredits(PerkID.PowerOfSwipe));
+        Assert.Equal(SkillStatus.Active, info.status);
+        Assert.True(Singleton<PlayerController>.instance.swipingController.canDoSwiping);
+        Assert.False(perks.UsePerk(PerkID.PowerOfSwipe));
+        Assert.True(GameFixture.FramesUntil(() => info.status != SkillStatus.Active, 2400));
+        Assert.False(Singleton<PlayerController>.instance.swipingController.canDoSwiping);
     }
 }
