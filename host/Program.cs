@@ -131,6 +131,14 @@ public static class Program
                 tabButton.gameObject.AddComponent<tk2dSlicedSprite>();
                 Child<tk2dSprite>(tabButton.transform, "Icon");
             }
+            // The perk tab's content: its tab script and one list item per perk.
+            PerkTabScript perkTab = menuBar.content6.gameObject.AddComponent<PerkTabScript>();
+            foreach (PerkID id in Enum.GetValues(typeof(PerkID)).Cast<PerkID>().Where(p => p != PerkID.None))
+            {
+                PerkListItemScript perk = Children<PerkListItemScript>(menuBar.content6, "PerkListItem" + id, 1)[0];
+                perk.perkID = id;
+                perk.perkTab = perkTab;
+            }
         }
         else if (singleton is RewardAnimationController rewardAnimation)
         {
@@ -153,6 +161,10 @@ public static class Program
             }
             hud.cheaterGoldButton.gameObject.AddComponent<CheaterGoldButtonScript>();
             hud.dailyRewardButtonScript.dailyRewardButton.gameObject.AddComponent<UILocationInfo>();
+            foreach (ActiveSkillID id in CastSkills())
+            {
+                Children<ActiveSkillButton>(hud.activeSkillButtonsGO.transform, "ActiveSkillButton" + id, 1)[0].activeSkillID = id;
+            }
         }
         else if (singleton is PlayerController playerController)
         {
@@ -174,6 +186,27 @@ public static class Program
             {
                 Child<tk2dSprite>(semiCircle.transform, "sprite");
             }
+        }
+        else if (singleton is PlayerTabScript playerTab)
+        {
+            foreach (ActiveSkillID id in CastSkills())
+            {
+                Children<ActiveSkillListItemScript>(playerTab, "ActiveSkillListItem" + id, 1)[0].id = id;
+            }
+        }
+        else if (singleton is PanelModel panelModel)
+        {
+            // Not a scene object: the panel is kept here once CreateSkillTreePanel has made it.
+            panelModel.skillTreePanel = null;
+        }
+        else if (singleton is HelperTabScript helperTab)
+        {
+            // The list item prefab holds one skill slot per skill of the helper that has the most.
+            InfoDoc skills = InfoDocs.GetInfoDoc("HelperSkillInfo");
+            int slots = Enumerable.Range(0, skills.GetRowCount()).GroupBy(row => skills.GetCellString(row, "Owner")).Max(g => g.Count());
+            helperTab.listItemPrefab = (GameObject)Resources.Load("Prefabs/HelperPanelListItem");
+            HelperPanelListItem item = helperTab.listItemPrefab.GetComponent<HelperPanelListItem>();
+            item.helperSkillSlots = Children<HelperSkillSlot>(item, "HelperSkillSlot", slots);
         }
     }
 
@@ -201,7 +234,13 @@ public static class Program
         rewardPS.spriteCollections = Children<tk2dSpriteCollectionData>(rewardPS, "spriteCollection", typeof(RewardPS).GetNestedType("SpriteCollection", System.Reflection.BindingFlags.NonPublic).GetEnumValues().Length);
     }
 
-    static T[] Children<T>(MonoBehaviour parent, string name, int count) where T : Component
+    // The skills cast from the HUD's buttons; DoubleDamage and PowerOfSwipe come from perks.
+    static IEnumerable<ActiveSkillID> CastSkills()
+    {
+        return Enum.GetValues(typeof(ActiveSkillID)).Cast<ActiveSkillID>().Where(id => id != ActiveSkillID.None && id != ActiveSkillID.DoubleDamage && id != ActiveSkillID.PowerOfSwipe);
+    }
+
+    static T[] Children<T>(Component parent, string name, int count) where T : Component
     {
         T[] children = new T[count];
         for (int i = 0; i < count; i++)

@@ -203,10 +203,9 @@ public class PlayerModel : Singleton<PlayerModel>, ISavable<ISavableGlobal>, ISa
         _level = 1;
         _gold = 0;
 
+        // No level or gold events here: the active skills are gone until the game loads again right after the
+        // prestige (ActiveSkillModel), and the views that would ask for them refresh on that load.
         RefreshDamage();
-
-        if (LevelChangedDelegate != null) LevelChangedDelegate(level);
-        if (GoldChangedDelegate != null) GoldChangedDelegate(gold);
     }
 
     private void StageChangedHandler(StageType iStageType)

@@ -1,0 +1,360 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using Xunit.Abstractions;
+
+// Helpers (job 4), active skills (job 5), the skill tree (job 6) and perks (job 15), played through the game's
+// own buttons and model methods in the shared running game.
+[Collection("game")]
+public class JobsBTests
+{
+    readonly GameFixture game;
+    readonly ITestOutputHelper output;
+
+    public JobsBTests(GameFixture game, ITestOutputHelper output)
+    {
+        this.game = game;
+        this.output = output;
+    }
+
+    static PlayerModel player { get { return Singleton<PlayerModel>.instance; } }
+    static HelperModel helpers { get { return Singleton<HelperModel>.instance; } }
+    static ActiveSkillModel skills { get { return Singleton<ActiveSkillModel>.instance; } }
+
+    void Dump()
+    {
+        foreach (string line in Debug.logLines.Skip(System.Math.Max(0, Debug.logLines.Count - 40))) output.WriteLine(line);
+    }
+
+    static void HeroToLevel(int level)
+    {
+        if (player.level < level)
+        {
+            player.AddGold(player.GetUpgradeCost(level - player.level));
+            Assert.True(player.UpgradePlayer(level - player.level));
+        }
+    }
+
+    [Fact]
+    public void HireHelperFromItsListItem()
+    {
+        HelperID id = helpers.GetHelperIDFromUnlockOrder(1);
+        HelperInfo info = helpers.GetHelperInfo(id);
+        HelperPanelListItem item = Singleton<HelperTabScript>.instance.GetHelperListItem(id);
+        Dump();
+        Assert.NotNull(item);
+        int level = info.level;
+        player.AddGold(info.upgradeCost * 10);
+        double gold = player.gold;
+        double cost = info.upgradeCost;
+        Assert.True(item.buyButton.SimulateClick());
+        Engine.Frames(3);
+        Dump();
+        Assert.Equal(level + 1, (int)info.level);
+        Assert.Equal(gold - cost, player.gold, 3);
+        Assert.True(helpers.GetAllHelperDPS() > 0);
+    }
+
+    // Unlocks a skill with gold through its list item, as the player tab's buy button does.
+    static ActiveSkillInfo UnlockSkill(ActiveSkillID id)
+    {
+        ActiveSkillInfo info = skills.GetSkillInfo(id);
+        if (info.level == 0)
+        {
+            HeroToLevel(info.unlockLevel);
+            player.AddGold(info.cost);
+            double gold = player.gold, cost = info.cost;
+            Assert.True(Object.FindObjectsOfType<ActiveSkillListItemScript>().First(i => i.id == id).buyButton.SimulateClick());
+            Assert.Equal(1, info.level);
+            Assert.Equal(gold - cost, player.gold, 3);
+        }
+        return info;
+    }
+
+    [Fact]
+    public void CastSkillFromHudSpendsManaThenCoolsDown()
+    {
+        UnlockSkill(ActiveSkillID.HelperBoost);
+        ActiveSkillInfo info = UnlockSkill(ActiveSkillID.BurstDamage);
+        Assert.Equal(SkillStatus.Ready, info.status);
+        player.RefillMana();
+        float mana = player.currentMana;
+        float manaCost = skills.GetCurrentManaCost(ActiveSkillID.BurstDamage);
+        ActiveSkillButton button = Singleton<HUD>.instance.GetActiveSkillButton(ActiveSkillID.BurstDamage);
+        Assert.True(button.button.SimulateClick());
+        Assert.Equal(SkillStatus.Active, info.status);
+        Assert.Equal(mana - manaCost, player.currentMana, 1);
+        // No upgrade while the skill is active.
+        player.AddGold(info.cost);
+        Object.FindObjectsOfType<ActiveSkillListItemScript>().First(i => i.id == ActiveSkillID.BurstDamage).buyButton.SimulateClick();
+        Assert.Equal(1, info.level);
+        Assert.True(GameFixture.FramesUntil(() => info.status == SkillStatus.OnCooldown, 600));
+        Assert.True(GameFixture.FramesUntil(() => info.status == SkillStatus.Ready, 600));
+        Dump();
+    }
+
+    // The server's own record of the game's player (the stand-in keeps it private): a test's own set-up call.
+    GameServer.Player ServerPlayer()
+    {
+        var players = (System.Collections.Generic.Dictionary<string, GameServer.Player>)typeof(GameServer.Server)
+            .GetField("players", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(game.server);
+        return players.Values.Single();
+    }
+
+    // The skill tree panel prefab holds one talent button per talent.
+    static void BuildSkillTreePrefab()
+    {
+        SkillTreePanelScript prefab = ((GameObject)Resources.Load("Prefabs/SkillTreePanel")).GetComponent<SkillTreePanelScript>();
+        if (prefab.skillTreeButtons.Length > 0) return;
+        prefab.skillTreeButtons = System.Enum.GetValues(typeof(TalentID)).Cast<TalentID>().Where(t => t != TalentID.None).Select(t =>
+        {
+            GameObject button = new GameObject("Talent" + t);
+            button.transform.SetParent(prefab.mainContainer.transform, false);
+            button.AddComponent<TalentItemScript>().skillTreeID = t;
+            return button.AddComponent<tk2dUIItem>();
+        }).ToArray();
+    }
+
+    [Fact]
+    public void SpendSkillPointOnTalent()
+    {
+        ServerPlayer().skillPointsReceived += 3;
+        Singleton<SkillTreeModel>.instance.SyncSkillTree();
+        Assert.True(GameFixture.FramesUntil(() => player.skillPoints >= 3, 300));
+        int points = player.skillPoints;
+        BuildSkillTreePrefab();
+        Assert.True(Singleton<PlayerTabScript>.instance.skillTreeButton.SimulateClick());
+        SkillTreePanelScript panel = Singleton<PanelModel>.instance.skillTreePanel;
+        Assert.NotNull(panel);
+        double bonus = Singleton<BonusModel>.instance.GetBonus(BonusType.MeleeHelperDamage);
+        panel.ClickAtIndex((int)TalentID.MeleeHelperDmg);
+        Assert.True(panel.upgradeButton.SimulateClick());
+        Dump();
+        Assert.Equal(points - 1, player.skillPoints);
+        Assert.True(GameFixture.FramesUntil(() => Singleton<SkillTreeModel>.instance.GetTalentLevel(TalentID.MeleeHelperDmg) == 1, 600));
+        Assert.Equal(1, ServerPlayer().skillLevels["MeleeHelperDmg"]);
+        Assert.Equal(bonus * 1.1, Singleton<BonusModel>.instance.GetBonus(BonusType.MeleeHelperDamage), 6);
+        Assert.Equal(points - 1, player.skillPoints);
+
+        // Reset: costs diamonds, the talents go back to 0 and the points come back.
+        int resetCost = Singleton<SkillTreeModel>.instance.GetCurrentResetCost();
+        player.AddDiamonds(resetCost, DiamondTransactionType.Local);
+        int diamonds = player.Diamonds;
+        Assert.True(panel.resetButton.SimulateClick());
+        AlertPanelScript confirm = Object.FindObjectsOfType<AlertPanelScript>().Single();
+        Assert.True(confirm.yesButton.SimulateClick());
+        Assert.True(GameFixture.FramesUntil(() => Singleton<SkillTreeModel>.instance.GetTalentLevel(TalentID.MeleeHelperDmg) == 0, 600));
+        Assert.Equal(bonus, Singleton<BonusModel>.instance.GetBonus(BonusType.MeleeHelperDamage), 6);
+        Assert.Equal(diamonds - resetCost, player.Diamonds);
+        Assert.Equal(points, player.skillPoints);
+        Assert.Empty(ServerPlayer().skillLevels);
+        panel.DestroyPanel();
+        Assert.True(GameFixture.FramesUntil(() => Singleton<PanelModel>.instance.skillTreePanel == null, 600));
+    }
+
+    // The perk tab's list item for a perk: its button asks to confirm, and yes uses the perk.
+    static void BuyPerkFromTab(PerkID id)
+    {
+        Singleton<MenuBar>.instance.tab6TabButton.SimulateClick();
+        PerkListItemScript item = Object.FindObjectsOfType<PerkListItemScript>().Single(p => p.perkID == id);
+        Assert.Contains(Singleton<PerkModel>.instance.GetPerkCost(id).ToString(), item.perkCostText.text);
+        Assert.True(item.perkButton.SimulateClick());
+        Assert.True(Object.FindObjectsOfType<AlertPanelScript>().Single().yesButton.SimulateClick());
+        Singleton<MenuBar>.instance.SwitchTab(Tab.Closed, false);
+    }
+
+    [Fact]
+    public void MakeItRainBoughtWithDiamondsRainsGold()
+    {
+        PerkModel perks = Singleton<PerkModel>.instance;
+        int cost = perks.GetPerkCost(PerkID.MakeItRain);
+        player.AddDiamonds(cost, DiamondTransactionType.Local);
+        int diamonds = player.Diamonds;
+        double gold = player.gold;
+        double rain = perks.GetTotalMakeItRainAmount();
+        BuyPerkFromTab(PerkID.MakeItRain);
+        Assert.Equal(diamonds - cost, player.Diamonds);
+        Assert.EndsWith(" " + player.Diamonds, Object.FindObjectsOfType<PerkTabScript>().Single().diamondText.text);
+        Assert.True(GameFixture.FramesUntil(() => player.gold >= gold + rain * 0.99, 2400));
+    }
+
+    static void NoGold()
+    {
+        player.SpendGold(player.gold, true);
+    }
+
+    [Fact]
+    public void HelperHireAndSkillNeedGold()
+    {
+        HelperID id = helpers.GetHelperIDFromUnlockOrder(2);
+        HelperInfo info = helpers.GetHelperInfo(id);
+        HelperPanelListItem item = Singleton<HelperTabScript>.instance.GetHelperListItem(id);
+        NoGold();
+        item.buyButton.SimulateClick();
+        Assert.Equal(0, (int)info.level);
+        Assert.Equal(0, player.gold);
+
+        HelperSkillInfo skill = info.helperSkills.OrderBy(k => k.requiredLevel).First();
+        player.AddGold(info.GetUpgradeCost(skill.requiredLevel));
+        Assert.True(helpers.UpgradeHelper(id, skill.requiredLevel));
+        Assert.Equal(skill, info.GetListOfBuyableSkills().First());
+        NoGold();
+        item.buyButton.SimulateClick();
+        Assert.False(skill.isUnlocked);
+        Assert.Equal(skill.requiredLevel, (int)info.level);
+
+        double cost = skill.GetUnlockCost();
+        double bonus = Singleton<BonusModel>.instance.GetBonus(skill.bonusType);
+        player.AddGold(cost);
+        item.buyButton.SimulateClick();
+        Assert.True(skill.isUnlocked);
+        Assert.Equal(0, player.gold, 3);
+        Assert.NotEqual(bonus, Singleton<BonusModel>.instance.GetBonus(skill.bonusType));
+
+        item.listItemButton.SimulateClick();
+        HelperInfoPanel panel = Object.FindObjectsOfType<HelperInfoPanel>().Single();
+        Assert.Contains(skill.requiredLevel.ToString(), panel.levelText.text);
+        panel.DestroyPanel();
+        Engine.Frames(2);
+    }
+
+    [Fact]
+    public void HelperWeaponFromServerMakesSkillsFree()
+    {
+        HelperID id = helpers.GetHelperIDFromUnlockOrder(3);
+        HelperSkillInfo skill = helpers.GetHelperInfo(id).helperSkills.First();
+        double dps = helpers.GetHelperInfo(id).GetDPS(1);
+        Assert.True(skill.GetUnlockCost() > 0);
+        ServerPlayer().helperWeapons[id.ToString()] = 1;
+        helpers.SyncToServer(new System.Collections.Generic.Dictionary<string, object> { { "helper_weapon_sync_sum", helpers.allHelperWeaponLevels.Values.Sum() + 1 } });
+        Assert.True(GameFixture.FramesUntil(() => helpers.GetHelperWeaponLevel(id) == 1, 300));
+        Assert.Equal(0, skill.GetUnlockCost());
+        Assert.True(helpers.GetHelperInfo(id).GetDPS(1) > dps);
+    }
+
+    [Fact]
+    public void SkillRefusedWithoutManaAndManaRegenerates()
+    {
+        ActiveSkillInfo info = UnlockSkill(ActiveSkillID.BurstDamage);
+        skills.ResetSkillCooldown(ActiveSkillID.BurstDamage);
+        GameFixture.FramesUntil(() => info.status == SkillStatus.Ready, 600);
+        player.UseMana(player.currentMana);
+        Assert.True(player.currentManaRegen > 0);
+        Singleton<HUD>.instance.GetActiveSkillButton(ActiveSkillID.BurstDamage).button.SimulateClick();
+        Assert.Equal(SkillStatus.Ready, info.status);
+        Engine.Frames(60);
+        Assert.Equal(player.currentManaRegen, player.currentMana, 2);
+    }
+
+    [Fact]
+    public void ManaPotionRefillsManaAndResetsCooldowns()
+    {
+        ActiveSkillInfo info = UnlockSkill(ActiveSkillID.HelperBoost);
+        PerkModel perks = Singleton<PerkModel>.instance;
+        player.RefillMana();
+        perks.AddPerkCredit(PerkID.ManaPotion);
+        int potions = perks.GetPerkCredits(PerkID.ManaPotion);
+        Assert.False(perks.UsePerk(PerkID.ManaPotion));
+        Assert.Equal(potions, perks.GetPerkCredits(PerkID.ManaPotion));
+
+        // While Helper Boost is active the helpers deal more damage.
+        double helperDamage = Singleton<BonusModel>.instance.GetBonus(BonusType.AllHelperDamage);
+        Assert.True(skills.ActivateSkill(ActiveSkillID.HelperBoost));
+        Assert.True(Singleton<BonusModel>.instance.GetBonus(BonusType.AllHelperDamage) > helperDamage);
+        info.activeTimer = 0;
+        Assert.True(GameFixture.FramesUntil(() => info.status == SkillStatus.OnCooldown, 60));
+        Assert.Equal(helperDamage, Singleton<BonusModel>.instance.GetBonus(BonusType.AllHelperDamage), 6);
+        player.UseMana(10);
+        int diamonds = player.Diamonds;
+        Assert.True(perks.UsePerk(PerkID.ManaPotion));
+        Assert.Equal(potions - 1, perks.GetPerkCredits(PerkID.ManaPotion));
+        Assert.Equal(diamonds, player.Diamonds);
+        Assert.Equal(player.currentManaCap, player.currentMana);
+        Assert.Equal(SkillStatus.Ready, info.status);
+    }
+
+    [Fact]
+    public void TalentNeedsItsRequirementAndServerRefusalRefunds()
+    {
+        BuildSkillTreePrefab();
+        Singleton<PlayerTabScript>.instance.skillTreeButton.SimulateClick();
+        SkillTreePanelScript panel = Singleton<PanelModel>.instance.skillTreePanel;
+        panel.ClickAtIndex((int)TalentID.PetGoldQTE);
+        Assert.False(panel.upgradeButton.SimulateClick());
+
+        // Points the game counts that the server never gave: the server refuses, the game gives them back.
+        GameServer.Player server = ServerPlayer();
+        int received = server.skillPointsReceived;
+        server.skillPointsReceived = server.skillPointsSpent;
+        player.AddSkillPoints(1);
+        int points = player.skillPoints;
+        panel.ClickAtIndex((int)TalentID.BurstSkillBoost);
+        int level = Singleton<SkillTreeModel>.instance.GetTalentLevel(TalentID.BurstSkillBoost);
+        int spent = server.skillPointsSpent;
+        panel.upgradeButton.SimulateClick();
+        Assert.Equal(points - 1, player.skillPoints);
+        Assert.True(GameFixture.FramesUntil(() => player.skillPoints == points, 600));
+        Assert.Equal(level, Singleton<SkillTreeModel>.instance.GetTalentLevel(TalentID.BurstSkillBoost));
+        Assert.Equal(spent, server.skillPointsSpent);
+        AlertPanelScript alert = Object.FindObjectsOfType<AlertPanelScript>().Single();
+        Assert.Equal(LocalizationModel.GetLocalizedString("SKILL_TREE_SERVER_ERROR1"), alert.description.text);
+        alert.DestroyPanel();
+        panel.DestroyPanel();
+        Assert.True(GameFixture.FramesUntil(() => Singleton<PanelModel>.instance.skillTreePanel == null, 600));
+        server.skillPointsReceived = received;
+        Singleton<SkillTreeModel>.instance.SyncSkillTree();
+        Engine.Frames(10);
+    }
+
+    [Fact]
+    public void PerkCreditIsUsedBeforeDiamondsAndNothingWithoutEither()
+    {
+        PerkModel perks = Singleton<PerkModel>.instance;
+        player.SpendDiamonds(player.Diamonds, DiamondTransactionType.Local);
+        Assert.Equal(0, perks.GetPerkCredits(PerkID.DoubleDamage));
+        Assert.False(perks.UsePerk(PerkID.DoubleDamage));
+        Assert.Equal(SkillStatus.Ready, skills.GetSkillInfo(ActiveSkillID.DoubleDamage).status);
+
+        perks.AddPerkCredit(PerkID.DoubleDamage);
+        double damage = Singleton<BonusModel>.instance.GetBonus(BonusType.AllDamage);
+        Assert.True(perks.UsePerk(PerkID.DoubleDamage));
+        Assert.Equal(0, perks.GetPerkCredits(PerkID.DoubleDamage));
+        Assert.Equal(SkillStatus.Active, skills.GetSkillInfo(ActiveSkillID.DoubleDamage).status);
+        Assert.Equal(damage * 2, Singleton<BonusModel>.instance.GetBonus(BonusType.AllDamage), 6);
+        player.AddDiamonds(perks.GetPerkCost(PerkID.DoubleDamage), DiamondTransactionType.Local);
+        Assert.False(perks.UsePerk(PerkID.DoubleDamage));
+        Assert.Equal(perks.GetPerkCost(PerkID.DoubleDamage), player.Diamonds);
+    }
+
+    [Fact]
+    public void SkillLockedBelowItsHeroLevel()
+    {
+        ActiveSkillInfo info = skills.GetSkillInfo(ActiveSkillID.ShadowClone);
+        Assert.True(player.level < info.unlockLevel);
+        player.AddGold(info.cost);
+        double gold = player.gold;
+        Object.FindObjectsOfType<ActiveSkillListItemScript>().First(i => i.id == ActiveSkillID.ShadowClone).buyButton.SimulateClick();
+        Assert.Equal(0, info.level);
+        Assert.Equal(gold, player.gold);
+        player.RefillMana();
+        float mana = player.currentMana;
+        Singleton<HUD>.instance.GetActiveSkillButton(ActiveSkillID.ShadowClone).button.SimulateClick();
+        Assert.Equal(SkillStatus.Locked, info.status);
+        Assert.Equal(mana, player.currentMana);
+    }
+
+    [Fact]
+    public void PowerOfSwipeSwipesWhileActive()
+    {
+        PerkModel perks = Singleton<PerkModel>.instance;
+        ActiveSkillInfo info = skills.GetSkillInfo(ActiveSkillID.PowerOfSwipe);
+        perks.AddPerkCredit(PerkID.PowerOfSwipe);
+        Assert.True(perks.UsePerk(PerkID.PowerOfSwipe));
+        Assert.Equal(0, perks.GetPerkCredits(PerkID.PowerOfSwipe));
+        Assert.Equal(SkillStatus.Active, info.status);
+        Assert.True(Singleton<PlayerController>.instance.swipingController.canDoSwiping);
+        Assert.False(perks.UsePerk(PerkID.PowerOfSwipe));
+        Assert.True(GameFixture.FramesUntil(() => info.status != SkillStatus.Active, 2400));
+        Assert.False(Singleton<PlayerController>.instance.swipingController.canDoSwiping);
+    }
+}
