@@ -38,7 +38,8 @@ public class JobsCTests
             return !Singleton<PrestigeModel>.instance.isPrestiging;
         }, 600));
         GameFixture.FramesUntil(() => GameController.isGameLoaded && RelicsQueue.instance.GetComponentsInChildren<DroppedItem>().Length == 0, 600);
-        Engine.Frames(120);
+        // the reload syncs the skill points and helpers the prestige brought: let it land
+        GameFixture.FramesUntil(() => false, 300);
     }
 
     // The player taps the reward screen: once to reveal each reward, then again to collect it.

@@ -52,6 +52,14 @@ public class HelperTabScript : Singleton<HelperTabScript>
 		{
 			InitListItems();
 		}
+		else
+		{
+			//a load (after a prestige) makes new helper infos: the list items take them
+			foreach (KeyValuePair<HelperID, HelperPanelListItem> item in scrollListItems)
+			{
+				item.Value.Initialize(item.Key);
+			}
+		}
 		SetTabHeaderText();
 		UpdateStoryNewIcon();
 	}
