@@ -170,14 +170,21 @@ public class JobsCTests
         Singleton<StageLogicController>.instance.currentStage = 1;
     }
 
+    // A fairy of the FairyController's, bringing that reward.
+    static FairyScript SpawnFairy(FairyReward reward)
+    {
+        FairyScript[] before = UnityEngine.Object.FindObjectsOfType<FairyScript>();
+        Singleton<FairyController>.instance.SpawnFairy(reward, 60f);
+        return UnityEngine.Object.FindObjectsOfType<FairyScript>().Single(f => !before.Contains(f));
+    }
+
     // A fairy flies in; tapping it drops a chest that opens on the ground and spills its coins.
     [Fact]
     public void TappedFairyDropsItsCoins()
     {
         PlayerModel player = Singleton<PlayerModel>.instance;
         FairyController fairies = Singleton<FairyController>.instance;
-        fairies.SpawnFairy(FairyReward.DropCoins, 60f);
-        FairyScript fairy = Find<FairyScript>();
+        FairyScript fairy = SpawnFairy(FairyReward.DropCoins);
         double gold = player.gold;
         double reward = fairies.GetFairyGoldAmount();
         Assert.True(reward > 0);
@@ -361,7 +368,6 @@ public class JobsCTests
             {
                 Engine.Frame(0.25f);
             }
-            System.IO.File.WriteAllText("/tmp/jc/dbg.txt", "n " + Singleton<QTEModel>.instance.allQTEInfo.Count + " cd " + qte.cooldownTime + " r " + qte.randomness + " unl " + Singleton<QTEModel>.instance.IsQTEUnlocked(QTEType.PetAttack) + " cds " + ((System.Collections.IDictionary)typeof(QTEController).GetField("allCooldowns", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Singleton<QTEController>.instance)).Count + " ex " + ((System.Collections.IDictionary)typeof(QTEController).GetField("allExpires", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Singleton<QTEController>.instance)).Count + " t " + Time.time);
             Assert.True(ready);
             for (int i = 0; i < petController.mashQTENumTaps; i++)
             {
@@ -378,5 +384,22 @@ public class JobsCTests
         {
             Singleton<PlayerController>.instance.SetCanAttack(true);
         }
+    }
+
+    // A video fairy's chest offers its reward for watching a video: the player who says no thanks gets nothing.
+    [Fact]
+    public void VideoFairyDeclinedGivesNothing()
+    {
+        FairyController fairies = Singleton<FairyController>.instance;
+        FairyScript fairy = SpawnFairy(FairyReward.VideoAdsCoins);
+        Assert.True(GameFixture.FramesUntil(() => { fairy.fairyButton.SimulateClick(); return Find<FairyPanelScript>() != null; }, 600));
+        Assert.True(fairies.isVideo);
+
+        int coins = UnityEngine.Object.FindObjectsOfType<CoinDroppedItem>().Length;
+        Find<FairyPanelScript>().noButton.SimulateClick();
+        Engine.Frames(2);
+        Assert.Null(Find<FairyPanelScript>());
+        Assert.False(fairies.isVideo);
+        Assert.True(UnityEngine.Object.FindObjectsOfType<CoinDroppedItem>().Length <= coins);
     }
 }
