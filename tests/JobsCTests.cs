@@ -231,6 +231,10 @@ public class JobsCTests
         pets.SetCurrentPet(pet.ID);
         Assert.Equal(pet.ID, pets.currentPet);
         Assert.True(pets.currentDamage > 0);
+        PetInfoPanelScript info = Singleton<PanelModel>.instance.CreatePetInfoPanel(pet.ID);
+        Assert.Contains(">" + pet.level + "<", info.petLevel.text);
+        Assert.False(info.passiveBackground.gameObject.activeSelf);
+        info.bigCloseButton.SimulateClick();
 
         // No egg is waiting now: the button collects nothing.
         pets.Test_SetSetLastEggCollectionTime(GHTime.currentTimeUTC);
