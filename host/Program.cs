@@ -27,7 +27,10 @@ public static class Program
     public static void Run(TextReader input, TextWriter output)
     {
         Boot();
-        Engine.Frames(2);
+        if (!Engine.quitRequested)
+        {
+            Engine.Frames(2);
+        }
         Report(output);
 
         string line;

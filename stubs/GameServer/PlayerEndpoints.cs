@@ -12,6 +12,7 @@ namespace GameServer
 	{
 		private readonly Dictionary<string, Player> players = new Dictionary<string, Player>();
 		private readonly List<string> crashReports = new List<string>();
+		private readonly Dictionary<string, string> infoFiles = new Dictionary<string, string>();
 
 		// Relics for a prestige at a stage: the same rule and values as ServerVarsModel's defaults.
 		private const double relicFromStageBaseline = 75;
@@ -173,11 +174,37 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// Versions of the info files the server holds newer than the game's own: none.
+		/// Versions of the info files the server holds newer than the game's own: those offered, each with the
+		/// MD5 of its text and the address it is downloaded from.
 		/// </summary>
 		private Dictionary<string, object> InfoFiles(Request iRequest)
 		{
-			return new Dictionary<string, object>();
+			Dictionary<string, object> answer = new Dictionary<string, object>();
+			foreach (KeyValuePair<string, string> file in infoFiles)
+			{
+				answer[file.Key] = new Dictionary<string, object> {
+					{ "hash", Md5(file.Value) },
+					{ "url", Url + "/info_files/" + file.Key }
+				};
+			}
+			return answer;
+		}
+
+		/// <summary>
+		/// Offers a newer copy of an info file (its whole tab-separated text), as an update of the game data.
+		/// </summary>
+		public void OfferInfoFile(string iName, string iText)
+		{
+			lock (stateLock)
+			{
+				infoFiles[iName] = iText;
+			}
+		}
+
+		private static string Md5(string iText)
+		{
+			using (MD5 md5 = MD5.Create())
+				return string.Concat(md5.ComputeHash(Encoding.UTF8.GetBytes(iText)).Select(b => b.ToString("x2")));
 		}
 
 		// ---------------------------------------------------------------------------

@@ -179,6 +179,22 @@ namespace GameServer
 					}
 				}
 
+				string infoFile = null;
+				lock (stateLock)
+				{
+					if (request.path.StartsWith("/info_files/"))
+						infoFiles.TryGetValue(request.path.Substring("/info_files/".Length), out infoFile);
+				}
+				if (infoFile != null)
+				{
+					byte[] text = Encoding.UTF8.GetBytes(infoFile);
+					iContext.Response.ContentType = "text/plain; charset=UTF-8";
+					iContext.Response.ContentLength64 = text.Length;
+					iContext.Response.OutputStream.Write(text, 0, text.Length);
+					iContext.Response.OutputStream.Close();
+					return;
+				}
+
 				Func<Request, Dictionary<string, object>> route;
 				if (!routes.TryGetValue(request.path, out route))
 					throw new ServerError(404, "Unknown endpoint " + request.path);
