@@ -1,11 +1,37 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 using Xunit.Abstractions;
+using Xunit.Sdk;
 
+// Runs in the order written: the host's run, last, starts the game again from its save.
 [Collection("game")]
+[TestCaseOrderer("StartTests+AsWritten", "Game.Tests")]
 public class StartTests
 {
+    public class AsWritten : ITestCaseOrderer
+    {
+        public IEnumerable<T> OrderTestCases<T>(IEnumerable<T> testCases) where T : ITestCase
+        {
+            return testCases.OrderBy(t => ((IReflectionMethodInfo)t.TestMethod.Method).MethodInfo.MetadataToken);
+        }
+    }
+
+    // The typed lines come once the game shows.
+    class TypedWhenLoaded : StringReader
+    {
+        public TypedWhenLoaded(string lines) : base(lines) { }
+
+        public override string ReadLine()
+        {
+            GameFixture.FramesUntil(Program.IsGameLoaded, 600);
+            return base.ReadLine();
+        }
+    }
+
     readonly GameFixture game;
     readonly ITestOutputHelper output;
 
@@ -15,11 +41,286 @@ public class StartTests
         this.output = output;
     }
 
+    static T Find<T>() where T : UnityEngine.Object
+    {
+        return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault();
+    }
+
+    static void Close(PanelScript panel)
+    {
+        if (panel != null)
+        {
+            panel.DestroyPanel();
+        }
+        Engine.Frames(2);
+    }
+
+    // Job 1: a new game loads on stage 1 with the game data, the localisation and the server vars read; the intro shows.
     [Fact]
     public void NewGameLoadsOnStageOne()
     {
         foreach (string line in Debug.logLines.Take(200)) output.WriteLine(line);
         Assert.True(GameController.isGameLoaded);
+        Assert.True(GameController.isNewGame);
         Assert.Equal(1, (int)Singleton<StageLogicController>.instance.currentStage);
+        Assert.True(InfoDocs.GetInfoDoc("HelperInfo").GetRowCount() > 0);
+        Assert.Equal("Loading...", LocalizationModel.GetLocalizedString("LOADING"));
+        Assert.Equal("3500", ServerVarsModel.maxStage.ToString());
+        GameObject intro = UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).FirstOrDefault(g => g.name.StartsWith("GameIntro"));
+        Assert.NotNull(intro);
+        output.WriteLine(intro.name);
+        Assert.True(GameFixture.FramesUntil(() => Find<LoadingScene>() == null, 60));
+    }
+
+    // Job 31: analytics events are kept by the stand-ins; a new install logs its version.
+    [Fact]
+    public void AnalyticsEventsAreKept()
+    {
+        Assert.Contains(UnityEngine.Analytics.Analytics.events, e => e.StartsWith("GameVersion." + GameModel.appVersion));
+        Assert.Contains("Design:GameVersion:" + GameModel.appVersion.Replace('.', ':'), GameAnalyticsSDK.GameAnalytics.Events);
+        AnalyticsModel.instance.LogFairyClicked();
+        Assert.Equal("Design:Fairy:Clicked", GameAnalyticsSDK.GameAnalytics.Events.Last());
+    }
+
+    // Job 24: options: sound, music, notifications and upgrade amount through the options panel; language choice.
+    [Fact]
+    public void OptionsAndLanguage()
+    {
+        OptionsController options = OptionsController.instance;
+        OptionsPanelScript panel = PanelModel.instance.CreateOptionsPanel();
+        Engine.Frames(2);
+        int volume = options.optionVolume;
+        bool notification = options.optionNotification;
+        panel.soundButton.SimulateClick();
+        Assert.Equal((volume + 1) % Enum.GetNames(typeof(SoundLevel)).Length, options.optionVolume);
+        panel.notificationsButton.SimulateClick();
+        Assert.Equal(!notification, options.optionNotification);
+        panel.notificationsButton.SimulateClick();
+        Assert.Equal(notification, options.optionNotification);
+        panel.musicButton.SimulateClick();
+        Assert.StartsWith(LocalizationModel.GetLocalizedString("MUSIC"), panel.musicButtonText.text);
+
+        options.SetNumUpgrades(UpgradeAmount.UpgradeMax);
+        Assert.Equal(UpgradeAmount.Upgrade1, options.ChangeUpgradeAmount());
+        Assert.Equal(UpgradeAmount.Upgrade10, options.ChangeUpgradeAmount());
+        Assert.Equal(UpgradeAmount.Upgrade100, options.ChangeUpgradeAmount());
+        Assert.Equal(UpgradeAmount.UpgradeMax, options.ChangeUpgradeAmount());
+        options.SetNumUpgrades(UpgradeAmount.Upgrade1);
+
+        panel.languageButton.SimulateClick();
+        Assert.NotNull(Find<LanguageSelectPanelScript>());
+        LocalizationModel.instance.SetLanguage(Language.French);
+        Assert.Equal(Language.French, LocalizationModel.currentLanguage);
+        Assert.Equal("French", PlayerPrefs.GetString("current_language"));
+        LocalizationModel.instance.SetLanguage(Language.English);
+        Close(Find<LanguageSelectPanelScript>());
+        Close(panel);
+    }
+
+    // Job 25: local notifications are scheduled when the game pauses and cleared on resume; push token to the server.
+    [Fact]
+    public void NotificationsOnPauseAndResume()
+    {
+        GHPlugin.scheduledNotifications.Clear();
+        Assert.True(OptionsController.instance.optionNotification);
+        Engine.Pause(true);
+        Assert.NotEmpty(GHPlugin.scheduledNotifications);
+        Engine.Pause(false);
+        Engine.Frames(1);
+        Assert.Empty(GHPlugin.scheduledNotifications);
+
+        OptionsController.instance.ToggleLocalNotifications();
+        Engine.Pause(true);
+        Assert.Empty(GHPlugin.scheduledNotifications);
+        Engine.Pause(false);
+        OptionsController.instance.ToggleLocalNotifications();
+        Engine.Frames(1);
+
+        // the push service's token goes to the server with the player's language when the language changes
+        PushNotificationModel.instance.deviceToken = "device-token-1";
+        LocalizationModel.instance.SetLanguage(Language.German);
+        GameServer.Player player = game.server.FindPlayer(AccountModel.instance.playerID);
+        Assert.True(GameFixture.FramesUntil(() => player.deviceToken == "device-token-1", 300));
+        Assert.Equal("German", player.deviceLanguage);
+        Assert.Equal("google", player.devicePlatform);
+        LocalizationModel.instance.SetLanguage(Language.English);
+        OptionsController.instance.ToggleLocalNotifications();
+        Assert.Equal(string.Empty, PushNotificationModel.instance.deviceToken);
+        OptionsController.instance.ToggleLocalNotifications();
+    }
+
+    // Job 26: the support panel sends a request to Zendesk.
+    [Fact]
+    public void SupportRequestIsSent()
+    {
+        SupportPanelScript support = PanelModel.instance.CreateSupportPanel();
+        Engine.Frames(1);
+        support.requestSupportButton.SimulateClick();
+        RequestSupportPanelScript request = Find<RequestSupportPanelScript>();
+        Assert.NotNull(request);
+        request.emailInputField.Text = "player@example.com ";
+        request.subjectInputField.Text = "Lost my sword";
+        request.descriptionInputField.Text = "It vanished";
+        int before = ZendeskSDK.ZDKRequestProvider.CreatedRequests.Count;
+        request.yesButton.SimulateClick();
+        Engine.Frames(3);
+        ZendeskSDK.ZDKCreateRequest sent = ZendeskSDK.ZDKRequestProvider.CreatedRequests.Last();
+        Assert.Equal(before + 1, ZendeskSDK.ZDKRequestProvider.CreatedRequests.Count);
+        Assert.Equal("player@example.com", sent.Email);
+        Assert.Contains("It vanished", sent.Description);
+        Assert.Contains("App version: " + GameModel.appVersion, sent.Description);
+        Assert.Null(Find<RequestSupportPanelScript>());
+        Close(support);
+    }
+
+    // Job 30: a newer table listed by the server's /info_files is downloaded and read in place of the shipped one.
+    [Fact]
+    public void InfoDocUpdateIsDownloaded()
+    {
+        string shipped = InfoDocs.LoadAsText("PerkInfo");
+        string newer = shipped.TrimEnd('\n', '\r') + "\n";
+        if (newer == shipped)
+        {
+            newer += "\n";
+        }
+        game.server.OfferInfoFile("PerkInfo", newer);
+        bool done = false;
+        InfoDocsUpdater.Run(() => done = true);
+        Assert.True(GameFixture.FramesUntil(() => done, 600));
+        Assert.Equal(newer, InfoDocs.LoadAsText("PerkInfo"));
+        game.server.OfferInfoFile("PerkInfo", shipped);
+        InfoDocsUpdater.ClearFiles();
+        Assert.Equal(shipped, InfoDocs.LoadAsText("PerkInfo"));
+    }
+
+    // Job 22: the Valentine's event: a task is completed, its reward collected from the panel for diamonds, once a day.
+    [Fact]
+    public void ValentinesTaskRewardIsCollectedOncePerDay()
+    {
+        GlobalEventsModel events = GlobalEventsModel.instance;
+        GlobalEventType valentines = GlobalEventType.Valentines;
+        GlobalEventTaskType chesterson = GlobalEventTaskType.ChestersonDefeated;
+        Assert.Contains(valentines, events.GetActiveInEffectGlobalEvents());
+        events.UpdateEventRefreshTime(events.timeTilNextDay.AddDays(1));
+        Assert.Equal(0, events.GetGlobalEventProgress(valentines, chesterson));
+        Assert.True(GlobalEventsController.instance.GlobalEventTaskAddProgress(valentines, chesterson, 9));
+        Assert.True(events.HasUncompletedTasks(valentines));
+        Assert.True(GlobalEventsController.instance.GlobalEventTaskAddProgress(valentines, chesterson, 5));
+        Assert.Equal(10, events.GetGlobalEventProgress(valentines, chesterson));
+        Assert.False(GlobalEventsController.instance.GlobalEventTaskAddProgress(valentines, chesterson, 1));
+
+        ValentinesPanelScript panel = OpenValentinesPanel();
+        ValentinesRewardBoxScript box = panel.rewardBoxes[1];
+        Assert.True(box.collectButton.gameObject.activeSelf);
+        int diamonds = PlayerModel.instance.Diamonds;
+        box.collectButton.SimulateClick();
+        Assert.True(GameFixture.FramesUntil(() => PlayerModel.instance.Diamonds == diamonds + 10, 300));
+        Assert.True(events.GetGlobalEventTaskCollected(valentines, chesterson));
+        Assert.True(box.fullHeart.gameObject.activeSelf);
+        Close(panel);
+
+        // a new day: the task again, but the server takes one collection a day
+        events.UpdateEventRefreshTime(events.timeTilNextDay.AddDays(1));
+        GlobalEventsController.instance.GlobalEventTaskAddProgress(valentines, chesterson, 10);
+        panel = OpenValentinesPanel();
+        panel.rewardBoxes[1].collectButton.SimulateClick();
+        Assert.True(GameFixture.FramesUntil(() => Find<AlertPanelScript>() != null, 300));
+        Assert.True(panel.rewardBoxes[1].collectButton.gameObject.activeSelf);
+        Assert.Equal(diamonds + 10, PlayerModel.instance.Diamonds);
+        Close(Find<AlertPanelScript>());
+        Close(panel);
+    }
+
+    // The panel prefab holds its three reward boxes (clan message, chesterson, clan crates).
+    static ValentinesPanelScript OpenValentinesPanel()
+    {
+        ValentinesPanelScript panel = PanelModel.instance.CreateValentinesPanel();
+        panel.rewardBoxes = new ValentinesRewardBoxScript[3];
+        for (int i = 0; i < 3; i++)
+        {
+            GameObject box = new GameObject("rewardBox" + i);
+            box.transform.SetParent(panel.transform, false);
+            panel.rewardBoxes[i] = box.AddComponent<ValentinesRewardBoxScript>();
+        }
+        Engine.Frames(2);
+        return panel;
+    }
+
+    // Job 28: the first tutorial: with gold for a hero level, the hero tab is shown; a level up completes it.
+    [Fact]
+    public void PlayerTabTutorialCompletes()
+    {
+        TutorialModel tutorials = TutorialModel.instance;
+        if (tutorials.GetTutorialStatus(TutorialID.PlayerTab) != TutorialStatus.Completed)
+        {
+            PlayerModel.instance.AddGold(PlayerModel.instance.GetUpgradeCost(1));
+            Assert.Equal(TutorialStatus.Active, tutorials.GetTutorialStatus(TutorialID.PlayerTab));
+            MenuBar.instance.tab1TabButton.SimulateClick();
+            Engine.Frames(1);
+            Assert.True(PlayerModel.instance.UpgradePlayer(1));
+            Engine.Frames(1);
+        }
+        Assert.Equal(TutorialStatus.Completed, tutorials.GetTutorialStatus(TutorialID.PlayerTab));
+        Assert.Contains(UnityEngine.Analytics.Analytics.events, e => e.StartsWith("Tutorial.PlayerTab.Finished"));
+        Assert.NotEqual(TutorialStatus.Completed, tutorials.GetTutorialStatus(TutorialID.Transmorph));
+        Assert.False(tutorials.CompleteTutorial(TutorialID.PlayerTab));
+    }
+
+    // Job 27: the stats display, the lore book, the update history and the startup message.
+    [Fact]
+    public void StatsLoreUpdatesAndStartupMessage()
+    {
+        PlayerModel.instance.AddGold(PlayerModel.instance.GetUpgradeCost(5));
+        Assert.True(PlayerModel.instance.UpgradePlayer(5));
+        string damage = GHTool.ShowDoubleInShortString(PlayerModel.instance.currentDamage, false);
+        Assert.True(GameFixture.FramesUntil(() => StatsDisplayScript.instance.tapDamageText.text == damage, 60));
+
+        // the prefab's row of helper buttons holds the container the buttons go in
+        LoreBookScript lorePrefab = ((GameObject)Resources.Load("Prefabs/LoreBookPanelPrefab")).GetComponent<LoreBookScript>();
+        if (lorePrefab.HelperButtonRowPrefab.transform.childCount == 0)
+        {
+            new GameObject("buttons").transform.SetParent(lorePrefab.HelperButtonRowPrefab.transform, false);
+        }
+        LoreBookScript lore = PanelModel.instance.CreateLoreBookPanel();
+        Engine.Frames(2);
+        Assert.True(lore.scrollListParent.childCount > 0);
+        Close(lore);
+
+        PanelModel.instance.CreateUpdateHistoryPanel();
+        UpdateHistoryPanelScript updates = Find<UpdateHistoryPanelScript>();
+        Assert.Equal(UpdateHistoryModel.instance.allUpdates.Count, updates.contentParent.childCount);
+        Assert.True(updates.contentParent.childCount > 0);
+        Close(updates);
+
+        ServerVarsModel.needToShowStartMessage = true;
+        ServerVarsModel.startMessageCanClose = true;
+        ServerVarsModel.startMessageId = "message-1";
+        ServerVarsModel.instance.CheckStartMessage();
+        StartupMessagePanelScript message = Find<StartupMessagePanelScript>();
+        Assert.NotNull(message);
+        Engine.Frames(1);
+        message.checkButton.SimulateClick();
+        message.yesButton.SimulateClick();
+        Engine.Frames(1);
+        Assert.Null(Find<StartupMessagePanelScript>());
+        Assert.True(GameModel.instance.StartupMessageIgnored("message-1"));
+        ServerVarsModel.needToShowStartMessage = false;
+    }
+
+    // Host: its commands print the status lines; it starts the game again from its save.
+    [Fact]
+    public void HostCommandsPrintStatus()
+    {
+        StringWriter text = new StringWriter();
+        Engine.Reset();
+        Program.Run(new TypedWhenLoaded("frames 5\ntap\npause\nresume\nclick nothing\nquit\n"), text);
+        Engine.quitRequested = false;
+        string shown = text.ToString();
+        output.WriteLine(shown);
+        Assert.Contains("status: loading", shown);
+        Assert.Equal(7, shown.Split('\n').Count(l => l.StartsWith("status: stage ")));
+        Assert.Contains("host: no active button named nothing", shown);
+        Assert.True(GameController.isGameLoaded);
+        Assert.False(GameController.isNewGame);
     }
 }

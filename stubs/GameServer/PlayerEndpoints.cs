@@ -91,6 +91,19 @@ namespace GameServer
 		/// The player who sends the request, found by player_id. A player_id this server never saw (its memory starts
 		/// empty at each run) gets a new record under that id, with what the server learns from then on.
 		/// </summary>
+		/// <summary>
+		/// A player as the server keeps it (push token, language...), or null.
+		/// </summary>
+		public Player FindPlayer(string iId)
+		{
+			lock (stateLock)
+			{
+				Player player;
+				players.TryGetValue(iId ?? string.Empty, out player);
+				return player;
+			}
+		}
+
 		private Player GetPlayer(Request iRequest)
 		{
 			string id = iRequest.GetString("player_id");

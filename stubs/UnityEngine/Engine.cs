@@ -83,6 +83,12 @@ namespace UnityEngine
 		{
 			foreach (GameObject go in objects.ToArray())
 				if (!go.destroyed && go.xf.parent == null) DestroyNow(go);
+			// what the torn-down objects' OnDestroy made goes too, unseen, as at the end of the process
+			foreach (GameObject go in objects.ToArray())
+			{
+				foreach (Component c in go.components) Forget(c);
+				go.destroyed = true;
+			}
 			objects.Clear();
 			behaviours.Clear();
 			coroutines.Clear();
