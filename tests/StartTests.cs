@@ -173,24 +173,50 @@ public class StartTests
         Close(support);
     }
 
-    // Job 30: a newer table listed by the server's /info_files is downloaded and read in place of the shipped one.
+    // Job 30: a newer table listed by the server's /info_files is downloaded once and read in place of the shipped one.
     [Fact]
     public void InfoDocUpdateIsDownloaded()
     {
         string shipped = InfoDocs.LoadAsText("PerkInfo");
-        string newer = shipped.TrimEnd('\n', '\r') + "\n";
-        if (newer == shipped)
-        {
-            newer += "\n";
-        }
+        string newer = shipped.Replace("MakeItRain\t1\t50", "MakeItRain\t1\t45");
+        Assert.NotEqual(shipped, newer);
         game.server.OfferInfoFile("PerkInfo", newer);
+        RunInfoDocsUpdater();
+        Assert.Equal(newer, InfoDocs.LoadAsText("PerkInfo"));
+        Assert.Equal("45", InfoDocs.GetInfoDoc("PerkInfo").GetCellString(0, "BaseCost"));
+        RunInfoDocsUpdater();
+        Assert.Single(Debug.logLines, l => l.Contains("PerkInfo info file downloaded"));
+
+        game.server.OfferInfoFile("PerkInfo", shipped);
+        InfoDocsUpdater.ClearFiles();
+        Assert.Equal("50", InfoDocs.GetInfoDoc("PerkInfo").GetCellString(0, "BaseCost"));
+    }
+
+    static void RunInfoDocsUpdater()
+    {
         bool done = false;
         InfoDocsUpdater.Run(() => done = true);
         Assert.True(GameFixture.FramesUntil(() => done, 600));
-        Assert.Equal(newer, InfoDocs.LoadAsText("PerkInfo"));
-        game.server.OfferInfoFile("PerkInfo", shipped);
-        InfoDocsUpdater.ClearFiles();
-        Assert.Equal(shipped, InfoDocs.LoadAsText("PerkInfo"));
+    }
+
+    // Job 30: the game's asset bundle, shipped in StreamingAssets, is cached at loading and loads again from there.
+    [Fact]
+    public void AssetBundleLoadsFromStreamingAssets()
+    {
+        Assert.Equal(new[] { "lwf" }, AssetBundleModel.GetAllAssetBundleIDs());
+        Assert.True(AssetBundleController.IsBundleCached("lwf"));
+        AssetBundle bundle = null;
+        bool done = false;
+        AssetBundleController.instance.DownloadAssetBundle("lwf", b => { bundle = b; done = true; });
+        Assert.True(GameFixture.FramesUntil(() => done, 300));
+        Assert.NotNull(bundle);
+        AssetBundleController.instance.UnloadAssetBundle(bundle, false, true);
+
+        done = false;
+        AssetBundleController.instance.DownloadAssetBundle("nothing", b => { bundle = b; done = true; });
+        Assert.True(done);
+        Assert.Null(bundle);
+        Assert.Contains("Error: nothing does not exist", Debug.logLines);
     }
 
     // Job 22: the Valentine's event: a task is completed, its reward collected from the panel for diamonds, once a day.
