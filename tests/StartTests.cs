@@ -46,6 +46,12 @@ public class StartTests
         return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault();
     }
 
+    // The intro prefab's copy (its art and script are not here)
+    static GameObject Intro()
+    {
+        return UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).FirstOrDefault(g => g.name.StartsWith("GameIntro"));
+    }
+
     static void Close(PanelScript panel)
     {
         if (panel != null)
@@ -65,10 +71,8 @@ public class StartTests
         Assert.Equal(1, (int)Singleton<StageLogicController>.instance.currentStage);
         Assert.True(InfoDocs.GetInfoDoc("HelperInfo").GetRowCount() > 0);
         Assert.Equal("Loading...", LocalizationModel.GetLocalizedString("LOADING"));
-        Assert.Equal("3500", ServerVarsModel.maxStage.ToString());
-        GameObject intro = UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).FirstOrDefault(g => g.name.StartsWith("GameIntro"));
-        Assert.NotNull(intro);
-        output.WriteLine(intro.name);
+        Assert.Equal("1", ServerVarsModel.serverVarsVersion);
+        Assert.NotNull(Intro());
         Assert.True(GameFixture.FramesUntil(() => Find<LoadingScene>() == null, 60));
     }
 
@@ -337,7 +341,10 @@ public class StartTests
     [Fact]
     public void HostCommandsPrintStatus()
     {
+        int level = PlayerModel.instance.level;
+        double gold = PlayerModel.instance.gold;
         StringWriter text = new StringWriter();
+        Engine.Quit();
         Engine.Reset();
         Program.Run(new TypedWhenLoaded("frames 5\ntap\npause\nresume\nclick nothing\nquit\n"), text);
         Engine.quitRequested = false;
@@ -348,5 +355,8 @@ public class StartTests
         Assert.Contains("host: no active button named nothing", shown);
         Assert.True(GameController.isGameLoaded);
         Assert.False(GameController.isNewGame);
+        Assert.Null(Intro());
+        Assert.Equal(level, PlayerModel.instance.level);
+        Assert.Equal(gold, PlayerModel.instance.gold);
     }
 }
