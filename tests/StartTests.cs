@@ -84,6 +84,17 @@ public class StartTests
         Assert.Contains("Design:GameVersion:" + GameModel.appVersion.Replace('.', ':'), GameAnalyticsSDK.GameAnalytics.Events);
         AnalyticsModel.instance.LogFairyClicked();
         Assert.Equal("Design:Fairy:Clicked", GameAnalyticsSDK.GameAnalytics.Events.Last());
+        Assert.StartsWith("Fairy.Clicked", UnityEngine.Analytics.Analytics.events.Last());
+
+        // a flagged cheater's events are not logged
+        CheaterState state = AccountModel.instance.cheaterState;
+        int count = UnityEngine.Analytics.Analytics.events.Count;
+        AccountModel.instance.SetCheaterState(CheaterState.Flagged);
+        AnalyticsModel.instance.LogFairyShown();
+        AccountModel.instance.SetCheaterState(state);
+        Assert.Equal(count, UnityEngine.Analytics.Analytics.events.Count);
+        AnalyticsModel.instance.LogFairyShown();
+        Assert.Equal(count + 1, UnityEngine.Analytics.Analytics.events.Count);
     }
 
     // Job 24: options: sound, music, notifications and upgrade amount through the options panel; language choice.
@@ -293,6 +304,11 @@ public class StartTests
         Assert.Equal(TutorialStatus.Completed, tutorials.GetTutorialStatus(TutorialID.PlayerTab));
         Assert.Contains(UnityEngine.Analytics.Analytics.events, e => e.StartsWith("Tutorial.PlayerTab.Finished"));
         Assert.NotEqual(TutorialStatus.Completed, tutorials.GetTutorialStatus(TutorialID.Transmorph));
+        if (tutorials.GetTutorialStatus(TutorialID.HelperTab) == TutorialStatus.Incomplete)
+        {
+            PlayerModel.instance.AddGold(HelperModel.instance.GetHelperInfoFromUnlockOrder(0).GetUpgradeCost(1));
+            Assert.Equal(TutorialStatus.Active, tutorials.GetTutorialStatus(TutorialID.HelperTab));
+        }
         Assert.False(tutorials.CompleteTutorial(TutorialID.PlayerTab));
     }
 
@@ -343,6 +359,8 @@ public class StartTests
     {
         int level = PlayerModel.instance.level;
         double gold = PlayerModel.instance.gold;
+        int volume = OptionsController.instance.ChangeSFXVolume();
+        LocalizationModel.instance.SetLanguage(Language.Spanish);
         StringWriter text = new StringWriter();
         Engine.Quit();
         Engine.Reset();
@@ -358,5 +376,8 @@ public class StartTests
         Assert.Null(Intro());
         Assert.Equal(level, PlayerModel.instance.level);
         Assert.Equal(gold, PlayerModel.instance.gold);
+        Assert.Equal(volume, OptionsController.instance.optionVolume);
+        Assert.Equal(Language.Spanish, LocalizationModel.currentLanguage);
+        LocalizationModel.instance.SetLanguage(Language.English);
     }
 }
