@@ -270,6 +270,18 @@ public class StartTests
         Assert.Equal(diamonds + 10, PlayerModel.instance.Diamonds);
         Close(Find<AlertPanelScript>());
         Close(panel);
+
+        // at the end, a player who took part collects the prize, once
+        ValentinesEndedPanelScript ended = PanelModel.instance.CreateValentinesEndPanel();
+        Assert.True(GameFixture.FramesUntil(() => ended.collectButtonText.text.Length > 0, 300));
+        Assert.True(ended.collectPrizeButton.gameObject.activeSelf);
+        Assert.False(ended.betterLuckNextTimeText.gameObject.activeSelf);
+        Assert.False(events.IsRewardClaimed(valentines));
+        ended.collectPrizeButton.SimulateClick();
+        Assert.True(GameFixture.FramesUntil(() => events.IsRewardClaimed(valentines), 300));
+        events.ClaimReward(valentines);
+        Assert.True(GameFixture.FramesUntil(() => Find<AlertPanelScript>() != null, 300));
+        Close(Find<AlertPanelScript>());
     }
 
     // The panel prefab holds its three reward boxes (clan message, chesterson, clan crates).
