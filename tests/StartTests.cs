@@ -108,6 +108,15 @@ public class StartTests
         bool notification = options.optionNotification;
         panel.soundButton.SimulateClick();
         Assert.Equal((volume + 1) % Enum.GetNames(typeof(SoundLevel)).Length, options.optionVolume);
+        while (options.optionVolume != 0)
+        {
+            panel.soundButton.SimulateClick();
+        }
+        Assert.True(panel.soundMuteIcon.activeSelf);
+        Assert.Equal(0f, AudioController.instance.GetGroupVolume(AudioGroupEnum.SoundEffects));
+        panel.soundButton.SimulateClick();
+        Assert.False(panel.soundMuteIcon.activeSelf);
+        Assert.True(AudioController.instance.GetGroupVolume(AudioGroupEnum.SoundEffects) > 0f);
         panel.notificationsButton.SimulateClick();
         Assert.Equal(!notification, options.optionNotification);
         panel.notificationsButton.SimulateClick();
@@ -371,7 +380,10 @@ public class StartTests
     {
         int level = PlayerModel.instance.level;
         double gold = PlayerModel.instance.gold;
-        int volume = OptionsController.instance.ChangeSFXVolume();
+        while (OptionsController.instance.optionVolume != 0)
+        {
+            OptionsController.instance.ChangeSFXVolume();
+        }
         LocalizationModel.instance.SetLanguage(Language.Spanish);
         StringWriter text = new StringWriter();
         Engine.Quit();
@@ -388,7 +400,12 @@ public class StartTests
         Assert.Null(Intro());
         Assert.Equal(level, PlayerModel.instance.level);
         Assert.Equal(gold, PlayerModel.instance.gold);
-        Assert.Equal(volume, OptionsController.instance.optionVolume);
+        Assert.Equal(0, OptionsController.instance.optionVolume);
+        Assert.True(AudioController.instance.PlaySound(SoundEnum.TapButton1).mute);
+        while (OptionsController.instance.optionVolume != (int)SoundLevel.Medium)
+        {
+            OptionsController.instance.ChangeSFXVolume();
+        }
         Assert.Equal(Language.Spanish, LocalizationModel.currentLanguage);
         LocalizationModel.instance.SetLanguage(Language.English);
     }
