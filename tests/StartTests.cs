@@ -148,7 +148,10 @@ public class StartTests
         GHPlugin.scheduledNotifications.Clear();
         Assert.True(OptionsController.instance.optionNotification);
         Engine.Pause(true);
-        Assert.NotEmpty(GHPlugin.scheduledNotifications);
+        foreach (int days in new[] { 2, 7, 10 })
+        {
+            Assert.Contains(GHPlugin.scheduledNotifications, n => n.delaySeconds == days * 24 * 60 * 60 && n.title.Length > 0);
+        }
         Engine.Pause(false);
         Engine.Frames(1);
         Assert.Empty(GHPlugin.scheduledNotifications);
