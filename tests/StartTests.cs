@@ -105,6 +105,7 @@ public class StartTests
         OptionsPanelScript panel = PanelModel.instance.CreateOptionsPanel();
         Engine.Frames(2);
         int volume = options.optionVolume;
+        int music = options.optionMusic;
         bool notification = options.optionNotification;
         panel.soundButton.SimulateClick();
         Assert.Equal((volume + 1) % Enum.GetNames(typeof(SoundLevel)).Length, options.optionVolume);
@@ -123,13 +124,25 @@ public class StartTests
         Assert.Equal(notification, options.optionNotification);
         panel.musicButton.SimulateClick();
         Assert.StartsWith(LocalizationModel.GetLocalizedString("MUSIC"), panel.musicButtonText.text);
+        while (options.optionVolume != volume)
+        {
+            panel.soundButton.SimulateClick();
+        }
+        while (options.optionMusic != music)
+        {
+            panel.musicButton.SimulateClick();
+        }
 
-        options.SetNumUpgrades(UpgradeAmount.UpgradeMax);
-        Assert.Equal(UpgradeAmount.Upgrade1, options.ChangeUpgradeAmount());
-        Assert.Equal(UpgradeAmount.Upgrade10, options.ChangeUpgradeAmount());
-        Assert.Equal(UpgradeAmount.Upgrade100, options.ChangeUpgradeAmount());
+        // the upgrade amount, chosen on the hero tab's multiplier bar
+        UpgradeAmount amount = options.upgradeAmount;
+        PlayerTabScript tab = PlayerTabScript.instance;
+        tab.multiplierButton.SimulateClick();
+        Assert.True(GameFixture.FramesUntil(() => { tab.x100Button.SimulateClick(); return options.upgradeAmount == UpgradeAmount.Upgrade100; }, 120));
+        Assert.EndsWith(" x100", tab.mulitplierText.text);
         Assert.Equal(UpgradeAmount.UpgradeMax, options.ChangeUpgradeAmount());
-        options.SetNumUpgrades(UpgradeAmount.Upgrade1);
+        Assert.Equal(UpgradeAmount.Upgrade1, options.ChangeUpgradeAmount());
+        options.SetNumUpgrades(amount);
+        Engine.Frames(60);
 
         panel.languageButton.SimulateClick();
         Assert.NotNull(Find<LanguageSelectPanelScript>());
