@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 using Xunit.Abstractions;
@@ -279,8 +280,11 @@ public class StartTests
         ValentinesRewardBoxScript box = panel.rewardBoxes[1];
         Assert.True(box.collectButton.gameObject.activeSelf);
         int diamonds = PlayerModel.instance.Diamonds;
+        GameServer.Player player = game.server.FindPlayer(AccountModel.instance.playerID);
+        int serverDiamonds = player.diamondReceivedServer;
         box.collectButton.SimulateClick();
         Assert.True(GameFixture.FramesUntil(() => PlayerModel.instance.Diamonds == diamonds + 10, 300));
+        Assert.Equal(serverDiamonds + 10, player.diamondReceivedServer);
         Assert.True(events.GetGlobalEventTaskCollected(valentines, chesterson));
         Assert.True(box.fullHeart.gameObject.activeSelf);
         Close(panel);
@@ -396,6 +400,7 @@ public class StartTests
     {
         int level = PlayerModel.instance.level;
         double gold = PlayerModel.instance.gold;
+        int diamonds = PlayerModel.instance.Diamonds;
         while (OptionsController.instance.optionVolume != 0)
         {
             OptionsController.instance.ChangeSFXVolume();
@@ -404,6 +409,8 @@ public class StartTests
         StringWriter text = new StringWriter();
         Engine.Quit();
         Engine.Reset();
+        // as a new run of the program: the instances the last run registered are gone
+        ((System.Collections.IDictionary)typeof(InstanceController).GetField("instances", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         Program.Run(new TypedWhenLoaded("frames 5\ntap\npause\nresume\nclick nothing\nquit\n"), text);
         Engine.quitRequested = false;
         string shown = text.ToString();
@@ -416,6 +423,7 @@ public class StartTests
         Assert.Null(Intro());
         Assert.Equal(level, PlayerModel.instance.level);
         Assert.Equal(gold, PlayerModel.instance.gold);
+        Assert.Equal(diamonds, PlayerModel.instance.Diamonds);
         Assert.Equal(0, OptionsController.instance.optionVolume);
         Assert.True(AudioController.instance.PlaySound(SoundEnum.TapButton1).mute);
         while (OptionsController.instance.optionVolume != (int)SoundLevel.Medium)

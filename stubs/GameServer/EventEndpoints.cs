@@ -390,7 +390,13 @@ namespace GameServer
 			globalEvent.playerCounts.TryGetValue(player.id, out mine);
 			globalEvent.playerCounts[player.id] = mine + 1;
 			globalEvent.globalCount++;
-			return EventCounts(player);
+			// the task's reward (GlobalEventTasksInfo), which the game adds as diamonds given by the server
+			Dictionary<string, string> taskRow = FindRow("GlobalEventTasksInfo", "TaskName", task);
+			if (Cell(taskRow, "RewardType") == "diamonds")
+				player.diamondReceivedServer += (int)CellNumber(taskRow, "RewardAmount");
+			Dictionary<string, object> answer = EventCounts(player);
+			AddDiamondFields(player, answer);
+			return answer;
 		}
 
 		private Dictionary<string, object> EventResults(Request iRequest)
