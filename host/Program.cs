@@ -80,9 +80,11 @@ public static class Program
         Report(output);
     }
 
-    // The game's first scene, as the Unity player loads it; each later scene is built when the game asks for it.
+    // The game's first scene, as the Unity player loads it at a start of the program (no instance is registered yet);
+    // each later scene is built when the game asks for it.
     public static void Boot()
     {
+        InstanceController.Clear();
         Engine.sceneLoaded -= BuildScene;
         Engine.sceneLoaded += BuildScene;
         BuildScene(Engine.sceneNames[0]);

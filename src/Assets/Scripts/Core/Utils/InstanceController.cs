@@ -18,6 +18,14 @@ public static class InstanceController
 		}
 	}
 
+	/// <summary>
+	/// Forgets every registered instance, as at a new start of the program
+	/// </summary>
+	public static void Clear()
+	{
+		instances.Clear();
+	}
+
 	public static MonoBehaviour GetInstance(Type type)
 	{
 		MonoBehaviour instance;
