@@ -144,13 +144,28 @@ public class StartTests
         options.SetNumUpgrades(amount);
         Engine.Frames(60);
 
+        // the language panel's prefab holds a button for each language
+        LanguageSelectPanelScript languagePrefab = ((GameObject)Resources.Load("Prefabs/LanguageSelectPanelPrefab")).GetComponent<LanguageSelectPanelScript>();
+        if (languagePrefab.buttons.Length == 0)
+        {
+            languagePrefab.buttons = new[] { Language.English, Language.French }.Select(l =>
+            {
+                GameObject button = new GameObject(l.ToString());
+                button.transform.SetParent(languagePrefab.transform, false);
+                LanguageButtonUIItem item = button.AddComponent<LanguageButtonUIItem>();
+                item.language = l;
+                return item;
+            }).ToArray();
+        }
         panel.languageButton.SimulateClick();
-        Assert.NotNull(Find<LanguageSelectPanelScript>());
-        LocalizationModel.instance.SetLanguage(Language.French);
+        LanguageSelectPanelScript languages = Find<LanguageSelectPanelScript>();
+        Assert.Equal(new Color(0.23f, 0.23f, 0.3f), languages.buttons[0].background.color);
+        languages.buttons[1].SimulateClick();
+        Engine.Frames(1);
         Assert.Equal(Language.French, LocalizationModel.currentLanguage);
         Assert.Equal("French", PlayerPrefs.GetString("current_language"));
+        Assert.Null(Find<LanguageSelectPanelScript>());
         LocalizationModel.instance.SetLanguage(Language.English);
-        Close(Find<LanguageSelectPanelScript>());
         Close(panel);
     }
 
