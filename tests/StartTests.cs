@@ -327,19 +327,26 @@ public class StartTests
         Close(Find<AlertPanelScript>());
     }
 
-    // The panel prefab holds its three reward boxes (clan message, chesterson, clan crates).
+    // Opened with the event's button (a HUD button); the panel prefab holds its three reward boxes (clan message,
+    // chesterson, clan crates).
     static ValentinesPanelScript OpenValentinesPanel()
     {
-        ValentinesPanelScript panel = PanelModel.instance.CreateValentinesPanel();
-        panel.rewardBoxes = new ValentinesRewardBoxScript[3];
-        for (int i = 0; i < 3; i++)
+        ValentinesPanelScript prefab = ((GameObject)Resources.Load("Prefabs/ValentinesPanelPrefab")).GetComponent<ValentinesPanelScript>();
+        if (prefab.rewardBoxes.Length == 0)
         {
-            GameObject box = new GameObject("rewardBox" + i);
-            box.transform.SetParent(panel.transform, false);
-            panel.rewardBoxes[i] = box.AddComponent<ValentinesRewardBoxScript>();
+            prefab.rewardBoxes = Enumerable.Range(0, 3).Select(i =>
+            {
+                GameObject box = new GameObject("rewardBox" + i);
+                box.transform.SetParent(prefab.transform, false);
+                return box.AddComponent<ValentinesRewardBoxScript>();
+            }).ToArray();
         }
+        ValentinesButtonScript button = new GameObject("ValentinesButton").AddComponent<ValentinesButtonScript>();
+        Engine.Frames(1);
+        button.valentinesButton.SimulateClick();
+        UnityEngine.Object.Destroy(button.gameObject);
         Engine.Frames(2);
-        return panel;
+        return Find<ValentinesPanelScript>();
     }
 
     // Job 28: the first tutorial: with gold for a hero level, the hero tab is shown; a level up completes it.
