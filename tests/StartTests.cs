@@ -358,10 +358,12 @@ public class StartTests
         {
             PlayerModel.instance.AddGold(PlayerModel.instance.GetUpgradeCost(1));
             Assert.Equal(TutorialStatus.Active, tutorials.GetTutorialStatus(TutorialID.PlayerTab));
+            Assert.NotNull(Find<TutorialFingerScript>());
             MenuBar.instance.tab1TabButton.SimulateClick();
             Engine.Frames(1);
             Assert.True(PlayerModel.instance.UpgradePlayer(1));
             Engine.Frames(1);
+            Assert.Null(Find<TutorialFingerScript>());
         }
         Assert.Equal(TutorialStatus.Completed, tutorials.GetTutorialStatus(TutorialID.PlayerTab));
         Assert.Contains(UnityEngine.Analytics.Analytics.events, e => e.StartsWith("Tutorial.PlayerTab.Finished"));
@@ -372,6 +374,16 @@ public class StartTests
             Assert.Equal(TutorialStatus.Active, tutorials.GetTutorialStatus(TutorialID.HelperTab));
         }
         Assert.False(tutorials.CompleteTutorial(TutorialID.PlayerTab));
+
+        // the tutorial pages, from the options
+        OptionsPanelScript options = PanelModel.instance.CreateOptionsPanel();
+        Engine.Frames(1);
+        options.tutorialButton.SimulateClick();
+        Engine.Frames(1);
+        Find<TutorialPanelScript>().bigButtonTop.SimulateClick();
+        Engine.Frames(1);
+        Assert.Null(Find<TutorialPanelScript>());
+        Close(options);
     }
 
     // Job 27: the stats display, the lore book, the update history and the startup message.
