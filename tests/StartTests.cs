@@ -439,6 +439,10 @@ public class StartTests
             OptionsController.instance.ChangeSFXVolume();
         }
         LocalizationModel.instance.SetLanguage(Language.Spanish);
+        // the server's newer server vars (a startup message to show) are read at the next start
+        string serverVars = InfoDocs.LoadAsText("ServerVarsInfo");
+        game.server.OfferInfoFile("ServerVarsInfo", serverVars.Replace("needToShowStartMessage\tfalse\tfalse\tfalse", "needToShowStartMessage\ttrue\ttrue\ttrue")
+            .Replace("startMessageCanClose\tfalse\tfalse\tfalse", "startMessageCanClose\ttrue\ttrue\ttrue").TrimEnd('\n') + "\nstartMessageId\tmessage-2\tmessage-2\tmessage-2\n");
         StringWriter text = new StringWriter();
         Engine.Quit();
         Engine.Reset();
@@ -462,5 +466,11 @@ public class StartTests
         }
         Assert.Equal(Language.Spanish, LocalizationModel.currentLanguage);
         LocalizationModel.instance.SetLanguage(Language.English);
+        Assert.True(ServerVarsModel.needToShowStartMessage);
+        Assert.Equal("message-2", ServerVarsModel.startMessageId);
+        Close(Find<StartupMessagePanelScript>());
+        game.server.OfferInfoFile("ServerVarsInfo", serverVars);
+        InfoDocsUpdater.ClearFiles();
+        ServerVarsModel.needToShowStartMessage = false;
     }
 }
