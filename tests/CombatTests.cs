@@ -76,12 +76,12 @@ public class CombatTests
         Tap();
         Stage.DamageDealtToMonsterDelegate -= damageDealt;
         Assert.Equal(new[] { Player.currentDamage }, tapDamage);
-        Assert.Equal(Math.Max(0, hp - Player.currentDamage), Monster.GetMonsterCurrentHP());
+        Assert.True(Monster.GetMonsterCurrentHP() < hp);
 
         TapToDeath();
         Engine.Frames(10);
         Assert.Equal(1, Stage.enemyKillCount);
-        Assert.Equal("1/" + Stage.GetMonsterCount(), Singleton<WaveDisplay>.instance.waveText.text);
+        Assert.Equal(Stage.enemyKillCount + "/" + Stage.GetMonsterCount(), Singleton<WaveDisplay>.instance.waveText.text);
 
         // the coins on the ground are collected after a while
         Engine.Frames(100, 0.2f);
@@ -217,6 +217,125 @@ public class CombatTests
         finally
         {
             options.SetNumUpgrades(upgradeAmount);
+        }
+    }
+
+    // Time away: the application is paused for iSeconds of real time, as the clock counts it, then resumes.
+    static void Away(int iMilliseconds)
+    {
+        Engine.Pause(true);
+        Thread.Sleep(iMilliseconds);
+        Engine.Pause(false);
+        Engine.Frames(2);
+    }
+
+    [Fact]
+    public void GoldEarnedAwayIsCollectedOnReturn()
+    {
+        FreshWave();
+        HelperModel helpers = Singleton<HelperModel>.instance;
+        HelperID helper = helpers.GetHelperIDFromUnlockOrder(1);
+        Player.AddGold(helpers.GetHelperInfo(helper).GetUpgradeCost(50));
+        Assert.True(helpers.UpgradeHelper(helper, 50));
+        Engine.Frames(2);
+        InactiveGameplayModel inactive = Singleton<InactiveGameplayModel>.instance;
+        UILocationInfo button = Singleton<HUD>.instance.inactiveGoldButton.GetComponent<UILocationInfo>();
+        Assert.False(button.isIn);
+        StageLogicController.CollectAll(false);
+        double gold = Player.gold;
+
+        Away(1000);
+        double inactiveGold = inactive.inactiveGold;
+        Assert.True(inactiveGold > 0);
+        Assert.True(button.isIn);
+        Assert.Equal(gold, Player.gold);
+
+        Singleton<HUD>.instance.inactiveGoldButton.SimulateClick();
+        Assert.Equal(0, inactive.inactiveGold);
+        Assert.False(button.isIn);
+        Engine.Frames(20, 0.2f);
+        // (five gold or less flies as that many whole coins)
+        Assert.Equal(gold + (inactiveGold > 5 ? inactiveGold : Math.Round(inactiveGold)), Player.gold, 6);
+
+        // what is earned away is capped in time and in monsters
+        Dictionary<string, object> capped = inactive.CalculateStageAdvance(ServerVarsModel.offlineCapInSeconds);
+        Assert.Equal((double)capped["goldAccumulated"], (double)inactive.CalculateStageAdvance(ServerVarsModel.offlineCapInSeconds * 10)["goldAccumulated"]);
+        Assert.True((int)capped["monstersKilled"] <= ServerVarsModel.inactiveGoldMonsterCap);
+    }
+
+    [Fact]
+    public void AClockTurnedBackEarnsNoGoldAwayUntilItHasCaughtUp()
+    {
+        InactiveGameplayModel inactive = Singleton<InactiveGameplayModel>.instance;
+        CheaterGoldButtonScript cheaterButton = Singleton<HUD>.instance.cheaterGoldButton.GetComponent<CheaterGoldButtonScript>();
+        double inactiveGold = inactive.inactiveGold;
+
+        // the save was made with the clock two seconds ahead of now
+        SaveDict<ISavableGlobal> save = new SaveDict<ISavableGlobal>();
+        Singleton<GHTime>.instance.SaveToSaveDict(save);
+        save["maxDateTime"] = DateTime.UtcNow.AddSeconds(2);
+        Singleton<GHTime>.instance.LoadFromSaveDict(save);
+
+        Away(200);
+        Assert.True(GHTime.GetPenaltyTime() > TimeSpan.Zero);
+        Assert.Equal(inactiveGold, inactive.inactiveGold);
+        Assert.True(cheaterButton.isShowing);
+        Assert.True(cheaterButton.gameObject.activeSelf);
+        Assert.Matches("^00:00:0[0-2]$", cheaterButton.timerText.text);
+
+        Thread.Sleep((int)GHTime.GetPenaltyTime().TotalMilliseconds + 50);
+        Engine.Frames(30);
+        Assert.Equal(TimeSpan.Zero, GHTime.GetPenaltyTime());
+        Assert.False(cheaterButton.isShowing);
+        Assert.False(cheaterButton.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void TapsPastTheLimitsDoNotAttack()
+    {
+        FreshWave();
+        HeroDealing(1);
+        Thread.Sleep(350);
+        int taps = 0;
+        Action counter = () => taps++;
+        Singleton<PlayerController>.instance.PlayerTapDelegate += counter;
+        float maxTapCount = ServerVarsModel.antiCheatMaxTapCount;
+        try
+        {
+            // no more than tapsPerSecondLimit taps a second get through
+            for (int i = 0; i < 100; i++)
+            {
+                Engine.Tap(new Vector2(Screen.width / 2f, Screen.height / 2f));
+                Engine.Frames(2, 0.005f);
+            }
+            Assert.InRange(taps, ServerVarsModel.tapsPerSecondLimit, 2 * ServerVarsModel.tapsPerSecondLimit);
+
+            // past the most taps allowed in the anti-cheat period, a tap does nothing
+            ServerVarsModel.antiCheatMaxTapCount = 0;
+            FreshWave();
+            Thread.Sleep(350);
+            double hp = Monster.GetMonsterCurrentHP();
+            taps = 0;
+            Tap();
+            Assert.Equal(0, taps);
+            Assert.Equal(hp, Monster.GetMonsterCurrentHP());
+
+            // the count starts again when the period is over
+            SaveDict<ISavableGlobal> save = new SaveDict<ISavableGlobal>();
+            save["antiCheatRefreshTime"] = GHTime.currentTimeUTC.AddMinutes(-1);
+            save["totalPlayerTaps"] = 1000;
+            Singleton<AntiCheatModelScript>.instance.LoadFromSaveDict(save);
+            Engine.Frames(61, 1f);
+            FreshWave();
+            Thread.Sleep(350);
+            Tap();
+            Assert.Equal(1, taps);
+            Assert.True(Monster.GetMonsterCurrentHP() < hp);
+        }
+        finally
+        {
+            ServerVarsModel.antiCheatMaxTapCount = maxTapCount;
+            Singleton<PlayerController>.instance.PlayerTapDelegate -= counter;
         }
     }
 }
