@@ -153,7 +153,7 @@ public static class Program
         }
         else if (singleton is CoinsQueue coinsQueue)
         {
-            UnityEngine.Object.DestroyImmediate(coinsQueue.prefab.gameObject);
+            UnityEngine.Object.Destroy(coinsQueue.prefab.gameObject);
             coinsQueue.prefab = Child<CoinDroppedItem>(coinsQueue.transform, "prefab");
         }
         else if (singleton is StatsDisplayScript statsDisplay)
