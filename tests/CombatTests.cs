@@ -283,6 +283,14 @@ public class CombatTests
         Assert.True(cheaterButton.gameObject.activeSelf);
         Assert.Matches("^00:00:0[0-2]$", cheaterButton.timerText.text);
 
+        // the button tells why
+        Singleton<HUD>.instance.cheaterGoldButton.SimulateClick();
+        AlertPanelScript panel = (AlertPanelScript)UnityEngine.Object.FindObjectOfType(typeof(AlertPanelScript));
+        Assert.Equal(LocalizationModel.GetLocalizedString("CHEATER_INACTIVE_GOLD"), panel.description.text);
+        panel.smallCloseButton.SimulateClick();
+        Engine.Frames(2);
+        Assert.Null((AlertPanelScript)UnityEngine.Object.FindObjectOfType(typeof(AlertPanelScript)));
+
         Thread.Sleep((int)GHTime.GetPenaltyTime().TotalMilliseconds + 50);
         Engine.Frames(30);
         Assert.Equal(TimeSpan.Zero, GHTime.GetPenaltyTime());
