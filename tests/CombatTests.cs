@@ -110,7 +110,7 @@ public class CombatTests
     public void ATapIsSometimesCriticalAndHitsHarder()
     {
         int crits = 0;
-        for (int i = 0; i < 5000; i++)
+        for (int i = 0; i < 200000; i++)
         {
             bool isCrit;
             double damage = Player.GetPlayerDamage(out isCrit);
@@ -125,7 +125,16 @@ public class CombatTests
             }
         }
         Assert.True(Player.critMinMult > 1);
-        Assert.InRange(crits, 5000 * Player.critChance / 2, 5000 * Player.critChance * 2);
+        Assert.InRange(crits, 200000 * Player.critChance / 2, 200000 * Player.critChance * 2);
+
+        // the hero's attack on a tap: a critical one plays its own animation and counts as critical
+        AchievementInfo critCount = Singleton<AchievementModel>.instance.GetAchievmentInfo(AchievementType.CriticalCount);
+        double critsBefore = critCount.progress;
+        for (int i = 0; i < 10000; i++)
+        {
+            Singleton<PlayerController>.instance.TapAttack();
+        }
+        Assert.InRange(critCount.progress - critsBefore, 1, 10000 * Player.critChance * 3);
     }
 
     [Fact]
