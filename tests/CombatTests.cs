@@ -159,6 +159,7 @@ public class CombatTests
         // time runs out: the boss is forfeited, the stage stays, the wave stays full
         Engine.Frames((int)duration - 1, 1f);
         Assert.True(Stage.isBossBattle);
+        Assert.Equal(Singleton<BossTimerScript>.instance.timer.ToString("0.0"), Singleton<BossTimerScript>.instance.timerText.text);
         Engine.Frames(3, 1f);
         Assert.False(Stage.isBossBattle);
         Assert.False(Singleton<BossTimerScript>.instance.gameObject.activeSelf);
