@@ -82,6 +82,7 @@ public static class Program
     {
         Engine.sceneLoaded -= BuildScene;
         Engine.sceneLoaded += BuildScene;
+        SetPrefabData();
         BuildScene(Engine.sceneNames[0]);
     }
 
@@ -110,7 +111,7 @@ public static class Program
     }
 
     // Objects of the play scene that are no Singleton<T> (they find themselves through InstanceController) but hold scene data.
-    static readonly Type[] sceneQueues = { typeof(CoinsQueue) };
+    static readonly Type[] sceneQueues = { typeof(CoinsQueue), typeof(DiamondsQueue) };
 
     // The lists that the scene holds and that the game's code cannot go without: the serialized-field wiring
     // leaves lists empty (DESIGN.md), so the player puts in as many entries as the code indexes.
@@ -130,6 +131,14 @@ public static class Program
                 Child<tk2dSprite>(tabButton.transform, "Icon");
             }
         }
+        else if (singleton is RewardAnimationController rewardAnimation)
+        {
+            rewardAnimation.multiAnimationScreenPrefab = Resources.Load<GameObject>("Prefabs/MultiAnimationScreen");
+        }
+        else if (singleton is DiamondsQueue diamondsQueue)
+        {
+            diamondsQueue.prefab.gameObject.AddComponent<DiamondType>();
+        }
         else if (singleton is StageProgressionScript stageProgression)
         {
             stageProgression.stageFillerColors = Enumerable.Repeat(Color.white, Enum.GetValues(typeof(BackgroundType)).Length - 1).ToList();
@@ -142,6 +151,7 @@ public static class Program
                 button.gameObject.AddComponent<UILocationInfo>().moveInOnStart = button != hud.inactiveGoldButton && button != hud.cheaterGoldButton;
             }
             hud.cheaterGoldButton.gameObject.AddComponent<CheaterGoldButtonScript>();
+            hud.dailyRewardButtonScript.dailyRewardButton.gameObject.AddComponent<UILocationInfo>();
         }
         else if (singleton is PlayerController playerController)
         {
@@ -164,6 +174,30 @@ public static class Program
                 Child<tk2dSprite>(semiCircle.transform, "sprite");
             }
         }
+    }
+
+    // What the panels' prefabs hold and their code cannot go without (lists, a component on a child), put in the
+    // prefab as loaded by path, so that every panel made from it has them. The shop shows its six offers of the day.
+    static void SetPrefabData()
+    {
+        DailyRewardPanelScript dailyReward = Resources.Load<GameObject>("Prefabs/DailyRewardPanelPrefab").GetComponent<DailyRewardPanelScript>();
+        dailyReward.DailyRewardSlots = Children<DailyRewardSlot>(dailyReward, "dailyRewardSlot", dailyReward.numDailySlots).Select(s => s.gameObject).ToArray();
+
+        ShopPanelScript shop = Resources.Load<GameObject>("Prefabs/ShopPanelPrefab").GetComponent<ShopPanelScript>();
+        shop.shopPanelItems = Children<ShopPanelItemScript>(shop, "shopPanelItem", 6);
+
+        ShopChestInfoPanelScript chestInfo = Resources.Load<GameObject>("Prefabs/ShopChestInfoPanelPrefab").GetComponent<ShopChestInfoPanelScript>();
+        chestInfo.itemGOs = Children<Transform>(chestInfo, "item", 4).Select(t => t.gameObject).ToArray();
+        chestInfo.itemDescTexts = Children<TMPro.TextMeshPro>(chestInfo, "itemDesc", 4);
+        chestInfo.itemCountTexts = Children<TMPro.TextMeshPro>(chestInfo, "itemCount", 4);
+        chestInfo.itemIcons = Children<tk2dSprite>(chestInfo, "itemIcon", 4);
+
+        BundlePanelScript bundle = Resources.Load<GameObject>("Prefabs/BundlePanelPrefab").GetComponent<BundlePanelScript>();
+        bundle.textArray = Children<TMPro.TextMeshPro>(bundle, "text", 7);
+
+        RewardPS rewardPS = Resources.Load<GameObject>("Prefabs/MultiAnimationScreen").GetComponent<MultiAnimationScreen>().rewardPSPrefab.GetComponent<RewardPS>();
+        rewardPS.whiteImageSprite.gameObject.AddComponent<CircleCropScript>();
+        rewardPS.spriteCollections = Children<tk2dSpriteCollectionData>(rewardPS, "spriteCollection", typeof(RewardPS).GetNestedType("SpriteCollection", System.Reflection.BindingFlags.NonPublic).GetEnumValues().Length);
     }
 
     static T[] Children<T>(MonoBehaviour parent, string name, int count) where T : Component
