@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -26,9 +27,18 @@ public class CombatTests
         Engine.Frames(2);
     }
 
+    // Where a world position shows on the screen, through the (orthographic, unturned) main camera.
+    static Vector2 ScreenPoint(Vector3 iWorld)
+    {
+        Camera camera = Camera.main;
+        Vector3 offset = iWorld - camera.transform.position;
+        return new Vector2((offset.x / (camera.orthographicSize * camera.aspect) + 1) / 2 * Screen.width, (offset.y / camera.orthographicSize + 1) / 2 * Screen.height);
+    }
+
     // A fresh wave on the current main stage, out of any boss fight.
     static void FreshWave()
     {
+        StageLogicController.CollectAll(false);
         if (Stage.isBossBattle)
         {
             Stage.currentStageLogic.ForfitBoss();
@@ -83,7 +93,15 @@ public class CombatTests
         Assert.Equal(1, Stage.enemyKillCount);
         Assert.Equal(Stage.enemyKillCount + "/" + Stage.GetMonsterCount(), Singleton<WaveDisplay>.instance.waveText.text);
 
-        // the coins on the ground are collected after a while
+        // a coin on the ground is collected with a tap on it, the others after a while
+        Engine.Frames(60);
+        CoinDroppedItem coin = UnityEngine.Object.FindObjectsOfType(typeof(CoinDroppedItem)).Cast<CoinDroppedItem>().First(c => c.IsOnGround());
+        double coinValue = coin.value;
+        Engine.Tap(ScreenPoint(coin.transform.position));
+        Engine.Frames(2);
+        Assert.False(coin.IsOnGround());
+        Engine.Frames(30, 0.1f);
+        Assert.Equal(gold + coinValue, Player.gold, 6);
         Engine.Frames(100, 0.2f);
         Assert.True(Player.gold > gold);
         Assert.Equal(GHTool.ShowDoubleInShortString(Math.Floor(Player.gold)), Singleton<HUD>.instance.coinText.text);
@@ -204,6 +222,7 @@ public class CombatTests
             Assert.Equal(level + 1, Player.level);
             Assert.Equal(5, Player.gold, 6);
             Assert.True(Player.currentDamage > damage);
+            Assert.StartsWith(GHTool.ShowDoubleInShortString(Player.currentDamage) + " ", Singleton<PlayerTabScript>.instance.playerTabHeader.text);
             Assert.Contains(">" + (level + 1) + "<", hero.levelText.text);
             Assert.Equal("grayButtonBig", hero.buttonSprite.GetCurrentSpriteDef().name);
 
