@@ -93,15 +93,16 @@ public class CombatTests
         Assert.Equal(1, Stage.enemyKillCount);
         Assert.Equal(Stage.enemyKillCount + "/" + Stage.GetMonsterCount(), Singleton<WaveDisplay>.instance.waveText.text);
 
-        // a coin on the ground is collected with a tap on it, the others after a while
+        // a coin on the ground is collected with a tap on it (with any coin lying under the finger), the others after a while
         Engine.Frames(60);
-        CoinDroppedItem coin = UnityEngine.Object.FindObjectsOfType(typeof(CoinDroppedItem)).Cast<CoinDroppedItem>().First(c => c.IsOnGround());
-        double coinValue = coin.value;
+        Dictionary<CoinDroppedItem, double> onGround = UnityEngine.Object.FindObjectsOfType(typeof(CoinDroppedItem)).Cast<CoinDroppedItem>().Where(c => c.IsOnGround()).ToDictionary(c => c, c => c.value);
+        CoinDroppedItem coin = onGround.Keys.First();
         Engine.Tap(ScreenPoint(coin.transform.position));
         Engine.Frames(2);
         Assert.False(coin.IsOnGround());
+        double collected = onGround.Where(c => !c.Key.IsOnGround()).Sum(c => c.Value);
         Engine.Frames(30, 0.1f);
-        Assert.Equal(gold + coinValue, Player.gold, 6);
+        Assert.Equal(gold + collected, Player.gold, 6);
         Engine.Frames(100, 0.2f);
         Assert.True(Player.gold > gold);
         Assert.Equal(GHTool.ShowDoubleInShortString(Math.Floor(Player.gold)), Singleton<HUD>.instance.coinText.text);
