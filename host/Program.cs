@@ -135,6 +135,16 @@ public static class Program
         {
             rewardAnimation.multiAnimationScreenPrefab = Resources.Load<GameObject>("Prefabs/MultiAnimationScreen");
         }
+        else if (singleton is HUD hud)
+        {
+            hud.dailyRewardButtonScript.dailyRewardButton.gameObject.AddComponent<UILocationInfo>();
+            // the buttons that the HUD slides in and out; the offline and cheater gold buttons wait outside
+            foreach (tk2dUIItem button in new[] { hud.tournamentButton, hud.dailyRewardButton, hud.inactiveGoldButton, hud.cheaterGoldButton, hud.eggsButton, hud.announcementButton })
+            {
+                button.gameObject.AddComponent<UILocationInfo>().moveInOnStart = button != hud.inactiveGoldButton && button != hud.cheaterGoldButton;
+            }
+            hud.cheaterGoldButton.gameObject.AddComponent<CheaterGoldButtonScript>();
+        }
         else if (singleton is DiamondsQueue diamondsQueue)
         {
             diamondsQueue.prefab.gameObject.AddComponent<DiamondType>();
@@ -142,16 +152,6 @@ public static class Program
         else if (singleton is StageProgressionScript stageProgression)
         {
             stageProgression.stageFillerColors = Enumerable.Repeat(Color.white, Enum.GetValues(typeof(BackgroundType)).Length - 1).ToList();
-        }
-        else if (singleton is HUD hud)
-        {
-            // the buttons that the HUD slides in and out; the offline and cheater gold buttons wait outside
-            foreach (tk2dUIItem button in new[] { hud.tournamentButton, hud.dailyRewardButton, hud.inactiveGoldButton, hud.cheaterGoldButton, hud.eggsButton, hud.announcementButton })
-            {
-                button.gameObject.AddComponent<UILocationInfo>().moveInOnStart = button != hud.inactiveGoldButton && button != hud.cheaterGoldButton;
-            }
-            hud.cheaterGoldButton.gameObject.AddComponent<CheaterGoldButtonScript>();
-            hud.dailyRewardButtonScript.dailyRewardButton.gameObject.AddComponent<UILocationInfo>();
         }
         else if (singleton is PlayerController playerController)
         {

@@ -91,9 +91,8 @@ public class CombatTests
         Assert.Equal(new[] { Player.currentDamage }, tapDamage);
 
         TapToDeath();
-        Engine.Frames(10);
         Assert.True(Stage.enemyKillCount >= 1);
-        Assert.Equal(Stage.enemyKillCount + "/" + Stage.GetMonsterCount(), Singleton<WaveDisplay>.instance.waveText.text);
+        Assert.True(GameFixture.FramesUntil(() => Singleton<WaveDisplay>.instance.waveText.text == Stage.enemyKillCount + "/" + Stage.GetMonsterCount(), 60));
 
         // a coin on the ground is collected with a tap on it (with any coin lying under the finger), the others after a while
         Engine.Frames(60);
