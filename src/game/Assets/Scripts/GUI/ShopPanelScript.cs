@@ -5,6 +5,7 @@ using TMPro;
 
 public enum ShopItemID
 {
+    Avatar,
     Chests,
     Egg,
     Equipment,

@@ -1,0 +1,9 @@
+public enum ShopChestContentType
+{
+    equipmentLegendary,
+    skillPoints,
+    petsLvl5,
+    weapons,
+    equipmentRare,
+    petsLvl1
+}
