@@ -82,6 +82,7 @@ public static class Program
     {
         Engine.sceneLoaded -= BuildScene;
         Engine.sceneLoaded += BuildScene;
+        SetPrefabData();
         BuildScene(Engine.sceneNames[0]);
     }
 
@@ -91,7 +92,7 @@ public static class Program
         Type loadingScene = typeof(LoadingScene);
         IEnumerable<Type> singletons = typeof(GameController).Assembly.GetTypes()
             .Where(t => !t.IsAbstract && t.BaseType != null && t.BaseType.IsGenericType && t.BaseType.GetGenericTypeDefinition() == typeof(Singleton<>));
-        List<Type> sceneTypes = sceneName == "LoadingScene" ? new List<Type> { loadingScene } : singletons.Where(t => t != loadingScene).ToList();
+        List<Type> sceneTypes = sceneName == "LoadingScene" ? new List<Type> { loadingScene } : singletons.Where(t => t != loadingScene).Concat(sceneQueues).ToList();
 
         List<GameObject> sceneObjects = new List<GameObject>();
         foreach (Type type in sceneTypes)
@@ -107,16 +108,10 @@ public static class Program
         {
             go.SetActive(true);
         }
-        if (sceneName != "LoadingScene")
-        {
-            // The play scene's coin queue drops coins: its prefab holds a CoinDroppedItem.
-            CoinsQueue coins = (CoinsQueue)InstanceController.GetInstance(typeof(CoinsQueue));
-            GameObject coin = new GameObject("CoinDroppedItem");
-            coin.SetActive(false);
-            coin.transform.SetParent(coins.transform, false);
-            coins.prefab = coin.AddComponent<CoinDroppedItem>();
-        }
     }
+
+    // Objects of the play scene that are no Singleton<T> (they find themselves through InstanceController) but hold scene data.
+    static readonly Type[] sceneQueues = { typeof(DiamondsQueue), typeof(CoinsQueue) };
 
     // The lists that the scene holds and that the game's code cannot go without: the serialized-field wiring
     // leaves lists empty (DESIGN.md), so the player puts in as many entries as the code indexes.
@@ -128,7 +123,8 @@ public static class Program
             menuBar.notificationCircles = Children<CircleCountScript>(menuBar, "notificationCircle", tabs);
             menuBar.tabButtonSprites = Children<tk2dSlicedSprite>(menuBar, "tabButton", tabs);
             menuBar.tabButtonIcons = Children<tk2dSprite>(menuBar, "tabButtonIcon", tabs);
-            // The perk tab's content: its tab script and one list item per perk.
+            // The perk tab's content, inside its scroll list: its tab script and one list item per perk.
+            menuBar.content6.SetParent(menuBar.scrollList6.transform, false);
             PerkTabScript perkTab = menuBar.content6.gameObject.AddComponent<PerkTabScript>();
             foreach (PerkID id in Enum.GetValues(typeof(PerkID)).Cast<PerkID>().Where(p => p != PerkID.None))
             {
@@ -137,12 +133,26 @@ public static class Program
                 perk.perkTab = perkTab;
             }
         }
+        else if (singleton is RewardAnimationController rewardAnimation)
+        {
+            rewardAnimation.multiAnimationScreenPrefab = Resources.Load<GameObject>("Prefabs/MultiAnimationScreen");
+        }
+        else if (singleton is DiamondsQueue diamondsQueue)
+        {
+            diamondsQueue.prefab.gameObject.AddComponent<DiamondType>();
+        }
+        else if (singleton is CoinsQueue coinsQueue)
+        {
+            // The coin queue's prefab is a coin (RecycleQueue keeps a prefab under the queue as a template).
+            coinsQueue.prefab = Children<CoinDroppedItem>(coinsQueue, "CoinDroppedItem", 1)[0];
+        }
         else if (singleton is StageProgressionScript stageProgression)
         {
             stageProgression.stageFillerColors = Enumerable.Repeat(Color.white, Enum.GetValues(typeof(BackgroundType)).Length - 1).ToList();
         }
         else if (singleton is HUD hud)
         {
+            hud.dailyRewardButtonScript.dailyRewardButton.gameObject.AddComponent<UILocationInfo>();
             foreach (ActiveSkillID id in CastSkills())
             {
                 Children<ActiveSkillButton>(hud.activeSkillButtonsGO.transform, "ActiveSkillButton" + id, 1)[0].activeSkillID = id;
@@ -175,6 +185,30 @@ public static class Program
     static IEnumerable<ActiveSkillID> CastSkills()
     {
         return Enum.GetValues(typeof(ActiveSkillID)).Cast<ActiveSkillID>().Where(id => id != ActiveSkillID.None && id != ActiveSkillID.DoubleDamage && id != ActiveSkillID.PowerOfSwipe);
+    }
+
+    // What the panels' prefabs hold and their code cannot go without (lists, a component on a child), put in the
+    // prefab as loaded by path, so that every panel made from it has them. The shop shows its six offers of the day.
+    static void SetPrefabData()
+    {
+        DailyRewardPanelScript dailyReward = Resources.Load<GameObject>("Prefabs/DailyRewardPanelPrefab").GetComponent<DailyRewardPanelScript>();
+        dailyReward.DailyRewardSlots = Children<DailyRewardSlot>(dailyReward, "dailyRewardSlot", dailyReward.numDailySlots).Select(s => s.gameObject).ToArray();
+
+        ShopPanelScript shop = Resources.Load<GameObject>("Prefabs/ShopPanelPrefab").GetComponent<ShopPanelScript>();
+        shop.shopPanelItems = Children<ShopPanelItemScript>(shop, "shopPanelItem", 6);
+
+        ShopChestInfoPanelScript chestInfo = Resources.Load<GameObject>("Prefabs/ShopChestInfoPanelPrefab").GetComponent<ShopChestInfoPanelScript>();
+        chestInfo.itemGOs = Children<Transform>(chestInfo, "item", 4).Select(t => t.gameObject).ToArray();
+        chestInfo.itemDescTexts = Children<TMPro.TextMeshPro>(chestInfo, "itemDesc", 4);
+        chestInfo.itemCountTexts = Children<TMPro.TextMeshPro>(chestInfo, "itemCount", 4);
+        chestInfo.itemIcons = Children<tk2dSprite>(chestInfo, "itemIcon", 4);
+
+        BundlePanelScript bundle = Resources.Load<GameObject>("Prefabs/BundlePanelPrefab").GetComponent<BundlePanelScript>();
+        bundle.textArray = Children<TMPro.TextMeshPro>(bundle, "text", 7);
+
+        RewardPS rewardPS = Resources.Load<GameObject>("Prefabs/MultiAnimationScreen").GetComponent<MultiAnimationScreen>().rewardPSPrefab.GetComponent<RewardPS>();
+        rewardPS.whiteImageSprite.gameObject.AddComponent<CircleCropScript>();
+        rewardPS.spriteCollections = Children<tk2dSpriteCollectionData>(rewardPS, "spriteCollection", typeof(RewardPS).GetNestedType("SpriteCollection", System.Reflection.BindingFlags.NonPublic).GetEnumValues().Length);
     }
 
     static T[] Children<T>(Component parent, string name, int count) where T : Component

@@ -155,12 +155,12 @@ public class JobsBTests
     // The perk tab's list item for a perk: its button asks to confirm, and yes uses the perk.
     static void BuyPerkFromTab(PerkID id)
     {
-        Singleton<MenuBar>.instance.tab6TabButton.SimulateClick();
+        // What the perk tab button does (the tutorial keeps the button itself hidden from a new player).
+        Singleton<MenuBar>.instance.SwitchTab(Tab.TabPerk, false);
         PerkListItemScript item = Object.FindObjectsOfType<PerkListItemScript>().Single(p => p.perkID == id);
         Assert.Contains(Singleton<PerkModel>.instance.GetPerkCost(id).ToString(), item.perkCostText.text);
         Assert.True(item.perkButton.SimulateClick());
         Assert.True(Object.FindObjectsOfType<AlertPanelScript>().Single().yesButton.SimulateClick());
-        Singleton<MenuBar>.instance.SwitchTab(Tab.Closed, false);
     }
 
     [Fact]
@@ -175,6 +175,7 @@ public class JobsBTests
         BuyPerkFromTab(PerkID.MakeItRain);
         Assert.Equal(diamonds - cost, player.Diamonds);
         Assert.EndsWith(" " + player.Diamonds, Object.FindObjectsOfType<PerkTabScript>().Single().diamondText.text);
+        Singleton<MenuBar>.instance.SwitchTab(Tab.Closed, false);
         Assert.True(GameFixture.FramesUntil(() => player.gold >= gold + rain * 0.99, 2400));
     }
 
@@ -186,8 +187,8 @@ public class JobsBTests
     [Fact]
     public void HelperHireAndSkillNeedGold()
     {
-        HelperID id = helpers.GetHelperIDFromUnlockOrder(2);
-        HelperInfo info = helpers.GetHelperInfo(id);
+        HelperInfo info = helpers.GetAllHelperInfosSorted().First(h => h.level == 0 && h.GetWeaponLevel() == 0);
+        HelperID id = info.ID;
         HelperPanelListItem item = Singleton<HelperTabScript>.instance.GetHelperListItem(id);
         NoGold();
         item.buyButton.SimulateClick();
@@ -221,7 +222,7 @@ public class JobsBTests
     [Fact]
     public void HelperWeaponFromServerMakesSkillsFree()
     {
-        HelperID id = helpers.GetHelperIDFromUnlockOrder(3);
+        HelperID id = helpers.GetAllHelperInfosSorted().Last(h => h.GetWeaponLevel() == 0).ID;
         HelperSkillInfo skill = helpers.GetHelperInfo(id).helperSkills.First();
         double dps = helpers.GetHelperInfo(id).GetDPS(1);
         Assert.True(skill.GetUnlockCost() > 0);
