@@ -1,7 +1,6 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 // Helpers (job 4), active skills (job 5), the skill tree (job 6) and perks (job 15), played through the game's
 // own buttons and model methods in the shared running game.
@@ -9,22 +8,15 @@ using Xunit.Abstractions;
 public class JobsBTests
 {
     readonly GameFixture game;
-    readonly ITestOutputHelper output;
 
-    public JobsBTests(GameFixture game, ITestOutputHelper output)
+    public JobsBTests(GameFixture game)
     {
         this.game = game;
-        this.output = output;
     }
 
     static PlayerModel player { get { return Singleton<PlayerModel>.instance; } }
     static HelperModel helpers { get { return Singleton<HelperModel>.instance; } }
     static ActiveSkillModel skills { get { return Singleton<ActiveSkillModel>.instance; } }
-
-    void Dump()
-    {
-        foreach (string line in Debug.logLines.Skip(System.Math.Max(0, Debug.logLines.Count - 40))) output.WriteLine(line);
-    }
 
     static void HeroToLevel(int level)
     {
@@ -41,17 +33,16 @@ public class JobsBTests
         HelperID id = helpers.GetHelperIDFromUnlockOrder(1);
         HelperInfo info = helpers.GetHelperInfo(id);
         HelperPanelListItem item = Singleton<HelperTabScript>.instance.GetHelperListItem(id);
-        Dump();
         Assert.NotNull(item);
         int level = info.level;
         player.AddGold(info.upgradeCost * 10);
         double gold = player.gold;
         double cost = info.upgradeCost;
         Assert.True(item.buyButton.SimulateClick());
-        Engine.Frames(3);
-        Dump();
         Assert.Equal(level + 1, (int)info.level);
+        Assert.Contains(">" + (level + 1) + "<", item.levelText.text);
         Assert.Equal(gold - cost, player.gold, 3);
+        Engine.Frames(2);
         Assert.True(helpers.GetAllHelperDPS() > 0);
     }
 
@@ -90,7 +81,6 @@ public class JobsBTests
         Assert.Equal(1, info.level);
         Assert.True(GameFixture.FramesUntil(() => info.status == SkillStatus.OnCooldown, 600));
         Assert.True(GameFixture.FramesUntil(() => info.status == SkillStatus.Ready, 600));
-        Dump();
     }
 
     // The server's own record of the game's player (the stand-in keeps it private): a test's own set-up call.
@@ -98,7 +88,7 @@ public class JobsBTests
     {
         var players = (System.Collections.Generic.Dictionary<string, GameServer.Player>)typeof(GameServer.Server)
             .GetField("players", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(game.server);
-        return players.Values.Single();
+        return players[Singleton<AccountModel>.instance.playerID];
     }
 
     // The skill tree panel prefab holds one talent button per talent.
@@ -129,7 +119,6 @@ public class JobsBTests
         double bonus = Singleton<BonusModel>.instance.GetBonus(BonusType.MeleeHelperDamage);
         panel.ClickAtIndex((int)TalentID.MeleeHelperDmg);
         Assert.True(panel.upgradeButton.SimulateClick());
-        Dump();
         Assert.Equal(points - 1, player.skillPoints);
         Assert.True(GameFixture.FramesUntil(() => Singleton<SkillTreeModel>.instance.GetTalentLevel(TalentID.MeleeHelperDmg) == 1, 600));
         Assert.Equal(1, ServerPlayer().skillLevels["MeleeHelperDmg"]);
@@ -325,6 +314,11 @@ public class JobsBTests
         player.AddDiamonds(perks.GetPerkCost(PerkID.DoubleDamage), DiamondTransactionType.Local);
         Assert.False(perks.UsePerk(PerkID.DoubleDamage));
         Assert.Equal(perks.GetPerkCost(PerkID.DoubleDamage), player.Diamonds);
+
+        // When it runs out the damage is back as it was.
+        skills.GetSkillInfo(ActiveSkillID.DoubleDamage).activeTimer = 0;
+        Assert.True(GameFixture.FramesUntil(() => skills.GetSkillInfo(ActiveSkillID.DoubleDamage).status != SkillStatus.Active, 60));
+        Assert.Equal(damage, Singleton<BonusModel>.instance.GetBonus(BonusType.AllDamage), 6);
     }
 
     [Fact]
