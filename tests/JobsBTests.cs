@@ -81,6 +81,13 @@ public class JobsBTests
         Assert.Equal(1, info.level);
         Assert.True(GameFixture.FramesUntil(() => info.status == SkillStatus.OnCooldown, 600));
         Assert.True(GameFixture.FramesUntil(() => info.status == SkillStatus.Ready, 600));
+
+        // The list item opens the skill's details.
+        Object.FindObjectsOfType<ActiveSkillListItemScript>().First(i => i.id == ActiveSkillID.BurstDamage).listItemButton.SimulateClick();
+        ActiveSkillPanelScript panel = Object.FindObjectsOfType<ActiveSkillPanelScript>().Single();
+        Assert.StartsWith(GHTool.ShowDoubleInShortString(manaCost, true) + " ", panel.manaCostText.text);
+        panel.DestroyPanel();
+        Engine.Frames(2);
     }
 
     // The server's own record of the game's player (the stand-in keeps it private): a test's own set-up call.
