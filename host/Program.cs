@@ -111,7 +111,7 @@ public static class Program
     }
 
     // Objects of the play scene that are no Singleton<T> (they find themselves through InstanceController) but hold scene data.
-    static readonly Type[] sceneQueues = { typeof(DiamondsQueue), typeof(CoinsQueue) };
+    static readonly Type[] sceneQueues = { typeof(CoinsQueue), typeof(DiamondsQueue) };
 
     // The lists that the scene holds and that the game's code cannot go without: the serialized-field wiring
     // leaves lists empty (DESIGN.md), so the player puts in as many entries as the code indexes.
@@ -123,12 +123,19 @@ public static class Program
             menuBar.notificationCircles = Children<CircleCountScript>(menuBar, "notificationCircle", tabs);
             menuBar.tabButtonSprites = Children<tk2dSlicedSprite>(menuBar, "tabButton", tabs);
             menuBar.tabButtonIcons = Children<tk2dSprite>(menuBar, "tabButtonIcon", tabs);
+            // the tutorials dim and lock the tab buttons: each has a collider, a sprite and an icon
+            foreach (tk2dUIItem tabButton in new[] { menuBar.tab1TabButton, menuBar.tab2TabButton, menuBar.tab3TabButton, menuBar.tab4TabButton, menuBar.tab5TabButton, menuBar.tab6TabButton })
+            {
+                tabButton.gameObject.AddComponent<BoxCollider>();
+                tabButton.gameObject.AddComponent<tk2dSlicedSprite>();
+                Child<tk2dSprite>(tabButton.transform, "Icon");
+            }
             // The perk tab's content, inside its scroll list: its tab script and one list item per perk.
             menuBar.content6.SetParent(menuBar.scrollList6.transform, false);
             PerkTabScript perkTab = menuBar.content6.gameObject.AddComponent<PerkTabScript>();
             foreach (PerkID id in Enum.GetValues(typeof(PerkID)).Cast<PerkID>().Where(p => p != PerkID.None))
             {
-                PerkListItemScript perk = Children<PerkListItemScript>(menuBar.content6, "PerkListItem" + id, 1)[0];
+                PerkListItemScript perk = Child<PerkListItemScript>(menuBar.content6, "PerkListItem" + id);
                 perk.perkID = id;
                 perk.perkTab = perkTab;
             }
@@ -137,32 +144,54 @@ public static class Program
         {
             rewardAnimation.multiAnimationScreenPrefab = Resources.Load<GameObject>("Prefabs/MultiAnimationScreen");
         }
+        else if (singleton is HUD hud)
+        {
+            hud.dailyRewardButtonScript.dailyRewardButton.gameObject.AddComponent<UILocationInfo>();
+            // the buttons that the HUD slides in and out; the offline and cheater gold buttons wait outside
+            foreach (tk2dUIItem button in new[] { hud.tournamentButton, hud.dailyRewardButton, hud.inactiveGoldButton, hud.cheaterGoldButton, hud.eggsButton, hud.announcementButton })
+            {
+                button.gameObject.AddComponent<UILocationInfo>().moveInOnStart = button != hud.inactiveGoldButton && button != hud.cheaterGoldButton;
+            }
+            hud.cheaterGoldButton.gameObject.AddComponent<CheaterGoldButtonScript>();
+            foreach (ActiveSkillID id in CastSkills())
+            {
+                Child<ActiveSkillButton>(hud.activeSkillButtonsGO.transform, "ActiveSkillButton" + id).activeSkillID = id;
+            }
+        }
         else if (singleton is DiamondsQueue diamondsQueue)
         {
             diamondsQueue.prefab.gameObject.AddComponent<DiamondType>();
-        }
-        else if (singleton is CoinsQueue coinsQueue)
-        {
-            // The coin queue's prefab is a coin (RecycleQueue keeps a prefab under the queue as a template).
-            coinsQueue.prefab = Children<CoinDroppedItem>(coinsQueue, "CoinDroppedItem", 1)[0];
         }
         else if (singleton is StageProgressionScript stageProgression)
         {
             stageProgression.stageFillerColors = Enumerable.Repeat(Color.white, Enum.GetValues(typeof(BackgroundType)).Length - 1).ToList();
         }
-        else if (singleton is HUD hud)
+        else if (singleton is PlayerController playerController)
         {
-            hud.dailyRewardButtonScript.dailyRewardButton.gameObject.AddComponent<UILocationInfo>();
-            foreach (ActiveSkillID id in CastSkills())
+            // the hero's effect pools: their templates hold an animation, below the depth that the wiring reaches
+            foreach (LWFQueue queue in playerController.GetComponentsInChildren<LWFQueue>(true))
             {
-                Children<ActiveSkillButton>(hud.activeSkillButtonsGO.transform, "ActiveSkillButton" + id, 1)[0].activeSkillID = id;
+                queue.prefab.sprite = Child<LWFSprite>(queue.prefab.transform, "sprite");
+            }
+        }
+        else if (singleton is CoinsQueue coinsQueue)
+        {
+            UnityEngine.Object.Destroy(coinsQueue.prefab.gameObject);
+            coinsQueue.prefab = Child<CoinDroppedItem>(coinsQueue.transform, "prefab");
+        }
+        else if (singleton is StatsDisplayScript statsDisplay)
+        {
+            CircleSkillFiller filler = statsDisplay.petAttackProgressFiller;
+            foreach (GameObject semiCircle in new[] { filler.skillSemiCircle1, filler.skillSemiCircle2, filler.blockerSemiCircle })
+            {
+                Child<tk2dSprite>(semiCircle.transform, "sprite");
             }
         }
         else if (singleton is PlayerTabScript playerTab)
         {
             foreach (ActiveSkillID id in CastSkills())
             {
-                Children<ActiveSkillListItemScript>(playerTab, "ActiveSkillListItem" + id, 1)[0].id = id;
+                Child<ActiveSkillListItemScript>(playerTab.transform, "ActiveSkillListItem" + id).id = id;
             }
         }
         else if (singleton is PanelModel panelModel)
@@ -211,7 +240,7 @@ public static class Program
         rewardPS.spriteCollections = Children<tk2dSpriteCollectionData>(rewardPS, "spriteCollection", typeof(RewardPS).GetNestedType("SpriteCollection", System.Reflection.BindingFlags.NonPublic).GetEnumValues().Length);
     }
 
-    static T[] Children<T>(Component parent, string name, int count) where T : Component
+    static T[] Children<T>(MonoBehaviour parent, string name, int count) where T : Component
     {
         T[] children = new T[count];
         for (int i = 0; i < count; i++)
@@ -221,6 +250,14 @@ public static class Program
             children[i] = child.AddComponent<T>();
         }
         return children;
+    }
+
+    // A child that the scene's object holds and that the code finds by name.
+    static T Child<T>(Transform parent, string name) where T : Component
+    {
+        GameObject child = new GameObject(name);
+        child.transform.SetParent(parent, false);
+        return child.AddComponent<T>();
     }
 
     // Clicks the first active tk2dUIItem whose object has that name.
