@@ -130,6 +130,15 @@ public static class Program
                 tabButton.gameObject.AddComponent<tk2dSlicedSprite>();
                 Child<tk2dSprite>(tabButton.transform, "Icon");
             }
+            // The perk tab's content, inside its scroll list: its tab script and one list item per perk.
+            menuBar.content6.SetParent(menuBar.scrollList6.transform, false);
+            PerkTabScript perkTab = menuBar.content6.gameObject.AddComponent<PerkTabScript>();
+            foreach (PerkID id in Enum.GetValues(typeof(PerkID)).Cast<PerkID>().Where(p => p != PerkID.None))
+            {
+                PerkListItemScript perk = Child<PerkListItemScript>(menuBar.content6, "PerkListItem" + id);
+                perk.perkID = id;
+                perk.perkTab = perkTab;
+            }
         }
         else if (singleton is RewardAnimationController rewardAnimation)
         {
@@ -144,6 +153,10 @@ public static class Program
                 button.gameObject.AddComponent<UILocationInfo>().moveInOnStart = button != hud.inactiveGoldButton && button != hud.cheaterGoldButton;
             }
             hud.cheaterGoldButton.gameObject.AddComponent<CheaterGoldButtonScript>();
+            foreach (ActiveSkillID id in CastSkills())
+            {
+                Child<ActiveSkillButton>(hud.activeSkillButtonsGO.transform, "ActiveSkillButton" + id).activeSkillID = id;
+            }
         }
         else if (singleton is DiamondsQueue diamondsQueue)
         {
@@ -174,6 +187,33 @@ public static class Program
                 Child<tk2dSprite>(semiCircle.transform, "sprite");
             }
         }
+        else if (singleton is PlayerTabScript playerTab)
+        {
+            foreach (ActiveSkillID id in CastSkills())
+            {
+                Child<ActiveSkillListItemScript>(playerTab.transform, "ActiveSkillListItem" + id).id = id;
+            }
+        }
+        else if (singleton is PanelModel panelModel)
+        {
+            // Not a scene object: the panel is kept here once CreateSkillTreePanel has made it.
+            panelModel.skillTreePanel = null;
+        }
+        else if (singleton is HelperTabScript helperTab)
+        {
+            // The list item prefab holds one skill slot per skill of the helper that has the most.
+            InfoDoc skills = InfoDocs.GetInfoDoc("HelperSkillInfo");
+            int slots = Enumerable.Range(0, skills.GetRowCount()).GroupBy(row => skills.GetCellString(row, "Owner")).Max(g => g.Count());
+            helperTab.listItemPrefab = (GameObject)Resources.Load("Prefabs/HelperPanelListItem");
+            HelperPanelListItem item = helperTab.listItemPrefab.GetComponent<HelperPanelListItem>();
+            item.helperSkillSlots = Children<HelperSkillSlot>(item, "HelperSkillSlot", slots);
+        }
+    }
+
+    // The skills cast from the HUD's buttons; DoubleDamage and PowerOfSwipe come from perks.
+    static IEnumerable<ActiveSkillID> CastSkills()
+    {
+        return Enum.GetValues(typeof(ActiveSkillID)).Cast<ActiveSkillID>().Where(id => id != ActiveSkillID.None && id != ActiveSkillID.DoubleDamage && id != ActiveSkillID.PowerOfSwipe);
     }
 
     // What the panels' prefabs hold and their code cannot go without (lists, a component on a child), put in the
