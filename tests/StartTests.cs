@@ -439,7 +439,7 @@ public class StartTests
             OptionsController.instance.ChangeSFXVolume();
         }
         LocalizationModel.instance.SetLanguage(Language.Spanish);
-        // the server's newer server vars (a startup message to show) are read at the next start
+        // the server's newer server vars ask for a startup message, shown at the next start
         string serverVars = InfoDocs.LoadAsText("ServerVarsInfo");
         game.server.OfferInfoFile("ServerVarsInfo", serverVars.Replace("needToShowStartMessage\tfalse\tfalse\tfalse", "needToShowStartMessage\ttrue\ttrue\ttrue")
             .Replace("startMessageCanClose\tfalse\tfalse\tfalse", "startMessageCanClose\ttrue\ttrue\ttrue").TrimEnd('\n') + "\nstartMessageId\tmessage-2\tmessage-2\tmessage-2\n");
@@ -455,6 +455,7 @@ public class StartTests
         Assert.True(GameController.isGameLoaded);
         Assert.False(GameController.isNewGame);
         Assert.Null(Intro());
+        Assert.NotNull(Find<StartupMessagePanelScript>());
         Assert.Equal(level, PlayerModel.instance.level);
         Assert.Equal(gold, PlayerModel.instance.gold);
         Assert.Equal(diamonds, PlayerModel.instance.Diamonds);
