@@ -27,7 +27,10 @@ public static class Program
     public static void Run(TextReader input, TextWriter output)
     {
         Boot();
-        Engine.Frames(2);
+        if (!Engine.quitRequested)
+        {
+            Engine.Frames(2);
+        }
         Report(output);
 
         string line;
@@ -77,9 +80,11 @@ public static class Program
         Report(output);
     }
 
-    // The game's first scene, as the Unity player loads it; each later scene is built when the game asks for it.
+    // The game's first scene, as the Unity player loads it at a start of the program (no instance is registered yet);
+    // each later scene is built when the game asks for it.
     public static void Boot()
     {
+        InstanceController.Clear();
         Engine.sceneLoaded -= BuildScene;
         Engine.sceneLoaded += BuildScene;
         SetPrefabData();
@@ -131,11 +136,12 @@ public static class Program
                 tabButton.gameObject.AddComponent<tk2dSlicedSprite>();
                 Child<tk2dSprite>(tabButton.transform, "Icon");
             }
-            // The perk tab's content: its tab script and one list item per perk.
+            // The perk tab's content, inside its scroll list: its tab script and one list item per perk.
+            menuBar.content6.SetParent(menuBar.scrollList6.transform, false);
             PerkTabScript perkTab = menuBar.content6.gameObject.AddComponent<PerkTabScript>();
             foreach (PerkID id in Enum.GetValues(typeof(PerkID)).Cast<PerkID>().Where(p => p != PerkID.None))
             {
-                PerkListItemScript perk = Children<PerkListItemScript>(menuBar.content6, "PerkListItem" + id, 1)[0];
+                PerkListItemScript perk = Child<PerkListItemScript>(menuBar.content6, "PerkListItem" + id);
                 perk.perkID = id;
                 perk.perkTab = perkTab;
             }
@@ -144,6 +150,20 @@ public static class Program
         {
             rewardAnimation.multiAnimationScreenPrefab = Resources.Load<GameObject>("Prefabs/MultiAnimationScreen");
         }
+        else if (singleton is HUD hud)
+        {
+            hud.dailyRewardButtonScript.dailyRewardButton.gameObject.AddComponent<UILocationInfo>();
+            // the buttons that the HUD slides in and out; the offline and cheater gold buttons wait outside
+            foreach (tk2dUIItem button in new[] { hud.tournamentButton, hud.dailyRewardButton, hud.inactiveGoldButton, hud.cheaterGoldButton, hud.eggsButton, hud.announcementButton })
+            {
+                button.gameObject.AddComponent<UILocationInfo>().moveInOnStart = button != hud.inactiveGoldButton && button != hud.cheaterGoldButton;
+            }
+            hud.cheaterGoldButton.gameObject.AddComponent<CheaterGoldButtonScript>();
+            foreach (ActiveSkillID id in CastSkills())
+            {
+                Child<ActiveSkillButton>(hud.activeSkillButtonsGO.transform, "ActiveSkillButton" + id).activeSkillID = id;
+            }
+        }
         else if (singleton is DiamondsQueue diamondsQueue)
         {
             diamondsQueue.prefab.gameObject.AddComponent<DiamondType>();
@@ -151,20 +171,6 @@ public static class Program
         else if (singleton is StageProgressionScript stageProgression)
         {
             stageProgression.stageFillerColors = Enumerable.Repeat(Color.white, Enum.GetValues(typeof(BackgroundType)).Length - 1).ToList();
-        }
-        else if (singleton is HUD hud)
-        {
-            // the buttons that the HUD slides in and out; the offline and cheater gold buttons wait outside
-            foreach (tk2dUIItem button in new[] { hud.tournamentButton, hud.dailyRewardButton, hud.inactiveGoldButton, hud.cheaterGoldButton, hud.eggsButton, hud.announcementButton })
-            {
-                button.gameObject.AddComponent<UILocationInfo>().moveInOnStart = button != hud.inactiveGoldButton && button != hud.cheaterGoldButton;
-            }
-            hud.cheaterGoldButton.gameObject.AddComponent<CheaterGoldButtonScript>();
-            hud.dailyRewardButtonScript.dailyRewardButton.gameObject.AddComponent<UILocationInfo>();
-            foreach (ActiveSkillID id in CastSkills())
-            {
-                Children<ActiveSkillButton>(hud.activeSkillButtonsGO.transform, "ActiveSkillButton" + id, 1)[0].activeSkillID = id;
-            }
         }
         else if (singleton is PlayerController playerController)
         {
@@ -176,7 +182,7 @@ public static class Program
         }
         else if (singleton is CoinsQueue coinsQueue)
         {
-            UnityEngine.Object.DestroyImmediate(coinsQueue.prefab.gameObject);
+            UnityEngine.Object.Destroy(coinsQueue.prefab.gameObject);
             coinsQueue.prefab = Child<CoinDroppedItem>(coinsQueue.transform, "prefab");
         }
         else if (singleton is StatsDisplayScript statsDisplay)
@@ -191,7 +197,7 @@ public static class Program
         {
             foreach (ActiveSkillID id in CastSkills())
             {
-                Children<ActiveSkillListItemScript>(playerTab, "ActiveSkillListItem" + id, 1)[0].id = id;
+                Child<ActiveSkillListItemScript>(playerTab.transform, "ActiveSkillListItem" + id).id = id;
             }
         }
         else if (singleton is PanelModel panelModel)
@@ -208,6 +214,12 @@ public static class Program
             HelperPanelListItem item = helperTab.listItemPrefab.GetComponent<HelperPanelListItem>();
             item.helperSkillSlots = Children<HelperSkillSlot>(item, "HelperSkillSlot", slots);
         }
+    }
+
+    // The skills cast from the HUD's buttons; DoubleDamage and PowerOfSwipe come from perks.
+    static IEnumerable<ActiveSkillID> CastSkills()
+    {
+        return Enum.GetValues(typeof(ActiveSkillID)).Cast<ActiveSkillID>().Where(id => id != ActiveSkillID.None && id != ActiveSkillID.DoubleDamage && id != ActiveSkillID.PowerOfSwipe);
     }
 
     // What the panels' prefabs hold and their code cannot go without (lists, a component on a child), put in the
@@ -234,13 +246,7 @@ public static class Program
         rewardPS.spriteCollections = Children<tk2dSpriteCollectionData>(rewardPS, "spriteCollection", typeof(RewardPS).GetNestedType("SpriteCollection", System.Reflection.BindingFlags.NonPublic).GetEnumValues().Length);
     }
 
-    // The skills cast from the HUD's buttons; DoubleDamage and PowerOfSwipe come from perks.
-    static IEnumerable<ActiveSkillID> CastSkills()
-    {
-        return Enum.GetValues(typeof(ActiveSkillID)).Cast<ActiveSkillID>().Where(id => id != ActiveSkillID.None && id != ActiveSkillID.DoubleDamage && id != ActiveSkillID.PowerOfSwipe);
-    }
-
-    static T[] Children<T>(Component parent, string name, int count) where T : Component
+    static T[] Children<T>(MonoBehaviour parent, string name, int count) where T : Component
     {
         T[] children = new T[count];
         for (int i = 0; i < count; i++)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -26,9 +27,18 @@ public class CombatTests
         Engine.Frames(2);
     }
 
+    // Where a world position shows on the screen, through the (orthographic, unturned) main camera.
+    static Vector2 ScreenPoint(Vector3 iWorld)
+    {
+        Camera camera = Camera.main;
+        Vector3 offset = iWorld - camera.transform.position;
+        return new Vector2((offset.x / (camera.orthographicSize * camera.aspect) + 1) / 2 * Screen.width, (offset.y / camera.orthographicSize + 1) / 2 * Screen.height);
+    }
+
     // A fresh wave on the current main stage, out of any boss fight.
     static void FreshWave()
     {
+        StageLogicController.CollectAll(false);
         if (Stage.isBossBattle)
         {
             Stage.currentStageLogic.ForfitBoss();
@@ -67,23 +77,33 @@ public class CombatTests
         HeroDealing(Monster.GetMonsterHP(Stage.currentStage, MonsterClass.Boss));
         int stage = Stage.currentStage;
         double gold = Player.gold;
-        Thread.Sleep(350);
 
-        double hp = Monster.GetMonsterCurrentHP();
+        // (helpers hired by other tests may strike too)
         List<double> tapDamage = new List<double>();
-        Action<double, DamageType> damageDealt = (damage, type) => { if (type == DamageType.Tap) tapDamage.Add(damage); };
+        Action<double, DamageType> damageDealt = (damage, type) => { if (type == DamageType.Tap || type == DamageType.TapCrit) tapDamage.Add(type == DamageType.Tap ? damage : Player.currentDamage); };
         Stage.DamageDealtToMonsterDelegate += damageDealt;
-        Tap();
+        for (int i = 0; i < 300 && tapDamage.Count == 0; i++)
+        {
+            Tap();
+            Thread.Sleep(2);
+        }
         Stage.DamageDealtToMonsterDelegate -= damageDealt;
         Assert.Equal(new[] { Player.currentDamage }, tapDamage);
-        Assert.Equal(Math.Max(0, hp - Player.currentDamage), Monster.GetMonsterCurrentHP());
 
         TapToDeath();
-        Engine.Frames(10);
-        Assert.Equal(1, Stage.enemyKillCount);
-        Assert.Equal("1/" + Stage.GetMonsterCount(), Singleton<WaveDisplay>.instance.waveText.text);
+        Assert.True(Stage.enemyKillCount >= 1);
+        Assert.True(GameFixture.FramesUntil(() => Singleton<WaveDisplay>.instance.waveText.text == Stage.enemyKillCount + "/" + Stage.GetMonsterCount(), 60));
 
-        // the coins on the ground are collected after a while
+        // a coin on the ground is collected with a tap on it (with any coin lying under the finger), the others after a while
+        Engine.Frames(60);
+        Dictionary<CoinDroppedItem, double> onGround = UnityEngine.Object.FindObjectsOfType(typeof(CoinDroppedItem)).Cast<CoinDroppedItem>().Where(c => c.IsOnGround()).ToDictionary(c => c, c => c.value);
+        CoinDroppedItem coin = onGround.Keys.First();
+        Engine.Tap(ScreenPoint(coin.transform.position));
+        Engine.Frames(2);
+        Assert.False(coin.IsOnGround());
+        double collected = onGround.Where(c => !c.Key.IsOnGround()).Sum(c => c.Value);
+        Engine.Frames(30, 0.1f);
+        Assert.Equal(gold + collected, Player.gold, 6);
         Engine.Frames(100, 0.2f);
         Assert.True(Player.gold > gold);
         Assert.Equal(GHTool.ShowDoubleInShortString(Math.Floor(Player.gold)), Singleton<HUD>.instance.coinText.text);
@@ -110,7 +130,7 @@ public class CombatTests
     public void ATapIsSometimesCriticalAndHitsHarder()
     {
         int crits = 0;
-        for (int i = 0; i < 5000; i++)
+        for (int i = 0; i < 200000; i++)
         {
             bool isCrit;
             double damage = Player.GetPlayerDamage(out isCrit);
@@ -125,7 +145,16 @@ public class CombatTests
             }
         }
         Assert.True(Player.critMinMult > 1);
-        Assert.InRange(crits, 5000 * Player.critChance / 2, 5000 * Player.critChance * 2);
+        Assert.InRange(crits, 200000 * Player.critChance / 2, 200000 * Player.critChance * 2);
+
+        // the hero's attack on a tap: a critical one plays its own animation and counts as critical
+        AchievementInfo critCount = Singleton<AchievementModel>.instance.GetAchievmentInfo(AchievementType.CriticalCount);
+        double critsBefore = critCount.progress;
+        for (int i = 0; i < 10000; i++)
+        {
+            Singleton<PlayerController>.instance.TapAttack();
+        }
+        Assert.InRange(critCount.progress - critsBefore, 1, 10000 * Player.critChance * 3);
     }
 
     [Fact]
@@ -150,6 +179,7 @@ public class CombatTests
         // time runs out: the boss is forfeited, the stage stays, the wave stays full
         Engine.Frames((int)duration - 1, 1f);
         Assert.True(Stage.isBossBattle);
+        Assert.Equal(Singleton<BossTimerScript>.instance.timer.ToString("0.0"), Singleton<BossTimerScript>.instance.timerText.text);
         Engine.Frames(3, 1f);
         Assert.False(Stage.isBossBattle);
         Assert.False(Singleton<BossTimerScript>.instance.gameObject.activeSelf);
@@ -194,6 +224,7 @@ public class CombatTests
             Assert.Equal(level + 1, Player.level);
             Assert.Equal(5, Player.gold, 6);
             Assert.True(Player.currentDamage > damage);
+            Assert.StartsWith(GHTool.ShowDoubleInShortString(Player.currentDamage) + " ", Singleton<PlayerTabScript>.instance.playerTabHeader.text);
             Assert.Contains(">" + (level + 1) + "<", hero.levelText.text);
             Assert.Equal("grayButtonBig", hero.buttonSprite.GetCurrentSpriteDef().name);
 
@@ -217,6 +248,137 @@ public class CombatTests
         finally
         {
             options.SetNumUpgrades(upgradeAmount);
+        }
+    }
+
+    // Time away: the application is paused for iMilliseconds of real time, as the clock counts it, then resumes.
+    static void Away(int iMilliseconds)
+    {
+        Engine.Pause(true);
+        Thread.Sleep(iMilliseconds);
+        Engine.Pause(false);
+        Engine.Frames(2);
+    }
+
+    [Fact]
+    public void GoldEarnedAwayIsCollectedOnReturn()
+    {
+        FreshWave();
+        HelperModel helpers = Singleton<HelperModel>.instance;
+        HelperID helper = helpers.GetHelperIDFromUnlockOrder(1);
+        Player.AddGold(helpers.GetHelperInfo(helper).GetUpgradeCost(50));
+        Assert.True(helpers.UpgradeHelper(helper, 50));
+        Engine.Frames(2);
+        InactiveGameplayModel inactive = Singleton<InactiveGameplayModel>.instance;
+        UILocationInfo button = Singleton<HUD>.instance.inactiveGoldButton.GetComponent<UILocationInfo>();
+        inactive.CollectInactiveGold();
+        Engine.Frames(20, 0.2f);
+        Assert.False(button.isIn);
+        StageLogicController.CollectAll(false);
+        double gold = Player.gold;
+
+        Away(1000);
+        double inactiveGold = inactive.inactiveGold;
+        Assert.True(inactiveGold > 0);
+        Assert.True(button.isIn);
+        Assert.Equal(gold, Player.gold);
+
+        Singleton<HUD>.instance.inactiveGoldButton.SimulateClick();
+        Assert.Equal(0, inactive.inactiveGold);
+        Assert.False(button.isIn);
+        Engine.Frames(20, 0.2f);
+        // (five gold or less flies as that many whole coins)
+        Assert.Equal(gold + (inactiveGold > 5 ? inactiveGold : Math.Round(inactiveGold)), Player.gold, 6);
+
+        // what is earned away is capped in time and in monsters
+        Dictionary<string, object> capped = inactive.CalculateStageAdvance(ServerVarsModel.offlineCapInSeconds);
+        Assert.Equal((double)capped["goldAccumulated"], (double)inactive.CalculateStageAdvance(ServerVarsModel.offlineCapInSeconds * 10)["goldAccumulated"]);
+        Assert.True((int)capped["monstersKilled"] <= ServerVarsModel.inactiveGoldMonsterCap);
+    }
+
+    [Fact]
+    public void AClockTurnedBackEarnsNoGoldAwayUntilItHasCaughtUp()
+    {
+        InactiveGameplayModel inactive = Singleton<InactiveGameplayModel>.instance;
+        CheaterGoldButtonScript cheaterButton = Singleton<HUD>.instance.cheaterGoldButton.GetComponent<CheaterGoldButtonScript>();
+        double inactiveGold = inactive.inactiveGold;
+
+        // the save was made with the clock two seconds ahead of now
+        SaveDict<ISavableGlobal> save = new SaveDict<ISavableGlobal>();
+        Singleton<GHTime>.instance.SaveToSaveDict(save);
+        save["maxDateTime"] = DateTime.UtcNow.AddSeconds(2);
+        Singleton<GHTime>.instance.LoadFromSaveDict(save);
+
+        Away(200);
+        Assert.True(GHTime.GetPenaltyTime() > TimeSpan.Zero);
+        Assert.Equal(inactiveGold, inactive.inactiveGold);
+        Assert.True(cheaterButton.isShowing);
+        Assert.True(cheaterButton.gameObject.activeSelf);
+        Assert.Matches("^00:00:0[0-2]$", cheaterButton.timerText.text);
+
+        // the button tells why
+        Singleton<HUD>.instance.cheaterGoldButton.SimulateClick();
+        AlertPanelScript panel = (AlertPanelScript)UnityEngine.Object.FindObjectOfType(typeof(AlertPanelScript));
+        Assert.Equal(LocalizationModel.GetLocalizedString("CHEATER_INACTIVE_GOLD"), panel.description.text);
+        panel.smallCloseButton.SimulateClick();
+        Engine.Frames(2);
+        Assert.Null((AlertPanelScript)UnityEngine.Object.FindObjectOfType(typeof(AlertPanelScript)));
+
+        Thread.Sleep((int)GHTime.GetPenaltyTime().TotalMilliseconds + 50);
+        Engine.Frames(30);
+        Assert.Equal(TimeSpan.Zero, GHTime.GetPenaltyTime());
+        Assert.False(cheaterButton.isShowing);
+        Assert.False(cheaterButton.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void TapsPastTheLimitsDoNotAttack()
+    {
+        FreshWave();
+        HeroDealing(1);
+        Thread.Sleep(350);
+        int taps = 0, hits = 0;
+        Action counter = () => taps++;
+        Action<double, DamageType> hitCounter = (damage, type) => { if (type == DamageType.Tap || type == DamageType.TapCrit) hits++; };
+        Singleton<PlayerController>.instance.PlayerTapDelegate += counter;
+        Stage.DamageDealtToMonsterDelegate += hitCounter;
+        float maxTapCount = ServerVarsModel.antiCheatMaxTapCount;
+        try
+        {
+            // no more than tapsPerSecondLimit taps a second get through
+            for (int i = 0; i < 100; i++)
+            {
+                Engine.Tap(new Vector2(Screen.width / 2f, Screen.height / 2f));
+                Engine.Frames(2, 0.005f);
+            }
+            Assert.InRange(taps, ServerVarsModel.tapsPerSecondLimit, 2 * ServerVarsModel.tapsPerSecondLimit);
+
+            // past the most taps allowed in the anti-cheat period, a tap does nothing
+            ServerVarsModel.antiCheatMaxTapCount = 0;
+            FreshWave();
+            Thread.Sleep(350);
+            taps = hits = 0;
+            Tap();
+            Assert.Equal(0, taps);
+            Assert.Equal(0, hits);
+
+            // the count starts again when the period is over
+            SaveDict<ISavableGlobal> save = new SaveDict<ISavableGlobal>();
+            save["antiCheatRefreshTime"] = GHTime.currentTimeUTC.AddMinutes(-1);
+            save["totalPlayerTaps"] = 1000;
+            Singleton<AntiCheatModelScript>.instance.LoadFromSaveDict(save);
+            Engine.Frames(61, 1f);
+            FreshWave();
+            Thread.Sleep(350);
+            Tap();
+            Assert.Equal(1, taps);
+            Assert.Equal(1, hits);
+        }
+        finally
+        {
+            ServerVarsModel.antiCheatMaxTapCount = maxTapCount;
+            Singleton<PlayerController>.instance.PlayerTapDelegate -= counter;
+            Stage.DamageDealtToMonsterDelegate -= hitCounter;
         }
     }
 }

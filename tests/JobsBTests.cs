@@ -1,7 +1,6 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 // Helpers (job 4), active skills (job 5), the skill tree (job 6) and perks (job 15), played through the game's
 // own buttons and model methods in the shared running game.
@@ -9,22 +8,15 @@ using Xunit.Abstractions;
 public class JobsBTests
 {
     readonly GameFixture game;
-    readonly ITestOutputHelper output;
 
-    public JobsBTests(GameFixture game, ITestOutputHelper output)
+    public JobsBTests(GameFixture game)
     {
         this.game = game;
-        this.output = output;
     }
 
     static PlayerModel player { get { return Singleton<PlayerModel>.instance; } }
     static HelperModel helpers { get { return Singleton<HelperModel>.instance; } }
     static ActiveSkillModel skills { get { return Singleton<ActiveSkillModel>.instance; } }
-
-    void Dump()
-    {
-        foreach (string line in Debug.logLines.Skip(System.Math.Max(0, Debug.logLines.Count - 40))) output.WriteLine(line);
-    }
 
     static void HeroToLevel(int level)
     {
@@ -41,17 +33,16 @@ public class JobsBTests
         HelperID id = helpers.GetHelperIDFromUnlockOrder(1);
         HelperInfo info = helpers.GetHelperInfo(id);
         HelperPanelListItem item = Singleton<HelperTabScript>.instance.GetHelperListItem(id);
-        Dump();
         Assert.NotNull(item);
         int level = info.level;
         player.AddGold(info.upgradeCost * 10);
         double gold = player.gold;
         double cost = info.upgradeCost;
         Assert.True(item.buyButton.SimulateClick());
-        Engine.Frames(3);
-        Dump();
         Assert.Equal(level + 1, (int)info.level);
+        Assert.Contains(">" + (level + 1) + "<", item.levelText.text);
         Assert.Equal(gold - cost, player.gold, 3);
+        Engine.Frames(2);
         Assert.True(helpers.GetAllHelperDPS() > 0);
     }
 
@@ -90,7 +81,13 @@ public class JobsBTests
         Assert.Equal(1, info.level);
         Assert.True(GameFixture.FramesUntil(() => info.status == SkillStatus.OnCooldown, 600));
         Assert.True(GameFixture.FramesUntil(() => info.status == SkillStatus.Ready, 600));
-        Dump();
+
+        // The list item opens the skill's details.
+        Object.FindObjectsOfType<ActiveSkillListItemScript>().First(i => i.id == ActiveSkillID.BurstDamage).listItemButton.SimulateClick();
+        ActiveSkillPanelScript panel = Object.FindObjectsOfType<ActiveSkillPanelScript>().Single();
+        Assert.StartsWith(GHTool.ShowDoubleInShortString(manaCost, true) + " ", panel.manaCostText.text);
+        panel.DestroyPanel();
+        Engine.Frames(2);
     }
 
     // The server's own record of the game's player (the stand-in keeps it private): a test's own set-up call.
@@ -98,7 +95,7 @@ public class JobsBTests
     {
         var players = (System.Collections.Generic.Dictionary<string, GameServer.Player>)typeof(GameServer.Server)
             .GetField("players", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(game.server);
-        return players.Values.Single();
+        return players[Singleton<AccountModel>.instance.playerID];
     }
 
     // The skill tree panel prefab holds one talent button per talent.
@@ -129,7 +126,6 @@ public class JobsBTests
         double bonus = Singleton<BonusModel>.instance.GetBonus(BonusType.MeleeHelperDamage);
         panel.ClickAtIndex((int)TalentID.MeleeHelperDmg);
         Assert.True(panel.upgradeButton.SimulateClick());
-        Dump();
         Assert.Equal(points - 1, player.skillPoints);
         Assert.True(GameFixture.FramesUntil(() => Singleton<SkillTreeModel>.instance.GetTalentLevel(TalentID.MeleeHelperDmg) == 1, 600));
         Assert.Equal(1, ServerPlayer().skillLevels["MeleeHelperDmg"]);
@@ -155,12 +151,12 @@ public class JobsBTests
     // The perk tab's list item for a perk: its button asks to confirm, and yes uses the perk.
     static void BuyPerkFromTab(PerkID id)
     {
-        Singleton<MenuBar>.instance.tab6TabButton.SimulateClick();
+        // What the perk tab button does (the tutorial keeps the button itself hidden from a new player).
+        Singleton<MenuBar>.instance.SwitchTab(Tab.TabPerk, false);
         PerkListItemScript item = Object.FindObjectsOfType<PerkListItemScript>().Single(p => p.perkID == id);
         Assert.Contains(Singleton<PerkModel>.instance.GetPerkCost(id).ToString(), item.perkCostText.text);
         Assert.True(item.perkButton.SimulateClick());
         Assert.True(Object.FindObjectsOfType<AlertPanelScript>().Single().yesButton.SimulateClick());
-        Singleton<MenuBar>.instance.SwitchTab(Tab.Closed, false);
     }
 
     [Fact]
@@ -175,6 +171,7 @@ public class JobsBTests
         BuyPerkFromTab(PerkID.MakeItRain);
         Assert.Equal(diamonds - cost, player.Diamonds);
         Assert.EndsWith(" " + player.Diamonds, Object.FindObjectsOfType<PerkTabScript>().Single().diamondText.text);
+        Singleton<MenuBar>.instance.SwitchTab(Tab.Closed, false);
         Assert.True(GameFixture.FramesUntil(() => player.gold >= gold + rain * 0.99, 2400));
     }
 
@@ -186,8 +183,8 @@ public class JobsBTests
     [Fact]
     public void HelperHireAndSkillNeedGold()
     {
-        HelperID id = helpers.GetHelperIDFromUnlockOrder(2);
-        HelperInfo info = helpers.GetHelperInfo(id);
+        HelperInfo info = helpers.GetAllHelperInfosSorted().First(h => h.level == 0 && h.GetWeaponLevel() == 0);
+        HelperID id = info.ID;
         HelperPanelListItem item = Singleton<HelperTabScript>.instance.GetHelperListItem(id);
         NoGold();
         item.buyButton.SimulateClick();
@@ -221,7 +218,7 @@ public class JobsBTests
     [Fact]
     public void HelperWeaponFromServerMakesSkillsFree()
     {
-        HelperID id = helpers.GetHelperIDFromUnlockOrder(3);
+        HelperID id = helpers.GetAllHelperInfosSorted().Last(h => h.GetWeaponLevel() == 0).ID;
         HelperSkillInfo skill = helpers.GetHelperInfo(id).helperSkills.First();
         double dps = helpers.GetHelperInfo(id).GetDPS(1);
         Assert.True(skill.GetUnlockCost() > 0);
@@ -324,6 +321,11 @@ public class JobsBTests
         player.AddDiamonds(perks.GetPerkCost(PerkID.DoubleDamage), DiamondTransactionType.Local);
         Assert.False(perks.UsePerk(PerkID.DoubleDamage));
         Assert.Equal(perks.GetPerkCost(PerkID.DoubleDamage), player.Diamonds);
+
+        // When it runs out the damage is back as it was.
+        skills.GetSkillInfo(ActiveSkillID.DoubleDamage).activeTimer = 0;
+        Assert.True(GameFixture.FramesUntil(() => skills.GetSkillInfo(ActiveSkillID.DoubleDamage).status != SkillStatus.Active, 60));
+        Assert.Equal(damage, Singleton<BonusModel>.instance.GetBonus(BonusType.AllDamage), 6);
     }
 
     [Fact]
