@@ -16,7 +16,7 @@ public class JobsCTests
 
     static T Find<T>() where T : UnityEngine.Object
     {
-        return UnityEngine.Object.FindObjectOfType<T>();
+        return (T)UnityEngine.Object.FindObjectOfType(typeof(T));
     }
 
     // The hero reaches the prestige level and the stage, then prestiges through the prestige panel and its warning.
