@@ -115,9 +115,10 @@ public class JobsBTests
     [Fact]
     public void SpendSkillPointOnTalent()
     {
+        int before = player.skillPoints;
         ServerPlayer().skillPointsReceived += 3;
         Singleton<SkillTreeModel>.instance.SyncSkillTree();
-        Assert.True(GameFixture.FramesUntil(() => player.skillPoints >= 3, 300));
+        Assert.True(GameFixture.FramesUntil(() => player.skillPoints >= before + 3, 300));
         int points = player.skillPoints;
         BuildSkillTreePrefab();
         Assert.True(Singleton<PlayerTabScript>.instance.skillTreeButton.SimulateClick());
