@@ -153,7 +153,7 @@ public static class Program
     // Asked without making a GameController: before the play scene there is none.
     public static bool IsGameLoaded()
     {
-        return UnityEngine.Object.FindObjectOfType<GameController>() != null && GameController.isGameLoaded;
+        return UnityEngine.Object.FindObjectOfType(typeof(GameController)) != null && GameController.isGameLoaded;
     }
 
     static int logLinesShown = 0;

@@ -83,6 +83,12 @@ namespace UnityEngine
 		{
 			foreach (GameObject go in objects.ToArray())
 				if (!go.destroyed && go.xf.parent == null) DestroyNow(go);
+			// what an OnDestroy made meanwhile (a singleton asked for after it was gone) goes too, without messages
+			foreach (GameObject go in objects.ToArray())
+			{
+				foreach (Component c in go.components) Forget(c);
+				go.destroyed = true;
+			}
 			objects.Clear();
 			behaviours.Clear();
 			coroutines.Clear();
