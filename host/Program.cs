@@ -82,7 +82,17 @@ public static class Program
     {
         Engine.sceneLoaded -= BuildScene;
         Engine.sceneLoaded += BuildScene;
+        SetPrefabData();
         BuildScene(Engine.sceneNames[0]);
+    }
+
+    // The script a prefab holds where the game's code makes the panel from its path and never asks for the
+    // script by its type (the blank prefab would otherwise give a plain PanelScript).
+    static void SetPrefabData()
+    {
+        Resources.Load<AccountVerifyPanelScript>("Prefabs/AccountVerifyPanelPrefab");
+        Resources.Load<AccountDetailsPanelScript>("Prefabs/AccountDetailsPanelPrefab");
+        Resources.Load<AccountCreatePanelScript>("Prefabs/AccountCreatePanelPrefab");
     }
 
     // LoadingScene holds the loading screen; PlayScene every other singleton of the game.

@@ -19,6 +19,52 @@ public class OnlineTests
         this.output = output;
     }
 
+    static readonly System.Net.Http.HttpClient http = new System.Net.Http.HttpClient();
+
+    // Another device: a request straight to the game-server stand-in, as ServerRequest sends it (JSON body).
+    Dictionary<string, object> Call(string path, Dictionary<string, object> data, string token = null)
+    {
+        var message = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Post, game.server.Url + path);
+        message.Content = new System.Net.Http.StringContent(System.Text.Json.JsonSerializer.Serialize(data), System.Text.Encoding.UTF8, "application/json");
+        if (token != null) message.Headers.TryAddWithoutValidation("Authorization", "token " + token);
+        string body = http.Send(message).Content.ReadAsStringAsync().Result;
+        using (var doc = System.Text.Json.JsonDocument.Parse(body))
+            return (Dictionary<string, object>)GameServer.Server.FromJson(doc.RootElement);
+    }
+
+    // A second player registered from another device, with an email account.
+    Dictionary<string, object> OtherPlayer(string email = null)
+    {
+        var other = Call("/player/register", new Dictionary<string, object> { { "ad_id", "other-" + Guid.NewGuid().ToString("N") } });
+        if (email != null)
+            Call("/account/create", new Dictionary<string, object> { { "player_id", other["player_id"] }, { "email", email }, { "password", "secret99" } }, (string)other["auth_token"]);
+        return other;
+    }
+
+    static T Panel<T>() where T : Component
+    {
+        return UnityEngine.Object.FindObjectsOfType<T>().LastOrDefault(p => p.gameObject.activeInHierarchy);
+    }
+
+    static bool AlertShown(string key)
+    {
+        string text = LocalizationModel.GetLocalizedString(key);
+        return UnityEngine.Object.FindObjectsOfType<PanelScript>().Any(p => p.description != null && p.description.text == text);
+    }
+
+    static void CloseAllPanels()
+    {
+        foreach (PanelScript panel in UnityEngine.Object.FindObjectsOfType<PanelScript>()) panel.DestroyPanel();
+        Engine.Frame();
+    }
+
+    static void Submit(AccountLoginPanelScript panel, string email, string password)
+    {
+        panel.emailInputField.Text = email;
+        panel.passwordInputField.Text = password;
+        panel.yesButton.SimulateClick();
+    }
+
     void Dump()
     {
         foreach (string line in Debug.logLines.Where(l => !l.Contains("animation info"))) output.WriteLine(line);
@@ -59,5 +105,48 @@ public class OnlineTests
         game.Boot();
         Assert.Contains(Debug.logLines, l => l.Contains("Save file hash check failed"));
         Assert.NotEqual(99999999, PlayerModel.instance.gold);
+    }
+
+    [Fact]
+    public void PlayerIsRegisteredAtStartThenCreatesAndVerifiesAnEmailAccount()
+    {
+        Assert.True(GameFixture.FramesUntil(() => AccountModel.instance.IsPlayerRegistered, 300));
+        Assert.False(string.IsNullOrEmpty(AccountModel.instance.supportCode));
+        CloseAllPanels();
+        AccountModel.instance.SetAccountStatus(AccountStatus.None);
+        AccountModel.instance.SetEmail(string.Empty);
+
+        string email = "me" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.com";
+        AccountModel.instance.CreateAccountWithEmail();
+        Submit(Panel<AccountLoginPanelScript>(), email, "secret99");
+        Assert.True(GameFixture.FramesUntil(() => AccountModel.instance.accountStatus == AccountStatus.Verifying, 300));
+        Assert.True(AlertShown("EMAIL_VERIFICATION_SENT"));
+        CloseAllPanels();
+
+        AccountModel.instance.ShowAccountPanel();
+        Assert.NotNull(Panel<AccountVerifyPanelScript>());
+        Assert.True(GameFixture.FramesUntil(() => Panel<AccountDetailsPanelScript>() != null, 300));
+        Assert.Equal(AccountStatus.Created, AccountModel.instance.accountStatus);
+        Assert.Equal(email, AccountModel.instance.email);
+        CloseAllPanels();
+    }
+
+    [Fact]
+    public void AccountCreationRefusesShortPasswordAndTakenEmail()
+    {
+        CloseAllPanels();
+        AccountModel.instance.SetAccountStatus(AccountStatus.None);
+        AccountModel.instance.SetEmail(string.Empty);
+        AccountModel.instance.CreateAccountWithEmail();
+        AccountLoginPanelScript login = Panel<AccountLoginPanelScript>();
+        Submit(login, "short@example.com", "abc");
+        Assert.True(AlertShown("PASSWORD_TOO_SHORT"));
+
+        string taken = "taken" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.com";
+        OtherPlayer(taken);
+        Submit(login, taken, "secret99");
+        Assert.True(GameFixture.FramesUntil(() => AlertShown("EMAIL_EXIST"), 300));
+        Assert.Equal(AccountStatus.None, AccountModel.instance.accountStatus);
+        CloseAllPanels();
     }
 }
