@@ -149,4 +149,33 @@ public class OnlineTests
         Assert.Equal(AccountStatus.None, AccountModel.instance.accountStatus);
         CloseAllPanels();
     }
+
+    [Fact]
+    public void ProgressOfAnotherDevicesAccountIsImportedAfterTheRightPassword()
+    {
+        CloseAllPanels();
+        string email = "other" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.com";
+        var other = OtherPlayer(email);
+        string token = (string)other["auth_token"];
+        Call("/player/change_name", new Dictionary<string, object> { { "player_id", other["player_id"] }, { "display_name", "Other Device" } }, token);
+        Call("/prestige/prestige", new Dictionary<string, object> { { "player_id", other["player_id"] }, { "stage", 1 }, { "prestige_count", 0 }, { "save_string", "{\"PlayerModel\":{\"level\":7}}" } }, token);
+
+        AccountModel.instance.CreateImportProgressPanel();
+        Panel<AccountImportPanelScript>().emailButton.SimulateClick();
+        Panel<AlertPanelScript>().yesButton.SimulateClick();
+        AccountLoginPanelScript login = Panel<AccountLoginPanelScript>();
+        Submit(login, email, "wrong99");
+        Assert.True(GameFixture.FramesUntil(() => AlertShown("INVALID_PASSWORD"), 300));
+        Assert.NotEqual(other["player_id"], AccountModel.instance.playerID);
+
+        Submit(login, email, "secret99");
+        Assert.True(GameFixture.FramesUntil(() => Panel<AlertPanelScript>() != null && Panel<AlertPanelScript>().description.text.StartsWith(email), 300));
+        Panel<AlertPanelScript>().yesButton.SimulateClick();
+        Assert.True(GameFixture.FramesUntil(() => Program.IsGameLoaded() && AccountModel.instance.playerID == (string)other["player_id"], 900));
+        Dump();
+        Assert.Equal("Other Device", AccountModel.instance.displayName);
+        Assert.Equal(7, PlayerModel.instance.level);
+        Assert.Equal(AccountStatus.Created, AccountModel.instance.accountStatus);
+        CloseAllPanels();
+    }
 }

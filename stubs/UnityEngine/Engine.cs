@@ -84,11 +84,7 @@ namespace UnityEngine
 			foreach (GameObject go in objects.ToArray())
 				if (!go.destroyed && go.xf.parent == null) DestroyNow(go);
 			// what an OnDestroy made meanwhile (a singleton asked for after it was gone) goes too, without messages
-			foreach (GameObject go in objects.ToArray())
-			{
-				foreach (Component c in go.components) Forget(c);
-				go.destroyed = true;
-			}
+			foreach (GameObject go in objects.ToArray()) Drop(go);
 			objects.Clear();
 			behaviours.Clear();
 			coroutines.Clear();
@@ -550,6 +546,14 @@ namespace UnityEngine
 			foreach (Transform ch in go.xf.children) Collect(ch.gameObject, into);
 		}
 
+		// Gone without messages.
+		static void Drop(GameObject go)
+		{
+			foreach (Component c in go.components) Forget(c);
+			go.destroyed = true;
+			objects.Remove(go);
+		}
+
 		static void Forget(Component c)
 		{
 			c.destroyed = true;
@@ -579,8 +583,12 @@ namespace UnityEngine
 		{
 			string name = pendingScene;
 			pendingScene = null;
-			foreach (GameObject go in objects.ToArray())
+			List<GameObject> before = new List<GameObject>(objects);
+			foreach (GameObject go in before)
 				if (!go.destroyed && go.xf.parentXf == null && !go.dontDestroyOnLoad && !go.isAsset) DestroyNow(go);
+			// what an OnDestroy made meanwhile (a singleton asked for after it was gone) goes with the old scene
+			foreach (GameObject go in objects.FindAll(g => !before.Contains(g)))
+				if (!go.dontDestroyOnLoad && !go.isAsset) Drop(go);
 			pendingOp = null;
 			try { sceneLoaded?.Invoke(name); } catch (Exception ex) { Debug.LogException(ex); }
 		}
