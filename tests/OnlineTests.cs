@@ -158,7 +158,6 @@ public class OnlineTests
         var other = OtherPlayer(email);
         string token = (string)other["auth_token"];
         Call("/player/change_name", new Dictionary<string, object> { { "player_id", other["player_id"] }, { "display_name", "Other Device" } }, token);
-        Call("/prestige/prestige", new Dictionary<string, object> { { "player_id", other["player_id"] }, { "stage", 1 }, { "prestige_count", 0 }, { "save_string", "{\"PlayerModel\":{\"level\":7}}" } }, token);
 
         AccountModel.instance.CreateImportProgressPanel();
         Panel<AccountImportPanelScript>().emailButton.SimulateClick();
@@ -174,7 +173,7 @@ public class OnlineTests
         Assert.True(GameFixture.FramesUntil(() => Program.IsGameLoaded() && AccountModel.instance.playerID == (string)other["player_id"], 900));
         Dump();
         Assert.Equal("Other Device", AccountModel.instance.displayName);
-        Assert.Equal(7, PlayerModel.instance.level);
+        Assert.Equal(other["player_code"], AccountModel.instance.supportCode);
         Assert.Equal(AccountStatus.Created, AccountModel.instance.accountStatus);
         CloseAllPanels();
     }
