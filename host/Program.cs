@@ -93,6 +93,9 @@ public static class Program
         Resources.Load<AccountVerifyPanelScript>("Prefabs/AccountVerifyPanelPrefab");
         Resources.Load<AccountDetailsPanelScript>("Prefabs/AccountDetailsPanelPrefab");
         Resources.Load<AccountCreatePanelScript>("Prefabs/AccountCreatePanelPrefab");
+        // a sailor for every five members after the first (ClanShipController.SetNumSailorsFromNumClanMembers)
+        ClanShipScript clanShip = Resources.Load<ClanShipScript>("Prefabs/ClanShip");
+        clanShip.sailors = Children<LWFSprite>(clanShip, "sailor", Mathf.CeilToInt((ServerVarsModel.clanMaxMembers - 1) / 5f));
     }
 
     // LoadingScene holds the loading screen; PlayScene every other singleton of the game.

@@ -177,4 +177,126 @@ public class OnlineTests
         Assert.Equal(AccountStatus.Created, AccountModel.instance.accountStatus);
         CloseAllPanels();
     }
+
+    // The game's own player out of any clan, with enough diamonds to found one.
+    void LeaveClanAndGetDiamonds()
+    {
+        CloseAllPanels();
+        if (ClanModel.instance.myClan != null)
+        {
+            bool left = false;
+            ClanController.instance.ClanLeave(ok => left = true);
+            Assert.True(GameFixture.FramesUntil(() => left, 300));
+        }
+        PlayerModel.instance.AddDiamonds(ServerVarsModel.createClanCost, DiamondTransactionType.Local);
+    }
+
+    Dictionary<string, object> OtherPlayerCall(Dictionary<string, object> other, string path, Dictionary<string, object> data)
+    {
+        data["player_id"] = other["player_id"];
+        return Call(path, data, (string)other["auth_token"]);
+    }
+
+    [Fact]
+    public void ClanIsCreatedFoundJoinedAndChattedIn()
+    {
+        LeaveClanAndGetDiamonds();
+        int diamonds = PlayerModel.instance.Diamonds;
+        string name = "Clan" + Guid.NewGuid().ToString("N").Substring(0, 8);
+        bool? created = null;
+        ClanController.instance.ClanCreate(name, "ours", false, false, 0, ClanIconID.ClanIcon1, ok => created = ok);
+        Assert.True(GameFixture.FramesUntil(() => created != null, 300));
+        Assert.True(created);
+        Clan mine = ClanModel.instance.myClan;
+        Assert.Equal(name, mine.name);
+        Assert.Equal(diamonds - ServerVarsModel.createClanCost, PlayerModel.instance.Diamonds);
+
+        // another device founds a clan the game finds by search, and joins ours
+        var other = OtherPlayer();
+        OtherPlayerCall(other, "/player/change_name", new Dictionary<string, object> { { "display_name", "Friend" } });
+        string otherClan = "Other" + Guid.NewGuid().ToString("N").Substring(0, 8);
+        var founder = OtherPlayer();
+        OtherPlayerCall(founder, "/clan/create", new Dictionary<string, object> { { "name", otherClan }, { "description", "theirs" } });
+        List<Clan> found = null;
+        ClanController.instance.ClanSearch(list => found = list);
+        Assert.True(GameFixture.FramesUntil(() => found != null, 300));
+        Assert.Contains(found, c => c.name == otherClan);
+        Assert.DoesNotContain(found, c => c.clanID == mine.clanID);
+
+        OtherPlayerCall(other, "/clan/join", new Dictionary<string, object> { { "clan_code", mine.clanID } });
+        OtherPlayerCall(other, "/clan/forum/post_message", new Dictionary<string, object> { { "message", "hi from friend" } });
+        bool? posted = null;
+        ClanController.instance.ClanPostMessage("hello clan", ok => posted = ok);
+        Assert.True(GameFixture.FramesUntil(() => posted != null, 300));
+        Assert.True(posted);
+        List<ClanMessage> messages = null;
+        ClanController.instance.ClanGetNewMessages(list => messages = list);
+        Assert.True(GameFixture.FramesUntil(() => messages != null, 300));
+        Assert.Contains(ClanModel.instance.cachedClanMessages, m => m.message == "hi from friend" && m.memberName == "Friend");
+        Assert.Contains(ClanModel.instance.cachedClanMessages, m => m.message == "hello clan" && m.isMe);
+
+        // member list, member info, promote and kick
+        Dictionary<string, ClanMember> members = null;
+        ClanController.instance.ClanGetMyMembers(m => members = m, true);
+        Assert.True(GameFixture.FramesUntil(() => members != null, 300));
+        string friend = (string)other["player_code"];
+        Assert.Equal(ClanRole.Member, members[friend].clanRole);
+        ClanMember info = null;
+        ClanController.instance.GetClanMemberInfoNonClan(friend, m => info = m);
+        Assert.True(GameFixture.FramesUntil(() => info != null, 300));
+        Assert.Equal("Friend", info.playerName);
+        bool? promoted = null;
+        ClanController.instance.ClanPromoteMember(friend, ok => promoted = ok);
+        Assert.True(GameFixture.FramesUntil(() => promoted != null, 300));
+        Assert.True(promoted);
+        Assert.NotEqual("Member", OtherPlayerCall(other, "/player/profile", new Dictionary<string, object>())["role"]);
+        bool? kicked = null;
+        ClanController.instance.ClanKickMember(friend, ok => kicked = ok);
+        Assert.True(GameFixture.FramesUntil(() => kicked != null, 300));
+        Assert.True(kicked);
+        Assert.False(OtherPlayerCall(other, "/player/profile", new Dictionary<string, object>()).ContainsKey("clan_code"));
+
+        // leaderboard
+        List<Clan> top = null;
+        ClanController.instance.ClanLeaderboard((above, same, below, topTen) => top = topTen, true);
+        Assert.True(GameFixture.FramesUntil(() => top != null, 300));
+        Assert.Contains(top, c => c.name == name);
+        CloseAllPanels();
+    }
+
+    [Fact]
+    public void ClanCreationAndJoiningAreRefusedWhenTheyMayNot()
+    {
+        LeaveClanAndGetDiamonds();
+        PlayerModel.instance.SpendDiamonds(PlayerModel.instance.Diamonds, DiamondTransactionType.Local);
+        bool? created = null;
+        ClanController.instance.ClanCreate("Poor" + Guid.NewGuid().ToString("N").Substring(0, 8), "", false, false, 0, ClanIconID.ClanIcon1, ok => created = ok);
+        Engine.Frames(30);
+        Assert.Null(created);
+        Assert.Null(ClanModel.instance.myClan);
+        Assert.NotNull(Panel<FundingPanelScript>());
+        CloseAllPanels();
+
+        // a name already taken: refused by the server, the diamonds come back
+        var founder = OtherPlayer();
+        string taken = "Taken" + Guid.NewGuid().ToString("N").Substring(0, 8);
+        var theirs = OtherPlayerCall(founder, "/clan/create", new Dictionary<string, object> { { "name", taken }, { "description", "" }, { "private", true } });
+        PlayerModel.instance.AddDiamonds(ServerVarsModel.createClanCost, DiamondTransactionType.Local);
+        int diamonds = PlayerModel.instance.Diamonds;
+        ClanController.instance.ClanCreate(taken, "", false, false, 0, ClanIconID.ClanIcon1, ok => created = ok);
+        Assert.True(GameFixture.FramesUntil(() => created != null, 300));
+        Assert.False(created);
+        Assert.True(AlertShown("CLAN_CREATE_ERROR_UNIQUE_NAME"));
+        Assert.Equal(diamonds, PlayerModel.instance.Diamonds);
+        CloseAllPanels();
+
+        // a private clan with a wrong password
+        bool? joined = null;
+        ClanController.instance.ClanJoin((string)theirs["clan_code"], ok => joined = ok, new Clan(), "WRONG");
+        Assert.True(GameFixture.FramesUntil(() => joined != null, 300));
+        Assert.False(joined);
+        Assert.True(AlertShown("CLAN_JOIN_ERROR"));
+        Assert.Null(ClanModel.instance.myClan);
+        CloseAllPanels();
+    }
 }
