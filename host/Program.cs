@@ -96,6 +96,14 @@ public static class Program
         // a sailor for every five members after the first (ClanShipController.SetNumSailorsFromNumClanMembers)
         ClanShipScript clanShip = Resources.Load<ClanShipScript>("Prefabs/ClanShip");
         clanShip.sailors = Children<LWFSprite>(clanShip, "sailor", Mathf.CeilToInt((ServerVarsModel.clanMaxMembers - 1) / 5f));
+        // the news tab and the clan tab (AnnouncementTab)
+        AnnouncementPanelScript announcements = Resources.Load<AnnouncementPanelScript>("Prefabs/AnnouncementPanel");
+        announcements.tabBackground = Children<tk2dSlicedSprite>(announcements, "tabBackground", 2);
+        announcements.tabButton = Children<tk2dUIItem>(announcements, "tabButton", 2);
+        announcements.scrollRect = Children<RectTransform>(announcements, "scrollRect", 2);
+        announcements.contentParent = Children<RectTransform>(announcements, "contentParent", 2);
+        announcements.newCounterText = Children<TMPro.TextMeshPro>(announcements, "newCounterText", 2);
+        announcements.tabTitleText = Children<TextMesh>(announcements, "tabTitleText", 2);
     }
 
     // LoadingScene holds the loading screen; PlayScene every other singleton of the game.

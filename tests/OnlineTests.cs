@@ -299,4 +299,43 @@ public class OnlineTests
         Assert.Null(ClanModel.instance.myClan);
         CloseAllPanels();
     }
+
+    [Fact]
+    public void NewsAndClanAnnouncementsArePulledShownAndCollected()
+    {
+        CloseAllPanels();
+        int news = game.server.PostNews("Big update", "New things", "diamonds:50");
+        AnnouncementModel.instance.PullFromServer();
+        Assert.True(GameFixture.FramesUntil(() => AnnouncementModel.instance.allAnnoucements.Any(a => a.announcementID == news), 300));
+        Assert.True(AnnouncementModel.instance.GetNewAnnouncementCount(AnnouncementTab.News) > 0);
+
+        AnnouncementPanelScript panel = AnnouncementModel.instance.CreateAnnouncementPanel();
+        Assert.NotNull(panel);
+        AnnouncementListItem item = panel.contentParent[0].GetComponentsInChildren<AnnouncementListItem>().FirstOrDefault();
+        Assert.NotNull(item);
+        int diamonds = PlayerModel.instance.Diamonds;
+        AnnouncementModel.instance.CollectAnnouncementReward(news, item);
+        Assert.True(GameFixture.FramesUntil(() => AnnouncementModel.instance.allNewsCollected.Contains(news), 300));
+        Assert.Equal(diamonds + 50, PlayerModel.instance.Diamonds);
+        CloseAllPanels();
+
+        // a clan leader posts to the clan tab; a member reads it on the next pull
+        if (ClanModel.instance.myClan == null)
+        {
+            PlayerModel.instance.AddDiamonds(ServerVarsModel.createClanCost, DiamondTransactionType.Local);
+            bool? created = null;
+            ClanController.instance.ClanCreate("News" + Guid.NewGuid().ToString("N").Substring(0, 8), "", false, false, 0, ClanIconID.ClanIcon1, ok => created = ok);
+            Assert.True(GameFixture.FramesUntil(() => created != null, 300));
+        }
+        var member = OtherPlayer();
+        OtherPlayerCall(member, "/clan/join", new Dictionary<string, object> { { "clan_code", ClanModel.instance.myClan.clanID } });
+        panel = AnnouncementModel.instance.CreateAnnouncementPanel();
+        panel.postButton.SimulateClick();
+        TouchScreenKeyboard.current.text = "Raid at noon";
+        TouchScreenKeyboard.current.done = true;
+        Assert.True(GameFixture.FramesUntil(() => panel.contentParent[1].GetComponentsInChildren<AnnouncementListItem>().Length > 0, 300));
+        var got = OtherPlayerCall(member, "/announcements/get", new Dictionary<string, object>());
+        Assert.Contains((List<object>)got["announcements"], a => (string)((Dictionary<string, object>)a)["Description"] == "Raid at noon");
+        CloseAllPanels();
+    }
 }
