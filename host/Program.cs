@@ -112,7 +112,7 @@ public static class Program
         Type loadingScene = typeof(LoadingScene);
         IEnumerable<Type> singletons = typeof(GameController).Assembly.GetTypes()
             .Where(t => !t.IsAbstract && t.BaseType != null && t.BaseType.IsGenericType && t.BaseType.GetGenericTypeDefinition() == typeof(Singleton<>));
-        List<Type> sceneTypes = sceneName == "LoadingScene" ? new List<Type> { loadingScene } : singletons.Where(t => t != loadingScene).ToList();
+        List<Type> sceneTypes = sceneName == "LoadingScene" ? new List<Type> { loadingScene } : singletons.Where(t => t != loadingScene).Concat(sceneQueues).ToList();
 
         List<GameObject> sceneObjects = new List<GameObject>();
         foreach (Type type in sceneTypes)
@@ -130,6 +130,9 @@ public static class Program
         }
     }
 
+    // Objects of the play scene that are no Singleton<T> (they find themselves through InstanceController) but hold scene data.
+    static readonly Type[] sceneQueues = { typeof(DiamondsQueue) };
+
     // The lists that the scene holds and that the game's code cannot go without: the serialized-field wiring
     // leaves lists empty (DESIGN.md), so the player puts in as many entries as the code indexes.
     static void SetSceneData(MonoBehaviour singleton)
@@ -141,10 +144,46 @@ public static class Program
             menuBar.tabButtonSprites = Children<tk2dSlicedSprite>(menuBar, "tabButton", tabs);
             menuBar.tabButtonIcons = Children<tk2dSprite>(menuBar, "tabButtonIcon", tabs);
         }
+        else if (singleton is RewardAnimationController rewardAnimation)
+        {
+            rewardAnimation.multiAnimationScreenPrefab = Resources.Load<GameObject>("Prefabs/MultiAnimationScreen");
+        }
+        else if (singleton is HUD hud)
+        {
+            hud.dailyRewardButtonScript.dailyRewardButton.gameObject.AddComponent<UILocationInfo>();
+        }
+        else if (singleton is DiamondsQueue diamondsQueue)
+        {
+            diamondsQueue.prefab.gameObject.AddComponent<DiamondType>();
+        }
         else if (singleton is StageProgressionScript stageProgression)
         {
             stageProgression.stageFillerColors = Enumerable.Repeat(Color.white, Enum.GetValues(typeof(BackgroundType)).Length - 1).ToList();
         }
+    }
+
+    // What the panels' prefabs hold and their code cannot go without (lists, a component on a child), put in the
+    // prefab as loaded by path, so that every panel made from it has them. The shop shows its six offers of the day.
+    static void SetPrefabData()
+    {
+        DailyRewardPanelScript dailyReward = Resources.Load<GameObject>("Prefabs/DailyRewardPanelPrefab").GetComponent<DailyRewardPanelScript>();
+        dailyReward.DailyRewardSlots = Children<DailyRewardSlot>(dailyReward, "dailyRewardSlot", dailyReward.numDailySlots).Select(s => s.gameObject).ToArray();
+
+        ShopPanelScript shop = Resources.Load<GameObject>("Prefabs/ShopPanelPrefab").GetComponent<ShopPanelScript>();
+        shop.shopPanelItems = Children<ShopPanelItemScript>(shop, "shopPanelItem", 6);
+
+        ShopChestInfoPanelScript chestInfo = Resources.Load<GameObject>("Prefabs/ShopChestInfoPanelPrefab").GetComponent<ShopChestInfoPanelScript>();
+        chestInfo.itemGOs = Children<Transform>(chestInfo, "item", 4).Select(t => t.gameObject).ToArray();
+        chestInfo.itemDescTexts = Children<TMPro.TextMeshPro>(chestInfo, "itemDesc", 4);
+        chestInfo.itemCountTexts = Children<TMPro.TextMeshPro>(chestInfo, "itemCount", 4);
+        chestInfo.itemIcons = Children<tk2dSprite>(chestInfo, "itemIcon", 4);
+
+        BundlePanelScript bundle = Resources.Load<GameObject>("Prefabs/BundlePanelPrefab").GetComponent<BundlePanelScript>();
+        bundle.textArray = Children<TMPro.TextMeshPro>(bundle, "text", 7);
+
+        RewardPS rewardPS = Resources.Load<GameObject>("Prefabs/MultiAnimationScreen").GetComponent<MultiAnimationScreen>().rewardPSPrefab.GetComponent<RewardPS>();
+        rewardPS.whiteImageSprite.gameObject.AddComponent<CircleCropScript>();
+        rewardPS.spriteCollections = Children<tk2dSpriteCollectionData>(rewardPS, "spriteCollection", typeof(RewardPS).GetNestedType("SpriteCollection", System.Reflection.BindingFlags.NonPublic).GetEnumValues().Length);
     }
 
     static T[] Children<T>(MonoBehaviour parent, string name, int count) where T : Component
