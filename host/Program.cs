@@ -86,26 +86,6 @@ public static class Program
         BuildScene(Engine.sceneNames[0]);
     }
 
-    // The script a prefab holds where the game's code makes the panel from its path and never asks for the
-    // script by its type (the blank prefab would otherwise give a plain PanelScript).
-    static void SetPrefabData()
-    {
-        Resources.Load<AccountVerifyPanelScript>("Prefabs/AccountVerifyPanelPrefab");
-        Resources.Load<AccountDetailsPanelScript>("Prefabs/AccountDetailsPanelPrefab");
-        Resources.Load<AccountCreatePanelScript>("Prefabs/AccountCreatePanelPrefab");
-        // a sailor for every five members after the first (ClanShipController.SetNumSailorsFromNumClanMembers)
-        ClanShipScript clanShip = Resources.Load<ClanShipScript>("Prefabs/ClanShip");
-        clanShip.sailors = Children<LWFSprite>(clanShip, "sailor", Mathf.CeilToInt((ServerVarsModel.clanMaxMembers - 1) / 5f));
-        // the news tab and the clan tab (AnnouncementTab)
-        AnnouncementPanelScript announcements = Resources.Load<AnnouncementPanelScript>("Prefabs/AnnouncementPanel");
-        announcements.tabBackground = Children<tk2dSlicedSprite>(announcements, "tabBackground", 2);
-        announcements.tabButton = Children<tk2dUIItem>(announcements, "tabButton", 2);
-        announcements.scrollRect = Children<RectTransform>(announcements, "scrollRect", 2);
-        announcements.contentParent = Children<RectTransform>(announcements, "contentParent", 2);
-        announcements.newCounterText = Children<TMPro.TextMeshPro>(announcements, "newCounterText", 2);
-        announcements.tabTitleText = Children<TextMesh>(announcements, "tabTitleText", 2);
-    }
-
     // LoadingScene holds the loading screen; PlayScene every other singleton of the game.
     static void BuildScene(string sceneName)
     {
@@ -184,6 +164,22 @@ public static class Program
         RewardPS rewardPS = Resources.Load<GameObject>("Prefabs/MultiAnimationScreen").GetComponent<MultiAnimationScreen>().rewardPSPrefab.GetComponent<RewardPS>();
         rewardPS.whiteImageSprite.gameObject.AddComponent<CircleCropScript>();
         rewardPS.spriteCollections = Children<tk2dSpriteCollectionData>(rewardPS, "spriteCollection", typeof(RewardPS).GetNestedType("SpriteCollection", System.Reflection.BindingFlags.NonPublic).GetEnumValues().Length);
+
+        // the script a prefab holds where the code makes the panel from its path and never asks for it by its type
+        Resources.Load<AccountVerifyPanelScript>("Prefabs/AccountVerifyPanelPrefab");
+        Resources.Load<AccountDetailsPanelScript>("Prefabs/AccountDetailsPanelPrefab");
+        Resources.Load<AccountCreatePanelScript>("Prefabs/AccountCreatePanelPrefab");
+        // a sailor for every five members after the first (ClanShipController.SetNumSailorsFromNumClanMembers)
+        ClanShipScript clanShip = Resources.Load<ClanShipScript>("Prefabs/ClanShip");
+        clanShip.sailors = Children<LWFSprite>(clanShip, "sailor", Mathf.CeilToInt((ServerVarsModel.clanMaxMembers - 1) / 5f));
+        // the news tab and the clan tab (AnnouncementTab)
+        AnnouncementPanelScript announcements = Resources.Load<AnnouncementPanelScript>("Prefabs/AnnouncementPanel");
+        announcements.tabBackground = Children<tk2dSlicedSprite>(announcements, "tabBackground", 2);
+        announcements.tabButton = Children<tk2dUIItem>(announcements, "tabButton", 2);
+        announcements.scrollRect = Children<RectTransform>(announcements, "scrollRect", 2);
+        announcements.contentParent = Children<RectTransform>(announcements, "contentParent", 2);
+        announcements.newCounterText = Children<TMPro.TextMeshPro>(announcements, "newCounterText", 2);
+        announcements.tabTitleText = Children<TextMesh>(announcements, "tabTitleText", 2);
     }
 
     static T[] Children<T>(MonoBehaviour parent, string name, int count) where T : Component

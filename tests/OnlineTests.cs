@@ -316,7 +316,12 @@ public class OnlineTests
         int diamonds = PlayerModel.instance.Diamonds;
         AnnouncementModel.instance.CollectAnnouncementReward(news, item);
         Assert.True(GameFixture.FramesUntil(() => AnnouncementModel.instance.allNewsCollected.Contains(news), 300));
-        Assert.Equal(diamonds + 50, PlayerModel.instance.Diamonds);
+        // the player taps through the reward screen
+        Assert.True(GameFixture.FramesUntil(() =>
+        {
+            foreach (MultiAnimationScreen screen in UnityEngine.Object.FindObjectsOfType<MultiAnimationScreen>()) screen.darkScreen.SimulateClick();
+            return PlayerModel.instance.Diamonds == diamonds + 50;
+        }, 1200));
         CloseAllPanels();
 
         // a clan leader posts to the clan tab; a member reads it on the next pull

@@ -483,7 +483,13 @@ public class PlayerModel : Singleton<PlayerModel>, ISavable<ISavableGlobal>, ISa
             return;
         }
 
-        DiamondsQueue.FlyInHUD(iAmount, iStartPos, iTransactionType, Math.Min(iAmount, 20));
+        // each flying diamond adds a whole number (DiamondsQueue adds its value as an int): no more than 20, dividing the amount
+        int items = Math.Min(iAmount, 20);
+        while (iAmount % items != 0)
+        {
+            items--;
+        }
+        DiamondsQueue.FlyInHUD(iAmount, iStartPos, iTransactionType, items);
     }
 
     public bool SpendDiamonds(int iCost, DiamondTransactionType iTransactionType)
