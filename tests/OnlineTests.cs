@@ -343,4 +343,48 @@ public class OnlineTests
         Assert.Contains((List<object>)got["announcements"], a => (string)((Dictionary<string, object>)a)["Description"] == "Raid at noon");
         CloseAllPanels();
     }
+
+    [Fact]
+    public void TournamentIsJoinedPlayedAndRanked()
+    {
+        CloseAllPanels();
+        TournamentModel tournaments = TournamentModel.instance;
+        // the player's periodic sync brings the next tournament's date
+        AccountModel.instance.SyncPlayer(true);
+        Assert.True(GameFixture.FramesUntil(() => tournaments.tournamentStatus == TournamentStatus.Available || tournaments.tournamentStatus == TournamentStatus.Active, 600));
+        if (tournaments.tournamentStatus == TournamentStatus.Available)
+        {
+            TournamentJoinPanelScript join = PanelModel.instance.CreateTournamentJoinPanel();
+            Assert.False(string.IsNullOrEmpty(join.description.text));
+            join.yesButton.SimulateClick();
+            bool active = GameFixture.FramesUntil(() => tournaments.tournamentStatus == TournamentStatus.Active, 900);
+            Dump();
+            Assert.True(active);
+        }
+        Assert.True(GameFixture.FramesUntil(() => StageLogicController.instance.currentStageType == StageType.Tournament, 900));
+
+        // another player in the same tournament: both on the leaderboard the panel shows
+        var other = OtherPlayer();
+        OtherPlayerCall(other, "/player/change_name", new Dictionary<string, object> { { "display_name", "Rival" } });
+        OtherPlayerCall(other, "/tournament/join", new Dictionary<string, object> { { "stage", 1 } });
+        OtherPlayerCall(other, "/tournament/save_score", new Dictionary<string, object> { { "stage", 2 } });
+        TournamentLeaderboardPanelScript board = PanelModel.instance.CreateTournamentLoaderboardPanel();
+        Assert.True(GameFixture.FramesUntil(() => board.leaderboardText.text.Contains("Rival"), 300));
+
+        // the prizes of every rank range
+        TournamentAllRewardsPanelScript prizes = PanelModel.instance.CreateTournamentAllRewardsPanel();
+        Assert.NotEmpty(tournaments.GetAllTournamentPrizes());
+        Assert.Equal(tournaments.GetAllTournamentPrizes().Count, prizes.rewardItemContainer.transform.childCount);
+        CloseAllPanels();
+
+        // rewards are refused while the tournament runs; the player stays in it
+        int diamonds = PlayerModel.instance.Diamonds;
+        bool failed = false;
+        tournaments.CollectReward(null, () => failed = true);
+        Assert.True(GameFixture.FramesUntil(() => failed, 300));
+        Assert.Equal(diamonds, PlayerModel.instance.Diamonds);
+        Assert.NotNull(tournaments.currentTournament);
+        Assert.Equal(TournamentStatus.Active, tournaments.tournamentStatus);
+        CloseAllPanels();
+    }
 }
