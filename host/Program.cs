@@ -94,6 +94,12 @@ public static class Program
             .Where(t => !t.IsAbstract && t.BaseType != null && t.BaseType.IsGenericType && t.BaseType.GetGenericTypeDefinition() == typeof(Singleton<>));
         List<Type> sceneTypes = sceneName == "LoadingScene" ? new List<Type> { loadingScene } : singletons.Where(t => t != loadingScene).Concat(sceneQueues).ToList();
 
+        // the first scene (at the start, or loaded again by GameController.RestartGame) starts the game over
+        if (sceneName == "LoadingScene")
+        {
+            InstanceController.Clear();
+        }
+
         List<GameObject> sceneObjects = new List<GameObject>();
         foreach (Type type in sceneTypes)
         {

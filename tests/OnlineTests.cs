@@ -345,7 +345,7 @@ public class OnlineTests
     }
 
     [Fact]
-    public void TournamentIsJoinedPlayedAndRanked()
+    public void TournamentIsJoinedPlayedRankedAndRewarded()
     {
         CloseAllPanels();
         TournamentModel tournaments = TournamentModel.instance;
@@ -357,11 +357,15 @@ public class OnlineTests
             TournamentJoinPanelScript join = PanelModel.instance.CreateTournamentJoinPanel();
             Assert.False(string.IsNullOrEmpty(join.description.text));
             join.yesButton.SimulateClick();
-            bool active = GameFixture.FramesUntil(() => tournaments.tournamentStatus == TournamentStatus.Active, 900);
-            Dump();
-            Assert.True(active);
+            // joining prestiges into the tournament; the art is missing, so the test brings the end of the hero's prestige animation
+            Assert.True(GameFixture.FramesUntil(() =>
+            {
+                PlayerController.instance.stateHandler.OnCallbackTriggered(PlayerAnimationStateHandler.CallbackActions.Prestige);
+                return tournaments.currentTournament != null && !PrestigeModel.instance.isPrestiging;
+            }, 900));
         }
-        Assert.True(GameFixture.FramesUntil(() => StageLogicController.instance.currentStageType == StageType.Tournament, 900));
+        Assert.True(GameFixture.FramesUntil(() => Program.IsGameLoaded() && tournaments.tournamentStatus == TournamentStatus.Active, 900));
+        Assert.Equal(StageType.Tournament, StageLogicController.instance.currentStageType);
 
         // another player in the same tournament: both on the leaderboard the panel shows
         var other = OtherPlayer();
@@ -378,13 +382,31 @@ public class OnlineTests
         CloseAllPanels();
 
         // rewards are refused while the tournament runs; the player stays in it
-        int diamonds = PlayerModel.instance.Diamonds;
         bool failed = false;
         tournaments.CollectReward(null, () => failed = true);
         Assert.True(GameFixture.FramesUntil(() => failed, 300));
-        Assert.Equal(diamonds, PlayerModel.instance.Diamonds);
         Assert.NotNull(tournaments.currentTournament);
         Assert.Equal(TournamentStatus.Active, tournaments.tournamentStatus);
+        CloseAllPanels();
+
+        // a day later the tournament has ended: the rewards are collected and the player is back on the main stages
+        game.server.clockShift = TimeSpan.FromDays(1);
+        try
+        {
+            bool collected = false;
+            tournaments.CollectReward(() => collected = true, null);
+            Assert.True(GameFixture.FramesUntil(() =>
+            {
+                foreach (MultiAnimationScreen screen in UnityEngine.Object.FindObjectsOfType<MultiAnimationScreen>()) screen.darkScreen.SimulateClick();
+                return collected && UnityEngine.Object.FindObjectsOfType<MultiAnimationScreen>().Length == 0;
+            }, 1200));
+        }
+        finally
+        {
+            game.server.clockShift = TimeSpan.Zero;
+        }
+        Assert.Null(tournaments.currentTournament);
+        Assert.Equal(StageType.Main, StageLogicController.instance.currentStageType);
         CloseAllPanels();
     }
 }

@@ -18,6 +18,12 @@ public static class InstanceController
 		}
 	}
 
+	// The game starts over (the host, when the first scene loads): nothing is registered yet
+	public static void Clear()
+	{
+		instances.Clear();
+	}
+
 	public static MonoBehaviour GetInstance(Type type)
 	{
 		MonoBehaviour instance;
