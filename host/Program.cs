@@ -221,6 +221,21 @@ public static class Program
         announcements.contentParent = Children<RectTransform>(announcements, "contentParent", 2);
         announcements.newCounterText = Children<TMPro.TextMeshPro>(announcements, "newCounterText", 2);
         announcements.tabTitleText = Children<TextMesh>(announcements, "tabTitleText", 2);
+        // the clan boss fight: its two health bars, a shadow hero for each sailor, and the heroes' texture that their equipment is drawn on
+        ClanDungeonScript dungeon = Resources.Load<ClanDungeonScript>("Prefabs/ClanPrefabs/ClanDungeonPrefab");
+        dungeon.progressBars = Children<tk2dSlicedSprite>(dungeon, "progressBar", 2);
+        dungeon.underProgressBars = Children<tk2dSlicedSprite>(dungeon, "underProgressBar", 2);
+        dungeon.shadowHero = Children<ShadowHeroLWFSprite>(dungeon, "shadowHero", clanShip.sailors.Length);
+        foreach (PlayerLWFSprite hero in new[] { dungeon.player, dungeon.hero2, dungeon.hero3 })
+        {
+            hero.GetComponentInChildren<MeshRenderer>().sharedMaterial.mainTexture = new Texture2D();
+        }
+        // and their slashes, whose texture takes the weapon's slash
+        foreach (DungeonPlayerAnimationStateHandler heroState in new[] { dungeon.playerStateHandler, dungeon.hero2StateHandler, dungeon.hero3StateHandler })
+        {
+            heroState.swipesQueue.prefab.sprite = Child<LWFSprite>(heroState.swipesQueue.prefab.transform, "sprite");
+            heroState.swipesQueue.prefab.sprite.gameObject.AddComponent<MeshRenderer>().sharedMaterial.mainTexture = new Texture2D();
+        }
     }
 
     static T[] Children<T>(MonoBehaviour parent, string name, int count) where T : Component

@@ -409,4 +409,42 @@ public class OnlineTests
         Assert.Equal(StageType.Main, StageLogicController.instance.currentStageType);
         CloseAllPanels();
     }
+
+    [Fact]
+    public void ClanBossIsFoughtWithTapsAndTheClanSeesTheContribution()
+    {
+        LeaveClanAndGetDiamonds();
+        bool? created = null;
+        ClanController.instance.ClanCreate("Boss" + Guid.NewGuid().ToString("N").Substring(0, 8), "", false, false, 0, ClanIconID.ClanIcon1, ok => created = ok);
+        Assert.True(GameFixture.FramesUntil(() => created != null, 300));
+        var member = OtherPlayer();
+        OtherPlayerCall(member, "/clan/join", new Dictionary<string, object> { { "clan_code", ClanModel.instance.myClan.clanID } });
+        var before = OtherPlayerCall(member, "/dungeon/contributions", new Dictionary<string, object>());
+
+        // the clan ship's panel, from the contributions the server sends
+        ServerResponse response = null;
+        ServerAPI.DungeonContributions(r => response = r);
+        Assert.True(GameFixture.FramesUntil(() => response != null, 300));
+        ClanDungeonPanel panel = PanelModel.instance.CreateClanDungeonPanel(response);
+        Engine.Frame();
+        panel.attackButton.SimulateClick();
+        Assert.Equal(StageType.ClanDungeon, StageLogicController.instance.currentStageType);
+        ClanDungeonScript dungeon = UnityEngine.Object.FindObjectsOfType<ClanDungeonScript>().Single();
+
+        // the player taps through the fight until its time is up, then taps on to leave
+        Assert.True(GameFixture.FramesUntil(() =>
+        {
+            Engine.Tap(new Vector2(Screen.width / 2f, Screen.height / 2f));
+            return dungeon == null;
+        }, 60 * (int)(ServerVarsModel.clanDungoenPlayTime + 20)));
+        Assert.Equal(StageType.Main, StageLogicController.instance.currentStageType);
+        Assert.True(GameFixture.FramesUntil(() => Panel<ClanDungeonPanel>() != null, 300));
+
+        // the clan's other member sees the boss hurt by the player's taps
+        var after = OtherPlayerCall(member, "/dungeon/contributions", new Dictionary<string, object>());
+        Assert.True((long)after["current_hp"] < (long)before["current_hp"]);
+        var mine = ((List<object>)after["contributions"]).Cast<Dictionary<string, object>>().Single(c => (string)c["player_code"] == AccountModel.instance.supportCode);
+        Assert.Equal((long)before["current_hp"] - (long)after["current_hp"], (long)mine["contribution"]);
+        CloseAllPanels();
+    }
 }

@@ -559,7 +559,8 @@ namespace GameServer
 			bool active = iClan.dungeonHP > 0 && now >= iClan.dungeonStart;
 			List<Player> others = Members(iClan).Where(p => p != iPlayer)
 				.OrderByDescending(p => iClan.contributions.ContainsKey(p.code) ? iClan.contributions[p.code] : 0).Take(2).ToList();
-			List<object> helpers = others.Count == 2 ? others.Select(p => (object)p.code).ToList() : new List<object>();
+			// always two: the game reads a helper's code as none when empty (ClanDungeonScript.Init)
+			List<object> helpers = others.Select(p => (object)p.code).Concat(new object[] { string.Empty, string.Empty }).Take(2).ToList();
 			List<object> contributions = iClan.contributions.OrderByDescending(kv => kv.Value)
 				.Select(kv => (object)new Dictionary<string, object> {
 					{ "player_code", kv.Key },
