@@ -201,6 +201,15 @@ public class OnlineTests
     public void ClanIsCreatedFoundJoinedAndChattedIn()
     {
         LeaveClanAndGetDiamonds();
+        // out of a clan, the clan panel's search lists the clans the player may join
+        string listed = "Listed" + Guid.NewGuid().ToString("N").Substring(0, 8);
+        OtherPlayerCall(OtherPlayer(), "/clan/create", new Dictionary<string, object> { { "name", listed }, { "description", "" } });
+        ClanMainPanelScript main = PanelModel.instance.CreateClanMainPanel();
+        Engine.Frame();
+        main.clanSearchButton.SimulateClick();
+        Assert.True(GameFixture.FramesUntil(() => UnityEngine.Object.FindObjectsOfType<ClanSearchListItem>().Any(i => i.clanNameText.text == listed), 300));
+        CloseAllPanels();
+
         int diamonds = PlayerModel.instance.Diamonds;
         string name = "Clan" + Guid.NewGuid().ToString("N").Substring(0, 8);
         bool? created = null;
@@ -241,6 +250,8 @@ public class OnlineTests
         Assert.True(GameFixture.FramesUntil(() => members != null, 300));
         string friend = (string)other["player_code"];
         Assert.Equal(ClanRole.Member, members[friend].clanRole);
+        // the clan ship sails in with a sailor for the friend
+        Assert.Equal(1, ClanShipController.instance.GetNumSailorsOnShip());
         ClanMember info = null;
         ClanController.instance.GetClanMemberInfoNonClan(friend, m => info = m);
         Assert.True(GameFixture.FramesUntil(() => info != null, 300));
