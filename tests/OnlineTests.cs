@@ -112,6 +112,8 @@ public class OnlineTests
     {
         Assert.True(GameFixture.FramesUntil(() => AccountModel.instance.IsPlayerRegistered, 300));
         Assert.False(string.IsNullOrEmpty(AccountModel.instance.supportCode));
+        var profile = Call("/player/profile", new Dictionary<string, object> { { "player_id", AccountModel.instance.playerID } }, AccountModel.instance.authToken);
+        Assert.Equal(AccountModel.instance.supportCode, profile["player_code"]);
         CloseAllPanels();
         AccountModel.instance.SetAccountStatus(AccountStatus.None);
         AccountModel.instance.SetEmail(string.Empty);
@@ -456,6 +458,36 @@ public class OnlineTests
         Assert.True((long)after["current_hp"] < (long)before["current_hp"]);
         var mine = ((List<object>)after["contributions"]).Cast<Dictionary<string, object>>().Single(c => (string)c["player_code"] == AccountModel.instance.supportCode);
         Assert.Equal((long)before["current_hp"] - (long)after["current_hp"], (long)mine["contribution"]);
+        CloseAllPanels();
+    }
+
+    [Fact]
+    public void AfterALoginElsewhereTheGameAsksToLogInAgain()
+    {
+        CloseAllPanels();
+        Assert.True(GameFixture.FramesUntil(() => AccountModel.instance.IsPlayerRegistered, 300));
+        string playerID = AccountModel.instance.playerID;
+        string email = "again" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.com";
+        Call("/account/create", new Dictionary<string, object> { { "player_id", playerID }, { "email", email }, { "password", "secret99" } }, AccountModel.instance.authToken);
+
+        // the account logs in on another device: the game's token is no longer valid
+        Call("/account/login", new Dictionary<string, object> { { "player_id", playerID }, { "password", "secret99" } });
+        AccountModel.instance.SyncPlayer(true);
+        Assert.True(GameFixture.FramesUntil(() => Panel<AccountLoginPanelScript>() != null, 300));
+        AccountLoginPanelScript login = Panel<AccountLoginPanelScript>();
+        Submit(login, email, "wrong99");
+        Panel<AlertPanelScript>().yesButton.SimulateClick();
+        Assert.True(GameFixture.FramesUntil(() => AlertShown("INVALID_PASSWORD"), 300));
+
+        Submit(login, email, "secret99");
+        Panel<AlertPanelScript>().yesButton.SimulateClick();
+        string oldToken = AccountModel.instance.authToken;
+        Assert.True(GameFixture.FramesUntil(() => Program.IsGameLoaded() && AccountModel.instance.authToken != oldToken, 900));
+        Assert.Equal(playerID, AccountModel.instance.playerID);
+        bool? synced = null;
+        AccountModel.instance.SyncPlayer(true, r => synced = r.IsSuccess);
+        Assert.True(GameFixture.FramesUntil(() => synced != null, 300));
+        Assert.True(synced);
         CloseAllPanels();
     }
 }
