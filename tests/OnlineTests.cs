@@ -4,19 +4,16 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 // Save and load, accounts, clans, clan dungeon, tournaments and announcements, against the game-server stand-in.
 [Collection("game")]
 public class OnlineTests
 {
     readonly GameFixture game;
-    readonly ITestOutputHelper output;
 
-    public OnlineTests(GameFixture game, ITestOutputHelper output)
+    public OnlineTests(GameFixture game)
     {
         this.game = game;
-        this.output = output;
     }
 
     static readonly System.Net.Http.HttpClient http = new System.Net.Http.HttpClient();
@@ -65,11 +62,6 @@ public class OnlineTests
         panel.yesButton.SimulateClick();
     }
 
-    void Dump()
-    {
-        foreach (string line in Debug.logLines.Where(l => !l.Contains("animation info"))) output.WriteLine(line);
-    }
-
     [Fact]
     public void ProgressIsSavedOnPauseAndQuitAndRestoredOnNextStart()
     {
@@ -86,7 +78,6 @@ public class OnlineTests
         gold = PlayerModel.instance.gold;
         Engine.Quit();
         game.Boot();
-        Dump();
         Assert.Equal(gold, PlayerModel.instance.gold);
         Assert.DoesNotContain(Debug.logLines, l => l.Contains("hash check failed") || l.Contains("Failed to load save"));
     }
@@ -173,7 +164,6 @@ public class OnlineTests
         Assert.True(GameFixture.FramesUntil(() => Panel<AlertPanelScript>() != null && Panel<AlertPanelScript>().description.text.StartsWith(email), 300));
         Panel<AlertPanelScript>().yesButton.SimulateClick();
         Assert.True(GameFixture.FramesUntil(() => Program.IsGameLoaded() && AccountModel.instance.playerID == (string)other["player_id"], 900));
-        Dump();
         Assert.Equal("Other Device", AccountModel.instance.displayName);
         Assert.Equal(other["player_code"], AccountModel.instance.supportCode);
         Assert.Equal(AccountStatus.Created, AccountModel.instance.accountStatus);
