@@ -151,6 +151,7 @@ public class OnlineTests
         var other = OtherPlayer(email);
         string token = (string)other["auth_token"];
         Call("/player/change_name", new Dictionary<string, object> { { "player_id", other["player_id"] }, { "display_name", "Other Device" } }, token);
+        Call("/prestige/prestige", new Dictionary<string, object> { { "player_id", other["player_id"] }, { "stage", 1 }, { "prestige_count", 0 }, { "save_string", "{\"PlayerModel\":{\"level\":7}}" } }, token);
 
         AccountModel.instance.CreateImportProgressPanel();
         Panel<AccountImportPanelScript>().emailButton.SimulateClick();
@@ -167,6 +168,14 @@ public class OnlineTests
         Assert.Equal("Other Device", AccountModel.instance.displayName);
         Assert.Equal(other["player_code"], AccountModel.instance.supportCode);
         Assert.Equal(AccountStatus.Created, AccountModel.instance.accountStatus);
+        // its progress: the hero's level from its save and the prestige the server counted, which the next sync agrees with
+        Assert.Equal(7, PlayerModel.instance.level);
+        Assert.Equal(1, PlayerModel.instance.GetPrestigeCount());
+        bool? synced = null;
+        AccountModel.instance.SyncPlayer(true, r => synced = r.IsSuccess);
+        Assert.True(GameFixture.FramesUntil(() => synced != null, 300));
+        Engine.Frames(10);
+        Assert.DoesNotContain(Debug.logLines, l => l.Contains("Prestige count off sync"));
         CloseAllPanels();
     }
 

@@ -203,7 +203,7 @@ public class DailyAchievementInfo {
 /// Read from the AchievementInfo table (a row per tier: AchievementType, Requirement, DiamondReward)
 /// and the DailyAchievementInfo table (DailyAchievementType, Requirement, RewardType, RewardAmount).
 /// </summary>
-public class AchievementModel : Singleton<AchievementModel>, ISavable<ISavableGlobal>, ISavableGlobal {
+public class AchievementModel : Singleton<AchievementModel>, ISavable<ISavableGlobal>, ISavableGlobal, IServerSave {
 
     public System.Action<AchievementType> UpdatedAchievementDelegate;
     public System.Action UpdatedDailyAchievementDelegate;
@@ -454,6 +454,22 @@ public class AchievementModel : Singleton<AchievementModel>, ISavable<ISavableGl
         newDailyAchievement = saveDict.GetValueOrDefault("newDailyAchievement", false);
         facebookLike = saveDict.GetValueOrDefault("facebookLike", false);
         twitterFollow = saveDict.GetValueOrDefault("twitterFollow", false);
+    }
+    #endregion
+
+    #region IServerSave
+    public void SaveToServer(Dictionary<string, object> saveDict) {
+    }
+
+    // The server counts the prestiges (AccountModel's sync downloads the progress when the counts differ):
+    // a downloaded or imported account takes the server's count.
+    public void LoadFromServer(Dictionary<string, object> saveDict) {
+        if (saveDict.ContainsKey("prestige_count")) {
+            GetAchievmentInfo(AchievementType.PrestigeCount).SetProgress(GHTool.GetValueOrDefault<int>("prestige_count", saveDict, 0), true);
+        }
+    }
+
+    public void SyncToServer(Dictionary<string, object> saveDict) {
     }
     #endregion
 }
