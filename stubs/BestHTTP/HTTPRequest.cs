@@ -60,6 +60,9 @@ namespace BestHTTP
 
 		private readonly List<KeyValuePair<string, string>> headers = new List<KeyValuePair<string, string>>();
 
+		// the program's run it was sent in: its answer reaches no one after the program was reset
+		internal readonly int run = Engine.run;
+
 		public HTTPRequest(Uri uri) : this(uri, HTTPMethods.Get, null)
 		{
 		}
@@ -164,7 +167,7 @@ namespace BestHTTP
 			KeyValuePair<HTTPRequest, HTTPResponse> done;
 			while (finished.TryDequeue(out done))
 			{
-				if (done.Key.Callback == null)
+				if (done.Key.Callback == null || done.Key.run != Engine.run)
 				{
 					continue;
 				}

@@ -16,6 +16,8 @@ namespace UnityEngine
 
 		/// <summary>Set by Application.Quit(): the host should stop.</summary>
 		public static bool quitRequested;
+		/// <summary>Counts the resets: what was started before one (a request in flight) belongs to a program that has ended.</summary>
+		public static int run { get; private set; }
 		/// <summary>Every address passed to Application.OpenURL.</summary>
 		public static readonly List<string> openedUrls = new List<string>();
 		/// <summary>Scene names by build index, for SceneManager.LoadScene(int).</summary>
@@ -96,6 +98,7 @@ namespace UnityEngine
 			pendingOp = null;
 			phase = 0;
 			quitRequested = false;
+			run++;
 			openedUrls.Clear();
 			Time.ResetTime();
 			Input.ResetInput();
