@@ -179,8 +179,8 @@ public class OnlineTests
         CloseAllPanels();
     }
 
-    // The game's own player out of any clan, with enough diamonds to found one.
-    void LeaveClanAndGetDiamonds()
+    // The game's own player out of any clan (the clan's bonus goes with it), as the other tests expect.
+    static void LeaveClan()
     {
         CloseAllPanels();
         if (ClanModel.instance.myClan != null)
@@ -189,6 +189,12 @@ public class OnlineTests
             ClanController.instance.ClanLeave(ok => left = true);
             Assert.True(GameFixture.FramesUntil(() => left, 300));
         }
+    }
+
+    // Out of any clan, with enough diamonds to found one.
+    void LeaveClanAndGetDiamonds()
+    {
+        LeaveClan();
         PlayerModel.instance.AddDiamonds(ServerVarsModel.createClanCost, DiamondTransactionType.Local);
     }
 
@@ -273,7 +279,7 @@ public class OnlineTests
         ClanController.instance.ClanLeaderboard((above, same, below, topTen) => top = topTen, true);
         Assert.True(GameFixture.FramesUntil(() => top != null, 300));
         Assert.Contains(top, c => c.name == name);
-        CloseAllPanels();
+        LeaveClan();
     }
 
     [Fact]
@@ -353,7 +359,7 @@ public class OnlineTests
         Assert.True(GameFixture.FramesUntil(() => panel.contentParent[1].GetComponentsInChildren<AnnouncementListItem>().Length > 0, 300));
         var got = OtherPlayerCall(member, "/announcements/get", new Dictionary<string, object>());
         Assert.Contains((List<object>)got["announcements"], a => (string)((Dictionary<string, object>)a)["Description"] == "Raid at noon");
-        CloseAllPanels();
+        LeaveClan();
     }
 
     [Fact]
@@ -457,7 +463,7 @@ public class OnlineTests
         Assert.True((long)after["current_hp"] < (long)before["current_hp"]);
         var mine = ((List<object>)after["contributions"]).Cast<Dictionary<string, object>>().Single(c => (string)c["player_code"] == AccountModel.instance.supportCode);
         Assert.Equal((long)before["current_hp"] - (long)after["current_hp"], (long)mine["contribution"]);
-        CloseAllPanels();
+        LeaveClan();
     }
 
     [Fact]

@@ -72,7 +72,7 @@ public class ClanModel : Singleton<ClanModel>, ISavable<ISavableGlobal>, IServer
 		{
 			ClanChangedDelegate(myClan);
 		}
-		if (CurrClanMemberNumberChanged != null && clan != null)
+		if (CurrClanMemberNumberChanged != null)
         {
 			if (myClan == null)
             {
