@@ -99,6 +99,12 @@ public static class Program
             .Where(t => !t.IsAbstract && t.BaseType != null && t.BaseType.IsGenericType && t.BaseType.GetGenericTypeDefinition() == typeof(Singleton<>));
         List<Type> sceneTypes = sceneName == "LoadingScene" ? new List<Type> { loadingScene } : singletons.Where(t => t != loadingScene).Concat(sceneQueues).ToList();
 
+        // the first scene (at the start, or loaded again by GameController.RestartGame) starts the game over
+        if (sceneName == "LoadingScene")
+        {
+            InstanceController.Clear();
+        }
+
         List<GameObject> sceneObjects = new List<GameObject>();
         foreach (Type type in sceneTypes)
         {
@@ -244,6 +250,37 @@ public static class Program
         RewardPS rewardPS = Resources.Load<GameObject>("Prefabs/MultiAnimationScreen").GetComponent<MultiAnimationScreen>().rewardPSPrefab.GetComponent<RewardPS>();
         rewardPS.whiteImageSprite.gameObject.AddComponent<CircleCropScript>();
         rewardPS.spriteCollections = Children<tk2dSpriteCollectionData>(rewardPS, "spriteCollection", typeof(RewardPS).GetNestedType("SpriteCollection", System.Reflection.BindingFlags.NonPublic).GetEnumValues().Length);
+
+        // the script a prefab holds where the code makes the panel from its path and never asks for it by its type
+        Resources.Load<AccountVerifyPanelScript>("Prefabs/AccountVerifyPanelPrefab");
+        Resources.Load<AccountDetailsPanelScript>("Prefabs/AccountDetailsPanelPrefab");
+        Resources.Load<AccountCreatePanelScript>("Prefabs/AccountCreatePanelPrefab");
+        // a sailor for every five members after the first (ClanShipController.SetNumSailorsFromNumClanMembers)
+        ClanShipScript clanShip = Resources.Load<ClanShipScript>("Prefabs/ClanShip");
+        clanShip.sailors = Children<LWFSprite>(clanShip, "sailor", Mathf.CeilToInt((ServerVarsModel.clanMaxMembers - 1) / 5f));
+        // the news tab and the clan tab (AnnouncementTab)
+        AnnouncementPanelScript announcements = Resources.Load<AnnouncementPanelScript>("Prefabs/AnnouncementPanel");
+        announcements.tabBackground = Children<tk2dSlicedSprite>(announcements, "tabBackground", 2);
+        announcements.tabButton = Children<tk2dUIItem>(announcements, "tabButton", 2);
+        announcements.scrollRect = Children<RectTransform>(announcements, "scrollRect", 2);
+        announcements.contentParent = Children<RectTransform>(announcements, "contentParent", 2);
+        announcements.newCounterText = Children<TMPro.TextMeshPro>(announcements, "newCounterText", 2);
+        announcements.tabTitleText = Children<TextMesh>(announcements, "tabTitleText", 2);
+        // the clan boss fight: its two health bars, a shadow hero for each sailor, and the heroes' texture that their equipment is drawn on
+        ClanDungeonScript dungeon = Resources.Load<ClanDungeonScript>("Prefabs/ClanPrefabs/ClanDungeonPrefab");
+        dungeon.progressBars = Children<tk2dSlicedSprite>(dungeon, "progressBar", 2);
+        dungeon.underProgressBars = Children<tk2dSlicedSprite>(dungeon, "underProgressBar", 2);
+        dungeon.shadowHero = Children<ShadowHeroLWFSprite>(dungeon, "shadowHero", clanShip.sailors.Length);
+        foreach (PlayerLWFSprite hero in new[] { dungeon.player, dungeon.hero2, dungeon.hero3 })
+        {
+            hero.GetComponentInChildren<MeshRenderer>().sharedMaterial.mainTexture = new Texture2D();
+        }
+        // and their slashes, whose texture takes the weapon's slash
+        foreach (DungeonPlayerAnimationStateHandler heroState in new[] { dungeon.playerStateHandler, dungeon.hero2StateHandler, dungeon.hero3StateHandler })
+        {
+            heroState.swipesQueue.prefab.sprite = Child<LWFSprite>(heroState.swipesQueue.prefab.transform, "sprite");
+            heroState.swipesQueue.prefab.sprite.gameObject.AddComponent<MeshRenderer>().sharedMaterial.mainTexture = new Texture2D();
+        }
     }
 
     static T[] Children<T>(MonoBehaviour parent, string name, int count) where T : Component

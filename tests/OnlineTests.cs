@@ -1,0 +1,498 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Save and load, accounts, clans, clan dungeon, tournaments and announcements, against the game-server stand-in.
+[Collection("game")]
+public class OnlineTests
+{
+    readonly GameFixture game;
+
+    public OnlineTests(GameFixture game)
+    {
+        this.game = game;
+    }
+
+    static readonly System.Net.Http.HttpClient http = new System.Net.Http.HttpClient();
+
+    // Another device: a request straight to the game-server stand-in, as ServerRequest sends it (JSON body).
+    Dictionary<string, object> Call(string path, Dictionary<string, object> data, string token = null)
+    {
+        var message = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Post, game.server.Url + path);
+        message.Content = new System.Net.Http.StringContent(System.Text.Json.JsonSerializer.Serialize(data), System.Text.Encoding.UTF8, "application/json");
+        if (token != null) message.Headers.TryAddWithoutValidation("Authorization", "token " + token);
+        string body = http.Send(message).Content.ReadAsStringAsync().Result;
+        using (var doc = System.Text.Json.JsonDocument.Parse(body))
+            return (Dictionary<string, object>)GameServer.Server.FromJson(doc.RootElement);
+    }
+
+    // A second player registered from another device, with an email account.
+    Dictionary<string, object> OtherPlayer(string email = null)
+    {
+        var other = Call("/player/register", new Dictionary<string, object> { { "ad_id", "other-" + Guid.NewGuid().ToString("N") } });
+        if (email != null)
+            Call("/account/create", new Dictionary<string, object> { { "player_id", other["player_id"] }, { "email", email }, { "password", "secret99" } }, (string)other["auth_token"]);
+        return other;
+    }
+
+    static T Panel<T>() where T : Component
+    {
+        return UnityEngine.Object.FindObjectsOfType<T>().LastOrDefault(p => p.gameObject.activeInHierarchy);
+    }
+
+    static bool AlertShown(string key)
+    {
+        string text = LocalizationModel.GetLocalizedString(key);
+        return UnityEngine.Object.FindObjectsOfType<PanelScript>().Any(p => p.description != null && p.description.text == text);
+    }
+
+    static void CloseAllPanels()
+    {
+        foreach (PanelScript panel in UnityEngine.Object.FindObjectsOfType<PanelScript>()) panel.DestroyPanel();
+        Engine.Frame();
+    }
+
+    static void Submit(AccountLoginPanelScript panel, string email, string password)
+    {
+        panel.emailInputField.Text = email;
+        panel.passwordInputField.Text = password;
+        panel.yesButton.SimulateClick();
+    }
+
+    [Fact]
+    public void ProgressIsSavedOnPauseAndQuitAndRestoredOnNextStart()
+    {
+        PlayerModel.instance.AddGold(12345);
+        double gold = PlayerModel.instance.gold;
+        Engine.Pause(true);
+        Assert.True(File.Exists(Path.Combine(game.dataPath, "ISavableGlobal.adat")));
+        game.Boot();
+        Assert.True(GameController.isGameLoaded);
+        Assert.False(GameController.isNewGame);
+        Assert.Equal(gold, PlayerModel.instance.gold);
+
+        PlayerModel.instance.AddGold(1000);
+        gold = PlayerModel.instance.gold;
+        Engine.Quit();
+        game.Boot();
+        Assert.Equal(gold, PlayerModel.instance.gold);
+        Assert.DoesNotContain(Debug.logLines, l => l.Contains("hash check failed") || l.Contains("Failed to load save"));
+    }
+
+    [Fact]
+    public void SaveEditedOutsideTheGameIsRefused()
+    {
+        PlayerModel.instance.AddGold(500);
+        Engine.Pause(true);
+        string path = Path.Combine(game.dataPath, "ISavableGlobal.adat");
+        string json = CryptoController.instance.DecryptFromBytes(File.ReadAllBytes(path));
+        string edited = System.Text.RegularExpressions.Regex.Replace(json, @"(\\""gold\\"":\{\\""\$type\\"":\\""System.Double\\"",\\""\$content\\"":)[0-9.E+]+", "${1}99999999.0");
+        Assert.NotEqual(json, edited);
+        File.WriteAllBytes(path, CryptoController.instance.EncryptToBytes(edited));
+        File.Delete(path + ".bak");
+        game.Boot();
+        Assert.Contains(Debug.logLines, l => l.Contains("Save file hash check failed"));
+        Assert.NotEqual(99999999, PlayerModel.instance.gold);
+    }
+
+    [Fact]
+    public void PlayerIsRegisteredAtStartThenCreatesAndVerifiesAnEmailAccount()
+    {
+        Assert.True(GameFixture.FramesUntil(() => AccountModel.instance.IsPlayerRegistered, 300));
+        Assert.False(string.IsNullOrEmpty(AccountModel.instance.supportCode));
+        var profile = Call("/player/profile", new Dictionary<string, object> { { "player_id", AccountModel.instance.playerID } }, AccountModel.instance.authToken);
+        Assert.Equal(AccountModel.instance.supportCode, profile["player_code"]);
+        CloseAllPanels();
+        AccountModel.instance.SetAccountStatus(AccountStatus.None);
+        AccountModel.instance.SetEmail(string.Empty);
+
+        string email = "me" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.com";
+        AccountModel.instance.CreateAccountWithEmail();
+        Submit(Panel<AccountLoginPanelScript>(), email, "secret99");
+        Assert.True(GameFixture.FramesUntil(() => AccountModel.instance.accountStatus == AccountStatus.Verifying, 300));
+        Assert.True(AlertShown("EMAIL_VERIFICATION_SENT"));
+        CloseAllPanels();
+
+        AccountModel.instance.ShowAccountPanel();
+        Assert.NotNull(Panel<AccountVerifyPanelScript>());
+        Assert.True(GameFixture.FramesUntil(() => Panel<AccountDetailsPanelScript>() != null, 300));
+        Assert.Equal(AccountStatus.Created, AccountModel.instance.accountStatus);
+        Assert.Equal(email, AccountModel.instance.email);
+        CloseAllPanels();
+    }
+
+    [Fact]
+    public void AccountCreationRefusesShortPasswordAndTakenEmail()
+    {
+        CloseAllPanels();
+        AccountModel.instance.SetAccountStatus(AccountStatus.None);
+        AccountModel.instance.SetEmail(string.Empty);
+        AccountModel.instance.CreateAccountWithEmail();
+        AccountLoginPanelScript login = Panel<AccountLoginPanelScript>();
+        Submit(login, "short@example.com", "abc");
+        Assert.True(AlertShown("PASSWORD_TOO_SHORT"));
+
+        string taken = "taken" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.com";
+        OtherPlayer(taken);
+        Submit(login, taken, "secret99");
+        Assert.True(GameFixture.FramesUntil(() => AlertShown("EMAIL_EXIST"), 300));
+        Assert.Equal(AccountStatus.None, AccountModel.instance.accountStatus);
+        CloseAllPanels();
+    }
+
+    [Fact]
+    public void ProgressOfAnotherDevicesAccountIsImportedAfterTheRightPassword()
+    {
+        CloseAllPanels();
+        string email = "other" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.com";
+        var other = OtherPlayer(email);
+        string token = (string)other["auth_token"];
+        Call("/player/change_name", new Dictionary<string, object> { { "player_id", other["player_id"] }, { "display_name", "Other Device" } }, token);
+        Call("/prestige/prestige", new Dictionary<string, object> { { "player_id", other["player_id"] }, { "stage", 1 }, { "prestige_count", 0 }, { "save_string", "{\"PlayerModel\":{\"level\":7}}" } }, token);
+
+        AccountModel.instance.CreateImportProgressPanel();
+        Panel<AccountImportPanelScript>().emailButton.SimulateClick();
+        Panel<AlertPanelScript>().yesButton.SimulateClick();
+        AccountLoginPanelScript login = Panel<AccountLoginPanelScript>();
+        Submit(login, email, "wrong99");
+        Assert.True(GameFixture.FramesUntil(() => AlertShown("INVALID_PASSWORD"), 300));
+        Assert.NotEqual(other["player_id"], AccountModel.instance.playerID);
+
+        Submit(login, email, "secret99");
+        Assert.True(GameFixture.FramesUntil(() => Panel<AlertPanelScript>() != null && Panel<AlertPanelScript>().description.text.StartsWith(email), 300));
+        Panel<AlertPanelScript>().yesButton.SimulateClick();
+        Assert.True(GameFixture.FramesUntil(() => Program.IsGameLoaded() && AccountModel.instance.playerID == (string)other["player_id"], 900));
+        Assert.Equal("Other Device", AccountModel.instance.displayName);
+        Assert.Equal(other["player_code"], AccountModel.instance.supportCode);
+        Assert.Equal(AccountStatus.Created, AccountModel.instance.accountStatus);
+        // its progress: the hero's level from its save and the prestige the server counted, which the next sync agrees with
+        Assert.Equal(7, PlayerModel.instance.level);
+        Assert.Equal(1, PlayerModel.instance.GetPrestigeCount());
+        bool? synced = null;
+        AccountModel.instance.SyncPlayer(true, r => synced = r.IsSuccess);
+        Assert.True(GameFixture.FramesUntil(() => synced != null, 300));
+        Engine.Frames(10);
+        Assert.DoesNotContain(Debug.logLines, l => l.Contains("Prestige count off sync"));
+        CloseAllPanels();
+    }
+
+    // The game's own player out of any clan (the clan's bonus goes with it), as the other tests expect.
+    static void LeaveClan()
+    {
+        CloseAllPanels();
+        if (ClanModel.instance.myClan != null)
+        {
+            bool left = false;
+            ClanController.instance.ClanLeave(ok => left = true);
+            Assert.True(GameFixture.FramesUntil(() => left, 300));
+        }
+    }
+
+    // Out of any clan, with enough diamonds to found one.
+    void LeaveClanAndGetDiamonds()
+    {
+        LeaveClan();
+        PlayerModel.instance.AddDiamonds(ServerVarsModel.createClanCost, DiamondTransactionType.Local);
+    }
+
+    Dictionary<string, object> OtherPlayerCall(Dictionary<string, object> other, string path, Dictionary<string, object> data)
+    {
+        data["player_id"] = other["player_id"];
+        return Call(path, data, (string)other["auth_token"]);
+    }
+
+    [Fact]
+    public void ClanIsCreatedFoundJoinedAndChattedIn()
+    {
+        LeaveClanAndGetDiamonds();
+        // out of a clan, the clan panel's search lists the clans the player may join
+        string listed = "Listed" + Guid.NewGuid().ToString("N").Substring(0, 8);
+        OtherPlayerCall(OtherPlayer(), "/clan/create", new Dictionary<string, object> { { "name", listed }, { "description", "" } });
+        ClanMainPanelScript main = PanelModel.instance.CreateClanMainPanel();
+        Engine.Frame();
+        main.clanSearchButton.SimulateClick();
+        Assert.True(GameFixture.FramesUntil(() => UnityEngine.Object.FindObjectsOfType<ClanSearchListItem>().Any(i => i.clanNameText.text == listed), 300));
+        CloseAllPanels();
+
+        int diamonds = PlayerModel.instance.Diamonds;
+        string name = "Clan" + Guid.NewGuid().ToString("N").Substring(0, 8);
+        bool? created = null;
+        ClanController.instance.ClanCreate(name, "ours", false, false, 0, ClanIconID.ClanIcon1, ok => created = ok);
+        Assert.True(GameFixture.FramesUntil(() => created != null, 300));
+        Assert.True(created);
+        Clan mine = ClanModel.instance.myClan;
+        Assert.Equal(name, mine.name);
+        Assert.Equal(diamonds - ServerVarsModel.createClanCost, PlayerModel.instance.Diamonds);
+
+        // another device founds a clan the game finds by search, and joins ours
+        var other = OtherPlayer();
+        OtherPlayerCall(other, "/player/change_name", new Dictionary<string, object> { { "display_name", "Friend" } });
+        string otherClan = "Other" + Guid.NewGuid().ToString("N").Substring(0, 8);
+        var founder = OtherPlayer();
+        OtherPlayerCall(founder, "/clan/create", new Dictionary<string, object> { { "name", otherClan }, { "description", "theirs" } });
+        List<Clan> found = null;
+        ClanController.instance.ClanSearch(list => found = list);
+        Assert.True(GameFixture.FramesUntil(() => found != null, 300));
+        Assert.Contains(found, c => c.name == otherClan);
+        Assert.DoesNotContain(found, c => c.clanID == mine.clanID);
+
+        OtherPlayerCall(other, "/clan/join", new Dictionary<string, object> { { "clan_code", mine.clanID } });
+        OtherPlayerCall(other, "/clan/forum/post_message", new Dictionary<string, object> { { "message", "hi from friend" } });
+        bool? posted = null;
+        ClanController.instance.ClanPostMessage("hello clan", ok => posted = ok);
+        Assert.True(GameFixture.FramesUntil(() => posted != null, 300));
+        Assert.True(posted);
+        List<ClanMessage> messages = null;
+        ClanController.instance.ClanGetNewMessages(list => messages = list);
+        Assert.True(GameFixture.FramesUntil(() => messages != null, 300));
+        Assert.Contains(ClanModel.instance.cachedClanMessages, m => m.message == "hi from friend" && m.memberName == "Friend");
+        Assert.Contains(ClanModel.instance.cachedClanMessages, m => m.message == "hello clan" && m.isMe);
+
+        // member list, member info, promote and kick
+        Dictionary<string, ClanMember> members = null;
+        ClanController.instance.ClanGetMyMembers(m => members = m, true);
+        Assert.True(GameFixture.FramesUntil(() => members != null, 300));
+        string friend = (string)other["player_code"];
+        Assert.Equal(ClanRole.Member, members[friend].clanRole);
+        // the clan ship sails in with a sailor for the friend
+        Assert.Equal(1, ClanShipController.instance.GetNumSailorsOnShip());
+        ClanMember info = null;
+        ClanController.instance.GetClanMemberInfoNonClan(friend, m => info = m);
+        Assert.True(GameFixture.FramesUntil(() => info != null, 300));
+        Assert.Equal("Friend", info.playerName);
+        bool? promoted = null;
+        ClanController.instance.ClanPromoteMember(friend, ok => promoted = ok);
+        Assert.True(GameFixture.FramesUntil(() => promoted != null, 300));
+        Assert.True(promoted);
+        Assert.NotEqual("Member", OtherPlayerCall(other, "/player/profile", new Dictionary<string, object>())["role"]);
+        bool? kicked = null;
+        ClanController.instance.ClanKickMember(friend, ok => kicked = ok);
+        Assert.True(GameFixture.FramesUntil(() => kicked != null, 300));
+        Assert.True(kicked);
+        Assert.False(OtherPlayerCall(other, "/player/profile", new Dictionary<string, object>()).ContainsKey("clan_code"));
+
+        // leaderboard
+        List<Clan> top = null;
+        ClanController.instance.ClanLeaderboard((above, same, below, topTen) => top = topTen, true);
+        Assert.True(GameFixture.FramesUntil(() => top != null, 300));
+        Assert.Contains(top, c => c.name == name);
+        LeaveClan();
+    }
+
+    [Fact]
+    public void ClanCreationAndJoiningAreRefusedWhenTheyMayNot()
+    {
+        LeaveClanAndGetDiamonds();
+        PlayerModel.instance.SpendDiamonds(PlayerModel.instance.Diamonds, DiamondTransactionType.Local);
+        bool? created = null;
+        ClanController.instance.ClanCreate("Poor" + Guid.NewGuid().ToString("N").Substring(0, 8), "", false, false, 0, ClanIconID.ClanIcon1, ok => created = ok);
+        Engine.Frames(30);
+        Assert.Null(created);
+        Assert.Null(ClanModel.instance.myClan);
+        Assert.NotNull(Panel<FundingPanelScript>());
+        CloseAllPanels();
+
+        // a name already taken: refused by the server, the diamonds come back
+        var founder = OtherPlayer();
+        string taken = "Taken" + Guid.NewGuid().ToString("N").Substring(0, 8);
+        var theirs = OtherPlayerCall(founder, "/clan/create", new Dictionary<string, object> { { "name", taken }, { "description", "" }, { "private", true } });
+        PlayerModel.instance.AddDiamonds(ServerVarsModel.createClanCost, DiamondTransactionType.Local);
+        int diamonds = PlayerModel.instance.Diamonds;
+        ClanController.instance.ClanCreate(taken, "", false, false, 0, ClanIconID.ClanIcon1, ok => created = ok);
+        Assert.True(GameFixture.FramesUntil(() => created != null, 300));
+        Assert.False(created);
+        Assert.True(AlertShown("CLAN_CREATE_ERROR_UNIQUE_NAME"));
+        Assert.Equal(diamonds, PlayerModel.instance.Diamonds);
+        CloseAllPanels();
+
+        // a private clan with a wrong password
+        bool? joined = null;
+        ClanController.instance.ClanJoin((string)theirs["clan_code"], ok => joined = ok, new Clan(), "WRONG");
+        Assert.True(GameFixture.FramesUntil(() => joined != null, 300));
+        Assert.False(joined);
+        Assert.True(AlertShown("CLAN_JOIN_ERROR"));
+        Assert.Null(ClanModel.instance.myClan);
+        CloseAllPanels();
+    }
+
+    [Fact]
+    public void NewsAndClanAnnouncementsArePulledShownAndCollected()
+    {
+        CloseAllPanels();
+        int news = game.server.PostNews("Big update", "New things", "diamonds:50");
+        AnnouncementModel.instance.PullFromServer();
+        Assert.True(GameFixture.FramesUntil(() => AnnouncementModel.instance.allAnnoucements.Any(a => a.announcementID == news), 300));
+        Assert.True(AnnouncementModel.instance.GetNewAnnouncementCount(AnnouncementTab.News) > 0);
+
+        AnnouncementPanelScript panel = AnnouncementModel.instance.CreateAnnouncementPanel();
+        Assert.NotNull(panel);
+        AnnouncementListItem item = panel.contentParent[0].GetComponentsInChildren<AnnouncementListItem>().FirstOrDefault();
+        Assert.NotNull(item);
+        int diamonds = PlayerModel.instance.Diamonds;
+        AnnouncementModel.instance.CollectAnnouncementReward(news, item);
+        Assert.True(GameFixture.FramesUntil(() => AnnouncementModel.instance.allNewsCollected.Contains(news), 300));
+        // the player taps through the reward screen
+        Assert.True(GameFixture.FramesUntil(() =>
+        {
+            foreach (MultiAnimationScreen screen in UnityEngine.Object.FindObjectsOfType<MultiAnimationScreen>()) screen.darkScreen.SimulateClick();
+            return PlayerModel.instance.Diamonds == diamonds + 50;
+        }, 1200));
+        CloseAllPanels();
+
+        // a clan leader posts to the clan tab; a member reads it on the next pull
+        if (ClanModel.instance.myClan == null)
+        {
+            PlayerModel.instance.AddDiamonds(ServerVarsModel.createClanCost, DiamondTransactionType.Local);
+            bool? created = null;
+            ClanController.instance.ClanCreate("News" + Guid.NewGuid().ToString("N").Substring(0, 8), "", false, false, 0, ClanIconID.ClanIcon1, ok => created = ok);
+            Assert.True(GameFixture.FramesUntil(() => created != null, 300));
+        }
+        var member = OtherPlayer();
+        OtherPlayerCall(member, "/clan/join", new Dictionary<string, object> { { "clan_code", ClanModel.instance.myClan.clanID } });
+        panel = AnnouncementModel.instance.CreateAnnouncementPanel();
+        panel.postButton.SimulateClick();
+        TouchScreenKeyboard.current.text = "Raid at noon";
+        TouchScreenKeyboard.current.done = true;
+        Assert.True(GameFixture.FramesUntil(() => panel.contentParent[1].GetComponentsInChildren<AnnouncementListItem>().Length > 0, 300));
+        var got = OtherPlayerCall(member, "/announcements/get", new Dictionary<string, object>());
+        Assert.Contains((List<object>)got["announcements"], a => (string)((Dictionary<string, object>)a)["Description"] == "Raid at noon");
+        LeaveClan();
+    }
+
+    [Fact]
+    public void TournamentIsJoinedPlayedRankedAndRewarded()
+    {
+        CloseAllPanels();
+        TournamentModel tournaments = TournamentModel.instance;
+        // the player's periodic sync brings the next tournament's date
+        AccountModel.instance.SyncPlayer(true);
+        Assert.True(GameFixture.FramesUntil(() => tournaments.tournamentStatus == TournamentStatus.Available || tournaments.tournamentStatus == TournamentStatus.Active, 600));
+        if (tournaments.tournamentStatus == TournamentStatus.Available)
+        {
+            TournamentJoinPanelScript join = PanelModel.instance.CreateTournamentJoinPanel();
+            Assert.False(string.IsNullOrEmpty(join.description.text));
+            join.yesButton.SimulateClick();
+            // joining prestiges into the tournament; the art is missing, so the test brings the end of the hero's prestige animation
+            Assert.True(GameFixture.FramesUntil(() =>
+            {
+                PlayerController.instance.stateHandler.OnCallbackTriggered(PlayerAnimationStateHandler.CallbackActions.Prestige);
+                return tournaments.currentTournament != null && !PrestigeModel.instance.isPrestiging;
+            }, 900));
+        }
+        Assert.True(GameFixture.FramesUntil(() => Program.IsGameLoaded() && tournaments.tournamentStatus == TournamentStatus.Active, 900));
+        Assert.Equal(StageType.Tournament, StageLogicController.instance.currentStageType);
+
+        // another player in the same tournament: both on the leaderboard the panel shows
+        var other = OtherPlayer();
+        OtherPlayerCall(other, "/player/change_name", new Dictionary<string, object> { { "display_name", "Rival" } });
+        OtherPlayerCall(other, "/tournament/join", new Dictionary<string, object> { { "stage", 1 } });
+        OtherPlayerCall(other, "/tournament/save_score", new Dictionary<string, object> { { "stage", 2 } });
+        TournamentLeaderboardPanelScript board = PanelModel.instance.CreateTournamentLoaderboardPanel();
+        Assert.True(GameFixture.FramesUntil(() => board.leaderboardText.text.Contains("Rival"), 300));
+
+        // the prizes of every rank range
+        TournamentAllRewardsPanelScript prizes = PanelModel.instance.CreateTournamentAllRewardsPanel();
+        Assert.NotEmpty(tournaments.GetAllTournamentPrizes());
+        Assert.Equal(tournaments.GetAllTournamentPrizes().Count, prizes.rewardItemContainer.transform.childCount);
+        CloseAllPanels();
+
+        // rewards are refused while the tournament runs; the player stays in it
+        bool failed = false;
+        tournaments.CollectReward(null, () => failed = true);
+        Assert.True(GameFixture.FramesUntil(() => failed, 300));
+        Assert.NotNull(tournaments.currentTournament);
+        Assert.Equal(TournamentStatus.Active, tournaments.tournamentStatus);
+        CloseAllPanels();
+
+        // a day later the tournament has ended: the rewards are collected and the player is back on the main stages
+        game.server.clockShift = TimeSpan.FromDays(1);
+        try
+        {
+            bool collected = false;
+            tournaments.CollectReward(() => collected = true, null);
+            Assert.True(GameFixture.FramesUntil(() =>
+            {
+                foreach (MultiAnimationScreen screen in UnityEngine.Object.FindObjectsOfType<MultiAnimationScreen>()) screen.darkScreen.SimulateClick();
+                return collected && UnityEngine.Object.FindObjectsOfType<MultiAnimationScreen>().Length == 0;
+            }, 1200));
+        }
+        finally
+        {
+            game.server.clockShift = TimeSpan.Zero;
+        }
+        Assert.Null(tournaments.currentTournament);
+        Assert.Equal(StageType.Main, StageLogicController.instance.currentStageType);
+        CloseAllPanels();
+    }
+
+    [Fact]
+    public void ClanBossIsFoughtWithTapsAndTheClanSeesTheContribution()
+    {
+        LeaveClanAndGetDiamonds();
+        bool? created = null;
+        ClanController.instance.ClanCreate("Boss" + Guid.NewGuid().ToString("N").Substring(0, 8), "", false, false, 0, ClanIconID.ClanIcon1, ok => created = ok);
+        Assert.True(GameFixture.FramesUntil(() => created != null, 300));
+        var member = OtherPlayer();
+        OtherPlayerCall(member, "/clan/join", new Dictionary<string, object> { { "clan_code", ClanModel.instance.myClan.clanID } });
+        var before = OtherPlayerCall(member, "/dungeon/contributions", new Dictionary<string, object>());
+
+        // the clan ship's panel, from the contributions the server sends
+        ServerResponse response = null;
+        ServerAPI.DungeonContributions(r => response = r);
+        Assert.True(GameFixture.FramesUntil(() => response != null, 300));
+        ClanDungeonPanel panel = PanelModel.instance.CreateClanDungeonPanel(response);
+        Engine.Frame();
+        panel.attackButton.SimulateClick();
+        Assert.Equal(StageType.ClanDungeon, StageLogicController.instance.currentStageType);
+        ClanDungeonScript dungeon = UnityEngine.Object.FindObjectsOfType<ClanDungeonScript>().Single();
+
+        // the player taps through the fight until its time is up, then taps on to leave
+        Assert.True(GameFixture.FramesUntil(() =>
+        {
+            Engine.Tap(new Vector2(Screen.width / 2f, Screen.height / 2f));
+            return dungeon == null;
+        }, 60 * (int)(ServerVarsModel.clanDungoenPlayTime + 20)));
+        Assert.Equal(StageType.Main, StageLogicController.instance.currentStageType);
+        Assert.True(GameFixture.FramesUntil(() => Panel<ClanDungeonPanel>() != null, 300));
+
+        // the clan's other member sees the boss hurt by the player's taps
+        var after = OtherPlayerCall(member, "/dungeon/contributions", new Dictionary<string, object>());
+        Assert.True((long)after["current_hp"] < (long)before["current_hp"]);
+        var mine = ((List<object>)after["contributions"]).Cast<Dictionary<string, object>>().Single(c => (string)c["player_code"] == AccountModel.instance.supportCode);
+        Assert.Equal((long)before["current_hp"] - (long)after["current_hp"], (long)mine["contribution"]);
+        LeaveClan();
+    }
+
+    [Fact]
+    public void AfterALoginElsewhereTheGameAsksToLogInAgain()
+    {
+        CloseAllPanels();
+        Assert.True(GameFixture.FramesUntil(() => AccountModel.instance.IsPlayerRegistered, 300));
+        string playerID = AccountModel.instance.playerID;
+        string email = "again" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.com";
+        Call("/account/create", new Dictionary<string, object> { { "player_id", playerID }, { "email", email }, { "password", "secret99" } }, AccountModel.instance.authToken);
+
+        // the account logs in on another device: the game's token is no longer valid
+        Call("/account/login", new Dictionary<string, object> { { "player_id", playerID }, { "password", "secret99" } });
+        AccountModel.instance.SyncPlayer(true);
+        Assert.True(GameFixture.FramesUntil(() => Panel<AccountLoginPanelScript>() != null, 300));
+        AccountLoginPanelScript login = Panel<AccountLoginPanelScript>();
+        Submit(login, email, "wrong99");
+        Panel<AlertPanelScript>().yesButton.SimulateClick();
+        Assert.True(GameFixture.FramesUntil(() => AlertShown("INVALID_PASSWORD"), 300));
+
+        Submit(login, email, "secret99");
+        Panel<AlertPanelScript>().yesButton.SimulateClick();
+        string oldToken = AccountModel.instance.authToken;
+        Assert.True(GameFixture.FramesUntil(() => Program.IsGameLoaded() && AccountModel.instance.authToken != oldToken, 900));
+        Assert.Equal(playerID, AccountModel.instance.playerID);
+        bool? synced = null;
+        AccountModel.instance.SyncPlayer(true, r => synced = r.IsSuccess);
+        Assert.True(GameFixture.FramesUntil(() => synced != null, 300));
+        Assert.True(synced);
+        CloseAllPanels();
+    }
+}
