@@ -14,7 +14,6 @@ public static class Program
     {
         GameServer.Server server = new GameServer.Server();
         Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.Start());
-        Environment.SetEnvironmentVariable("ASSET_BUNDLE_URL", server.Url + "/assetbundles/");
 
         Run(Console.In, Console.Out);
 

@@ -6,8 +6,7 @@ using UnityEngine;
 using Xunit;
 
 // Jobs 2 (tap to attack, gold, waves, boss), 3 (hero level-up), 16 (offline gold) and 29 (anti-cheat).
-[Collection("game")]
-public class CombatTests
+public class CombatTests : IClassFixture<GameFixture>
 {
     readonly GameFixture game;
 

@@ -5,22 +5,26 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// Boots the game once for the tests that share it, as the host does, on a game-server stand-in of its own
+// Boots a new game for the tests of one class, as the host does, on a game-server stand-in of its own
 // and a save folder of its own. The game's package check (LoadingScene.CheckIdentifier) stays in force for
 // the host; the tests begin behind it, as a genuine install would stand, by giving the Unity stand-in the
 // game's own package name.
 public class GameFixture : IDisposable
 {
     public GameServer.Server server = new GameServer.Server();
-    public string dataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+    // One save folder for the test run, as a device has one: each test class starts a new game in it, emptied.
+    public static readonly string dataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 
     public GameFixture()
     {
         Directory.CreateDirectory(dataPath);
+        foreach (string file in Directory.GetFiles(dataPath, "*", SearchOption.AllDirectories))
+        {
+            File.Delete(file);
+        }
         Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
         Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.Start());
-        Environment.SetEnvironmentVariable("ASSET_BUNDLE_URL", server.Url + "/assetbundles/");
-        Boot();
+                Boot();
     }
 
     public void Boot()
@@ -50,11 +54,5 @@ public class GameFixture : IDisposable
     {
         server.Stop();
         Engine.Reset();
-        try { Directory.Delete(dataPath, true); } catch (IOException) { }
     }
-}
-
-[CollectionDefinition("game")]
-public class GameCollection : ICollectionFixture<GameFixture>
-{
 }

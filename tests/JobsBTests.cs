@@ -4,8 +4,7 @@ using Xunit;
 
 // Helpers (job 4), active skills (job 5), the skill tree (job 6) and perks (job 15), played through the game's
 // own buttons and model methods in the shared running game.
-[Collection("game")]
-public class JobsBTests
+public class JobsBTests : IClassFixture<GameFixture>
 {
     readonly GameFixture game;
 

@@ -4,8 +4,7 @@ using UnityEngine;
 using Xunit;
 
 // Artifacts, prestige, pets, equipment and fairies, played through the game's own buttons and models.
-[Collection("game")]
-public class JobsCTests
+public class JobsCTests : IClassFixture<GameFixture>
 {
     readonly GameFixture game;
 
@@ -334,21 +333,25 @@ public class JobsCTests
         MonsterModel monster = Singleton<MonsterModel>.instance;
         PetOnAFreshWave(game);
 
+        // only the pet's own blows count: a clan ship or hired helpers may hit the same monster meanwhile
+        double petDamage = 0;
+        Action<double, DamageType> damageHandler = (damage, type) => { if (type == DamageType.Pet) petDamage += damage; };
+        stage.DamageDealtToMonsterDelegate += damageHandler;
         Singleton<PlayerController>.instance.SetCanAttack(false);
         try
         {
-            double hp = monster.GetMonsterCurrentHP();
             for (int i = 0; i < pets.GetTapCountToAttack() - 1; i++)
             {
                 TapScreen();
             }
-            Assert.Equal(hp, monster.GetMonsterCurrentHP());
+            Assert.Equal(0, petDamage);
             TapScreen();
-            Assert.Equal(Math.Max(0, hp - pets.GetNormalAttack()), monster.GetMonsterCurrentHP(), 6);
+            Assert.Equal(pets.GetNormalAttack(), petDamage, 6);
         }
         finally
         {
             Singleton<PlayerController>.instance.SetCanAttack(true);
+            stage.DamageDealtToMonsterDelegate -= damageHandler;
         }
     }
 

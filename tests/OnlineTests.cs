@@ -6,8 +6,7 @@ using UnityEngine;
 using Xunit;
 
 // Save and load, accounts, clans, clan dungeon, tournaments and announcements, against the game-server stand-in.
-[Collection("game")]
-public class OnlineTests
+public class OnlineTests : IClassFixture<GameFixture>
 {
     readonly GameFixture game;
 
@@ -68,7 +67,7 @@ public class OnlineTests
         PlayerModel.instance.AddGold(12345);
         double gold = PlayerModel.instance.gold;
         Engine.Pause(true);
-        Assert.True(File.Exists(Path.Combine(game.dataPath, "ISavableGlobal.adat")));
+        Assert.True(File.Exists(Path.Combine(GameFixture.dataPath, "ISavableGlobal.adat")));
         game.Boot();
         Assert.True(GameController.isGameLoaded);
         Assert.False(GameController.isNewGame);
@@ -87,7 +86,7 @@ public class OnlineTests
     {
         PlayerModel.instance.AddGold(500);
         Engine.Pause(true);
-        string path = Path.Combine(game.dataPath, "ISavableGlobal.adat");
+        string path = Path.Combine(GameFixture.dataPath, "ISavableGlobal.adat");
         string json = CryptoController.instance.DecryptFromBytes(File.ReadAllBytes(path));
         string edited = System.Text.RegularExpressions.Regex.Replace(json, @"(\\""gold\\"":\{\\""\$type\\"":\\""System.Double\\"",\\""\$content\\"":)[0-9.E+]+", "${1}99999999.0");
         Assert.NotEqual(json, edited);

@@ -3,8 +3,7 @@ using UnityEngine;
 using Xunit;
 using Xunit.Abstractions;
 
-[Collection("game")]
-public class RewardShopTests
+public class RewardShopTests : IClassFixture<GameFixture>
 {
     readonly GameFixture game;
     readonly ITestOutputHelper output;

@@ -8,9 +8,8 @@ using Xunit.Abstractions;
 using Xunit.Sdk;
 
 // Runs in the order written: the host's run, last, starts the game again from its save.
-[Collection("game")]
 [TestCaseOrderer("StartTests+AsWritten", "Game.Tests")]
-public class StartTests
+public class StartTests : IClassFixture<GameFixture>
 {
     public class AsWritten : ITestCaseOrderer
     {
