@@ -208,6 +208,40 @@ public static class Program
             HelperPanelListItem item = helperTab.listItemPrefab.GetComponent<HelperPanelListItem>();
             item.helperSkillSlots = Children<HelperSkillSlot>(item, "HelperSkillSlot", slots);
         }
+        else if (singleton is HelperController helperController)
+        {
+            // The spawn effect that shows a hired helper, and the helpers standing on the ground, each with its
+            // animation (one LWF for all helpers) and its touch box, and beside it the projectile its attacks throw.
+            helperController.spawnLwfQueue.prefab.sprite = Child<LWFSprite>(helperController.spawnLwfQueue.prefab.transform, "sprite");
+            helperController.spawnLwfQueue.prefab.sprite.animationFlagsAsset.assetPath = "Assets/Resources/LWF/HelperSpawn/HelperSpawn_flags.txt";
+            InfoDoc helperInfo = InfoDocs.GetInfoDoc("HelperInfo");
+            for (int row = 0; row < helperInfo.GetRowCount(); row++)
+            {
+                HelperLWFSprite sprite = Child<HelperLWFSprite>(helperController.helperLWFBaseGO.transform, helperInfo.GetCellString(row, "HelperID"));
+                sprite.helperID = (HelperID)Enum.Parse(typeof(HelperID), sprite.name);
+                sprite.animationFlagsAsset.assetPath = "Assets/Resources/LWF/Helpers/Helpers_flags.txt";
+                sprite.UseCombinedMeshRenderer();
+                sprite.transform.localPosition = new Vector3((row % 2 == 0 ? -1f : 1f) * (1.2f + 0.3f * (row / 2)), 0.4f * (row / 2), 0f);
+                sprite.gameObject.AddComponent<BoxCollider>();
+                sprite.gameObject.AddComponent<TouchableButton>();
+                Helper helper = sprite.gameObject.AddComponent<Helper>();
+                UnityEngine.Object.Destroy(helper.helperProjectile.gameObject);
+                Type projectileType = helperInfo.GetCellString(row, "HelperType") == "Melee" ? typeof(HelperProjectileMelee) : helperInfo.GetCellString(row, "HelperType") == "Ranged" ? typeof(HelperProjectileRange) : typeof(HelperProjectileMagic);
+                GameObject projectile = new GameObject(sprite.name + "Projectile");
+                projectile.transform.SetParent(helperController.helperLWFBaseGO.transform, false);
+                projectile.transform.localPosition = sprite.transform.localPosition;
+                projectile.SetActive(false);
+                projectile.AddComponent<BoxCollider>().isTrigger = true;
+                projectile.AddComponent<Rigidbody>().isKinematic = true;
+                helper.helperProjectile = (HelperProjectile)projectile.AddComponent(projectileType);
+            }
+        }
+        else if (singleton is MonsterController monsterController)
+        {
+            // the monster's hit box, which the helpers' projectiles fly to
+            monsterController.monsterContainer.tag = "enemy";
+            monsterController.monsterContainer.AddComponent<BoxCollider>().isTrigger = true;
+        }
     }
 
     // The skills cast from the HUD's buttons; DoubleDamage and PowerOfSwipe come from perks.

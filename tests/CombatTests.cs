@@ -363,14 +363,20 @@ public class CombatTests
             Assert.Equal(0, hits);
 
             // the count starts again when the period is over
-            SaveDict<ISavableGlobal> save = new SaveDict<ISavableGlobal>();
-            save["antiCheatRefreshTime"] = GHTime.currentTimeUTC.AddMinutes(-1);
-            save["totalPlayerTaps"] = 1000;
-            Singleton<AntiCheatModelScript>.instance.LoadFromSaveDict(save);
-            Engine.Frames(61, 1f);
-            FreshWave();
-            Thread.Sleep(350);
-            Tap();
+            // (hired helpers strike on their own: one may fell the monster just before the tap lands, then try again)
+            for (int i = 0; i < 3 && hits == 0; i++)
+            {
+                SaveDict<ISavableGlobal> save = new SaveDict<ISavableGlobal>();
+                save["antiCheatRefreshTime"] = GHTime.currentTimeUTC.AddMinutes(-1);
+                save["totalPlayerTaps"] = 1000;
+                Singleton<AntiCheatModelScript>.instance.LoadFromSaveDict(save);
+                Engine.Frames(61, 1f);
+                Engine.Frames(2);
+                FreshWave();
+                Thread.Sleep(350);
+                taps = hits = 0;
+                Tap();
+            }
             Assert.Equal(1, taps);
             Assert.Equal(1, hits);
         }

@@ -20,6 +20,8 @@ public class LWFObject : MonoBehaviour
 
 	private LWF.ColorTransform colorTransform;
 
+	private Texture2D texture;
+
 	public virtual bool Load(string path, string texturePrefix = "", string fontPrefix = "",
 		float zOffset = 0, float zRate = 1, int renderQueueOffset = 0,
 		Camera renderCamera = null, Camera inputCamera = null, bool autoUpdate = true,
@@ -41,6 +43,12 @@ public class LWFObject : MonoBehaviour
 
 		LWF.UnityRenderer.ResourceCache.SharedInstance().LoadLWFData(path);
 		lwf = new LWF.LWF();
+		// the LWF's texture, as its loader gives it; without art a blank one, as Resources gives blank art
+		texture = textureLoader != null ? textureLoader(texturePrefix) : null;
+		if (texture == null)
+		{
+			texture = new Texture2D();
+		}
 		if (useCombinedMeshRenderer)
 		{
 			CreateCombinedMeshRenderer();
@@ -63,7 +71,7 @@ public class LWFObject : MonoBehaviour
 		}
 	}
 
-	// The combined mesh renderer draws the LWF on a child object with a MeshRenderer.
+	// The combined mesh renderer draws the LWF on a child object with a MeshRenderer, whose material holds its texture.
 	void CreateCombinedMeshRenderer()
 	{
 		if (GetComponentInChildren<LWF.CombinedMeshRenderer.CombinedMeshComponent>() != null)
@@ -72,7 +80,7 @@ public class LWFObject : MonoBehaviour
 		}
 		GameObject rendererObject = new GameObject(lwfName);
 		rendererObject.transform.SetParent(transform, false);
-		rendererObject.AddComponent<MeshRenderer>();
+		rendererObject.AddComponent<MeshRenderer>().sharedMaterial.mainTexture = texture;
 		rendererObject.AddComponent<LWF.CombinedMeshRenderer.CombinedMeshComponent>();
 	}
 

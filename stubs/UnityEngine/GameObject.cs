@@ -94,6 +94,12 @@ namespace UnityEngine
 			return null;
 		}
 		public T GetComponentInChildren<T>() { return (T)(object)GetComponentInChildren(typeof(T)); }
+		public T GetComponentInChildren<T>(bool includeInactive)
+		{
+			if (!includeInactive) return GetComponentInChildren<T>();
+			T[] all = GetComponentsInChildren<T>(true);
+			return all.Length > 0 ? all[0] : default(T);
+		}
 
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { List<T> l = new List<T>(); Collect(includeInactive, l); return l.ToArray(); }

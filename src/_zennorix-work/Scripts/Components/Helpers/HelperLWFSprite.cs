@@ -75,7 +75,7 @@ public class HelperLWFSprite : LWFSprite
 
         }
 
-        Texture2D texture = GetComponentInChildren<MeshRenderer>().sharedMaterial.mainTexture as Texture2D;
+        Texture2D texture = GetComponentInChildren<MeshRenderer>(true).sharedMaterial.mainTexture as Texture2D;
 
         HelperModel helperModel = HelperModel.instance;
 
@@ -83,7 +83,7 @@ public class HelperLWFSprite : LWFSprite
 
         texture.Apply();
 
-        GetComponentInChildren<MeshRenderer>().sharedMaterial.SetTexture("_MainTex", texture);
+        GetComponentInChildren<MeshRenderer>(true).sharedMaterial.SetTexture("_MainTex", texture);
     }
 
     private void ApplySetToTexture(string iSetFolder, System.Collections.Generic.Dictionary<string, HelperLayout> iSet, Texture2D iTexture)
