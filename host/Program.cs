@@ -27,7 +27,10 @@ public static class Program
     public static void Run(TextReader input, TextWriter output)
     {
         Boot();
-        Engine.Frames(2);
+        if (!Engine.quitRequested)
+        {
+            Engine.Frames(2);
+        }
         Report(output);
 
         string line;
@@ -77,9 +80,11 @@ public static class Program
         Report(output);
     }
 
-    // The game's first scene, as the Unity player loads it; each later scene is built when the game asks for it.
+    // The game's first scene, as the Unity player loads it at a start of the program (no instance is registered yet);
+    // each later scene is built when the game asks for it.
     public static void Boot()
     {
+        InstanceController.Clear();
         Engine.sceneLoaded -= BuildScene;
         Engine.sceneLoaded += BuildScene;
         SetPrefabData();
@@ -110,8 +115,9 @@ public static class Program
         }
     }
 
-    // Objects of the play scene that are no Singleton<T> (they find themselves through InstanceController) but hold scene data.
-    static readonly Type[] sceneQueues = { typeof(CoinsQueue), typeof(DiamondsQueue) };
+    // Objects of the play scene that are no Singleton<T> (they find themselves through InstanceController) but hold scene
+    // data, and the pet tab, which nothing asks for but its own buttons.
+    static readonly Type[] sceneQueues = { typeof(CoinsQueue), typeof(DiamondsQueue), typeof(PetTabScript) };
 
     // The lists that the scene holds and that the game's code cannot go without: the serialized-field wiring
     // leaves lists empty (DESIGN.md), so the player puts in as many entries as the code indexes.

@@ -18,6 +18,14 @@ public static class InstanceController
 		}
 	}
 
+	/// <summary>
+	/// Forgets every registered instance, as at a new start of the program
+	/// </summary>
+	public static void Clear()
+	{
+		instances.Clear();
+	}
+
 	public static MonoBehaviour GetInstance(Type type)
 	{
 		MonoBehaviour instance;
@@ -31,6 +39,12 @@ public static class InstanceController
 		{
 			instances[type] = instance;
 			return instance;
+		}
+
+		// one the scene held and that was destroyed since is gone, as in the engine (LoadingScene after loading)
+		if (instances.ContainsKey(type))
+		{
+			return null;
 		}
 
 		// added while inactive and registered before its Awake runs, so that an Awake asking for it finds it
