@@ -37,7 +37,8 @@ public class JobsBTests
         int level = info.level;
         player.AddGold(info.upgradeCost * 10);
         double gold = player.gold;
-        double cost = info.upgradeCost;
+        // (the cost now: a bonus won since the list item last showed it, e.g. from helpers' kills, may have changed it)
+        double cost = info.GetUpgradeCost(info.upgradeLevel);
         Assert.True(item.buyButton.SimulateClick());
         Assert.Equal(level + 1, (int)info.level);
         Assert.Contains(">" + (level + 1) + "<", item.levelText.text);
