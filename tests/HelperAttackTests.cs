@@ -3,8 +3,7 @@ using Xunit;
 
 // Helpers attack on their own (job 4): a hired helper appears after its spawn effect, plays its attack and
 // throws its projectile at the monster, with no tap.
-[Collection("game")]
-public class HelperAttackTests
+public class HelperAttackTests : IClassFixture<GameFixture>
 {
     readonly GameFixture game;
 
