@@ -134,6 +134,17 @@ public class HUD : Singleton<HUD> {
 			shopNewIcon.gameObject.SetActive(false);
 		}
 		
+		tournamentButton.OnClick += () => {
+			Singleton<AudioController>.instance.PlaySound (SoundEnum.TapButton1);
+
+			if (Singleton<TournamentModel>.instance.currentTournament == null) {
+				Singleton<PanelModel>.instance.CreateTournamentJoinPanel();
+			}
+			else {
+				Singleton<PanelModel>.instance.CreateTournamentLoaderboardPanel();
+			}
+		};
+
 		reconnectButton.OnClick += () => {
 			Singleton<AudioController>.instance.PlaySound (SoundEnum.TapButton1);
 			

@@ -371,7 +371,8 @@ public class OnlineTests : IClassFixture<GameFixture>
         Assert.True(GameFixture.FramesUntil(() => tournaments.tournamentStatus == TournamentStatus.Available || tournaments.tournamentStatus == TournamentStatus.Active, 600));
         if (tournaments.tournamentStatus == TournamentStatus.Available)
         {
-            TournamentJoinPanelScript join = PanelModel.instance.CreateTournamentJoinPanel();
+            Assert.True(HUD.instance.tournamentButton.SimulateClick());
+            TournamentJoinPanelScript join = UnityEngine.Object.FindObjectOfType(typeof(TournamentJoinPanelScript)) as TournamentJoinPanelScript;
             Assert.False(string.IsNullOrEmpty(join.description.text));
             join.yesButton.SimulateClick();
             // joining prestiges into the tournament; the art is missing, so the test brings the end of the hero's prestige animation
@@ -389,11 +390,14 @@ public class OnlineTests : IClassFixture<GameFixture>
         OtherPlayerCall(other, "/player/change_name", new Dictionary<string, object> { { "display_name", "Rival" } });
         OtherPlayerCall(other, "/tournament/join", new Dictionary<string, object> { { "stage", 1 } });
         OtherPlayerCall(other, "/tournament/save_score", new Dictionary<string, object> { { "stage", 2 } });
-        TournamentLeaderboardPanelScript board = PanelModel.instance.CreateTournamentLoaderboardPanel();
+        CloseAllPanels();
+        Assert.True(HUD.instance.tournamentButton.SimulateClick());
+        TournamentLeaderboardPanelScript board = UnityEngine.Object.FindObjectOfType(typeof(TournamentLeaderboardPanelScript)) as TournamentLeaderboardPanelScript;
         Assert.True(GameFixture.FramesUntil(() => board.leaderboardText.text.Contains("Rival"), 300));
 
         // the prizes of every rank range
-        TournamentAllRewardsPanelScript prizes = PanelModel.instance.CreateTournamentAllRewardsPanel();
+        Assert.True(board.allRewardsButton.SimulateClick());
+        TournamentAllRewardsPanelScript prizes = UnityEngine.Object.FindObjectOfType(typeof(TournamentAllRewardsPanelScript)) as TournamentAllRewardsPanelScript;
         Assert.NotEmpty(tournaments.GetAllTournamentPrizes());
         Assert.Equal(tournaments.GetAllTournamentPrizes().Count, prizes.rewardItemContainer.transform.childCount);
         CloseAllPanels();

@@ -3,20 +3,34 @@ using System.Text;
 using TMPro;
 
 /// <summary>
-/// Shows the current tournament's leaderboard as the server sends it
+/// Shows the current tournament's leaderboard as the server sends it; its prizes; yes collects them once it has ended
 /// </summary>
 public class TournamentLeaderboardPanelScript : PanelScript
 {
     public TextMeshPro leaderboardText;
     public TextMeshPro rankText;
+    public tk2dUIItem allRewardsButton;
 
     protected override void Awake()
     {
         base.Awake();
+        allRewardsButton.OnClick += () => {
+            Singleton<PanelModel>.instance.CreateTournamentAllRewardsPanel();
+        };
         SetTitle("TOURNAMENT");
         Singleton<TournamentModel>.instance.GetTournamentLeaderboard(ShowLeaderboard, (string error) => {
             SetDescription(error);
         });
+    }
+
+    protected override void YesButtonHandler()
+    {
+        if (Singleton<TournamentModel>.instance.tournamentStatus == TournamentStatus.Ended)
+        {
+            Singleton<TournamentModel>.instance.CollectReward();
+        }
+
+        base.YesButtonHandler();
     }
 
     void ShowLeaderboard(Dictionary<string, object> data)
