@@ -321,9 +321,7 @@ public static class Program
         T[] children = new T[count];
         for (int i = 0; i < count; i++)
         {
-            GameObject child = new GameObject(name + (i + 1));
-            child.transform.SetParent(parent.transform, false);
-            children[i] = child.AddComponent<T>();
+            children[i] = Child<T>(parent.transform, name + (i + 1));
         }
         return children;
     }
