@@ -12,7 +12,8 @@ using Xunit;
 public class GameFixture : IDisposable
 {
     public GameServer.Server server = new GameServer.Server();
-    // One save folder for the test run, as a device has one: each test class starts a new game in it, emptied.
+    // One save folder for the test run, as a device has one: each test class starts a new game in it, emptied (the
+    // server's state file too, so each class's server starts with nothing).
     public static readonly string dataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 
     public GameFixture()

@@ -443,8 +443,13 @@ public class StartTests : IClassFixture<GameFixture>
         game.server.OfferInfoFile("ServerVarsInfo", serverVars.Replace("needToShowStartMessage\tfalse\tfalse\tfalse", "needToShowStartMessage\ttrue\ttrue\ttrue")
             .Replace("startMessageCanClose\tfalse\tfalse\tfalse", "startMessageCanClose\ttrue\ttrue\ttrue").TrimEnd('\n') + "\nstartMessageId\tmessage-2\tmessage-2\tmessage-2\n");
         StringWriter text = new StringWriter();
+        // the next run meets a new server on the same data folder, which remembers the player
+        string code = game.server.FindPlayer(AccountModel.instance.playerID).code;
         Engine.Quit();
         Engine.Reset();
+        game.server.Stop();
+        game.server = new GameServer.Server();
+        Environment.SetEnvironmentVariable("GAME_SERVER_URL", game.server.Start());
         Program.Run(new TypedWhenLoaded("frames 5\ntap\npause\nresume\nclick nothing\nquit\n"), text);
         Engine.quitRequested = false;
         string shown = text.ToString();
@@ -458,6 +463,7 @@ public class StartTests : IClassFixture<GameFixture>
         Assert.Equal(level, PlayerModel.instance.level);
         Assert.Equal(gold, PlayerModel.instance.gold);
         Assert.Equal(diamonds, PlayerModel.instance.Diamonds);
+        Assert.Equal(code, game.server.FindPlayer(AccountModel.instance.playerID).code);
         Assert.Equal(0, OptionsController.instance.optionVolume);
         Assert.True(AudioController.instance.PlaySound(SoundEnum.TapButton1).mute);
         while (OptionsController.instance.optionVolume != (int)SoundLevel.Medium)

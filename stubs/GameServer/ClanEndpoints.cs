@@ -7,7 +7,7 @@ namespace GameServer
 {
 	public partial class Server
 	{
-		private readonly Dictionary<string, Clan> clans = new Dictionary<string, Clan>();
+		private Dictionary<string, Clan> clans = new Dictionary<string, Clan>();
 		private long nextMessageId = 1;
 
 		// Clan roles from lowest to highest, by the names of the game's ClanRole.

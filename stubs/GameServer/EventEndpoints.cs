@@ -7,9 +7,9 @@ namespace GameServer
 {
 	public partial class Server
 	{
-		private readonly Dictionary<string, Tournament> tournaments = new Dictionary<string, Tournament>();
-		private readonly List<Announcement> announcements = new List<Announcement>();
-		private readonly GlobalEvent globalEvent = new GlobalEvent();
+		private Dictionary<string, Tournament> tournaments = new Dictionary<string, Tournament>();
+		private List<Announcement> announcements = new List<Announcement>();
+		private GlobalEvent globalEvent = new GlobalEvent();
 		private int nextAnnouncementId = 1;
 
 		// Tournament kinds and prize kinds by the names of the game's TournamentType and PrizeType.

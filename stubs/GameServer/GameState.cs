@@ -1,4 +1,5 @@
-// Stand-in for the game's server: the records it keeps in memory (players and their inventories, clans, messages, tournaments, announcements).
+// Stand-in for the game's server: the records it keeps (players and their inventories, clans, messages, tournaments,
+// announcements), and what of them it remembers from one run to the next.
 using System;
 using System.Collections.Generic;
 
@@ -179,5 +180,20 @@ namespace GameServer
 		public Dictionary<string, DateTime> lastTaskContribution = new Dictionary<string, DateTime>();
 		public HashSet<string> claimed = new HashSet<string>();
 		public int globalCount;
+	}
+
+	// All the server keeps, written to GameServer.json in the game's data folder and read at its next start.
+	public class SavedState
+	{
+		public Dictionary<string, Player> players;
+		public List<string> crashReports;
+		public Dictionary<string, string> infoFiles;
+		public Dictionary<string, Clan> clans;
+		public long nextMessageId;
+		public Dictionary<string, Tournament> tournaments;
+		public List<Announcement> announcements;
+		public GlobalEvent globalEvent;
+		public int nextAnnouncementId;
+		public TimeSpan clockShift;
 	}
 }

@@ -10,9 +10,9 @@ namespace GameServer
 {
 	public partial class Server
 	{
-		private readonly Dictionary<string, Player> players = new Dictionary<string, Player>();
-		private readonly List<string> crashReports = new List<string>();
-		private readonly Dictionary<string, string> infoFiles = new Dictionary<string, string>();
+		private Dictionary<string, Player> players = new Dictionary<string, Player>();
+		private List<string> crashReports = new List<string>();
+		private Dictionary<string, string> infoFiles = new Dictionary<string, string>();
 
 		// Relics for a prestige at a stage: the same rule and values as ServerVarsModel's defaults.
 		private const double relicFromStageBaseline = 75;
@@ -89,7 +89,7 @@ namespace GameServer
 
 		/// <summary>
 		/// The player who sends the request, found by player_id. A player_id this server never saw (its memory starts
-		/// empty at each run) gets a new record under that id, with what the server learns from then on.
+		/// empty in a new data folder) gets a new record under that id, with what the server learns from then on.
 		/// </summary>
 		/// <summary>
 		/// A player as the server keeps it (push token, language...), or null.

@@ -1,5 +1,6 @@
 // Stand-in for the game's server: a small loopback HTTP server that answers the endpoints ServerAPI calls.
-// State (players, clans, messages, tournaments, saves) lives in memory only.
+// State (players, clans, messages, tournaments, saves) lives in memory and in GameServer.json in the game's data
+// folder (Application.persistentDataPath): read at Start, written after each request and at Stop.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -81,6 +82,7 @@ namespace GameServer
 	{
 		private HttpListener listener;
 		private Thread thread;
+		private string statePath;
 		private readonly object stateLock = new object();
 		private static readonly JsonSerializerOptions jsonOptions = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 		private readonly Dictionary<string, Func<Request, Dictionary<string, object>>> routes = new Dictionary<string, Func<Request, Dictionary<string, object>>>();
@@ -109,6 +111,21 @@ namespace GameServer
 		{
 			infoDocsFolder = infoDocs ?? Path.Combine(AppContext.BaseDirectory, "Resources", "InfoDocs");
 			tables.Clear();
+			statePath = Path.Combine(UnityEngine.Application.persistentDataPath, "GameServer.json");
+			if (File.Exists(statePath))
+			{
+				SavedState saved = Newtonsoft.Json.JsonConvert.DeserializeObject<SavedState>(File.ReadAllText(statePath));
+				players = saved.players;
+				crashReports = saved.crashReports;
+				infoFiles = saved.infoFiles;
+				clans = saved.clans;
+				nextMessageId = saved.nextMessageId;
+				tournaments = saved.tournaments;
+				announcements = saved.announcements;
+				globalEvent = saved.globalEvent;
+				nextAnnouncementId = saved.nextAnnouncementId;
+				clockShift = saved.clockShift;
+			}
 			if (port == 0)
 			{
 				TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
@@ -135,6 +152,27 @@ namespace GameServer
 			listener = null;
 			try { l.Stop(); l.Close(); } catch (Exception) { }
 			thread = null;
+			lock (stateLock)
+			{
+				SaveState();
+				statePath = null;
+			}
+		}
+
+		/// <summary>
+		/// Writes the state to its file (under stateLock); a stopped server writes no more.
+		/// </summary>
+		private void SaveState()
+		{
+			if (statePath == null)
+				return;
+			SavedState state = new SavedState {
+				players = players, crashReports = crashReports, infoFiles = infoFiles, clans = clans, nextMessageId = nextMessageId,
+				tournaments = tournaments, announcements = announcements, globalEvent = globalEvent,
+				nextAnnouncementId = nextAnnouncementId, clockShift = clockShift
+			};
+			File.WriteAllText(statePath + ".new", Newtonsoft.Json.JsonConvert.SerializeObject(state));
+			File.Move(statePath + ".new", statePath, true);
 		}
 
 		private void Listen()
@@ -201,6 +239,7 @@ namespace GameServer
 				lock (stateLock)
 				{
 					answer = route(request);
+					SaveState();
 				}
 			}
 			catch (ServerError e)
