@@ -4,9 +4,12 @@
 // runs frames, feeds the input it reads as typed lines, and prints what the game shows.
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using UnityEngine;
+using Debug = UnityEngine.Debug;
 
 public static class Program
 {
@@ -26,10 +29,7 @@ public static class Program
     public static void Run(TextReader input, TextWriter output)
     {
         Boot();
-        if (!Engine.quitRequested)
-        {
-            Engine.Frames(2);
-        }
+        Frames(2);
         Report(output);
 
         string line;
@@ -45,31 +45,38 @@ public static class Program
             {
                 case "tap":
                     Engine.Tap(new Vector2(Screen.width / 2f, Screen.height / 2f));
-                    Engine.Frames(2);
+                    Frames(2);
                     break;
                 case "click":
                     Click(words.Length > 1 ? words[1] : string.Empty, output);
-                    Engine.Frames(1);
+                    Frames(1);
+                    break;
+                case "type":
+                    Type(words.Length > 1 ? words[1] : string.Empty, output);
+                    Frames(1);
+                    break;
+                case "look":
+                    Look(output);
                     break;
                 case "key":
                     Engine.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true));
-                    Engine.Frames(1);
+                    Frames(1);
                     break;
                 case "frames":
-                    Engine.Frames(words.Length > 1 ? int.Parse(words[1]) : 1);
+                    Frames(words.Length > 1 ? int.Parse(words[1]) : 1);
                     break;
                 case "pause":
                     Engine.Pause(true);
                     break;
                 case "resume":
                     Engine.Pause(false);
-                    Engine.Frames(1);
+                    Frames(1);
                     break;
                 case "quit":
                     Engine.quitRequested = true;
                     break;
                 default:
-                    output.WriteLine("host: commands are tap, click NAME, key KEYCODE, frames N, pause, resume, quit");
+                    output.WriteLine("host: commands are tap, look, click PATH [N], type [PATH] TEXT, key KEYCODE, frames N, pause, resume, quit");
                     break;
             }
             Report(output);
@@ -77,6 +84,22 @@ public static class Program
 
         Engine.Quit();
         Report(output);
+    }
+
+    // The player's frames come at its frame rate: each takes at least 1/60 s of wall time, so that what the game
+    // waits for in real time (the server's answers) comes between them as it would.
+    static void Frames(int count)
+    {
+        for (int i = 0; i < count && !Engine.quitRequested; i++)
+        {
+            Stopwatch frameTime = Stopwatch.StartNew();
+            Engine.Frame();
+            TimeSpan left = TimeSpan.FromSeconds(1f / 60f) - frameTime.Elapsed;
+            if (left > TimeSpan.Zero)
+            {
+                Thread.Sleep(left);
+            }
+        }
     }
 
     // The game's first scene, as the Unity player loads it at a start of the program (no instance is registered yet);
@@ -208,6 +231,7 @@ public static class Program
         else if (singleton is PanelModel panelModel)
         {
             // Not a scene object: the panel is kept here once CreateSkillTreePanel has made it.
+            UnityEngine.Object.Destroy(panelModel.skillTreePanel.gameObject);
             panelModel.skillTreePanel = null;
         }
         else if (singleton is HelperTabScript helperTab)
@@ -334,16 +358,98 @@ public static class Program
         return child.AddComponent<T>();
     }
 
-    // Clicks the first active tk2dUIItem whose object has that name.
-    static void Click(string name, TextWriter output)
+    // An object's path: the names from its scene's root down, joined by '/'.
+    static string PathOf(Transform transform)
     {
-        tk2dUIItem item = UnityEngine.Object.FindObjectsOfType<tk2dUIItem>().FirstOrDefault(i => i.gameObject.name == name && i.gameObject.activeInHierarchy);
+        return transform.parent == null ? transform.name : PathOf(transform.parent) + "/" + transform.name;
+    }
+
+    static bool PathEndsWith(Component component, string path)
+    {
+        string whole = PathOf(component.transform);
+        return whole == path || whole.EndsWith("/" + path);
+    }
+
+    // The active buttons, in the order look prints them and click counts them.
+    static IEnumerable<tk2dUIItem> Buttons()
+    {
+        return UnityEngine.Object.FindObjectsOfType<tk2dUIItem>().Where(item => item.enabled);
+    }
+
+    // The active text inputs of both kinds.
+    static IEnumerable<Component> TextInputs()
+    {
+        return UnityEngine.Object.FindObjectsOfType<tk2dUITextInput>().Cast<Component>().Concat(UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.InputField>());
+    }
+
+    // Clicks the Nth (1 by default) active button whose object path ends with PATH. What its handler throws is logged,
+    // as the Unity player logs an exception thrown in a frame, and the host goes on.
+    static void Click(string arguments, TextWriter output)
+    {
+        string[] words = arguments.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        int number = words.Length > 1 ? int.Parse(words[1]) : 1;
+        tk2dUIItem item = Buttons().Where(button => words.Length > 0 && PathEndsWith(button, words[0])).Skip(number - 1).FirstOrDefault();
         if (item == null)
         {
-            output.WriteLine("host: no active button named " + name);
+            output.WriteLine("host: no active button at " + arguments);
             return;
         }
-        item.SimulateClick();
+        try
+        {
+            item.SimulateClick();
+        }
+        catch (Exception exception)
+        {
+            Debug.LogException(exception, item);
+        }
+    }
+
+    // "PATH TEXT" enters TEXT into the active text input at PATH; "TEXT" types into the open on-screen keyboard and
+    // ends it as done.
+    static void Type(string arguments, TextWriter output)
+    {
+        string[] words = arguments.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+        Component input = TextInputs().FirstOrDefault(i => words.Length > 1 && PathEndsWith(i, words[0]));
+        if (input is tk2dUITextInput textInput)
+        {
+            textInput.Text = words[1];
+        }
+        else if (input is UnityEngine.UI.InputField inputField && inputField.interactable)
+        {
+            inputField.text = words[1];
+        }
+        else if (input == null && TouchScreenKeyboard.visible)
+        {
+            TouchScreenKeyboard.current.text = arguments;
+            TouchScreenKeyboard.current.active = false;
+            TouchScreenKeyboard.current.done = true;
+        }
+        else
+        {
+            output.WriteLine("host: no text input at " + arguments);
+        }
+    }
+
+    // What the screen shows: the open panels with their title and description texts, the active buttons by path, the
+    // active text inputs with their texts, and whether the on-screen keyboard is open.
+    static void Look(TextWriter output)
+    {
+        foreach (PanelScript panel in UnityEngine.Object.FindObjectsOfType<PanelScript>())
+        {
+            IEnumerable<string> texts = panel.GetType().GetFields()
+                .Where(field => typeof(TMPro.TMP_Text).IsAssignableFrom(field.FieldType) && (field.Name.Contains("title", StringComparison.OrdinalIgnoreCase) || field.Name.Contains("desc", StringComparison.OrdinalIgnoreCase)))
+                .Select(field => (TMPro.TMP_Text)field.GetValue(panel)).Where(text => text != null && text.gameObject.activeInHierarchy && text.text.Length > 0).Select(text => text.text);
+            output.WriteLine("panel: " + panel.GetType().Name + string.Concat(texts.Select(text => " | " + text.Replace('\n', ' '))));
+        }
+        foreach (tk2dUIItem button in Buttons())
+        {
+            output.WriteLine("button: " + PathOf(button.transform));
+        }
+        foreach (Component input in TextInputs())
+        {
+            output.WriteLine("input: " + PathOf(input.transform) + " \"" + (input is tk2dUITextInput textInput ? textInput.Text : ((UnityEngine.UI.InputField)input).text) + "\"");
+        }
+        output.WriteLine("keyboard: " + (TouchScreenKeyboard.visible ? "open" : "closed"));
     }
 
     // Asked without making a GameController: before the play scene there is none.

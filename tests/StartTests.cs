@@ -19,18 +19,6 @@ public class StartTests : IClassFixture<GameFixture>
         }
     }
 
-    // The typed lines come once the game shows.
-    class TypedWhenLoaded : StringReader
-    {
-        public TypedWhenLoaded(string lines) : base(lines) { }
-
-        public override string ReadLine()
-        {
-            GameFixture.FramesUntil(Program.IsGameLoaded, 600);
-            return base.ReadLine();
-        }
-    }
-
     readonly GameFixture game;
     readonly ITestOutputHelper output;
 
@@ -426,12 +414,17 @@ public class StartTests : IClassFixture<GameFixture>
         ServerVarsModel.needToShowStartMessage = false;
     }
 
-    // Host: its commands print the status lines; it starts the game again from its save.
+    // Host: its frames come at the frame rate (the loading's server answers arrive within the first second); its
+    // commands print the status lines; it starts the game again from its save; it clicks buttons by path, goes on
+    // after a handler's exception (the skill tree panel, whose prefab's talent buttons are not here), types into a
+    // text input and shows the screen.
     [Fact]
     public void HostCommandsPrintStatus()
     {
         int level = PlayerModel.instance.level;
         double gold = PlayerModel.instance.gold;
+        OptionsController.instance.SetNumUpgrades(UpgradeAmount.Upgrade1);
+        PlayerModel.instance.AddGold(PlayerModel.instance.GetUpgradeCost(1));
         int diamonds = PlayerModel.instance.Diamonds;
         while (OptionsController.instance.optionVolume != 0)
         {
@@ -445,17 +438,26 @@ public class StartTests : IClassFixture<GameFixture>
         StringWriter text = new StringWriter();
         Engine.Quit();
         Engine.Reset();
-        Program.Run(new TypedWhenLoaded("frames 5\ntap\npause\nresume\nclick nothing\nquit\n"), text);
+        Program.Run(new StringReader("frames 60\nclick skillTreeButton\nclick playerListItem/buyButton\ntap\npause\nresume\nclick nothing\n"
+            + "click optionsButton\nclick supportButton\ntype descriptionInputField My sword vanished\nlook\nclick RequestSupportPanelPrefab(Clone)/yesButton\nquit\n"), text);
         Engine.quitRequested = false;
         string shown = text.ToString();
         output.WriteLine(shown);
-        Assert.True(shown.Split('\n').Count(l => l.StartsWith("status: stage ")) >= 7);
-        Assert.Contains("host: no active button named nothing", shown);
+        string[] lines = shown.Split('\n');
+        Assert.StartsWith("status: stage ", lines.Where(l => l.StartsWith("status: ")).ElementAt(1));
+        Assert.True(lines.Count(l => l.StartsWith("status: stage ")) >= 12);
+        Assert.Contains("log: Exception: ", shown);
+        Assert.Contains("host: no active button at nothing", shown);
+        Assert.Contains("panel: RequestSupportPanelScript | Request Support", shown);
+        Assert.Contains("input: HUD/RequestSupportPanelPrefab(Clone)/descriptionInputField \"My sword vanished\"", shown);
+        Assert.Contains("button: HUD/RequestSupportPanelPrefab(Clone)/yesButton", shown);
+        Assert.Contains("keyboard: closed", shown);
+        Assert.Contains("My sword vanished", ZendeskSDK.ZDKRequestProvider.CreatedRequests.Last().Description);
         Assert.True(GameController.isGameLoaded);
         Assert.False(GameController.isNewGame);
         Assert.Null(Intro());
         Assert.NotNull(Find<StartupMessagePanelScript>());
-        Assert.Equal(level, PlayerModel.instance.level);
+        Assert.Equal(level + 1, PlayerModel.instance.level);
         Assert.Equal(gold, PlayerModel.instance.gold);
         Assert.Equal(diamonds, PlayerModel.instance.Diamonds);
         Assert.Equal(0, OptionsController.instance.optionVolume);
