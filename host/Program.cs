@@ -164,6 +164,8 @@ public static class Program
                 button.gameObject.AddComponent<UILocationInfo>().moveInOnStart = button != hud.inactiveGoldButton && button != hud.cheaterGoldButton;
             }
             hud.cheaterGoldButton.gameObject.AddComponent<CheaterGoldButtonScript>();
+            // the Valentine's event's button
+            Child<ValentinesButtonScript>(hud.transform, "ValentinesButton");
             foreach (ActiveSkillID id in CastSkills())
             {
                 Child<ActiveSkillButton>(hud.activeSkillButtonsGO.transform, "ActiveSkillButton" + id).activeSkillID = id;
@@ -283,6 +285,28 @@ public static class Program
         RewardPS rewardPS = Resources.Load<GameObject>("Prefabs/MultiAnimationScreen").GetComponent<MultiAnimationScreen>().rewardPSPrefab.GetComponent<RewardPS>();
         rewardPS.whiteImageSprite.gameObject.AddComponent<CircleCropScript>();
         rewardPS.spriteCollections = Children<tk2dSpriteCollectionData>(rewardPS, "spriteCollection", typeof(RewardPS).GetNestedType("SpriteCollection", System.Reflection.BindingFlags.NonPublic).GetEnumValues().Length);
+
+        // a talent button for each talent, at the talent's index; a button for each language the game offers; the Valentine's
+        // panel's three task boxes (clan message, Chesterson, clan crates); the lore book's row that its helper buttons go in
+        SkillTreePanelScript skillTree = Resources.Load<SkillTreePanelScript>("Prefabs/SkillTreePanel");
+        skillTree.skillTreeButtons = Enum.GetValues(typeof(TalentID)).Cast<TalentID>().Where(t => t != TalentID.None).Select(t =>
+        {
+            TalentItemScript talent = Child<TalentItemScript>(skillTree.mainContainer.transform, "Talent" + t);
+            talent.skillTreeID = t;
+            talent.localizationTextHeader = "TALENT_" + t;
+            return talent.gameObject.AddComponent<tk2dUIItem>();
+        }).ToArray();
+        LanguageSelectPanelScript languages = Resources.Load<LanguageSelectPanelScript>("Prefabs/LanguageSelectPanelPrefab");
+        languages.buttons = Enum.GetValues(typeof(Language)).Cast<Language>().Where(l => l != Language.MaxLanguageSize).Select(l =>
+        {
+            LanguageButtonUIItem button = Child<LanguageButtonUIItem>(languages.transform, l.ToString());
+            button.language = l;
+            return button;
+        }).ToArray();
+        ValentinesPanelScript valentines = Resources.Load<ValentinesPanelScript>("Prefabs/ValentinesPanelPrefab");
+        valentines.rewardBoxes = Children<ValentinesRewardBoxScript>(valentines, "rewardBox", 3);
+        LoreBookScript loreBook = Resources.Load<LoreBookScript>("Prefabs/LoreBookPanelPrefab");
+        Child<Transform>(loreBook.HelperButtonRowPrefab.transform, "buttons");
 
         // the script a prefab holds where the code makes the panel from its path and never asks for it by its type
         Resources.Load<AccountVerifyPanelScript>("Prefabs/AccountVerifyPanelPrefab");

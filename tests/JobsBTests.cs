@@ -98,20 +98,6 @@ public class JobsBTests : IClassFixture<GameFixture>
         return players[Singleton<AccountModel>.instance.playerID];
     }
 
-    // The skill tree panel prefab holds one talent button per talent.
-    static void BuildSkillTreePrefab()
-    {
-        SkillTreePanelScript prefab = ((GameObject)Resources.Load("Prefabs/SkillTreePanel")).GetComponent<SkillTreePanelScript>();
-        if (prefab.skillTreeButtons.Length > 0) return;
-        prefab.skillTreeButtons = System.Enum.GetValues(typeof(TalentID)).Cast<TalentID>().Where(t => t != TalentID.None).Select(t =>
-        {
-            GameObject button = new GameObject("Talent" + t);
-            button.transform.SetParent(prefab.mainContainer.transform, false);
-            button.AddComponent<TalentItemScript>().skillTreeID = t;
-            return button.AddComponent<tk2dUIItem>();
-        }).ToArray();
-    }
-
     [Fact]
     public void SpendSkillPointOnTalent()
     {
@@ -120,7 +106,6 @@ public class JobsBTests : IClassFixture<GameFixture>
         Singleton<SkillTreeModel>.instance.SyncSkillTree();
         Assert.True(GameFixture.FramesUntil(() => player.skillPoints >= before + 3, 300));
         int points = player.skillPoints;
-        BuildSkillTreePrefab();
         Assert.True(Singleton<PlayerTabScript>.instance.skillTreeButton.SimulateClick());
         SkillTreePanelScript panel = Singleton<PanelModel>.instance.skillTreePanel;
         Assert.NotNull(panel);
@@ -274,7 +259,6 @@ public class JobsBTests : IClassFixture<GameFixture>
     [Fact]
     public void TalentNeedsItsRequirementAndServerRefusalRefunds()
     {
-        BuildSkillTreePrefab();
         Singleton<PlayerTabScript>.instance.skillTreeButton.SimulateClick();
         SkillTreePanelScript panel = Singleton<PanelModel>.instance.skillTreePanel;
         panel.ClickAtIndex((int)TalentID.PetGoldQTE);

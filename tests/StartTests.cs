@@ -143,23 +143,12 @@ public class StartTests : IClassFixture<GameFixture>
         options.SetNumUpgrades(amount);
         Engine.Frames(60);
 
-        // the language panel's prefab holds a button for each language
-        LanguageSelectPanelScript languagePrefab = ((GameObject)Resources.Load("Prefabs/LanguageSelectPanelPrefab")).GetComponent<LanguageSelectPanelScript>();
-        if (languagePrefab.buttons.Length == 0)
-        {
-            languagePrefab.buttons = new[] { Language.English, Language.French }.Select(l =>
-            {
-                GameObject button = new GameObject(l.ToString());
-                button.transform.SetParent(languagePrefab.transform, false);
-                LanguageButtonUIItem item = button.AddComponent<LanguageButtonUIItem>();
-                item.language = l;
-                return item;
-            }).ToArray();
-        }
+        // the language panel: a button for each language, the current one marked
         panel.languageButton.SimulateClick();
         LanguageSelectPanelScript languages = Find<LanguageSelectPanelScript>();
-        Assert.Equal(new Color(0.23f, 0.23f, 0.3f), languages.buttons[0].background.color);
-        languages.buttons[1].SimulateClick();
+        Assert.Equal((int)Language.MaxLanguageSize, languages.buttons.Length);
+        Assert.Equal(new Color(0.23f, 0.23f, 0.3f), languages.buttons[(int)Language.English].background.color);
+        languages.buttons[(int)Language.French].SimulateClick();
         Engine.Frames(1);
         Assert.Equal(Language.French, LocalizationModel.currentLanguage);
         Assert.Equal("French", PlayerPrefs.GetString("current_language"));
@@ -326,24 +315,10 @@ public class StartTests : IClassFixture<GameFixture>
         Close(Find<AlertPanelScript>());
     }
 
-    // Opened with the event's button (a HUD button); the panel prefab holds its three reward boxes (clan message,
-    // chesterson, clan crates).
+    // Opened with the event's button on the HUD.
     static ValentinesPanelScript OpenValentinesPanel()
     {
-        ValentinesPanelScript prefab = ((GameObject)Resources.Load("Prefabs/ValentinesPanelPrefab")).GetComponent<ValentinesPanelScript>();
-        if (prefab.rewardBoxes.Length == 0)
-        {
-            prefab.rewardBoxes = Enumerable.Range(0, 3).Select(i =>
-            {
-                GameObject box = new GameObject("rewardBox" + i);
-                box.transform.SetParent(prefab.transform, false);
-                return box.AddComponent<ValentinesRewardBoxScript>();
-            }).ToArray();
-        }
-        ValentinesButtonScript button = new GameObject("ValentinesButton").AddComponent<ValentinesButtonScript>();
-        Engine.Frames(1);
-        button.valentinesButton.SimulateClick();
-        UnityEngine.Object.Destroy(button.gameObject);
+        Assert.True(Find<ValentinesButtonScript>().valentinesButton.SimulateClick());
         Engine.Frames(2);
         return Find<ValentinesPanelScript>();
     }
@@ -394,14 +369,10 @@ public class StartTests : IClassFixture<GameFixture>
         string damage = GHTool.ShowDoubleInShortString(PlayerModel.instance.currentDamage, false);
         Assert.True(GameFixture.FramesUntil(() => StatsDisplayScript.instance.tapDamageText.text == damage, 60));
 
-        // the prefab's row of helper buttons holds the container the buttons go in
-        LoreBookScript lorePrefab = ((GameObject)Resources.Load("Prefabs/LoreBookPanelPrefab")).GetComponent<LoreBookScript>();
-        if (lorePrefab.HelperButtonRowPrefab.transform.childCount == 0)
-        {
-            new GameObject("buttons").transform.SetParent(lorePrefab.HelperButtonRowPrefab.transform, false);
-        }
-        LoreBookScript lore = PanelModel.instance.CreateLoreBookPanel();
+        // the lore book, from the helper tab's button
+        Assert.True(HelperTabScript.instance.loreBookButton.SimulateClick());
         Engine.Frames(2);
+        LoreBookScript lore = Find<LoreBookScript>();
         Assert.True(lore.scrollListParent.childCount > 0);
         Close(lore);
 
