@@ -125,7 +125,8 @@ public static class Program
     static readonly Type[] sceneQueues = { typeof(CoinsQueue), typeof(DiamondsQueue), typeof(PetTabScript) };
 
     // The lists that the scene holds and that the game's code cannot go without: the serialized-field wiring
-    // leaves lists empty (DESIGN.md), so the player puts in as many entries as the code indexes.
+    // leaves lists empty (DESIGN.md), so the player puts in as many entries as the code indexes; and the scene's
+    // scripts that nothing else creates, each where the code that uses it implies.
     static void SetSceneData(MonoBehaviour singleton)
     {
         int tabs = Enum.GetValues(typeof(Tab)).Length - 1;
@@ -150,6 +151,11 @@ public static class Program
                 perk.perkID = id;
                 perk.perkTab = perkTab;
             }
+            // and beside them the items that give diamonds for a like or a follow
+            foreach (SocialMediaEnum site in Enum.GetValues(typeof(SocialMediaEnum)))
+            {
+                Child<SocialMediaPerkListItem>(menuBar.content6, "SocialMediaPerkListItem" + site).perk = site;
+            }
         }
         else if (singleton is RewardAnimationController rewardAnimation)
         {
@@ -164,7 +170,8 @@ public static class Program
                 button.gameObject.AddComponent<UILocationInfo>().moveInOnStart = button != hud.inactiveGoldButton && button != hud.cheaterGoldButton;
             }
             hud.cheaterGoldButton.gameObject.AddComponent<CheaterGoldButtonScript>();
-            // the Valentine's event's button
+            // the script of the eggs button, which hatches the waiting eggs, and the Valentine's event's button
+            hud.eggsButton.gameObject.AddComponent<EggsButton>();
             Child<ValentinesButtonScript>(hud.transform, "ValentinesButton");
             foreach (ActiveSkillID id in CastSkills())
             {
@@ -206,6 +213,8 @@ public static class Program
             {
                 Child<ActiveSkillListItemScript>(playerTab.transform, "ActiveSkillListItem" + id).id = id;
             }
+            // the hero tab's list item whose button opens the prestige panel
+            Child<PrestigeListItem>(playerTab.transform, "PrestigeListItem");
         }
         else if (singleton is PanelModel panelModel)
         {
@@ -272,6 +281,8 @@ public static class Program
 
         ShopPanelScript shop = Resources.Load<GameObject>("Prefabs/ShopPanelPrefab").GetComponent<ShopPanelScript>();
         shop.shopPanelItems = Children<ShopPanelItemScript>(shop, "shopPanelItem", 6);
+        // beside the offers, the holiday bundle's item
+        Child<HolidayBundleListItemScript>(shop.shopContentGO.transform, "HolidayBundleListItem");
 
         ShopChestInfoPanelScript chestInfo = Resources.Load<GameObject>("Prefabs/ShopChestInfoPanelPrefab").GetComponent<ShopChestInfoPanelScript>();
         chestInfo.itemGOs = Children<Transform>(chestInfo, "item", 4).Select(t => t.gameObject).ToArray();

@@ -159,6 +159,18 @@ public class JobsBTests : IClassFixture<GameFixture>
         Assert.EndsWith(" " + player.Diamonds, Object.FindObjectsOfType<PerkTabScript>().Single().diamondText.text);
         Singleton<MenuBar>.instance.SwitchTab(Tab.Closed, false);
         Assert.True(GameFixture.FramesUntil(() => player.gold >= gold + rain * 0.99, 2400));
+
+        // Beside the perks, the Facebook item opens the page and gives the server var's diamonds, once: it leaves the list.
+        Singleton<MenuBar>.instance.SwitchTab(Tab.TabPerk, false);
+        Engine.Frames(1);
+        SocialMediaPerkListItem facebook = Object.FindObjectsOfType<SocialMediaPerkListItem>().Single(i => i.perk == SocialMediaEnum.FACEBOOK);
+        diamonds = player.Diamonds;
+        Assert.True(facebook.button.SimulateClick());
+        Assert.Equal("https://facebook.example/game", Engine.openedUrls.Last());
+        Assert.True(GameFixture.FramesUntil(() => player.Diamonds == diamonds + ServerVarsModel.facebookLikeDiamonds, 600));
+        Assert.True(Singleton<AchievementModel>.instance.facebookLike);
+        Assert.DoesNotContain(Object.FindObjectsOfType<SocialMediaPerkListItem>(), i => i.perk == SocialMediaEnum.FACEBOOK);
+        Singleton<MenuBar>.instance.SwitchTab(Tab.Closed, false);
     }
 
     static void NoGold()

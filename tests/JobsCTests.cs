@@ -18,7 +18,8 @@ public class JobsCTests : IClassFixture<GameFixture>
         return (T)UnityEngine.Object.FindObjectOfType(typeof(T));
     }
 
-    // The hero reaches the prestige level and the stage, then prestiges through the prestige panel and its warning.
+    // The hero reaches the prestige level and the stage, then prestiges through the hero tab's prestige item, the prestige
+    // panel and its warning.
     // The art is missing, so the hero's prestige animation never ends: the test brings the end it would bring.
     static void PrestigeAt(int stage)
     {
@@ -28,7 +29,8 @@ public class JobsCTests : IClassFixture<GameFixture>
         player.UpgradePlayer(levels);
         Singleton<StageLogicController>.instance.currentStage = stage;
 
-        Singleton<PanelModel>.instance.CreatePrestigePanel().yesButton.SimulateClick();
+        Assert.True(Find<PrestigeListItem>().buyButton.SimulateClick());
+        Find<PrestigePanelScript>().yesButton.SimulateClick();
         Engine.Frame();
         Find<PrestigeWarningPanelScript>().yesButton.SimulateClick();
         Assert.True(GameFixture.FramesUntil(() =>
@@ -193,7 +195,7 @@ public class JobsCTests : IClassFixture<GameFixture>
     }
 
     // Eggs come every few hours: the server's clock runs nine more hours ahead for two, and the pet model counts them
-    // from a collection nine hours ago. The egg button hatches both and the reward screen levels the pets.
+    // from a collection nine hours ago. The HUD's eggs button hatches both and the reward screen levels the pets.
     static int hatches;
 
     static void HatchEggs(GameFixture game)
@@ -208,7 +210,7 @@ public class JobsCTests : IClassFixture<GameFixture>
         {
             pets.Test_SetSetLastEggCollectionTime(GHTime.currentTimeUTC.AddHours(-9));
             Assert.True(GameFixture.FramesUntil(() => pets.NumberOfEggs == PetModel.MAX_NUMBER_OF_EGGS, 180));
-            Find<PetTabScript>().eggSlotsButton.SimulateClick();
+            Singleton<HUD>.instance.eggsButton.SimulateClick();
             Assert.True(GameFixture.FramesUntil(() => pets.NumberOfEggs == 0, 300));
             CollectRewards();
         }

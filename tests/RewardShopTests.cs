@@ -353,7 +353,11 @@ public class RewardShopTests : IClassFixture<GameFixture>
     public void BundleIsNotBoughtUnpaid()
     {
         int diamonds = Singleton<PlayerModel>.instance.Diamonds;
-        BundlePanelScript bundle = Singleton<PanelModel>.instance.CreateBundlePanel();
+        // the shop's holiday bundle item asks the server, which knows no bundle purchase of this player: the bundle is offered
+        OpenShop();
+        Assert.True(Find<HolidayBundleListItemScript>().button.SimulateClick());
+        Assert.True(GameFixture.FramesUntil(() => Find<BundlePanelScript>() != null, 600));
+        BundlePanelScript bundle = Find<BundlePanelScript>();
         Engine.Frames(2);
         Assert.Equal("$99.99", bundle.priceText.text);
         Assert.NotNull(BuyPackAndSeeAlert(bundle.buyButton));
