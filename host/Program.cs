@@ -148,7 +148,8 @@ public static class Program
     static readonly Type[] sceneQueues = { typeof(CoinsQueue), typeof(DiamondsQueue), typeof(PetTabScript) };
 
     // The lists that the scene holds and that the game's code cannot go without: the serialized-field wiring
-    // leaves lists empty (DESIGN.md), so the player puts in as many entries as the code indexes.
+    // leaves lists empty (DESIGN.md), so the player puts in as many entries as the code indexes; and the scene's
+    // scripts that nothing else creates, each where the code that uses it implies.
     static void SetSceneData(MonoBehaviour singleton)
     {
         int tabs = Enum.GetValues(typeof(Tab)).Length - 1;
@@ -173,6 +174,11 @@ public static class Program
                 perk.perkID = id;
                 perk.perkTab = perkTab;
             }
+            // and beside them the items that give diamonds for a like or a follow
+            foreach (SocialMediaEnum site in Enum.GetValues(typeof(SocialMediaEnum)))
+            {
+                Child<SocialMediaPerkListItem>(menuBar.content6, "SocialMediaPerkListItem" + site).perk = site;
+            }
         }
         else if (singleton is RewardAnimationController rewardAnimation)
         {
@@ -187,6 +193,9 @@ public static class Program
                 button.gameObject.AddComponent<UILocationInfo>().moveInOnStart = button != hud.inactiveGoldButton && button != hud.cheaterGoldButton;
             }
             hud.cheaterGoldButton.gameObject.AddComponent<CheaterGoldButtonScript>();
+            // the script of the eggs button, which hatches the waiting eggs, and the Valentine's event's button
+            hud.eggsButton.gameObject.AddComponent<EggsButton>();
+            Child<ValentinesButtonScript>(hud.transform, "ValentinesButton");
             foreach (ActiveSkillID id in CastSkills())
             {
                 Child<ActiveSkillButton>(hud.activeSkillButtonsGO.transform, "ActiveSkillButton" + id).activeSkillID = id;
@@ -227,6 +236,8 @@ public static class Program
             {
                 Child<ActiveSkillListItemScript>(playerTab.transform, "ActiveSkillListItem" + id).id = id;
             }
+            // the hero tab's list item whose button opens the prestige panel
+            Child<PrestigeListItem>(playerTab.transform, "PrestigeListItem");
         }
         else if (singleton is PanelModel panelModel)
         {
@@ -294,6 +305,8 @@ public static class Program
 
         ShopPanelScript shop = Resources.Load<GameObject>("Prefabs/ShopPanelPrefab").GetComponent<ShopPanelScript>();
         shop.shopPanelItems = Children<ShopPanelItemScript>(shop, "shopPanelItem", 6);
+        // beside the offers, the holiday bundle's item
+        Child<HolidayBundleListItemScript>(shop.shopContentGO.transform, "HolidayBundleListItem");
 
         ShopChestInfoPanelScript chestInfo = Resources.Load<GameObject>("Prefabs/ShopChestInfoPanelPrefab").GetComponent<ShopChestInfoPanelScript>();
         chestInfo.itemGOs = Children<Transform>(chestInfo, "item", 4).Select(t => t.gameObject).ToArray();
@@ -307,6 +320,28 @@ public static class Program
         RewardPS rewardPS = Resources.Load<GameObject>("Prefabs/MultiAnimationScreen").GetComponent<MultiAnimationScreen>().rewardPSPrefab.GetComponent<RewardPS>();
         rewardPS.whiteImageSprite.gameObject.AddComponent<CircleCropScript>();
         rewardPS.spriteCollections = Children<tk2dSpriteCollectionData>(rewardPS, "spriteCollection", typeof(RewardPS).GetNestedType("SpriteCollection", System.Reflection.BindingFlags.NonPublic).GetEnumValues().Length);
+
+        // a talent button for each talent, at the talent's index; a button for each language the game offers; the Valentine's
+        // panel's three task boxes (clan message, Chesterson, clan crates); the lore book's row that its helper buttons go in
+        SkillTreePanelScript skillTree = Resources.Load<SkillTreePanelScript>("Prefabs/SkillTreePanel");
+        skillTree.skillTreeButtons = Enum.GetValues(typeof(TalentID)).Cast<TalentID>().Where(t => t != TalentID.None).Select(t =>
+        {
+            TalentItemScript talent = Child<TalentItemScript>(skillTree.mainContainer.transform, "Talent" + t);
+            talent.skillTreeID = t;
+            talent.localizationTextHeader = "TALENT_" + t;
+            return talent.gameObject.AddComponent<tk2dUIItem>();
+        }).ToArray();
+        LanguageSelectPanelScript languages = Resources.Load<LanguageSelectPanelScript>("Prefabs/LanguageSelectPanelPrefab");
+        languages.buttons = Enum.GetValues(typeof(Language)).Cast<Language>().Where(l => l != Language.MaxLanguageSize).Select(l =>
+        {
+            LanguageButtonUIItem button = Child<LanguageButtonUIItem>(languages.transform, l.ToString());
+            button.language = l;
+            return button;
+        }).ToArray();
+        ValentinesPanelScript valentines = Resources.Load<ValentinesPanelScript>("Prefabs/ValentinesPanelPrefab");
+        valentines.rewardBoxes = Children<ValentinesRewardBoxScript>(valentines, "rewardBox", 3);
+        LoreBookScript loreBook = Resources.Load<LoreBookScript>("Prefabs/LoreBookPanelPrefab");
+        Child<Transform>(loreBook.HelperButtonRowPrefab.transform, "buttons");
 
         // the script a prefab holds where the code makes the panel from its path and never asks for it by its type
         Resources.Load<AccountVerifyPanelScript>("Prefabs/AccountVerifyPanelPrefab");
