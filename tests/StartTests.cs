@@ -422,7 +422,7 @@ public class StartTests : IClassFixture<GameFixture>
         string[] lines = shown.Split('\n');
         Assert.StartsWith("status: stage ", lines.Where(l => l.StartsWith("status: ")).ElementAt(1));
         Assert.True(lines.Count(l => l.StartsWith("status: stage ")) >= 12);
-        Assert.Contains("log: Exception: ", shown);
+        Assert.Contains("panel: SkillTreePanelScript", shown);
         Assert.Contains("host: no active button at nothing", shown);
         Assert.Contains("panel: RequestSupportPanelScript | Request Support", shown);
         Assert.Contains("input: HUD/RequestSupportPanelPrefab(Clone)/descriptionInputField \"My sword vanished\"", shown);
