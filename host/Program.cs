@@ -184,6 +184,10 @@ public static class Program
             {
                 queue.prefab.sprite = Child<LWFSprite>(queue.prefab.transform, "sprite");
             }
+            // the hero's animation, which its state handler plays, and the shadow clone's (the hero's LWF too)
+            playerController.stateHandler.playerSprite = playerController.playerSprite;
+            playerController.playerSprite.animationFlagsAsset.assetPath = "Assets/Resources/LWF/Player/Player_flags.txt";
+            playerController.stateHandler.shadowCloneSprite.animationFlagsAsset.assetPath = "Assets/Resources/LWF/Player/Player_flags.txt";
         }
         else if (singleton is CoinsQueue coinsQueue)
         {
@@ -288,9 +292,27 @@ public static class Program
         Resources.Load<AccountVerifyPanelScript>("Prefabs/AccountVerifyPanelPrefab");
         Resources.Load<AccountDetailsPanelScript>("Prefabs/AccountDetailsPanelPrefab");
         Resources.Load<AccountCreatePanelScript>("Prefabs/AccountCreatePanelPrefab");
+        // a new player's intro, its animation and its tap text (in a box of its own, which the intro hides)
+        GameIntroScript intro = Resources.Load<GameIntroScript>("Prefabs/GameIntro");
+        intro.introLWF.animationFlagsAsset.assetPath = "Assets/Resources/LWF/GameIntro/GameIntro_flags.txt";
+        GameObject tapTextBox = new GameObject("tapTextBox");
+        tapTextBox.transform.SetParent(intro.transform, false);
+        intro.translatedTapText.transform.SetParent(tapTextBox.transform, false);
+        // the animations that the game waits for: the equipment chest's and the skill point's drop, Doom's
+        Resources.Load<EquipmentDropScript>("Prefabs/EquipmentDropPrefab").lwfSprite.animationFlagsAsset.assetPath = "Assets/Resources/LWF/EquipmentDrop/EquipmentDrop_flags.txt";
+        Resources.Load<SkillPointDroppedItem>("Prefabs/SkillPointDropPrefab").lwfSprite.animationFlagsAsset.assetPath = "Assets/Resources/LWF/SkillPointDrop/SkillPointDrop_flags.txt";
+        Resources.Load<LWFSprite>("Prefabs/DoomLWF").animationFlagsAsset.assetPath = "Assets/Resources/LWF/Doom/Doom_flags.txt";
         // a sailor for every five members after the first (ClanShipController.SetNumSailorsFromNumClanMembers)
         ClanShipScript clanShip = Resources.Load<ClanShipScript>("Prefabs/ClanShip");
         clanShip.sailors = Children<LWFSprite>(clanShip, "sailor", Mathf.CeilToInt((ServerVarsModel.clanMaxMembers - 1) / 5f));
+        // its cannon, which fires the clan's crates and its shots at the monster (from a template inside the ship, as the
+        // helpers' are), and the crate, a prefab of its own
+        clanShip.cannon.animationFlagsAsset.assetPath = "Assets/Resources/LWF/ClanShipCannon/ClanShipCannon_flags.txt";
+        clanShip.shipProjectile.gameObject.SetActive(false);
+        clanShip.shipProjectile.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+        clanShip.shipProjectile.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+        clanShip.cratePrefab = Resources.Load<GameObject>("Prefabs/ClanCratePrefab");
+        clanShip.cratePrefab.GetComponent<CrateButtonScript>().lwf.animationFlagsAsset.assetPath = "Assets/Resources/LWF/ClanCrate/ClanCrate_flags.txt";
         // the news tab and the clan tab (AnnouncementTab)
         AnnouncementPanelScript announcements = Resources.Load<AnnouncementPanelScript>("Prefabs/AnnouncementPanel");
         announcements.tabBackground = Children<tk2dSlicedSprite>(announcements, "tabBackground", 2);

@@ -26,14 +26,6 @@ public class CombatTests : IClassFixture<GameFixture>
         Engine.Frames(2);
     }
 
-    // Where a world position shows on the screen, through the (orthographic, unturned) main camera.
-    static Vector2 ScreenPoint(Vector3 iWorld)
-    {
-        Camera camera = Camera.main;
-        Vector3 offset = iWorld - camera.transform.position;
-        return new Vector2((offset.x / (camera.orthographicSize * camera.aspect) + 1) / 2 * Screen.width, (offset.y / camera.orthographicSize + 1) / 2 * Screen.height);
-    }
-
     // A fresh wave on the current main stage, out of any boss fight.
     static void FreshWave()
     {
@@ -97,7 +89,7 @@ public class CombatTests : IClassFixture<GameFixture>
         Engine.Frames(60);
         Dictionary<CoinDroppedItem, double> onGround = UnityEngine.Object.FindObjectsOfType(typeof(CoinDroppedItem)).Cast<CoinDroppedItem>().Where(c => c.IsOnGround()).ToDictionary(c => c, c => c.value);
         CoinDroppedItem coin = onGround.Keys.First();
-        Engine.Tap(ScreenPoint(coin.transform.position));
+        Engine.Tap(GameFixture.ScreenPoint(coin.transform.position));
         Engine.Frames(2);
         Assert.False(coin.IsOnGround());
         double collected = onGround.Where(c => !c.Key.IsOnGround()).Sum(c => c.Value);

@@ -24,7 +24,8 @@ public class GameFixture : IDisposable
         }
         Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
         Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.Start());
-                Boot();
+        Boot();
+        TapThroughIntro();
     }
 
     public void Boot()
@@ -38,6 +39,25 @@ public class GameFixture : IDisposable
         Application.identifier = GameModel.bundleIdentifier;
         Program.Boot();
         FramesUntil(Program.IsGameLoaded, 600);
+    }
+
+    // A new player's intro waits for a tap, then plays, brings the hero in and starts the game: the player taps until it has.
+    public static void TapThroughIntro()
+    {
+        for (int i = 0; i < 20 && UnityEngine.Object.FindObjectOfType(typeof(GameIntroScript)) != null; i++)
+        {
+            Engine.Tap(new Vector2(Screen.width / 2f, Screen.height / 2f));
+            FramesUntil(() => UnityEngine.Object.FindObjectOfType(typeof(GameIntroScript)) == null, 60);
+        }
+        Engine.Frames(2);
+    }
+
+    // Where a world position shows on the screen, through the (orthographic, unturned) main camera.
+    public static Vector2 ScreenPoint(Vector3 iWorld)
+    {
+        Camera camera = Camera.main;
+        Vector3 offset = iWorld - camera.transform.position;
+        return new Vector2((offset.x / (camera.orthographicSize * camera.aspect) + 1) / 2 * Screen.width, (offset.y / camera.orthographicSize + 1) / 2 * Screen.height);
     }
 
     public static bool FramesUntil(Func<bool> done, int maxFrames)

@@ -327,6 +327,22 @@ public class JobsBTests : IClassFixture<GameFixture>
         skills.GetSkillInfo(ActiveSkillID.DoubleDamage).activeTimer = 0;
         Assert.True(GameFixture.FramesUntil(() => skills.GetSkillInfo(ActiveSkillID.DoubleDamage).status != SkillStatus.Active, 60));
         Assert.Equal(damage, Singleton<BonusModel>.instance.GetBonus(BonusType.AllDamage), 6);
+
+        // Doom on a fresh boss (which the helpers cannot fell first): the hero calls it down, and its strike, at the end of
+        // their animations, deals many times the boss's health.
+        StageLogicController stage = Singleton<StageLogicController>.instance;
+        GameFixture.FramesUntil(() => !stage.currentStageLogic.isPlayingDeathAnimation, 300);
+        stage.currentStageLogic.SetKillCount(stage.GetMonsterCount());
+        stage.currentStageLogic.SpawnBoss();
+        double hp = Singleton<MonsterModel>.instance.GetMonsterCurrentHP();
+        double doom = 0;
+        System.Action<double, DamageType> doomHandler = (dealt, type) => { if (type == DamageType.Doom) doom = dealt; };
+        stage.DamageDealtToMonsterDelegate += doomHandler;
+        perks.AddPerkCredit(PerkID.Doom);
+        Assert.True(perks.UsePerk(PerkID.Doom));
+        Assert.True(GameFixture.FramesUntil(() => doom > 0, 900));
+        stage.DamageDealtToMonsterDelegate -= doomHandler;
+        Assert.True(doom > hp);
     }
 
     [Fact]

@@ -19,7 +19,6 @@ public class JobsCTests : IClassFixture<GameFixture>
     }
 
     // The hero reaches the prestige level and the stage, then prestiges through the prestige panel and its warning.
-    // The art is missing, so the hero's prestige animation never ends: the test brings the end it would bring.
     static void PrestigeAt(int stage)
     {
         PlayerModel player = Singleton<PlayerModel>.instance;
@@ -31,11 +30,7 @@ public class JobsCTests : IClassFixture<GameFixture>
         Singleton<PanelModel>.instance.CreatePrestigePanel().yesButton.SimulateClick();
         Engine.Frame();
         Find<PrestigeWarningPanelScript>().yesButton.SimulateClick();
-        Assert.True(GameFixture.FramesUntil(() =>
-        {
-            Singleton<PlayerController>.instance.stateHandler.OnCallbackTriggered(PlayerAnimationStateHandler.CallbackActions.Prestige);
-            return !Singleton<PrestigeModel>.instance.isPrestiging;
-        }, 600));
+        Assert.True(GameFixture.FramesUntil(() => !Singleton<PrestigeModel>.instance.isPrestiging, 600));
         GameFixture.FramesUntil(() => GameController.isGameLoaded && RelicsQueue.instance.GetComponentsInChildren<DroppedItem>().Length == 0, 600);
         // the reload syncs the skill points and helpers the prestige brought: let it land
         GameFixture.FramesUntil(() => false, 300);
@@ -126,8 +121,8 @@ public class JobsCTests : IClassFixture<GameFixture>
         Assert.Equal(0, Math.Floor(player.relics));
     }
 
-    // The equipment chest waits at the stage: tapping it collects the pieces dropped since the last collection
-    // (its drop animation has no art, so the test makes the call the tap makes).
+    // The equipment chest drops at the stage (as a boss win drops it: it rises, falls, then waits): tapping it collects
+    // the pieces dropped since the last collection.
     [Fact]
     public void EquipmentIsCollectedEquippedAndSalvaged()
     {
@@ -137,7 +132,10 @@ public class JobsCTests : IClassFixture<GameFixture>
         Singleton<StageLogicController>.instance.currentStage = Math.Max(player.GetMaxStageReached(), ServerVarsModel.equipmentStageMin) + 2 * ServerVarsModel.equipmentStageDelta;
         Assert.True(equipment.GetUncollectedEquipments() >= 2);
 
-        Singleton<EquipmentController>.instance.AddEquipment();
+        EquipmentDropScript.DropEquipment(true);
+        EquipmentDropScript chest = Find<EquipmentDropScript>();
+        Assert.True(GameFixture.FramesUntil(() => chest.lwfSprite.currentAnimation == EquipmentDropAnimations.Idle, 300));
+        Engine.Tap(GameFixture.ScreenPoint(chest.touchableButton.transform.position));
         Assert.True(GameFixture.FramesUntil(() => equipment.GetBackpackCount() > before, 300));
         CollectRewards();
         Assert.Equal(0, equipment.GetUncollectedEquipments());

@@ -258,6 +258,17 @@ public class OnlineTests : IClassFixture<GameFixture>
         Assert.Equal(ClanRole.Member, members[friend].clanRole);
         // the clan ship sails in with a sailor for the friend
         Assert.Equal(1, ClanShipController.instance.GetNumSailorsOnShip());
+        // between two of its cannon's shots at the monster it fires the crate the player sends the clan (a perk bought
+        // with diamonds); a tap on the crate rains the clan's gold
+        ClanShipScript ship = (ClanShipScript)UnityEngine.Object.FindObjectOfType(typeof(ClanShipScript));
+        Assert.True(GameFixture.FramesUntil(() => ship.cannon.currentAnimationClip?.animInfo.animation == "CannonShootEnd", 900));
+        PlayerModel.instance.AddDiamonds(PerkModel.instance.GetPerkCost(PerkID.ClanMakeItRain), DiamondTransactionType.Local);
+        Assert.True(PerkModel.instance.UsePerk(PerkID.ClanMakeItRain));
+        CrateButtonScript crate = null;
+        Assert.True(GameFixture.FramesUntil(() => (crate = (CrateButtonScript)UnityEngine.Object.FindObjectOfType(typeof(CrateButtonScript))) != null, 300));
+        double gold = PlayerModel.instance.gold;
+        Engine.Tap(GameFixture.ScreenPoint(crate.button.transform.position));
+        Assert.True(GameFixture.FramesUntil(() => PlayerModel.instance.gold >= gold + PerkModel.instance.GetTotalClanMakeItRainAmount() * 0.99, 2400));
         ClanMember info = null;
         ClanController.instance.GetClanMemberInfoNonClan(friend, m => info = m);
         Assert.True(GameFixture.FramesUntil(() => info != null, 300));
@@ -375,12 +386,8 @@ public class OnlineTests : IClassFixture<GameFixture>
             TournamentJoinPanelScript join = UnityEngine.Object.FindObjectOfType(typeof(TournamentJoinPanelScript)) as TournamentJoinPanelScript;
             Assert.False(string.IsNullOrEmpty(join.description.text));
             join.yesButton.SimulateClick();
-            // joining prestiges into the tournament; the art is missing, so the test brings the end of the hero's prestige animation
-            Assert.True(GameFixture.FramesUntil(() =>
-            {
-                PlayerController.instance.stateHandler.OnCallbackTriggered(PlayerAnimationStateHandler.CallbackActions.Prestige);
-                return tournaments.currentTournament != null && !PrestigeModel.instance.isPrestiging;
-            }, 900));
+            // joining prestiges into the tournament
+            Assert.True(GameFixture.FramesUntil(() => tournaments.currentTournament != null && !PrestigeModel.instance.isPrestiging, 900));
         }
         Assert.True(GameFixture.FramesUntil(() => Program.IsGameLoaded() && tournaments.tournamentStatus == TournamentStatus.Active, 900));
         Assert.Equal(StageType.Tournament, StageLogicController.instance.currentStageType);

@@ -45,7 +45,7 @@ public class StartTests : IClassFixture<GameFixture>
         return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault();
     }
 
-    // The intro prefab's copy (its art and script are not here)
+    // The intro prefab's copy
     static GameObject Intro()
     {
         return UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).FirstOrDefault(g => g.name.StartsWith("GameIntro"));
@@ -71,7 +71,11 @@ public class StartTests : IClassFixture<GameFixture>
         Assert.True(InfoDocs.GetInfoDoc("HelperInfo").GetRowCount() > 0);
         Assert.Equal("Loading...", LocalizationModel.GetLocalizedString("LOADING"));
         Assert.Equal("1", ServerVarsModel.serverVarsVersion);
-        Assert.NotNull(Intro());
+        // the intro ended on the fixture's tap: the hero came in, asking the new player's name, and the monster with him
+        Assert.Null(Intro());
+        Assert.NotNull(Find<PlayerPanelScript>());
+        Assert.True(MonsterController.instance.monsterContainer.activeSelf);
+        Assert.True(MonsterModel.instance.GetMonsterCurrentHP() > 0);
         Assert.True(GameFixture.FramesUntil(() => Find<LoadingScene>() == null, 60));
     }
 
