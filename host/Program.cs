@@ -302,6 +302,9 @@ public static class Program
         Resources.Load<EquipmentDropScript>("Prefabs/EquipmentDropPrefab").lwfSprite.animationFlagsAsset.assetPath = "Assets/Resources/LWF/EquipmentDrop/EquipmentDrop_flags.txt";
         Resources.Load<SkillPointDroppedItem>("Prefabs/SkillPointDropPrefab").lwfSprite.animationFlagsAsset.assetPath = "Assets/Resources/LWF/SkillPointDrop/SkillPointDrop_flags.txt";
         Resources.Load<LWFSprite>("Prefabs/DoomLWF").animationFlagsAsset.assetPath = "Assets/Resources/LWF/Doom/Doom_flags.txt";
+        // the pet tutorial's: its intro panel, and the tutorial monster's (its death brings the first pet)
+        Resources.Load<PetIntroPanelScript>("Prefabs/PetIntroPanel").petIntroPanelLwfSprite.animationFlagsAsset.assetPath = "Assets/Resources/LWF/PetIntro/PetIntro_flags.txt";
+        Resources.Load<LWFSprite>("Prefabs/MonsterPrefabs/TutorialMonsterPrefab").animationFlagsAsset.assetPath = "Assets/Resources/LWF/TutorialMonster/TutorialMonster_flags.txt";
         // a sailor for every five members after the first (ClanShipController.SetNumSailorsFromNumClanMembers)
         ClanShipScript clanShip = Resources.Load<ClanShipScript>("Prefabs/ClanShip");
         clanShip.sailors = Children<LWFSprite>(clanShip, "sailor", Mathf.CeilToInt((ServerVarsModel.clanMaxMembers - 1) / 5f));
