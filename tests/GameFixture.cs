@@ -42,7 +42,7 @@ public class GameFixture : IDisposable
     }
 
     // A new player's intro waits for a tap, then plays, brings the hero in and starts the game: the player taps until it has.
-    public static void TapThroughIntro()
+    static void TapThroughIntro()
     {
         for (int i = 0; i < 20 && UnityEngine.Object.FindObjectOfType(typeof(GameIntroScript)) != null; i++)
         {
