@@ -495,9 +495,12 @@ public class OnlineTests : IClassFixture<GameFixture>
         Assert.True(GameFixture.FramesUntil(() => AlertShown("INVALID_PASSWORD"), 300));
 
         Submit(login, email, "secret99");
+        int logged = Debug.logLines.Count;
         Panel<AlertPanelScript>().yesButton.SimulateClick();
         string oldToken = AccountModel.instance.authToken;
         Assert.True(GameFixture.FramesUntil(() => Program.IsGameLoaded() && AccountModel.instance.authToken != oldToken, 900));
+        // the game restarts: the old scene's OnDestroy handlers unsubscribe from the singletons destroyed before them
+        Assert.DoesNotContain(Debug.logLines.Skip(logged), l => l.Contains("NullReferenceException"));
         Assert.Equal(playerID, AccountModel.instance.playerID);
         bool? synced = null;
         AccountModel.instance.SyncPlayer(true, r => synced = r.IsSuccess);

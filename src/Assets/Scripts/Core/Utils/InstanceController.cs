@@ -41,10 +41,11 @@ public static class InstanceController
 			return instance;
 		}
 
-		// one the scene held and that was destroyed since is gone, as in the engine (LoadingScene after loading)
+		// one the scene held and that was destroyed since is gone, as in the engine (LoadingScene after loading): it
+		// compares equal to null, but its fields still answer (the old scene's OnDestroy handlers unsubscribe from it)
 		if (instances.ContainsKey(type))
 		{
-			return null;
+			return instances[type];
 		}
 
 		// added while inactive and registered before its Awake runs, so that an Awake asking for it finds it
