@@ -184,6 +184,12 @@ public static class Program
         {
             rewardAnimation.multiAnimationScreenPrefab = Resources.Load<GameObject>("Prefabs/MultiAnimationScreen");
         }
+        else if (singleton is FairyController fairyController)
+        {
+            // the fairy, a prefab of its own, and its animation, whose Exit's end lets it fly away
+            fairyController.fairyPrefab = Resources.Load<GameObject>("Prefabs/FairyPrefab");
+            fairyController.fairyPrefab.GetComponent<FairyScript>().fairyLWFSprite.animationFlagsAsset.assetPath = "Assets/Resources/LWF/Fairy/Fairy_flags.txt";
+        }
         else if (singleton is HUD hud)
         {
             hud.dailyRewardButtonScript.dailyRewardButton.gameObject.AddComponent<UILocationInfo>();

@@ -190,6 +190,8 @@ public class JobsCTests : IClassFixture<GameFixture>
 
         Assert.True(GameFixture.FramesUntil(() => { fairy.fairyButton.SimulateClick(); return fairy.fairyLWFSprite == null || !fairy.fairyButton.enabled || Find<FairyRewardBarScript>() != null; }, 600));
         Assert.True(GameFixture.FramesUntil(() => Math.Round(player.gold - gold) >= Math.Round(reward) - 1, 1200), "gold " + (player.gold - gold) + " of " + reward);
+        // its reward given, it flies away once its Exit animation has ended
+        Assert.True(GameFixture.FramesUntil(() => fairy == null, 600));
     }
 
     // Eggs come every few hours: the server's clock runs nine more hours ahead for two, and the pet model counts them
