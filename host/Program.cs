@@ -352,6 +352,10 @@ public static class Program
         valentines.rewardBoxes = Children<ValentinesRewardBoxScript>(valentines, "rewardBox", 3);
         LoreBookScript loreBook = Resources.Load<LoreBookScript>("Prefabs/LoreBookPanelPrefab");
         Child<Transform>(loreBook.HelperButtonRowPrefab.transform, "buttons");
+        // the prestige panel's info button, which sends its click to the panel by message (its InfoButtonHandler)
+        PrestigePanelScript prestige = Resources.Load<PrestigePanelScript>("Prefabs/PrestigePanelPrefab");
+        prestige.infoButton.sendMessageTarget = prestige.gameObject;
+        prestige.infoButton.SendMessageOnClickMethodName = "InfoButtonHandler";
 
         // the script a prefab holds where the code makes the panel from its path and never asks for it by its type
         Resources.Load<AccountVerifyPanelScript>("Prefabs/AccountVerifyPanelPrefab");

@@ -29,6 +29,11 @@ public class JobsCTests : IClassFixture<GameFixture>
         Singleton<StageLogicController>.instance.currentStage = stage;
 
         Assert.True(Find<PrestigeListItem>().buyButton.SimulateClick());
+        // the panel's info button shows the prestige help
+        Assert.True(Find<PrestigePanelScript>().infoButton.SimulateClick());
+        AlertPanelScript help = Find<AlertPanelScript>();
+        Assert.Equal(LocalizationModel.GetLocalizedString("PRESTIGE_HELP"), help.description.text);
+        help.yesButton.SimulateClick();
         Find<PrestigePanelScript>().yesButton.SimulateClick();
         Engine.Frame();
         Find<PrestigeWarningPanelScript>().yesButton.SimulateClick();

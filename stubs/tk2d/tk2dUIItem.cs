@@ -1,6 +1,7 @@
 // Stand-in for 2D Toolkit's tk2dUIItem, tk2dUITouch, tk2dUITweenItem and tk2dUITextInput.
 // There is no touch manager: the host clicks an item with SimulateClick (a stand-in-only member), which goes
-// through Press and Release as a real touch would and raises OnDown, OnUp, OnClick and OnRelease.
+// through Press and Release as a real touch would and raises OnDown, OnUp, OnClick and OnRelease; a click is also
+// sent by message to the item's sendMessageTarget, as the prefab sets it.
 using System;
 using UnityEngine;
 
@@ -17,6 +18,11 @@ public class tk2dUIItem : MonoBehaviour
 	public event Action OnClick;
 
 	public event Action OnRelease;
+
+	// The object a click is sent to by message, and the method it calls there.
+	public GameObject sendMessageTarget = null;
+
+	public string SendMessageOnClickMethodName = "";
 
 	protected bool isPressed = false;
 
@@ -51,6 +57,14 @@ public class tk2dUIItem : MonoBehaviour
 			if (OnClick != null)
 			{
 				OnClick();
+			}
+			// as GameObject.SendMessage: the method of that name on each of the target's scripts, given this item
+			if (sendMessageTarget != null && SendMessageOnClickMethodName.Length > 0)
+			{
+				foreach (MonoBehaviour script in sendMessageTarget.GetComponents<MonoBehaviour>())
+				{
+					Engine.CallMessage(script, SendMessageOnClickMethodName, new object[] { this });
+				}
 			}
 		}
 		if (OnRelease != null)
