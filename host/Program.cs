@@ -190,6 +190,18 @@ public static class Program
             fairyController.fairyPrefab = Resources.Load<GameObject>("Prefabs/FairyPrefab");
             fairyController.fairyPrefab.GetComponent<FairyScript>().fairyLWFSprite.animationFlagsAsset.assetPath = "Assets/Resources/LWF/Fairy/Fairy_flags.txt";
         }
+        else if (singleton is GameController gameController)
+        {
+            // The device's part of push notifications: once the game has loaded its options, with notifications on, the
+            // platform hands the game the device's push token.
+            gameController.GameLoadedDelegate += () =>
+            {
+                if (Singleton<OptionsController>.instance.optionNotification)
+                {
+                    Singleton<PushNotificationModel>.instance.deviceToken = pushToken;
+                }
+            };
+        }
         else if (singleton is HUD hud)
         {
             hud.dailyRewardButtonScript.dailyRewardButton.gameObject.AddComponent<UILocationInfo>();
@@ -299,6 +311,9 @@ public static class Program
             monsterController.monsterContainer.AddComponent<BoxCollider>().isTrigger = true;
         }
     }
+
+    // The device's push token, the same for the program's run.
+    static readonly string pushToken = Guid.NewGuid().ToString("N");
 
     // The skills cast from the HUD's buttons; DoubleDamage and PowerOfSwipe come from perks.
     static IEnumerable<ActiveSkillID> CastSkills()

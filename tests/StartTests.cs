@@ -155,6 +155,21 @@ public class StartTests : IClassFixture<GameFixture>
     {
         GHPlugin.scheduledNotifications.Clear();
         Assert.True(OptionsController.instance.optionNotification);
+
+        // at a start with notifications on, the device gives the game its push token, which goes to the server with the
+        // player's language when the language changes
+        GameController.instance.RestartGame();
+        Engine.Frame();
+        Assert.True(GameFixture.FramesUntil(Program.IsGameLoaded, 600));
+        string token = PushNotificationModel.instance.deviceToken;
+        Assert.False(string.IsNullOrEmpty(token));
+        LocalizationModel.instance.SetLanguage(Language.German);
+        GameServer.Player player = game.server.FindPlayer(AccountModel.instance.playerID);
+        Assert.True(GameFixture.FramesUntil(() => player.deviceToken == token, 300));
+        Assert.Equal("German", player.deviceLanguage);
+        Assert.Equal("google", player.devicePlatform);
+        LocalizationModel.instance.SetLanguage(Language.English);
+
         Engine.Pause(true);
         foreach (int days in new[] { 2, 7, 10 })
         {
@@ -164,24 +179,14 @@ public class StartTests : IClassFixture<GameFixture>
         Engine.Frames(1);
         Assert.Empty(GHPlugin.scheduledNotifications);
 
+        // with notifications off the game forgets the push token too
         OptionsController.instance.ToggleLocalNotifications();
+        Assert.Equal(string.Empty, PushNotificationModel.instance.deviceToken);
         Engine.Pause(true);
         Assert.Empty(GHPlugin.scheduledNotifications);
         Engine.Pause(false);
         OptionsController.instance.ToggleLocalNotifications();
         Engine.Frames(1);
-
-        // the push service's token goes to the server with the player's language when the language changes
-        PushNotificationModel.instance.deviceToken = "device-token-1";
-        LocalizationModel.instance.SetLanguage(Language.German);
-        GameServer.Player player = game.server.FindPlayer(AccountModel.instance.playerID);
-        Assert.True(GameFixture.FramesUntil(() => player.deviceToken == "device-token-1", 300));
-        Assert.Equal("German", player.deviceLanguage);
-        Assert.Equal("google", player.devicePlatform);
-        LocalizationModel.instance.SetLanguage(Language.English);
-        OptionsController.instance.ToggleLocalNotifications();
-        Assert.Equal(string.Empty, PushNotificationModel.instance.deviceToken);
-        OptionsController.instance.ToggleLocalNotifications();
     }
 
     // Job 26: the support panel sends a request to Zendesk.
