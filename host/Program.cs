@@ -184,6 +184,24 @@ public static class Program
         {
             rewardAnimation.multiAnimationScreenPrefab = Resources.Load<GameObject>("Prefabs/MultiAnimationScreen");
         }
+        else if (singleton is FairyController fairyController)
+        {
+            // the fairy, a prefab of its own, and its animation, whose Exit's end lets it fly away
+            fairyController.fairyPrefab = Resources.Load<GameObject>("Prefabs/FairyPrefab");
+            fairyController.fairyPrefab.GetComponent<FairyScript>().fairyLWFSprite.animationFlagsAsset.assetPath = "Assets/Resources/LWF/Fairy/Fairy_flags.txt";
+        }
+        else if (singleton is GameController gameController)
+        {
+            // The device's part of push notifications: once the game has loaded its options, with notifications on, the
+            // platform hands the game the device's push token.
+            gameController.GameLoadedDelegate += () =>
+            {
+                if (Singleton<OptionsController>.instance.optionNotification)
+                {
+                    Singleton<PushNotificationModel>.instance.deviceToken = pushToken;
+                }
+            };
+        }
         else if (singleton is HUD hud)
         {
             hud.dailyRewardButtonScript.dailyRewardButton.gameObject.AddComponent<UILocationInfo>();
@@ -294,6 +312,9 @@ public static class Program
         }
     }
 
+    // The device's push token, the same for the program's run.
+    static readonly string pushToken = Guid.NewGuid().ToString("N");
+
     // The skills cast from the HUD's buttons; DoubleDamage and PowerOfSwipe come from perks.
     static IEnumerable<ActiveSkillID> CastSkills()
     {
@@ -346,6 +367,10 @@ public static class Program
         valentines.rewardBoxes = Children<ValentinesRewardBoxScript>(valentines, "rewardBox", 3);
         LoreBookScript loreBook = Resources.Load<LoreBookScript>("Prefabs/LoreBookPanelPrefab");
         Child<Transform>(loreBook.HelperButtonRowPrefab.transform, "buttons");
+        // the prestige panel's info button, which sends its click to the panel by message (its InfoButtonHandler)
+        PrestigePanelScript prestige = Resources.Load<PrestigePanelScript>("Prefabs/PrestigePanelPrefab");
+        prestige.infoButton.sendMessageTarget = prestige.gameObject;
+        prestige.infoButton.SendMessageOnClickMethodName = "InfoButtonHandler";
 
         // the script a prefab holds where the code makes the panel from its path and never asks for it by its type
         Resources.Load<AccountVerifyPanelScript>("Prefabs/AccountVerifyPanelPrefab");
