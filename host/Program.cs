@@ -291,6 +291,12 @@ public static class Program
             // the monster's hit box, which the helpers' projectiles fly to
             monsterController.monsterContainer.tag = "enemy";
             monsterController.monsterContainer.AddComponent<BoxCollider>().isTrigger = true;
+            // Hand of Midas's pot, which the skill shows over the monster (no flags: nothing waits for its animations)
+            monsterController.midasPotList.Add(Child<LWFSprite>(monsterController.transform, "midasPot"));
+            monsterController.midasPotList[0].gameObject.SetActive(false);
+            // Not a scene object: the current pot is the one the skill took from the list.
+            UnityEngine.Object.Destroy(monsterController.currentMidasPot.gameObject);
+            monsterController.currentMidasPot = null;
         }
     }
 

@@ -90,6 +90,40 @@ public class JobsBTests : IClassFixture<GameFixture>
         Engine.Frames(2);
     }
 
+    // The gold that five taps on the monster bring in, once their coins are collected.
+    static double GoldFromTaps()
+    {
+        double gold = player.gold;
+        for (int i = 0; i < 5; i++)
+        {
+            Engine.Tap(new Vector2(Screen.width / 2f, Screen.height / 2f));
+            Engine.Frames(2);
+        }
+        Engine.Frames(100, 0.2f);
+        return player.gold - gold;
+    }
+
+    [Fact]
+    public void HandOfMidasMakesTapsDropGold()
+    {
+        // (a second skill: each adds 35 to the mana pool, and Hand of Midas costs 50)
+        UnlockSkill(ActiveSkillID.BurstDamage);
+        UnlockSkill(ActiveSkillID.HandOfMidas);
+        // on a stage whose monster outlasts the taps and whose gold gives a tap's share a coin (taps hit once its spawn is past)
+        StageLogic stageLogic = Singleton<StageLogicController>.instance.currentStageLogic;
+        int stage = Singleton<StageLogicController>.instance.currentStage;
+        stageLogic.SetStage(25);
+        System.Threading.Thread.Sleep(300);
+        double without = GoldFromTaps();
+        player.RefillMana();
+        Assert.True(Singleton<HUD>.instance.GetActiveSkillButton(ActiveSkillID.HandOfMidas).button.SimulateClick());
+        Assert.True(Singleton<MonsterController>.instance.currentMidasPot.gameObject.activeSelf);
+        Assert.True(GoldFromTaps() > without);
+        // the pot leaves when the skill ends
+        Assert.True(GameFixture.FramesUntil(() => Singleton<MonsterController>.instance.currentMidasPot == null, 1200));
+        stageLogic.SetStage(stage);
+    }
+
     // The server's own record of the game's player (the stand-in keeps it private): a test's own set-up call.
     GameServer.Player ServerPlayer()
     {

@@ -25,6 +25,8 @@ public class PlayerController : Singleton<PlayerController>
         Singleton<TouchController>.instance.touchEvent += TouchEventHandler;
         Singleton<ActiveSkillModel>.instance.skillStatusChangedDelegate += SkillStatusChangedHandler;
         stateHandler.OnCallbackTriggered += StateCallbackHandler;
+        Singleton<StageLogicController>.instance.MonsterSpawnDelegate += MonsterSpawnHandler;
+        Singleton<StageLogicController>.instance.MonsterDeathMomentDelegate += MonsterDeathMomentHandler;
     }
 
     private void OnDestroy()
@@ -32,6 +34,8 @@ public class PlayerController : Singleton<PlayerController>
         Singleton<TouchController>.instance.touchEvent -= TouchEventHandler;
         Singleton<ActiveSkillModel>.instance.skillStatusChangedDelegate -= SkillStatusChangedHandler;
         stateHandler.OnCallbackTriggered -= StateCallbackHandler;
+        Singleton<StageLogicController>.instance.MonsterSpawnDelegate -= MonsterSpawnHandler;
+        Singleton<StageLogicController>.instance.MonsterDeathMomentDelegate -= MonsterDeathMomentHandler;
     }
 
     private void Update()
@@ -104,7 +108,19 @@ public class PlayerController : Singleton<PlayerController>
             Singleton<PlayerModel>.instance.AddMana(1);
         }
 
-        return AttackCurrentMonster(damage, isCrit ? DamageType.TapCrit : DamageType.Tap);
+        bool hit = AttackCurrentMonster(damage, isCrit ? DamageType.TapCrit : DamageType.Tap);
+        if (hit && Singleton<ActiveSkillModel>.instance.IsSkillActive(ActiveSkillID.HandOfMidas))
+        {
+            // Hand of Midas: the tap drops a share of the monster's gold (base or current, as the server says), by the
+            // skill's amount and the multiplier of the monster's class
+            MonsterModel monsterModel = Singleton<MonsterModel>.instance;
+            double gold = ServerVarsModel.midasUseBaseGold ? monsterModel.GetMonsterBaseGold() : monsterModel.GetMonsterCurrentGold();
+            MonsterClass monsterClass = monsterModel.GetCurrentMonsterClass();
+            double multiplier = monsterClass == MonsterClass.Chesterson ? ServerVarsModel.midasMultiplierChesterson
+                                : monsterClass == MonsterClass.Boss ? ServerVarsModel.midasMultiplierBoss : ServerVarsModel.midasMultiplierNormal;
+            CoinsQueue.DropInGame(gold * Singleton<ActiveSkillModel>.instance.GetCurrentSkillAmount(ActiveSkillID.HandOfMidas) * multiplier * ServerVarsModel.midasSkillCoinMult);
+        }
+        return hit;
     }
 
     /// <summary>
@@ -176,6 +192,28 @@ public class PlayerController : Singleton<PlayerController>
                 stateHandler.DoState(PlayerAnimationStateHandler.States.EndShadowClone, true);
             }
         }
+        else if (iSkillID == ActiveSkillID.HandOfMidas)
+        {
+            if (iStatus == SkillStatus.Active)
+            {
+                Singleton<MonsterController>.instance.PlayMidasPotEnter();
+            }
+            else
+            {
+                Singleton<MonsterController>.instance.PlayMidasPotExit();
+            }
+        }
+    }
+
+    // Hand of Midas's pot enters over each new monster while the skill is active, and shatters when its monster dies.
+    private void MonsterSpawnHandler(MonsterInfo iMonster)
+    {
+        Singleton<MonsterController>.instance.PlayMidasPotEnter();
+    }
+
+    private void MonsterDeathMomentHandler(MonsterInfo iMonster)
+    {
+        Singleton<MonsterController>.instance.PlayMidasPotShatter();
     }
 
     private void StateCallbackHandler(string iCallbackAction)
