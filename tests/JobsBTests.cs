@@ -200,11 +200,14 @@ public class JobsBTests : IClassFixture<GameFixture>
 
         double cost = skill.GetUnlockCost();
         double bonus = Singleton<BonusModel>.instance.GetBonus(skill.bonusType);
+        double dps = info.currentDPS;
         player.AddGold(cost);
         item.buyButton.SimulateClick();
         Assert.True(skill.isUnlocked);
         Assert.Equal(0, player.gold, 3);
         Assert.NotEqual(bonus, Singleton<BonusModel>.instance.GetBonus(skill.bonusType));
+        // The skill raises the helper's DPS by its magnitude.
+        Assert.Equal(skill.magnitude, info.currentDPS / dps, 6);
 
         item.listItemButton.SimulateClick();
         HelperInfoPanel panel = Object.FindObjectsOfType<HelperInfoPanel>().Single();
