@@ -142,7 +142,10 @@ public class JobsBTests : IClassFixture<GameFixture>
         PerkListItemScript item = Object.FindObjectsOfType<PerkListItemScript>().Single(p => p.perkID == id);
         Assert.Contains(Singleton<PerkModel>.instance.GetPerkCost(id).ToString(), item.perkCostText.text);
         Assert.True(item.perkButton.SimulateClick());
-        Assert.True(Object.FindObjectsOfType<AlertPanelScript>().Single().yesButton.SimulateClick());
+        AlertPanelScript prompt = Object.FindObjectsOfType<AlertPanelScript>().Single();
+        Assert.Equal("Buy and use <#acff30>" + LocalizationModel.GetLocalizedString("PERK_TITLE_" + id) + "</color> for <sprite=\"textSprites\" index=0>"
+            + Singleton<PerkModel>.instance.GetPerkCost(id) + "?", prompt.description.text);
+        Assert.True(prompt.yesButton.SimulateClick());
     }
 
     [Fact]
@@ -206,8 +209,9 @@ public class JobsBTests : IClassFixture<GameFixture>
         Assert.True(skill.isUnlocked);
         Assert.Equal(0, player.gold, 3);
         Assert.NotEqual(bonus, Singleton<BonusModel>.instance.GetBonus(skill.bonusType));
-        // The skill raises the helper's DPS by its magnitude.
+        // The skill raises the helper's DPS by its magnitude, and the list item shows it.
         Assert.Equal(skill.magnitude, info.currentDPS / dps, 6);
+        Assert.StartsWith("<#FFFFFF>" + GHTool.ShowDoubleInShortString(info.currentDPS) + " ", item.dpsText.text);
 
         item.listItemButton.SimulateClick();
         HelperInfoPanel panel = Object.FindObjectsOfType<HelperInfoPanel>().Single();

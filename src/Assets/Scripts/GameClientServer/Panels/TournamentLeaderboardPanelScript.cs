@@ -53,6 +53,6 @@ public class TournamentLeaderboardPanelScript : PanelScript
         leaderboardText.text = rows.ToString();
 
         Dictionary<string, object> self = data.ContainsKey("player_self") ? data["player_self"] as Dictionary<string, object> : null;
-        rankText.text = GHTool.ReplaceStringInString(LocalizationModel.GetLocalizedString("RANK"), "{0}", GHTool.GetValueOrDefault("rank", self, 0).ToString());
+        rankText.text = LocalizationModel.GetLocalizedString("RANK") + " " + GHTool.GetValueOrDefault("rank", self, 0);
     }
 }
