@@ -29,7 +29,7 @@ public class ActiveSkillPanelScript : PanelScript
 
         ActiveSkillInfo info = Singleton<ActiveSkillModel>.instance.GetSkillInfo(skillID);
         SetTitle("ACTIVE_SKILL_NAME_" + skillID);
-        description.text = GHTool.ReplaceStringInString(LocalizationModel.GetLocalizedString("ACTIVE_SKILL_QUICK_DESC_" + skillID), "{0}", GHTool.ShowDoubleInShortString(info.amount, true));
+        description.text = GHTool.ReplaceStringInString(LocalizationModel.GetLocalizedString("ACTIVE_SKILL_QUICK_DESC_" + skillID), "{0}", GHTool.ShowDoubleInShortString(skillID == ActiveSkillID.CritBoost ? info.amount * 100.0 : info.amount, true));
         levelText.text = GHTool.ReplaceStringInString(LocalizationModel.GetLocalizedString("LEVEL_SHORT"), "{0}", info.level.ToString());
         manaCostText.text = GHTool.ShowDoubleInShortString(info.manaCost, true) + " " + LocalizationModel.GetLocalizedString("MANA");
         cooldownText.text = GHTool.ShowTimeSpan(System.TimeSpan.FromSeconds(info.cooldown));
