@@ -271,6 +271,8 @@ public static class Program
                 sprite.helperID = (HelperID)Enum.Parse(typeof(HelperID), sprite.name);
                 sprite.animationFlagsAsset.assetPath = "Assets/Resources/LWF/Helpers/Helpers_flags.txt";
                 sprite.UseCombinedMeshRenderer();
+                // its mesh, whose texture its level's parts are painted on (blank: the art is not here)
+                sprite.gameObject.AddComponent<MeshRenderer>().sharedMaterial.mainTexture = new Texture2D();
                 sprite.transform.localPosition = new Vector3((row % 2 == 0 ? -1f : 1f) * (1.2f + 0.3f * (row / 2)), 0.4f * (row / 2), 0f);
                 sprite.gameObject.AddComponent<BoxCollider>();
                 sprite.gameObject.AddComponent<TouchableButton>();

@@ -64,6 +64,11 @@ public class OnlineTests : IClassFixture<GameFixture>
     [Fact]
     public void ProgressIsSavedOnPauseAndQuitAndRestoredOnNextStart()
     {
+        // a hired helper is saved with the game, and the game loads with it
+        HelperID helper = HelperModel.instance.GetHelperIDFromUnlockOrder(1);
+        PlayerModel.instance.AddGold(HelperModel.instance.GetHelperInfo(helper).upgradeCost * 10);
+        Assert.True(Singleton<HelperTabScript>.instance.GetHelperListItem(helper).buyButton.SimulateClick());
+        int level = HelperModel.instance.GetHelperInfo(helper).level;
         PlayerModel.instance.AddGold(12345);
         double gold = PlayerModel.instance.gold;
         Engine.Pause(true);
@@ -72,6 +77,8 @@ public class OnlineTests : IClassFixture<GameFixture>
         Assert.True(GameController.isGameLoaded);
         Assert.False(GameController.isNewGame);
         Assert.Equal(gold, PlayerModel.instance.gold);
+        Assert.Equal(level, (int)HelperModel.instance.GetHelperInfo(helper).level);
+        Assert.True(GameFixture.FramesUntil(() => Singleton<HelperController>.instance.GetHelper(helper).gameObject.activeSelf, 120));
 
         PlayerModel.instance.AddGold(1000);
         gold = PlayerModel.instance.gold;
