@@ -44,7 +44,7 @@ public static class Program
             switch (words[0])
             {
                 case "tap":
-                    Engine.Tap(new Vector2(Screen.width / 2f, Screen.height / 2f));
+                    Tap(words.Length > 1 ? words[1] : null, output);
                     Frames(2);
                     break;
                 case "click":
@@ -76,7 +76,7 @@ public static class Program
                     Engine.quitRequested = true;
                     break;
                 default:
-                    output.WriteLine("host: commands are tap, look, click PATH [N], type [PATH] TEXT, key KEYCODE, frames N, pause, resume, quit");
+                    output.WriteLine("host: commands are tap [PATH], look, click PATH [N], type [PATH] TEXT, key KEYCODE, frames N, pause, resume, quit");
                     break;
             }
             Report(output);
@@ -438,10 +438,35 @@ public static class Program
         return UnityEngine.Object.FindObjectsOfType<tk2dUIItem>().Where(item => item.enabled);
     }
 
+    // The active objects on the ground that take a tap: each touchable button with a click handler, which the game's
+    // TouchController clicks when a touch begins and ends on its collider.
+    static IEnumerable<TouchableButton> Touchables()
+    {
+        return UnityEngine.Object.FindObjectsOfType<TouchableButton>().Where(touchable => touchable.enabled && touchable.OnClick != null);
+    }
+
     // The active text inputs of both kinds.
     static IEnumerable<Component> TextInputs()
     {
         return UnityEngine.Object.FindObjectsOfType<tk2dUITextInput>().Cast<Component>().Concat(UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.InputField>());
+    }
+
+    // Taps the middle of the screen (the monster), or, given a PATH, the screen where the object that takes a tap at
+    // PATH shows, through the main camera.
+    static void Tap(string path, TextWriter output)
+    {
+        if (path == null)
+        {
+            Engine.Tap(new Vector2(Screen.width / 2f, Screen.height / 2f));
+            return;
+        }
+        TouchableButton touchable = Touchables().FirstOrDefault(t => PathEndsWith(t, path));
+        if (touchable == null)
+        {
+            output.WriteLine("host: nothing that takes a tap at " + path);
+            return;
+        }
+        Engine.Tap(Camera.main.WorldToScreenPoint(touchable.transform.position));
     }
 
     // Clicks the Nth (1 by default) active button whose object path ends with PATH. What its handler throws is logged,
@@ -493,7 +518,8 @@ public static class Program
     }
 
     // What the screen shows: the open panels with their title and description texts, the active buttons by path, the
-    // active text inputs with their texts, and whether the on-screen keyboard is open.
+    // objects on the ground that take a tap by path, the active text inputs with their texts, and whether the on-screen
+    // keyboard is open.
     static void Look(TextWriter output)
     {
         foreach (PanelScript panel in UnityEngine.Object.FindObjectsOfType<PanelScript>())
@@ -506,6 +532,10 @@ public static class Program
         foreach (tk2dUIItem button in Buttons())
         {
             output.WriteLine("button: " + PathOf(button.transform));
+        }
+        foreach (TouchableButton touchable in Touchables())
+        {
+            output.WriteLine("tappable: " + PathOf(touchable.transform));
         }
         foreach (Component input in TextInputs())
         {

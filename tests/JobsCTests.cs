@@ -137,7 +137,15 @@ public class JobsCTests : IClassFixture<GameFixture>
         EquipmentDropScript.DropEquipment(true);
         EquipmentDropScript chest = Find<EquipmentDropScript>();
         Assert.True(GameFixture.FramesUntil(() => chest.lwfSprite.currentAnimation == EquipmentDropAnimations.Idle, 300));
-        Engine.Tap(GameFixture.ScreenPoint(chest.touchableButton.transform.position));
+        // the player taps it from the host, whose next start drops it again at the stage
+        Engine.Quit();
+        Engine.Reset();
+        System.IO.StringWriter shown = new System.IO.StringWriter();
+        Program.Run(new System.IO.StringReader("frames 60\nlook\ntap EquipmentDropPrefab(Clone)/touchableButton\nquit\n"), shown);
+        Engine.quitRequested = false;
+        Assert.Contains("tappable: EquipmentDropPrefab(Clone)/touchableButton", shown.ToString());
+        equipment = Singleton<EquipmentModel>.instance;
+        player = Singleton<PlayerModel>.instance;
         Assert.True(GameFixture.FramesUntil(() => equipment.GetBackpackCount() > before, 300));
         CollectRewards();
         Assert.Equal(0, equipment.GetUncollectedEquipments());

@@ -1,6 +1,6 @@
 // Stand-in for Unity's rendering, audio and physics components: Camera, Renderer (Mesh, Sprite, Trail),
 // TextMesh, ParticleSystem, AudioSource, Rigidbody, Collider, BoxCollider, Physics. They keep what is set on
-// them; the camera maps screen to world for real (orthographic); Physics tests sphere casts against the world
+// them; the camera maps screen to world and back for real (orthographic); Physics tests sphere casts against the world
 // bounds of active colliders and sends trigger messages.
 using System;
 using System.Collections.Generic;
@@ -40,6 +40,14 @@ namespace UnityEngine
 			float hh = orthographicSize, hw = hh * aspect;
 			Vector3 local = new Vector3((s.x / pixelWidth * 2f - 1f) * hw, (s.y / pixelHeight * 2f - 1f) * hh, s.z);
 			return transform.position + transform.rotation * local;
+		}
+
+		// Where a world point shows on the screen, the other way round.
+		public Vector3 WorldToScreenPoint(Vector3 w)
+		{
+			float hh = orthographicSize, hw = hh * aspect;
+			Vector3 local = Quaternion.Inverse(transform.rotation) * (w - transform.position);
+			return new Vector3((local.x / hw + 1f) / 2f * pixelWidth, (local.y / hh + 1f) / 2f * pixelHeight, local.z);
 		}
 	}
 
