@@ -201,6 +201,11 @@ public static class Program
                 Child<ActiveSkillButton>(hud.activeSkillButtonsGO.transform, "ActiveSkillButton" + id).activeSkillID = id;
             }
         }
+        else if (singleton is BossButtonScript bossButton)
+        {
+            // the boss button slides in when a boss can be fought or left, and waits outside till then
+            bossButton.gameObject.AddComponent<UILocationInfo>().moveInOnStart = false;
+        }
         else if (singleton is DiamondsQueue diamondsQueue)
         {
             diamondsQueue.prefab.gameObject.AddComponent<DiamondType>();
