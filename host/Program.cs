@@ -179,6 +179,8 @@ public static class Program
             {
                 Child<SocialMediaPerkListItem>(menuBar.content6, "SocialMediaPerkListItem" + site).perk = site;
             }
+            // and the holiday bundle's item, which takes itself off when the game loads after the offer's end
+            Child<HolidayBundleListItemScript>(menuBar.content6, "HolidayBundleListItem");
         }
         else if (singleton is RewardAnimationController rewardAnimation)
         {
@@ -316,8 +318,6 @@ public static class Program
 
         ShopPanelScript shop = Resources.Load<GameObject>("Prefabs/ShopPanelPrefab").GetComponent<ShopPanelScript>();
         shop.shopPanelItems = Children<ShopPanelItemScript>(shop, "shopPanelItem", 6);
-        // beside the offers, the holiday bundle's item
-        Child<HolidayBundleListItemScript>(shop.shopContentGO.transform, "HolidayBundleListItem");
 
         ShopChestInfoPanelScript chestInfo = Resources.Load<GameObject>("Prefabs/ShopChestInfoPanelPrefab").GetComponent<ShopChestInfoPanelScript>();
         chestInfo.itemGOs = Children<Transform>(chestInfo, "item", 4).Select(t => t.gameObject).ToArray();

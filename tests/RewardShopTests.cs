@@ -352,9 +352,17 @@ public class RewardShopTests : IClassFixture<GameFixture>
     [Fact]
     public void BundleIsNotBoughtUnpaid()
     {
+        // the perk tab's holiday bundle item is gone once the game has loaded after the offer's end (2016)
+        Singleton<MenuBar>.instance.SwitchTab(Tab.TabPerk, false);
+        Assert.Null(Find<HolidayBundleListItemScript>());
+        // while the offer runs (the server's newer server vars move its end, read at the next start), the item asks the server,
+        // which knows no bundle purchase of this player: the bundle is offered
+        string serverVars = InfoDocs.LoadAsText("ServerVarsInfo");
+        game.server.OfferInfoFile("ServerVarsInfo", serverVars.Replace("holidayBundleEndDate\t2016-01-15\t2016-01-15\t2016-01-15", "holidayBundleEndDate\t2100-01-15\t2100-01-15\t2100-01-15"));
+        Engine.Quit();
+        game.Boot();
         int diamonds = Singleton<PlayerModel>.instance.Diamonds;
-        // the shop's holiday bundle item asks the server, which knows no bundle purchase of this player: the bundle is offered
-        OpenShop();
+        Singleton<MenuBar>.instance.SwitchTab(Tab.TabPerk, false);
         Assert.True(Find<HolidayBundleListItemScript>().button.SimulateClick());
         Assert.True(GameFixture.FramesUntil(() => Find<BundlePanelScript>() != null, 600));
         BundlePanelScript bundle = Find<BundlePanelScript>();
@@ -366,6 +374,9 @@ public class RewardShopTests : IClassFixture<GameFixture>
         Assert.Equal(diamonds, Singleton<PlayerModel>.instance.Diamonds);
         Assert.NotNull(Find<BundlePanelScript>());
         CloseAll<PanelScript>();
+        Singleton<MenuBar>.instance.SwitchTab(Tab.Closed, false);
+        game.server.OfferInfoFile("ServerVarsInfo", serverVars);
+        InfoDocsUpdater.ClearFiles();
     }
 
     [Fact]
