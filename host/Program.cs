@@ -44,7 +44,7 @@ public static class Program
             switch (words[0])
             {
                 case "tap":
-                    Engine.Tap(new Vector2(Screen.width / 2f, Screen.height / 2f));
+                    Tap(words.Length > 1 ? words[1] : null, output);
                     Frames(2);
                     break;
                 case "click":
@@ -76,7 +76,7 @@ public static class Program
                     Engine.quitRequested = true;
                     break;
                 default:
-                    output.WriteLine("host: commands are tap, look, click PATH [N], type [PATH] TEXT, key KEYCODE, frames N, pause, resume, quit");
+                    output.WriteLine("host: commands are tap [PATH], look, click PATH [N], type [PATH] TEXT, key KEYCODE, frames N, pause, resume, quit");
                     break;
             }
             Report(output);
@@ -179,6 +179,8 @@ public static class Program
             {
                 Child<SocialMediaPerkListItem>(menuBar.content6, "SocialMediaPerkListItem" + site).perk = site;
             }
+            // and the holiday bundle's item, which takes itself off when the game loads after the offer's end
+            Child<HolidayBundleListItemScript>(menuBar.content6, "HolidayBundleListItem");
         }
         else if (singleton is RewardAnimationController rewardAnimation)
         {
@@ -218,6 +220,11 @@ public static class Program
             {
                 Child<ActiveSkillButton>(hud.activeSkillButtonsGO.transform, "ActiveSkillButton" + id).activeSkillID = id;
             }
+        }
+        else if (singleton is BossButtonScript bossButton)
+        {
+            // the boss button slides in when a boss can be fought or left, and waits outside till then
+            bossButton.gameObject.AddComponent<UILocationInfo>().moveInOnStart = false;
         }
         else if (singleton is DiamondsQueue diamondsQueue)
         {
@@ -289,6 +296,8 @@ public static class Program
                 sprite.helperID = (HelperID)Enum.Parse(typeof(HelperID), sprite.name);
                 sprite.animationFlagsAsset.assetPath = "Assets/Resources/LWF/Helpers/Helpers_flags.txt";
                 sprite.UseCombinedMeshRenderer();
+                // its mesh, whose texture its level's parts are painted on (blank: the art is not here)
+                sprite.gameObject.AddComponent<MeshRenderer>().sharedMaterial.mainTexture = new Texture2D();
                 sprite.transform.localPosition = new Vector3((row % 2 == 0 ? -1f : 1f) * (1.2f + 0.3f * (row / 2)), 0.4f * (row / 2), 0f);
                 sprite.gameObject.AddComponent<BoxCollider>();
                 sprite.gameObject.AddComponent<TouchableButton>();
@@ -336,8 +345,6 @@ public static class Program
 
         ShopPanelScript shop = Resources.Load<GameObject>("Prefabs/ShopPanelPrefab").GetComponent<ShopPanelScript>();
         shop.shopPanelItems = Children<ShopPanelItemScript>(shop, "shopPanelItem", 6);
-        // beside the offers, the holiday bundle's item
-        Child<HolidayBundleListItemScript>(shop.shopContentGO.transform, "HolidayBundleListItem");
 
         ShopChestInfoPanelScript chestInfo = Resources.Load<GameObject>("Prefabs/ShopChestInfoPanelPrefab").GetComponent<ShopChestInfoPanelScript>();
         chestInfo.itemGOs = Children<Transform>(chestInfo, "item", 4).Select(t => t.gameObject).ToArray();
@@ -467,10 +474,35 @@ public static class Program
         return UnityEngine.Object.FindObjectsOfType<tk2dUIItem>().Where(item => item.enabled);
     }
 
+    // The active objects on the ground that take a tap: each touchable button with a click handler, which the game's
+    // TouchController clicks when a touch begins and ends on its collider.
+    static IEnumerable<TouchableButton> Touchables()
+    {
+        return UnityEngine.Object.FindObjectsOfType<TouchableButton>().Where(touchable => touchable.enabled && touchable.OnClick != null);
+    }
+
     // The active text inputs of both kinds.
     static IEnumerable<Component> TextInputs()
     {
         return UnityEngine.Object.FindObjectsOfType<tk2dUITextInput>().Cast<Component>().Concat(UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.InputField>());
+    }
+
+    // Taps the middle of the screen (the monster), or, given a PATH, the screen where the object that takes a tap at
+    // PATH shows, through the main camera.
+    static void Tap(string path, TextWriter output)
+    {
+        if (path == null)
+        {
+            Engine.Tap(new Vector2(Screen.width / 2f, Screen.height / 2f));
+            return;
+        }
+        TouchableButton touchable = Touchables().FirstOrDefault(t => PathEndsWith(t, path));
+        if (touchable == null)
+        {
+            output.WriteLine("host: nothing that takes a tap at " + path);
+            return;
+        }
+        Engine.Tap(Camera.main.WorldToScreenPoint(touchable.transform.position));
     }
 
     // Clicks the Nth (1 by default) active button whose object path ends with PATH. What its handler throws is logged,
@@ -522,7 +554,8 @@ public static class Program
     }
 
     // What the screen shows: the open panels with their title and description texts, the active buttons by path, the
-    // active text inputs with their texts, and whether the on-screen keyboard is open.
+    // objects on the ground that take a tap by path, the active text inputs with their texts, and whether the on-screen
+    // keyboard is open.
     static void Look(TextWriter output)
     {
         foreach (PanelScript panel in UnityEngine.Object.FindObjectsOfType<PanelScript>())
@@ -535,6 +568,10 @@ public static class Program
         foreach (tk2dUIItem button in Buttons())
         {
             output.WriteLine("button: " + PathOf(button.transform));
+        }
+        foreach (TouchableButton touchable in Touchables())
+        {
+            output.WriteLine("tappable: " + PathOf(touchable.transform));
         }
         foreach (Component input in TextInputs())
         {
