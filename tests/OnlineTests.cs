@@ -209,11 +209,18 @@ public class OnlineTests : IClassFixture<GameFixture>
         LeaveClanAndGetDiamonds();
         // out of a clan, the clan panel's search lists the clans the player may join
         string listed = "Listed" + Guid.NewGuid().ToString("N").Substring(0, 8);
-        OtherPlayerCall(OtherPlayer(), "/clan/create", new Dictionary<string, object> { { "name", listed }, { "description", "" } });
+        var listedClan = OtherPlayerCall(OtherPlayer(), "/clan/create", new Dictionary<string, object> { { "name", listed }, { "description", "" } });
         ClanMainPanelScript main = PanelModel.instance.CreateClanMainPanel();
         Engine.Frame();
         main.clanSearchButton.SimulateClick();
         Assert.True(GameFixture.FramesUntil(() => UnityEngine.Object.FindObjectsOfType<ClanSearchListItem>().Any(i => i.clanNameText.text == listed), 300));
+        // and the find panel finds it by its code
+        main.clanFindButton.SimulateClick();
+        ClanFindPanel find = Panel<ClanFindPanel>();
+        find.inputField.text = ((string)listedClan["clan_code"]).ToLowerInvariant();
+        find.searchButton.SimulateClick();
+        Assert.True(GameFixture.FramesUntil(() => Panel<ClanInfoPanel>() != null, 300));
+        Assert.Equal(listed, Panel<ClanInfoPanel>().clanNameText.text);
         CloseAllPanels();
 
         int diamonds = PlayerModel.instance.Diamonds;

@@ -80,9 +80,10 @@ namespace GameServer
 		private string NewClanCode()
 		{
 			string code;
+			// as long as the game's find panel takes (ClanFindPanel: 5 characters)
 			do
 			{
-				code = NewToken(6).ToUpperInvariant();
+				code = NewToken(5).ToUpperInvariant();
 			} while (clans.ContainsKey(code));
 			return code;
 		}
