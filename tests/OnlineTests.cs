@@ -270,9 +270,11 @@ public class OnlineTests : IClassFixture<GameFixture>
         ClanShipScript ship = (ClanShipScript)UnityEngine.Object.FindObjectOfType(typeof(ClanShipScript));
         Assert.True(GameFixture.FramesUntil(() => ship.cannon.currentAnimationClip?.animInfo.animation == "CannonShootEnd", 900));
         PlayerModel.instance.AddDiamonds(PerkModel.instance.GetPerkCost(PerkID.ClanMakeItRain), DiamondTransactionType.Local);
+        diamonds = PlayerModel.instance.Diamonds;
         Assert.True(PerkModel.instance.UsePerk(PerkID.ClanMakeItRain));
         CrateButtonScript crate = null;
         Assert.True(GameFixture.FramesUntil(() => (crate = (CrateButtonScript)UnityEngine.Object.FindObjectOfType(typeof(CrateButtonScript))) != null, 300));
+        Assert.Equal(diamonds - PerkModel.instance.GetPerkCost(PerkID.ClanMakeItRain), PlayerModel.instance.Diamonds);
         double gold = PlayerModel.instance.gold;
         Engine.Tap(GameFixture.ScreenPoint(crate.button.transform.position));
         Assert.True(GameFixture.FramesUntil(() => PlayerModel.instance.gold >= gold + PerkModel.instance.GetTotalClanMakeItRainAmount() * 0.99, 2400));

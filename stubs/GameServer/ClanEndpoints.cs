@@ -514,15 +514,32 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// Shares a crate shower with the clan: every other member gets it with the next board pull.
+		/// Shares a crate shower with the clan: every other member gets it with the next board pull. It takes one of the
+		/// player's Clan Make It Rain perks or, with none left, the perk's cost (PerkInfo) from the server's diamonds, as
+		/// the game does (PerkModel.TryBuyMakeItRainClan); the game takes the server's counts back.
 		/// </summary>
 		private Dictionary<string, object> ClanMakeItRain(Request iRequest)
 		{
 			Player player = GetPlayer(iRequest);
 			Clan clan = MyClan(player);
+			int received;
+			player.perksReceived.TryGetValue("make_it_rain_clan", out received);
+			if (player.clanMakeItRainSpent < received)
+			{
+				player.clanMakeItRainSpent++;
+			}
+			else
+			{
+				int cost = (int)CellNumber(FindRow("PerkInfo", "PerkID", "ClanMakeItRain"), "BaseCost");
+				if (DiamondBalance(player, iRequest) < cost)
+					throw new ServerError(409, "Not enough diamonds");
+				player.diamondSpentServer += cost;
+			}
 			player.cratesShared++;
 			PostClanMessage(clan, player, "MakeItRain", string.Empty);
-			return new Dictionary<string, object> { { "crates_shared", player.cratesShared } };
+			Dictionary<string, object> answer = new Dictionary<string, object> { { "crates_shared", player.cratesShared } };
+			AddDiamondFields(player, answer);
+			return answer;
 		}
 
 		// ---------------------------------------------------------------------------

@@ -59,6 +59,7 @@ namespace GameServer
 		public int skillPointsSpent;
 		public int skillPointsStageCollected;
 		public Dictionary<string, int> perksReceived = new Dictionary<string, int>();
+		public int clanMakeItRainSpent;
 		public int chestTokens;
 
 		// Inventories: artifacts, pets, equipment by backpack slot, looks, skill tree, helper weapons.
