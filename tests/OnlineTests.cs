@@ -469,9 +469,11 @@ public class OnlineTests : IClassFixture<GameFixture>
         ClanDungeonScript dungeon = UnityEngine.Object.FindObjectsOfType<ClanDungeonScript>().Single();
 
         // the player taps through the fight until its time is up, then taps on to leave
+        string dealt = null;
         Assert.True(GameFixture.FramesUntil(() =>
         {
             Engine.Tap(new Vector2(Screen.width / 2f, Screen.height / 2f));
+            if (dungeon != null) dealt = dungeon.didXDamageText.text;
             return dungeon == null;
         }, 60 * (int)(ServerVarsModel.clanDungoenPlayTime + 20)));
         Assert.Equal(StageType.Main, StageLogicController.instance.currentStageType);
@@ -482,6 +484,7 @@ public class OnlineTests : IClassFixture<GameFixture>
         Assert.True((long)after["current_hp"] < (long)before["current_hp"]);
         var mine = ((List<object>)after["contributions"]).Cast<Dictionary<string, object>>().Single(c => (string)c["player_code"] == AccountModel.instance.supportCode);
         Assert.Equal((long)before["current_hp"] - (long)after["current_hp"], (long)mine["contribution"]);
+        Assert.Equal(GHTool.Format(LocalizationModel.GetLocalizedString("AND_DID"), (long)mine["contribution"]), dealt);
         LeaveClan();
     }
 

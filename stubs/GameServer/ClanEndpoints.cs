@@ -20,6 +20,8 @@ namespace GameServer
 		private const int dungeonFreePlayMinutes = 60;
 		private const int dungeonRestHours = 1;
 		private const int dungeonLengthHours = 24;
+		// A member's hit on the clan boss: Mathf.Max(score, 50) (ClanDungeonScript.Init), the members' answers carrying no score.
+		private const int dungeonMemberDamage = 50;
 
 		private void AddClanRoutes()
 		{
@@ -616,7 +618,11 @@ namespace GameServer
 				throw new ServerError(406, "The clan boss is not active");
 			if (!iRequest.GetBool("use_diamonds") && (now - player.lastDungeonContribution).TotalMinutes < dungeonFreePlayMinutes)
 				throw new ServerError(406, "No free attack yet");
-			int contribution = Math.Max(0, iRequest.GetInt("contribution"));
+			// the game sends its taps; the boss loses what the fight showed it dealt (ClanDungeonScript.ShowEndPanel): the
+			// taps and the whole play of the helpers it was given (two at most), no more than the health left
+			int helpers = Math.Min(2, Members(clan).Count(p => p != player));
+			double helperDamage = dungeonMemberDamage * (float)Var("clanDungoenHeroTaps", 3) * (int)Var("clanDungoenPlayTime", 30);
+			int contribution = (int)Math.Min(clan.dungeonHP, Math.Max(0, iRequest.GetInt("contribution")) * dungeonMemberDamage + helpers * helperDamage);
 			player.lastDungeonContribution = now;
 			clan.contributions[player.code] = (clan.contributions.ContainsKey(player.code) ? clan.contributions[player.code] : 0) + contribution;
 			clan.dungeonHP -= contribution;
