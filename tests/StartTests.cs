@@ -279,6 +279,7 @@ public class StartTests : IClassFixture<GameFixture>
         box.collectButton.SimulateClick();
         Assert.True(GameFixture.FramesUntil(() => PlayerModel.instance.Diamonds == diamonds + 10, 300));
         Assert.Equal(serverDiamonds + 10, player.diamondReceivedServer);
+        Assert.DoesNotContain(Debug.logLines, l => l.Contains("Somehow reward amount is different on server and local"));
         Assert.True(events.GetGlobalEventTaskCollected(valentines, chesterson));
         Assert.True(box.fullHeart.gameObject.activeSelf);
         Close(panel);

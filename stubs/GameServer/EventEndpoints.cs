@@ -396,6 +396,8 @@ namespace GameServer
 				player.diamondReceivedServer += (int)CellNumber(taskRow, "RewardAmount");
 			Dictionary<string, object> answer = EventCounts(player);
 			AddDiamondFields(player, answer);
+			// the player's diamonds with the reward, which the game checks against its own before it adds the reward
+			answer["diamonds_received"] = Diamonds(player);
 			return answer;
 		}
 

@@ -55,6 +55,10 @@ namespace GameServer
 		public int diamondReceivedServer;
 		public int diamondSpentServer;
 		public int diamondReceivedFairy;
+		// The game's own diamond counts (received locally and from achievements, spent locally), as it sent them last.
+		public int diamondReceivedLocal;
+		public int diamondReceivedAchievement;
+		public int diamondSpentLocal;
 		public int skillPointsReceived;
 		public int skillPointsSpent;
 		public int skillPointsStageCollected;

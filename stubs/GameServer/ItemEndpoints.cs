@@ -46,6 +46,15 @@ namespace GameServer
 				+ iPlayer.diamondReceivedServer + iPlayer.diamondReceivedFairy - iPlayer.diamondSpentServer;
 		}
 
+		/// <summary>
+		/// The player's diamonds as the server counts them: its own counts and the local ones the game sent last.
+		/// </summary>
+		private static int Diamonds(Player iPlayer)
+		{
+			return iPlayer.diamondReceivedLocal + iPlayer.diamondReceivedAchievement - iPlayer.diamondSpentLocal
+				+ iPlayer.diamondReceivedServer + iPlayer.diamondReceivedFairy - iPlayer.diamondSpentServer;
+		}
+
 		private static void AddDiamondFields(Player iPlayer, Dictionary<string, object> iAnswer)
 		{
 			iAnswer["diamond_received_server"] = iPlayer.diamondReceivedServer;

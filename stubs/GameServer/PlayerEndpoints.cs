@@ -125,6 +125,13 @@ namespace GameServer
 			{
 				throw new ServerError(401, "Invalid token");
 			}
+			// the game's diamond spends carry its local counts: the server keeps the last ones
+			if (iRequest.Has("diamond_received_local"))
+			{
+				player.diamondReceivedLocal = iRequest.GetInt("diamond_received_local");
+				player.diamondReceivedAchievement = iRequest.GetInt("diamond_received_achievement");
+				player.diamondSpentLocal = iRequest.GetInt("diamond_spent_local");
+			}
 			player.lastUsed = Now();
 			return player;
 		}
