@@ -6,6 +6,8 @@ using UnityEngine;
 using Xunit;
 
 // Save and load, accounts, clans, clan dungeon, tournaments and announcements, against the game-server stand-in.
+// Runs in the order written: the account reward comes once per player, before the later tests make accounts for it.
+[TestCaseOrderer("StartTests+AsWritten", "Game.Tests")]
 public class OnlineTests : IClassFixture<GameFixture>
 {
     readonly GameFixture game;
@@ -108,6 +110,7 @@ public class OnlineTests : IClassFixture<GameFixture>
         AccountModel.instance.SetAccountStatus(AccountStatus.None);
         AccountModel.instance.SetEmail(string.Empty);
 
+        int diamonds = PlayerModel.instance.Diamonds;
         string email = "me" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.com";
         AccountModel.instance.CreateAccountWithEmail();
         Submit(Panel<AccountLoginPanelScript>(), email, "secret99");
@@ -120,6 +123,18 @@ public class OnlineTests : IClassFixture<GameFixture>
         Assert.True(GameFixture.FramesUntil(() => Panel<AccountDetailsPanelScript>() != null, 300));
         Assert.Equal(AccountStatus.Created, AccountModel.instance.accountStatus);
         Assert.Equal(email, AccountModel.instance.email);
+        Assert.Equal(diamonds + 50, PlayerModel.instance.Diamonds);
+        CloseAllPanels();
+
+        // another email account of the same player brings no second reward
+        AccountModel.instance.SetAccountStatus(AccountStatus.None);
+        AccountModel.instance.CreateAccountWithEmail();
+        Submit(Panel<AccountLoginPanelScript>(), "again" + email, "secret99");
+        Assert.True(GameFixture.FramesUntil(() => AccountModel.instance.accountStatus == AccountStatus.Verifying, 300));
+        CloseAllPanels();
+        AccountModel.instance.ShowAccountPanel();
+        Assert.True(GameFixture.FramesUntil(() => Panel<AccountDetailsPanelScript>() != null, 300));
+        Assert.Equal(diamonds + 50, PlayerModel.instance.Diamonds);
         CloseAllPanels();
     }
 

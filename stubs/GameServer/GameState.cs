@@ -32,6 +32,7 @@ namespace GameServer
 		public string password;
 		public string language;
 		public string facebookId;
+		public bool emailAccountRewarded;
 
 		public string clanCode;
 		public string role;

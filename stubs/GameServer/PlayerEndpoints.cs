@@ -19,6 +19,8 @@ namespace GameServer
 		private const double relicFromStageDivider = 14;
 		private const double relicFromStagePower = 1.75;
 		private const double relicFromStageMult = 1;
+		// An email account's reward, as the account create panel offers it (AccountCreatePanelScript).
+		private const int emailAccountDiamonds = 50;
 
 		private void AddPlayerRoutes()
 		{
@@ -182,6 +184,7 @@ namespace GameServer
 			answer["max_prestige_stage"] = iPlayer.maxPrestigeStage;
 			answer["clan_code"] = iPlayer.clanCode ?? string.Empty;
 			answer["chest_tokens"] = iPlayer.chestTokens;
+			AddDiamondFields(iPlayer, answer);
 			AddTournamentFields(iPlayer, answer);
 			return answer;
 		}
@@ -396,6 +399,12 @@ namespace GameServer
 				player.email = email;
 				player.password = HashPassword(iRequest.GetString("password"));
 				player.language = iRequest.GetString("language");
+				// the account counts as verified at once (the next sync answers its email): its reward, once per player
+				if (!player.emailAccountRewarded)
+				{
+					player.emailAccountRewarded = true;
+					player.diamondReceivedServer += emailAccountDiamonds;
+				}
 				return new Dictionary<string, object> { { "email", player.email } };
 			}
 			string fbId = FacebookId(iRequest.GetString("facebook_token"));
