@@ -60,6 +60,7 @@ namespace GameServer
 			iAnswer["diamond_received_server"] = iPlayer.diamondReceivedServer;
 			iAnswer["diamond_spent_server"] = iPlayer.diamondSpentServer;
 			iAnswer["diamond_received_fairy"] = iPlayer.diamondReceivedFairy;
+			iAnswer["diamond_max_fairy"] = fairyDiamondsMax;
 		}
 
 		private static List<int> IntList(object iValue)

@@ -14,6 +14,8 @@ namespace GameServer
 		private const int shopRelicsCost = 150;
 		private const int shopSkillPointCost = 300;
 		private const int dailyAchievementDiamonds = 10;
+		// The most diamonds the fairies' videos give a player (diamond_max_fairy), which the game's tables do not carry.
+		private const int fairyDiamondsMax = 50;
 
 		// Perks by the names of RewardModel.ConvertServerToPerkID, and those a fat fairy brings (FairyController).
 		private static readonly string[] rewardPerks = { "make_it_rain", "doom", "mana_potion", "power_of_swipe", "double_damage" };
@@ -385,12 +387,12 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// The diamonds of a fairy's video: at most fairyVideoDiamondCount at a time.
+		/// The diamonds of a fairy's video: at most fairyVideoDiamondCount at a time, and no more than fairyDiamondsMax in all.
 		/// </summary>
 		private Dictionary<string, object> FairyAddDiamondReceived(Request iRequest)
 		{
 			Player player = GetPlayer(iRequest);
-			int diamonds = Math.Min(iRequest.GetInt("fairy_diamonds_added"), (int)Var("fairyVideoDiamondCount", 5));
+			int diamonds = Math.Min(Math.Min(iRequest.GetInt("fairy_diamonds_added"), (int)Var("fairyVideoDiamondCount", 5)), fairyDiamondsMax - player.diamondReceivedFairy);
 			if (diamonds <= 0)
 				throw new ServerError(406, "No diamonds to add");
 			player.diamondReceivedFairy += diamonds;
