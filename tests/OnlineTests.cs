@@ -6,6 +6,8 @@ using UnityEngine;
 using Xunit;
 
 // Save and load, accounts, clans, clan dungeon, tournaments and announcements, against the game-server stand-in.
+// Runs in the order written: the account reward comes once per player, before the later tests make accounts for it.
+[TestCaseOrderer("StartTests+AsWritten", "Game.Tests")]
 public class OnlineTests : IClassFixture<GameFixture>
 {
     readonly GameFixture game;
@@ -115,6 +117,7 @@ public class OnlineTests : IClassFixture<GameFixture>
         AccountModel.instance.SetAccountStatus(AccountStatus.None);
         AccountModel.instance.SetEmail(string.Empty);
 
+        int diamonds = PlayerModel.instance.Diamonds;
         string email = "me" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.com";
         AccountModel.instance.CreateAccountWithEmail();
         Submit(Panel<AccountLoginPanelScript>(), email, "secret99");
@@ -127,6 +130,18 @@ public class OnlineTests : IClassFixture<GameFixture>
         Assert.True(GameFixture.FramesUntil(() => Panel<AccountDetailsPanelScript>() != null, 300));
         Assert.Equal(AccountStatus.Created, AccountModel.instance.accountStatus);
         Assert.Equal(email, AccountModel.instance.email);
+        Assert.Equal(diamonds + 50, PlayerModel.instance.Diamonds);
+        CloseAllPanels();
+
+        // another email account of the same player brings no second reward
+        AccountModel.instance.SetAccountStatus(AccountStatus.None);
+        AccountModel.instance.CreateAccountWithEmail();
+        Submit(Panel<AccountLoginPanelScript>(), "again" + email, "secret99");
+        Assert.True(GameFixture.FramesUntil(() => AccountModel.instance.accountStatus == AccountStatus.Verifying, 300));
+        CloseAllPanels();
+        AccountModel.instance.ShowAccountPanel();
+        Assert.True(GameFixture.FramesUntil(() => Panel<AccountDetailsPanelScript>() != null, 300));
+        Assert.Equal(diamonds + 50, PlayerModel.instance.Diamonds);
         CloseAllPanels();
     }
 
@@ -216,11 +231,18 @@ public class OnlineTests : IClassFixture<GameFixture>
         LeaveClanAndGetDiamonds();
         // out of a clan, the clan panel's search lists the clans the player may join
         string listed = "Listed" + Guid.NewGuid().ToString("N").Substring(0, 8);
-        OtherPlayerCall(OtherPlayer(), "/clan/create", new Dictionary<string, object> { { "name", listed }, { "description", "" } });
+        var listedClan = OtherPlayerCall(OtherPlayer(), "/clan/create", new Dictionary<string, object> { { "name", listed }, { "description", "" } });
         ClanMainPanelScript main = PanelModel.instance.CreateClanMainPanel();
         Engine.Frame();
         main.clanSearchButton.SimulateClick();
         Assert.True(GameFixture.FramesUntil(() => UnityEngine.Object.FindObjectsOfType<ClanSearchListItem>().Any(i => i.clanNameText.text == listed), 300));
+        // and the find panel finds it by its code
+        main.clanFindButton.SimulateClick();
+        ClanFindPanel find = Panel<ClanFindPanel>();
+        find.inputField.text = ((string)listedClan["clan_code"]).ToLowerInvariant();
+        find.searchButton.SimulateClick();
+        Assert.True(GameFixture.FramesUntil(() => Panel<ClanInfoPanel>() != null, 300));
+        Assert.Equal(listed, Panel<ClanInfoPanel>().clanNameText.text);
         CloseAllPanels();
 
         int diamonds = PlayerModel.instance.Diamonds;
@@ -270,9 +292,11 @@ public class OnlineTests : IClassFixture<GameFixture>
         ClanShipScript ship = (ClanShipScript)UnityEngine.Object.FindObjectOfType(typeof(ClanShipScript));
         Assert.True(GameFixture.FramesUntil(() => ship.cannon.currentAnimationClip?.animInfo.animation == "CannonShootEnd", 900));
         PlayerModel.instance.AddDiamonds(PerkModel.instance.GetPerkCost(PerkID.ClanMakeItRain), DiamondTransactionType.Local);
+        diamonds = PlayerModel.instance.Diamonds;
         Assert.True(PerkModel.instance.UsePerk(PerkID.ClanMakeItRain));
         CrateButtonScript crate = null;
         Assert.True(GameFixture.FramesUntil(() => (crate = (CrateButtonScript)UnityEngine.Object.FindObjectOfType(typeof(CrateButtonScript))) != null, 300));
+        Assert.Equal(diamonds - PerkModel.instance.GetPerkCost(PerkID.ClanMakeItRain), PlayerModel.instance.Diamonds);
         double gold = PlayerModel.instance.gold;
         Engine.Tap(GameFixture.ScreenPoint(crate.button.transform.position));
         Assert.True(GameFixture.FramesUntil(() => PlayerModel.instance.gold >= gold + PerkModel.instance.GetTotalClanMakeItRainAmount() * 0.99, 2400));
@@ -467,9 +491,11 @@ public class OnlineTests : IClassFixture<GameFixture>
         ClanDungeonScript dungeon = UnityEngine.Object.FindObjectsOfType<ClanDungeonScript>().Single();
 
         // the player taps through the fight until its time is up, then taps on to leave
+        string dealt = null;
         Assert.True(GameFixture.FramesUntil(() =>
         {
             Engine.Tap(new Vector2(Screen.width / 2f, Screen.height / 2f));
+            if (dungeon != null) dealt = dungeon.didXDamageText.text;
             return dungeon == null;
         }, 60 * (int)(ServerVarsModel.clanDungoenPlayTime + 20)));
         Assert.Equal(StageType.Main, StageLogicController.instance.currentStageType);
@@ -480,6 +506,7 @@ public class OnlineTests : IClassFixture<GameFixture>
         Assert.True((long)after["current_hp"] < (long)before["current_hp"]);
         var mine = ((List<object>)after["contributions"]).Cast<Dictionary<string, object>>().Single(c => (string)c["player_code"] == AccountModel.instance.supportCode);
         Assert.Equal((long)before["current_hp"] - (long)after["current_hp"], (long)mine["contribution"]);
+        Assert.Equal(GHTool.Format(LocalizationModel.GetLocalizedString("AND_DID"), (long)mine["contribution"]), dealt);
         LeaveClan();
     }
 

@@ -20,6 +20,8 @@ namespace GameServer
 		private const int dungeonFreePlayMinutes = 60;
 		private const int dungeonRestHours = 1;
 		private const int dungeonLengthHours = 24;
+		// A member's hit on the clan boss: Mathf.Max(score, 50) (ClanDungeonScript.Init), the members' answers carrying no score.
+		private const int dungeonMemberDamage = 50;
 
 		private void AddClanRoutes()
 		{
@@ -80,9 +82,10 @@ namespace GameServer
 		private string NewClanCode()
 		{
 			string code;
+			// as long as the game's find panel takes (ClanFindPanel: 5 characters)
 			do
 			{
-				code = NewToken(6).ToUpperInvariant();
+				code = NewToken(5).ToUpperInvariant();
 			} while (clans.ContainsKey(code));
 			return code;
 		}
@@ -513,15 +516,32 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// Shares a crate shower with the clan: every other member gets it with the next board pull.
+		/// Shares a crate shower with the clan: every other member gets it with the next board pull. It takes one of the
+		/// player's Clan Make It Rain perks or, with none left, the perk's cost (PerkInfo) from the server's diamonds, as
+		/// the game does (PerkModel.TryBuyMakeItRainClan); the game takes the server's counts back.
 		/// </summary>
 		private Dictionary<string, object> ClanMakeItRain(Request iRequest)
 		{
 			Player player = GetPlayer(iRequest);
 			Clan clan = MyClan(player);
+			int received;
+			player.perksReceived.TryGetValue("make_it_rain_clan", out received);
+			if (player.clanMakeItRainSpent < received)
+			{
+				player.clanMakeItRainSpent++;
+			}
+			else
+			{
+				int cost = (int)CellNumber(FindRow("PerkInfo", "PerkID", "ClanMakeItRain"), "BaseCost");
+				if (DiamondBalance(player, iRequest) < cost)
+					throw new ServerError(409, "Not enough diamonds");
+				player.diamondSpentServer += cost;
+			}
 			player.cratesShared++;
 			PostClanMessage(clan, player, "MakeItRain", string.Empty);
-			return new Dictionary<string, object> { { "crates_shared", player.cratesShared } };
+			Dictionary<string, object> answer = new Dictionary<string, object> { { "crates_shared", player.cratesShared } };
+			AddDiamondFields(player, answer);
+			return answer;
 		}
 
 		// ---------------------------------------------------------------------------
@@ -598,7 +618,11 @@ namespace GameServer
 				throw new ServerError(406, "The clan boss is not active");
 			if (!iRequest.GetBool("use_diamonds") && (now - player.lastDungeonContribution).TotalMinutes < dungeonFreePlayMinutes)
 				throw new ServerError(406, "No free attack yet");
-			int contribution = Math.Max(0, iRequest.GetInt("contribution"));
+			// the game sends its taps; the boss loses what the fight showed it dealt (ClanDungeonScript.ShowEndPanel): the
+			// taps and the whole play of the helpers it was given (two at most), no more than the health left
+			int helpers = Math.Min(2, Members(clan).Count(p => p != player));
+			double helperDamage = dungeonMemberDamage * (float)Var("clanDungoenHeroTaps", 3) * (int)Var("clanDungoenPlayTime", 30);
+			int contribution = (int)Math.Min(clan.dungeonHP, Math.Max(0, iRequest.GetInt("contribution")) * dungeonMemberDamage + helpers * helperDamage);
 			player.lastDungeonContribution = now;
 			clan.contributions[player.code] = (clan.contributions.ContainsKey(player.code) ? clan.contributions[player.code] : 0) + contribution;
 			clan.dungeonHP -= contribution;

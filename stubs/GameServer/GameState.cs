@@ -32,6 +32,7 @@ namespace GameServer
 		public string password;
 		public string language;
 		public string facebookId;
+		public bool emailAccountRewarded;
 
 		public string clanCode;
 		public string role;
@@ -55,10 +56,15 @@ namespace GameServer
 		public int diamondReceivedServer;
 		public int diamondSpentServer;
 		public int diamondReceivedFairy;
+		// The game's own diamond counts (received locally and from achievements, spent locally), as it sent them last.
+		public int diamondReceivedLocal;
+		public int diamondReceivedAchievement;
+		public int diamondSpentLocal;
 		public int skillPointsReceived;
 		public int skillPointsSpent;
 		public int skillPointsStageCollected;
 		public Dictionary<string, int> perksReceived = new Dictionary<string, int>();
+		public int clanMakeItRainSpent;
 		public int chestTokens;
 
 		// Inventories: artifacts, pets, equipment by backpack slot, looks, skill tree, helper weapons.

@@ -46,11 +46,21 @@ namespace GameServer
 				+ iPlayer.diamondReceivedServer + iPlayer.diamondReceivedFairy - iPlayer.diamondSpentServer;
 		}
 
+		/// <summary>
+		/// The player's diamonds as the server counts them: its own counts and the local ones the game sent last.
+		/// </summary>
+		private static int Diamonds(Player iPlayer)
+		{
+			return iPlayer.diamondReceivedLocal + iPlayer.diamondReceivedAchievement - iPlayer.diamondSpentLocal
+				+ iPlayer.diamondReceivedServer + iPlayer.diamondReceivedFairy - iPlayer.diamondSpentServer;
+		}
+
 		private static void AddDiamondFields(Player iPlayer, Dictionary<string, object> iAnswer)
 		{
 			iAnswer["diamond_received_server"] = iPlayer.diamondReceivedServer;
 			iAnswer["diamond_spent_server"] = iPlayer.diamondSpentServer;
 			iAnswer["diamond_received_fairy"] = iPlayer.diamondReceivedFairy;
+			iAnswer["diamond_max_fairy"] = fairyDiamondsMax;
 		}
 
 		private static List<int> IntList(object iValue)

@@ -19,6 +19,8 @@ namespace GameServer
 		private const double relicFromStageDivider = 14;
 		private const double relicFromStagePower = 1.75;
 		private const double relicFromStageMult = 1;
+		// An email account's reward, as the account create panel offers it (AccountCreatePanelScript).
+		private const int emailAccountDiamonds = 50;
 
 		private void AddPlayerRoutes()
 		{
@@ -125,6 +127,13 @@ namespace GameServer
 			{
 				throw new ServerError(401, "Invalid token");
 			}
+			// the game's diamond spends carry its local counts: the server keeps the last ones
+			if (iRequest.Has("diamond_received_local"))
+			{
+				player.diamondReceivedLocal = iRequest.GetInt("diamond_received_local");
+				player.diamondReceivedAchievement = iRequest.GetInt("diamond_received_achievement");
+				player.diamondSpentLocal = iRequest.GetInt("diamond_spent_local");
+			}
 			player.lastUsed = Now();
 			return player;
 		}
@@ -175,6 +184,7 @@ namespace GameServer
 			answer["max_prestige_stage"] = iPlayer.maxPrestigeStage;
 			answer["clan_code"] = iPlayer.clanCode ?? string.Empty;
 			answer["chest_tokens"] = iPlayer.chestTokens;
+			AddDiamondFields(iPlayer, answer);
 			AddTournamentFields(iPlayer, answer);
 			return answer;
 		}
@@ -389,6 +399,12 @@ namespace GameServer
 				player.email = email;
 				player.password = HashPassword(iRequest.GetString("password"));
 				player.language = iRequest.GetString("language");
+				// the account counts as verified at once (the next sync answers its email): its reward, once per player
+				if (!player.emailAccountRewarded)
+				{
+					player.emailAccountRewarded = true;
+					player.diamondReceivedServer += emailAccountDiamonds;
+				}
 				return new Dictionary<string, object> { { "email", player.email } };
 			}
 			string fbId = FacebookId(iRequest.GetString("facebook_token"));
