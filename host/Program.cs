@@ -385,6 +385,9 @@ public static class Program
         prestige.infoButton.sendMessageTarget = prestige.gameObject;
         prestige.infoButton.SendMessageOnClickMethodName = "InfoButtonHandler";
 
+        // the fairy's video panel stays open through the video: its code closes it on No or on Collect (FairyScript)
+        Resources.Load<FairyPanelScript>("Prefabs/FairyPanelPrefab").pressButtonDestroyPanel = false;
+
         // the script a prefab holds where the code makes the panel from its path and never asks for it by its type
         Resources.Load<AccountVerifyPanelScript>("Prefabs/AccountVerifyPanelPrefab");
         Resources.Load<AccountDetailsPanelScript>("Prefabs/AccountDetailsPanelPrefab");

@@ -424,4 +424,34 @@ public class JobsCTests : IClassFixture<GameFixture>
         Assert.False(fairies.isVideo);
         Assert.True(UnityEngine.Object.FindObjectsOfType<CoinDroppedItem>().Length <= coins);
     }
+
+    // Watch Video keeps the panel open for the video's 30 s, then turns its button to Collect, which gives the reward: a
+    // gold pot's gold, or the server's diamonds, which the fairies give while the server's limit is not reached.
+    [Fact]
+    public void VideoFairyGivesItsRewardAfterTheVideo()
+    {
+        PlayerModel player = Singleton<PlayerModel>.instance;
+        FairyController fairies = Singleton<FairyController>.instance;
+        // once the game has synced with the server (its sync loop), the fairies offer diamonds
+        Singleton<AccountModel>.instance.SyncPlayer(true);
+        Assert.True(GameFixture.FramesUntil(() => player.diamondReceivedFairy < player.diamondMaxFairy, 300));
+        foreach (FairyReward reward in new[] { FairyReward.VideoAdsCoins, FairyReward.VideoAdsDiamonds })
+        {
+            // a video fairy, as FairyController.GenerateReward makes one
+            fairies.isVideo = true;
+            FairyScript fairy = SpawnFairy(reward);
+            Assert.True(GameFixture.FramesUntil(() => { fairy.fairyButton.SimulateClick(); return Find<FairyPanelScript>() != null; }, 600));
+            FairyPanelScript panel = Find<FairyPanelScript>();
+            double gold = player.gold;
+            int diamonds = player.Diamonds;
+            panel.yesButton.SimulateClick();
+            Assert.True(GameFixture.FramesUntil(() => !panel.noButton.gameObject.activeSelf, 2400));
+            Assert.Equal(LocalizationModel.GetLocalizedString("COLLECT"), panel.yesButtonText.text);
+            panel.yesButton.SimulateClick();
+            Assert.True(GameFixture.FramesUntil(() => reward == FairyReward.VideoAdsCoins ? player.gold > gold : player.Diamonds > diamonds, 1200));
+            Assert.Null(Find<FairyPanelScript>());
+            Assert.False(fairies.isVideo);
+            Assert.True(GameFixture.FramesUntil(() => Find<FairyRewardBarScript>() == null, 1200));
+        }
+    }
 }
