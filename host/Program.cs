@@ -383,6 +383,12 @@ public static class Program
         announcements.contentParent = Children<RectTransform>(announcements, "contentParent", 2);
         announcements.newCounterText = Children<TMPro.TextMeshPro>(announcements, "newCounterText", 2);
         announcements.tabTitleText = Children<TextMesh>(announcements, "tabTitleText", 2);
+        // the clan panels: the create panel's one text that shows the stage requirement (the panel writes the chosen stage
+        // into the one field and reads it from the other), and the box collider of a chat message's view-profile button
+        ClanCreatePanel clanCreate = Resources.Load<ClanCreatePanel>("Prefabs/ClanPrefabs/ClanCreatePanel");
+        clanCreate.stageRequirementText = clanCreate.selectedStageText;
+        ClanMessageListItem clanMessage = Resources.Load<ClanChatPanel>("Prefabs/ClanPrefabs/ClanChatPanel").messageListItemPrefab.GetComponent<ClanMessageListItem>();
+        clanMessage.clanChatViewProfilePanelButtonBoxCollider = clanMessage.clanChatViewProfilePanelButton.gameObject.AddComponent<BoxCollider>();
         // the clan boss fight: its two health bars, a shadow hero for each sailor, and the heroes' texture that their equipment is drawn on
         ClanDungeonScript dungeon = Resources.Load<ClanDungeonScript>("Prefabs/ClanPrefabs/ClanDungeonPrefab");
         dungeon.progressBars = Children<tk2dSlicedSprite>(dungeon, "progressBar", 2);
@@ -398,6 +404,13 @@ public static class Program
             heroState.swipesQueue.prefab.sprite = Child<LWFSprite>(heroState.swipesQueue.prefab.transform, "sprite");
             heroState.swipesQueue.prefab.sprite.gameObject.AddComponent<MeshRenderer>().sharedMaterial.mainTexture = new Texture2D();
         }
+        // the monster's texture, painted with its parts and erased where they break, on the last of its meshes
+        dungeon.monster.gameObject.AddComponent<MeshRenderer>().sharedMaterial.mainTexture = new Texture2D();
+        // the clan member info's hero, as the dungeon's: the texture that its equipment is drawn on, and its slash's
+        ClanMemberInfoPanel memberInfo = Resources.Load<ClanMemberInfoPanel>("Prefabs/ClanPrefabs/ClanMemberInfoPanel");
+        memberInfo.clanPlayer.GetComponentInChildren<MeshRenderer>().sharedMaterial.mainTexture = new Texture2D();
+        memberInfo.clanPlayerStateHandler.swipesQueue.prefab.sprite = Child<LWFSprite>(memberInfo.clanPlayerStateHandler.swipesQueue.prefab.transform, "sprite");
+        memberInfo.clanPlayerStateHandler.swipesQueue.prefab.sprite.gameObject.AddComponent<MeshRenderer>().sharedMaterial.mainTexture = new Texture2D();
     }
 
     static T[] Children<T>(MonoBehaviour parent, string name, int count) where T : Component

@@ -216,15 +216,23 @@ public class OnlineTests : IClassFixture<GameFixture>
         Assert.True(GameFixture.FramesUntil(() => UnityEngine.Object.FindObjectsOfType<ClanSearchListItem>().Any(i => i.clanNameText.text == listed), 300));
         CloseAllPanels();
 
+        // the create panel founds the clan for the diamonds, with the stage requirement shown on it, and opens its chat
         int diamonds = PlayerModel.instance.Diamonds;
         string name = "Clan" + Guid.NewGuid().ToString("N").Substring(0, 8);
-        bool? created = null;
-        ClanController.instance.ClanCreate(name, "ours", false, false, 0, ClanIconID.ClanIcon1, ok => created = ok);
-        Assert.True(GameFixture.FramesUntil(() => created != null, 300));
-        Assert.True(created);
+        main = PanelModel.instance.CreateClanMainPanel();
+        Engine.Frame();
+        main.clanCreateButton.SimulateClick();
+        ClanCreatePanel create = Panel<ClanCreatePanel>();
+        create.clanNameInputField.text = name;
+        create.descriptionInputField.text = "ours";
+        create.createButton.SimulateClick();
+        Panel<AlertPanelScript>().yesButton.SimulateClick();
+        Assert.True(GameFixture.FramesUntil(() => ClanModel.instance.myClan != null, 300));
         Clan mine = ClanModel.instance.myClan;
         Assert.Equal(name, mine.name);
+        Assert.Equal(0, mine.stageRequirement);
         Assert.Equal(diamonds - ServerVarsModel.createClanCost, PlayerModel.instance.Diamonds);
+        Assert.True(GameFixture.FramesUntil(() => Panel<ClanChatPanel>() != null, 60));
 
         // another device founds a clan the game finds by search, and joins ours
         var other = OtherPlayer();
@@ -249,6 +257,8 @@ public class OnlineTests : IClassFixture<GameFixture>
         Assert.True(GameFixture.FramesUntil(() => messages != null, 300));
         Assert.Contains(ClanModel.instance.cachedClanMessages, m => m.message == "hi from friend" && m.memberName == "Friend");
         Assert.Contains(ClanModel.instance.cachedClanMessages, m => m.message == "hello clan" && m.isMe);
+        // the chat panel shows the friend's message
+        Assert.Contains(UnityEngine.Object.FindObjectsOfType<ClanMessageListItem>(), i => i.chatMsgText.text == "hi from friend" && i.memberNameText.text == "Friend");
 
         // member list, member info, promote and kick
         Dictionary<string, ClanMember> members = null;
@@ -273,16 +283,26 @@ public class OnlineTests : IClassFixture<GameFixture>
         ClanController.instance.GetClanMemberInfoNonClan(friend, m => info = m);
         Assert.True(GameFixture.FramesUntil(() => info != null, 300));
         Assert.Equal("Friend", info.playerName);
-        bool? promoted = null;
-        ClanController.instance.ClanPromoteMember(friend, ok => promoted = ok);
-        Assert.True(GameFixture.FramesUntil(() => promoted != null, 300));
-        Assert.True(promoted);
+        // the chat's member button lists the members: the friend's info offers the leader promote and kick
+        Panel<ClanChatPanel>().clanMemberButton.SimulateClick();
+        Func<ClanMemberInfoPanel> friendInfo = () =>
+        {
+            Assert.True(GameFixture.FramesUntil(() => UnityEngine.Object.FindObjectsOfType<ClanMemberListItemScript>().Any(i => i.nameText.text == "Friend"), 300));
+            Engine.Frame();
+            UnityEngine.Object.FindObjectsOfType<ClanMemberListItemScript>().First(i => i.nameText.text == "Friend").infoButton.SimulateClick();
+            return Panel<ClanMemberInfoPanel>();
+        };
+        ClanMemberInfoPanel memberInfo = friendInfo();
+        Assert.Equal("Friend", memberInfo.playerNameText.text);
+        Assert.True(memberInfo.promoteButton.gameObject.activeSelf);
+        Assert.True(memberInfo.kickButton.gameObject.activeSelf);
+        // the promotion closes the info: opened again, it kicks
+        memberInfo.promoteButton.SimulateClick();
+        Assert.True(GameFixture.FramesUntil(() => Panel<ClanMemberInfoPanel>() == null, 300));
         Assert.NotEqual("Member", OtherPlayerCall(other, "/player/profile", new Dictionary<string, object>())["role"]);
-        bool? kicked = null;
-        ClanController.instance.ClanKickMember(friend, ok => kicked = ok);
-        Assert.True(GameFixture.FramesUntil(() => kicked != null, 300));
-        Assert.True(kicked);
-        Assert.False(OtherPlayerCall(other, "/player/profile", new Dictionary<string, object>()).ContainsKey("clan_code"));
+        friendInfo().kickButton.SimulateClick();
+        Panel<AlertPanelScript>().yesButton.SimulateClick();
+        Assert.True(GameFixture.FramesUntil(() => !OtherPlayerCall(other, "/player/profile", new Dictionary<string, object>()).ContainsKey("clan_code"), 300));
 
         // leaderboard
         List<Clan> top = null;
@@ -459,12 +479,18 @@ public class OnlineTests : IClassFixture<GameFixture>
         Assert.Equal(StageType.ClanDungeon, StageLogicController.instance.currentStageType);
         ClanDungeonScript dungeon = UnityEngine.Object.FindObjectsOfType<ClanDungeonScript>().Single();
 
-        // the player taps through the fight until its time is up, then taps on to leave
+        // the player taps through the fight until its time is up, then taps on to leave; no exception is logged on the way
+        // (the boss's texture, its parts painted on it and erased as they break)
+        int exceptions = 0;
+        Application.LogCallback count = (condition, stackTrace, type) => exceptions += type == LogType.Exception ? 1 : 0;
+        Application.logMessageReceived += count;
         Assert.True(GameFixture.FramesUntil(() =>
         {
             Engine.Tap(new Vector2(Screen.width / 2f, Screen.height / 2f));
             return dungeon == null;
         }, 60 * (int)(ServerVarsModel.clanDungoenPlayTime + 20)));
+        Application.logMessageReceived -= count;
+        Assert.Equal(0, exceptions);
         Assert.Equal(StageType.Main, StageLogicController.instance.currentStageType);
         Assert.True(GameFixture.FramesUntil(() => Panel<ClanDungeonPanel>() != null, 300));
 
