@@ -411,6 +411,15 @@ public static class Program
         memberInfo.clanPlayer.GetComponentInChildren<MeshRenderer>().sharedMaterial.mainTexture = new Texture2D();
         memberInfo.clanPlayerStateHandler.swipesQueue.prefab.sprite = Child<LWFSprite>(memberInfo.clanPlayerStateHandler.swipesQueue.prefab.transform, "sprite");
         memberInfo.clanPlayerStateHandler.swipesQueue.prefab.sprite.gameObject.AddComponent<MeshRenderer>().sharedMaterial.mainTexture = new Texture2D();
+
+        // each pet's orbs of its mash quick-time event: a charged orb's lightning runs from its own start object to its
+        // end object, which it moves to the next orb
+        foreach (PetID pet in Enum.GetValues(typeof(PetID)).Cast<PetID>().Where(p => p != PetID.None))
+        {
+            DigitalRuby.LightningBolt.LightningBoltScript lightning = Resources.Load<PetCustomizationPrefab>("Prefabs/PetPrefabs/Pets/" + pet).mashQTEOrbPrefab.GetComponent<PetOrb>().lightningPS;
+            lightning.StartObject = Child<Transform>(lightning.transform, "StartObject").gameObject;
+            lightning.EndObject = Child<Transform>(lightning.transform, "EndObject").gameObject;
+        }
     }
 
     static T[] Children<T>(MonoBehaviour parent, string name, int count) where T : Component

@@ -307,7 +307,8 @@ public class JobsCTests : IClassFixture<GameFixture>
             HatchEggs(game);
         }
         Singleton<TutorialModel>.instance.CompleteTutorial(TutorialID.PetTab);
-        pets.SetCurrentPet(pets.GetUnlockedPetsInfoListByLevel().First().ID);
+        // as the pet tab's switch button does: the pet's own look and quick-time effects come with it
+        Singleton<PetController>.instance.SetPet(pets.GetUnlockedPetsInfoListByLevel().First().ID);
         if (stage.isBossBattle)
         {
             stage.currentStageLogic.ForfitBoss();
@@ -380,12 +381,19 @@ public class JobsCTests : IClassFixture<GameFixture>
             {
                 TapScreen();
             }
+            // charged, the pet flies up with its orbs and waits for its finishing tap
+            PetObject pet = petController.petObject;
+            Assert.True(GameFixture.FramesUntil(() => !pet.isMoving, 60));
+            Assert.NotEmpty(pet.mashQTEPetOrbList);
+            Assert.All(pet.mashQTEPetOrbList, o => Assert.True(o.orbIndicator.activeSelf));
             GameFixture.FramesUntil(() => (DateTime.Now - monster.GetCurrentMonsterSpawnTime()).TotalSeconds > ServerVarsModel.killAnimationTime, 600);
             double hp = monster.GetMonsterCurrentHP();
             Vector3 onPet = petController.petButton.transform.position;
             petController.petButton.TouchAction(0, TouchType.Began, onPet);
             petController.petButton.TouchAction(0, TouchType.Ended, onPet);
             Assert.Equal(Math.Max(0, hp - pets.GetQTEBigAttack()), monster.GetMonsterCurrentHP(), 6);
+            // its burst ends the event: the orbs go out and the pet comes back
+            Assert.True(GameFixture.FramesUntil(() => pet.mashQTEPetOrbList.All(o => !o.orbIndicator.activeSelf) && !pet.isMoving, 300));
         }
         finally
         {
