@@ -420,6 +420,10 @@ public static class Program
             lightning.StartObject = Child<Transform>(lightning.transform, "StartObject").gameObject;
             lightning.EndObject = Child<Transform>(lightning.transform, "EndObject").gameObject;
         }
+
+        // the equipment look panel's rows, of eight looks each (EquipmentInfoPanel.InitLookPanel)
+        EquipmentLookRowScript lookRow = Resources.Load<EquipmentSalvagePanel>("Prefabs/EquipmentSalvagePanel").lookPanel.lookRowPrefab.GetComponent<EquipmentLookRowScript>();
+        lookRow.iconList = Children<EquipmentLookIconScript>(lookRow, "icon", 8).ToList();
     }
 
     static T[] Children<T>(MonoBehaviour parent, string name, int count) where T : Component

@@ -161,6 +161,9 @@ public class JobsCTests : IClassFixture<GameFixture>
         panel = Singleton<PanelModel>.instance.CreateEquipmentSalvagePanel();
         panel.InitPanel(worn);
         Assert.False(panel.yesButton.gameObject.activeSelf);
+        // its morph button opens the looks to choose for it
+        panel.morphButton.SimulateClick();
+        Assert.Contains(panel.lookPanel.container.GetComponentsInChildren<EquipmentLookIconScript>(), i => i.applyButton.enabled);
         panel.bigCloseButton.SimulateClick();
         Singleton<EquipmentController>.instance.FeedEquipment(worn);
         Engine.Frames(30);

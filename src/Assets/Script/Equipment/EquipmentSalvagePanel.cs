@@ -30,6 +30,8 @@ public class EquipmentSalvagePanel : PanelScript
 		diamondText.text = equipmentInfo.GetDiamondsForFeeding().ToString();
 
 		yesButton.gameObject.SetActive(equipmentInfo.IsFeedable());
+		// the look panel changes the look of what is worn of the item's category: with nothing worn there, no morph
+		morphButton.gameObject.SetActive(Singleton<EquipmentModel>.instance.GetEquippedInfo(equipmentInfo.category) != null);
 	}
 
 	protected override void YesButtonHandler()
