@@ -430,28 +430,25 @@ public static class Program
         clanCreate.stageRequirementText = clanCreate.selectedStageText;
         ClanMessageListItem clanMessage = Resources.Load<ClanChatPanel>("Prefabs/ClanPrefabs/ClanChatPanel").messageListItemPrefab.GetComponent<ClanMessageListItem>();
         clanMessage.clanChatViewProfilePanelButtonBoxCollider = clanMessage.clanChatViewProfilePanelButton.gameObject.AddComponent<BoxCollider>();
-        // the clan boss fight: its two health bars, a shadow hero for each sailor, and the heroes' texture that their equipment is drawn on
+        // the clan boss fight: its two health bars, a shadow hero for each sailor, and the heroes' texture that their equipment
+        // is drawn on; the clan member info's hero is one of them
+        ClanMemberInfoPanel memberInfo = Resources.Load<ClanMemberInfoPanel>("Prefabs/ClanPrefabs/ClanMemberInfoPanel");
         ClanDungeonScript dungeon = Resources.Load<ClanDungeonScript>("Prefabs/ClanPrefabs/ClanDungeonPrefab");
         dungeon.progressBars = Children<tk2dSlicedSprite>(dungeon, "progressBar", 2);
         dungeon.underProgressBars = Children<tk2dSlicedSprite>(dungeon, "underProgressBar", 2);
         dungeon.shadowHero = Children<ShadowHeroLWFSprite>(dungeon, "shadowHero", clanShip.sailors.Length);
-        foreach (PlayerLWFSprite hero in new[] { dungeon.player, dungeon.hero2, dungeon.hero3 })
+        foreach (PlayerLWFSprite hero in new[] { dungeon.player, dungeon.hero2, dungeon.hero3, memberInfo.clanPlayer })
         {
             hero.GetComponentInChildren<MeshRenderer>().sharedMaterial.mainTexture = new Texture2D();
         }
         // and their slashes, whose texture takes the weapon's slash
-        foreach (DungeonPlayerAnimationStateHandler heroState in new[] { dungeon.playerStateHandler, dungeon.hero2StateHandler, dungeon.hero3StateHandler })
+        foreach (DungeonPlayerAnimationStateHandler heroState in new[] { dungeon.playerStateHandler, dungeon.hero2StateHandler, dungeon.hero3StateHandler, memberInfo.clanPlayerStateHandler })
         {
             heroState.swipesQueue.prefab.sprite = Child<LWFSprite>(heroState.swipesQueue.prefab.transform, "sprite");
             heroState.swipesQueue.prefab.sprite.gameObject.AddComponent<MeshRenderer>().sharedMaterial.mainTexture = new Texture2D();
         }
         // the monster's texture, painted with its parts and erased where they break, on the last of its meshes
         dungeon.monster.gameObject.AddComponent<MeshRenderer>().sharedMaterial.mainTexture = new Texture2D();
-        // the clan member info's hero, as the dungeon's: the texture that its equipment is drawn on, and its slash's
-        ClanMemberInfoPanel memberInfo = Resources.Load<ClanMemberInfoPanel>("Prefabs/ClanPrefabs/ClanMemberInfoPanel");
-        memberInfo.clanPlayer.GetComponentInChildren<MeshRenderer>().sharedMaterial.mainTexture = new Texture2D();
-        memberInfo.clanPlayerStateHandler.swipesQueue.prefab.sprite = Child<LWFSprite>(memberInfo.clanPlayerStateHandler.swipesQueue.prefab.transform, "sprite");
-        memberInfo.clanPlayerStateHandler.swipesQueue.prefab.sprite.gameObject.AddComponent<MeshRenderer>().sharedMaterial.mainTexture = new Texture2D();
 
         // each pet's orbs of its mash quick-time event: a charged orb's lightning runs from its own start object to its
         // end object, which it moves to the next orb
