@@ -533,7 +533,7 @@ namespace GameServer
 			else
 			{
 				int cost = (int)CellNumber(FindRow("PerkInfo", "PerkID", "ClanMakeItRain"), "BaseCost");
-				if (DiamondBalance(player, iRequest) < cost)
+				if (Diamonds(player) < cost)
 					throw new ServerError(409, "Not enough diamonds");
 				player.diamondSpentServer += cost;
 			}

@@ -38,13 +38,7 @@ namespace GameServer
 		}
 
 		// ---------------------------------------------------------------------------
-		// Diamonds: the game sends its local counts, the server keeps its own.
-
-		private static int DiamondBalance(Player iPlayer, Request iRequest)
-		{
-			return iRequest.GetInt("diamond_received_local") + iRequest.GetInt("diamond_received_achievement") - iRequest.GetInt("diamond_spent_local")
-				+ iPlayer.diamondReceivedServer + iPlayer.diamondReceivedFairy - iPlayer.diamondSpentServer;
-		}
+		// Diamonds: the game sends its local counts with its diamond spends (GetPlayer keeps the last), the server keeps its own.
 
 		/// <summary>
 		/// The player's diamonds as the server counts them: its own counts and the local ones the game sent last.
@@ -185,7 +179,7 @@ namespace GameServer
 			double b = ArtifactCostBase();
 			double totalRelicsSpent = (n * Math.Pow(b, n) + (n + 1) * Math.Pow(b, n + 1)) * (float)Var("artifactSalvageCostBaseScale", 10);
 			int cost = Math.Min(Convert.ToInt32(Math.Pow((float)Var("artifactSalvagePowerBase", 3.2), Math.Log(totalRelicsSpent, (float)Var("artifactSalvageLogBase", 8)))) + (int)Var("minimumSalvageCost", 43), (int)Var("maximumSalvageCost", 5000));
-			if (DiamondBalance(player, iRequest) < cost)
+			if (Diamonds(player) < cost)
 				throw new ServerError(409, "Not enough diamonds");
 			double relics = Math.Floor(n * Math.Pow(b, n)) + artifact.relicsSpent;
 			player.diamondSpentServer += cost;
@@ -475,7 +469,7 @@ namespace GameServer
 		{
 			Player player = GetPlayer(iRequest);
 			int cost = player.skillPointsSpent * 5 + maxTalents;
-			if (DiamondBalance(player, iRequest) < cost)
+			if (Diamonds(player) < cost)
 				throw new ServerError(409, "Not enough diamonds");
 			player.diamondSpentServer += cost;
 			player.skillPointsSpent = 0;

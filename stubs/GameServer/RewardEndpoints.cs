@@ -194,7 +194,7 @@ namespace GameServer
 				throw new ServerError(404, "Not in today's shop: " + shopId);
 			if (slot.countLeft <= 0)
 				throw new ServerError(406, "Sold out");
-			if (DiamondBalance(player, iRequest) < slot.cost)
+			if (Diamonds(player) < slot.cost)
 				throw new ServerError(409, "Not enough diamonds");
 			player.diamondSpentServer += slot.cost;
 			slot.countLeft--;
@@ -242,7 +242,7 @@ namespace GameServer
 		{
 			Player player = GetPlayer(iRequest);
 			int cost = (int)Var("goldenEggDiamondCost", 500);
-			if (DiamondBalance(player, iRequest) < cost)
+			if (Diamonds(player) < cost)
 				throw new ServerError(409, "Not enough diamonds");
 			player.diamondSpentServer += cost;
 			Dictionary<string, object> answer = new Dictionary<string, object> {
