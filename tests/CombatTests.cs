@@ -19,13 +19,6 @@ public class CombatTests : IClassFixture<GameFixture>
     static PlayerModel Player { get { return Singleton<PlayerModel>.instance; } }
     static MonsterModel Monster { get { return Singleton<MonsterModel>.instance; } }
 
-    // One finger tap in the middle of the screen: Began on the first frame, Ended on the second.
-    static void Tap()
-    {
-        Engine.Tap(new Vector2(Screen.width / 2f, Screen.height / 2f));
-        Engine.Frames(2);
-    }
-
     // A fresh wave on the current main stage, out of any boss fight.
     static void FreshWave()
     {
@@ -54,7 +47,7 @@ public class CombatTests : IClassFixture<GameFixture>
     {
         for (int i = 0; i < 3000 && Monster.GetMonsterCurrentHP() > 0; i++)
         {
-            Tap();
+            GameFixture.TapScreen();
             Thread.Sleep(2);
         }
         Assert.Equal(0, Monster.GetMonsterCurrentHP());
@@ -75,7 +68,7 @@ public class CombatTests : IClassFixture<GameFixture>
         Stage.DamageDealtToMonsterDelegate += damageDealt;
         for (int i = 0; i < 300 && tapDamage.Count == 0; i++)
         {
-            Tap();
+            GameFixture.TapScreen();
             Thread.Sleep(2);
         }
         Stage.DamageDealtToMonsterDelegate -= damageDealt;
@@ -349,7 +342,7 @@ public class CombatTests : IClassFixture<GameFixture>
             FreshWave();
             Thread.Sleep(350);
             taps = hits = 0;
-            Tap();
+            GameFixture.TapScreen();
             Assert.Equal(0, taps);
             Assert.Equal(0, hits);
 
@@ -366,7 +359,7 @@ public class CombatTests : IClassFixture<GameFixture>
                 FreshWave();
                 Thread.Sleep(350);
                 taps = hits = 0;
-                Tap();
+                GameFixture.TapScreen();
             }
             Assert.Equal(1, taps);
             Assert.Equal(1, hits);

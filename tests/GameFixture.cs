@@ -53,6 +53,13 @@ public class GameFixture : IDisposable
         Engine.Frames(2);
     }
 
+    // One finger tap in the middle of the screen (the monster): Began on the first frame, Ended on the second.
+    public static void TapScreen()
+    {
+        Engine.Tap(new Vector2(Screen.width / 2f, Screen.height / 2f));
+        Engine.Frames(2);
+    }
+
     // Where a world position shows on the screen, through the (orthographic, unturned) main camera.
     public static Vector2 ScreenPoint(Vector3 iWorld)
     {

@@ -96,8 +96,7 @@ public class JobsBTests : IClassFixture<GameFixture>
         double gold = player.gold;
         for (int i = 0; i < 5; i++)
         {
-            Engine.Tap(new Vector2(Screen.width / 2f, Screen.height / 2f));
-            Engine.Frames(2);
+            GameFixture.TapScreen();
         }
         Engine.Frames(100, 0.2f);
         return player.gold - gold;

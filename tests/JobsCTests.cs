@@ -337,12 +337,6 @@ public class JobsCTests : IClassFixture<GameFixture>
         GameFixture.FramesUntil(() => (DateTime.Now - monster.GetCurrentMonsterSpawnTime()).TotalSeconds > ServerVarsModel.killAnimationTime, 600);
     }
 
-    static void TapScreen()
-    {
-        Engine.Tap(new Vector2(Screen.width / 2f, Screen.height / 2f));
-        Engine.Frames(2);
-    }
-
     // The pet strikes the monster once every so many taps; the hero is held back so that only the pet's blows count.
     [Fact]
     public void PetStrikesAfterTaps()
@@ -361,10 +355,10 @@ public class JobsCTests : IClassFixture<GameFixture>
         {
             for (int i = 0; i < pets.GetTapCountToAttack() - 1; i++)
             {
-                TapScreen();
+                GameFixture.TapScreen();
             }
             Assert.Equal(0, petDamage);
-            TapScreen();
+            GameFixture.TapScreen();
             Assert.Equal(pets.GetNormalAttack(), petDamage, 6);
         }
         finally
@@ -397,7 +391,7 @@ public class JobsCTests : IClassFixture<GameFixture>
             Assert.True(ready);
             for (int i = 0; i < petController.mashQTENumTaps; i++)
             {
-                TapScreen();
+                GameFixture.TapScreen();
             }
             // charged, the pet flies up with its orbs and waits for its finishing tap
             PetObject pet = petController.petObject;
