@@ -208,6 +208,19 @@ public class JobsCTests : IClassFixture<GameFixture>
         Assert.True(GameFixture.FramesUntil(() => Math.Round(player.gold - gold) >= Math.Round(reward) - 1, 1200), "gold " + (player.gold - gold) + " of " + reward);
         // its reward given, it flies away once its Exit animation has ended
         Assert.True(GameFixture.FramesUntil(() => fairy == null, 600));
+
+        // a skill fairy's chest lands, casts its skill and shows its icon; then the fairy and its chest are gone, with
+        // nothing thrown on the way
+        int exceptions = 0;
+        Application.LogCallback count = (condition, stackTrace, type) => exceptions += type == LogType.Exception ? 1 : 0;
+        Application.logMessageReceived += count;
+        fairy = SpawnFairy(FairyReward.ActiveSkillCritBoost);
+        ChestLWFSprite chest = fairy.chestLWFSprite;
+        Assert.True(GameFixture.FramesUntil(() => { fairy.fairyButton.SimulateClick(); return chest.gameObject.activeSelf; }, 600));
+        Assert.True(GameFixture.FramesUntil(() => Singleton<ActiveSkillModel>.instance.IsSkillActive(ActiveSkillID.CritBoost), 600));
+        Assert.True(GameFixture.FramesUntil(() => fairy == null && chest == null, 600));
+        Application.logMessageReceived -= count;
+        Assert.Equal(0, exceptions);
     }
 
     // Eggs come every few hours: the server's clock runs nine more hours ahead for two, and the pet model counts them
@@ -456,7 +469,7 @@ public class JobsCTests : IClassFixture<GameFixture>
             Assert.True(GameFixture.FramesUntil(() => reward == FairyReward.VideoAdsCoins ? player.gold > gold : player.Diamonds > diamonds, 1200));
             Assert.Null(Find<FairyPanelScript>());
             Assert.False(fairies.isVideo);
-            Assert.True(GameFixture.FramesUntil(() => Find<FairyRewardBarScript>() == null, 1200));
+            Assert.True(GameFixture.FramesUntil(() => Find<FairyRewardBarScript>() == null && fairy == null, 1200));
         }
     }
 }
