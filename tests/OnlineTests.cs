@@ -496,43 +496,83 @@ public class OnlineTests : IClassFixture<GameFixture>
         bool? created = null;
         ClanController.instance.ClanCreate("Boss" + Guid.NewGuid().ToString("N").Substring(0, 8), "", false, false, 0, ClanIconID.ClanIcon1, ok => created = ok);
         Assert.True(GameFixture.FramesUntil(() => created != null, 300));
-        var member = OtherPlayer();
-        OtherPlayerCall(member, "/clan/join", new Dictionary<string, object> { { "clan_code", ClanModel.instance.myClan.clanID } });
-        var before = OtherPlayerCall(member, "/dungeon/contributions", new Dictionary<string, object>());
 
         // the clan ship's panel, from the contributions the server sends
-        ServerResponse response = null;
-        ServerAPI.DungeonContributions(r => response = r);
-        Assert.True(GameFixture.FramesUntil(() => response != null, 300));
-        ClanDungeonPanel panel = PanelModel.instance.CreateClanDungeonPanel(response);
-        Engine.Frame();
-        panel.attackButton.SimulateClick();
-        Assert.Equal(StageType.ClanDungeon, StageLogicController.instance.currentStageType);
-        ClanDungeonScript dungeon = UnityEngine.Object.FindObjectsOfType<ClanDungeonScript>().Single();
-
-        // the player taps through the fight until its time is up, then taps on to leave; no exception is logged on the way
-        // (the boss's texture, its parts painted on it and erased as they break)
-        string dealt = null;
-        int exceptions = 0;
-        Application.LogCallback count = (condition, stackTrace, type) => exceptions += type == LogType.Exception ? 1 : 0;
-        Application.logMessageReceived += count;
-        Assert.True(GameFixture.FramesUntil(() =>
+        ClanDungeonPanel OpenPanel(out long health)
         {
-            Engine.Tap(new Vector2(Screen.width / 2f, Screen.height / 2f));
-            if (dungeon != null) dealt = dungeon.didXDamageText.text;
-            return dungeon == null;
-        }, 60 * (int)(ServerVarsModel.clanDungoenPlayTime + 20)));
-        Application.logMessageReceived -= count;
-        Assert.Equal(0, exceptions);
-        Assert.Equal(StageType.Main, StageLogicController.instance.currentStageType);
-        Assert.True(GameFixture.FramesUntil(() => Panel<ClanDungeonPanel>() != null, 300));
+            CloseAllPanels();
+            ServerResponse response = null;
+            ServerAPI.DungeonContributions(r => response = r);
+            Assert.True(GameFixture.FramesUntil(() => response != null, 300));
+            health = response.GetValueOrDefault<int>("current_hp");
+            ClanDungeonPanel panel = PanelModel.instance.CreateClanDungeonPanel(response);
+            Engine.Frame();
+            return panel;
+        }
+        OpenPanel(out long health).attackButton.SimulateClick();
 
-        // the clan's other member sees the boss hurt by the player's taps
+        // the player taps twice once the fight's timer runs, waits until its time is up, then taps on to leave; no exception
+        // is logged on the way (the boss's texture, its parts painted on it and erased as they break)
+        string Fight()
+        {
+            Assert.Equal(StageType.ClanDungeon, StageLogicController.instance.currentStageType);
+            ClanDungeonScript dungeon = UnityEngine.Object.FindObjectsOfType<ClanDungeonScript>().Single();
+            string dealt = null;
+            int exceptions = 0, taps = 2;
+            Application.LogCallback count = (condition, stackTrace, type) => exceptions += type == LogType.Exception ? 1 : 0;
+            Application.logMessageReceived += count;
+            Assert.True(GameFixture.FramesUntil(() =>
+            {
+                if (dungeon == null) return true;
+                dealt = dungeon.didXDamageText.text;
+                bool ended = !string.IsNullOrEmpty(dealt) && dungeon.continueText.gameObject.activeSelf;
+                bool running = int.TryParse(dungeon.timerText.text, out int left) && left < ServerVarsModel.clanDungoenPlayTime;
+                if (ended || running && taps-- > 0) GameFixture.TapScreen();
+                return false;
+            }, 60 * (int)(ServerVarsModel.clanDungoenPlayTime + 20)));
+            Application.logMessageReceived -= count;
+            Assert.Equal(0, exceptions);
+            Assert.Equal(StageType.Main, StageLogicController.instance.currentStageType);
+            Assert.True(GameFixture.FramesUntil(() => Panel<ClanDungeonPanel>() != null, 300));
+            return dealt;
+        }
+        string dealt = Fight();
+
+        // a member who joins the clan sees the boss hurt by the player's taps
+        var member = OtherPlayer();
+        OtherPlayerCall(member, "/clan/join", new Dictionary<string, object> { { "clan_code", ClanModel.instance.myClan.clanID } });
         var after = OtherPlayerCall(member, "/dungeon/contributions", new Dictionary<string, object>());
-        Assert.True((long)after["current_hp"] < (long)before["current_hp"]);
+        Assert.True((long)after["current_hp"] < health);
         var mine = ((List<object>)after["contributions"]).Cast<Dictionary<string, object>>().Single(c => (string)c["player_code"] == AccountModel.instance.supportCode);
-        Assert.Equal((long)before["current_hp"] - (long)after["current_hp"], (long)mine["contribution"]);
+        Assert.Equal(health - (long)after["current_hp"], (long)mine["contribution"]);
         Assert.Equal(GHTool.Format(LocalizationModel.GetLocalizedString("AND_DID"), (long)mine["contribution"]), dealt);
+
+        // before the next free fight, the panel, opened again with the clan's members, plays for the diamonds it shows, with
+        // the member's hero beside the player: the two taps and the hero's play finish the boss; the diamonds stay spent
+        // after a restart
+        void Sync()
+        {
+            bool? synced = null;
+            AccountModel.instance.SyncPlayer(true, r => synced = r.IsSuccess);
+            Assert.True(GameFixture.FramesUntil(() => synced != null, 300));
+        }
+        // (the counts first settled with the server's: a sync drops a reward's diamonds that an earlier test's reward
+        // animation added after the server had counted them)
+        Sync();
+        int cost = (int)(long)after["dungeon_diamond_cost"];
+        PlayerModel.instance.AddDiamonds(cost, DiamondTransactionType.Local);
+        int diamonds = PlayerModel.instance.Diamonds;
+        bool? members = null;
+        ClanController.instance.ClanGetMyMembers(m => members = m != null, true);
+        Assert.True(GameFixture.FramesUntil(() => members == true, 300));
+        OpenPanel(out health).diamondButton.SimulateClick();
+        Panel<AlertPanelScript>().yesButton.SimulateClick();
+        Assert.Equal(GHTool.Format(LocalizationModel.GetLocalizedString("AND_DID"), health), Fight());
+        Assert.True(GameFixture.FramesUntil(() => PlayerModel.instance.Diamonds == diamonds - cost, 300));
+        Engine.Pause(true);
+        game.Boot();
+        Sync();
+        Assert.Equal(diamonds - cost, PlayerModel.instance.Diamonds);
         LeaveClan();
     }
 

@@ -20,6 +20,8 @@ namespace GameServer
 		private const int dungeonFreePlayMinutes = 60;
 		private const int dungeonRestHours = 1;
 		private const int dungeonLengthHours = 24;
+		// A fight before the free one is due, which the clan boss panel offers for this many diamonds (dungeon_diamond_cost).
+		private const int dungeonDiamondCost = 5;
 		// A member's hit on the clan boss: Mathf.Max(score, 50) (ClanDungeonScript.Init), the members' answers carrying no score.
 		private const int dungeonMemberDamage = 50;
 
@@ -595,6 +597,7 @@ namespace GameServer
 				{ "clan_level", iClan.level },
 				{ "clan_goal", iClan.dungeonGoal },
 				{ "current_hp", Math.Max(0, iClan.dungeonHP) },
+				{ "dungeon_diamond_cost", dungeonDiamondCost },
 				{ "dungeon_helpers", helpers },
 				{ "contributions", contributions }
 			};
@@ -616,7 +619,14 @@ namespace GameServer
 			DateTime now = Now();
 			if (clan.dungeonHP <= 0 || now < clan.dungeonStart)
 				throw new ServerError(406, "The clan boss is not active");
-			if (!iRequest.GetBool("use_diamonds") && (now - player.lastDungeonContribution).TotalMinutes < dungeonFreePlayMinutes)
+			if (iRequest.GetBool("use_diamonds"))
+			{
+				// the game spends the fight's cost as server spending once this answers (ClanDungeonScript.ContributeCallBack)
+				if (Diamonds(player) < dungeonDiamondCost)
+					throw new ServerError(409, "Not enough diamonds");
+				player.diamondSpentServer += dungeonDiamondCost;
+			}
+			else if ((now - player.lastDungeonContribution).TotalMinutes < dungeonFreePlayMinutes)
 				throw new ServerError(406, "No free attack yet");
 			// the game sends its taps; the boss loses what the fight showed it dealt (ClanDungeonScript.ShowEndPanel): the
 			// taps and the whole play of the helpers it was given (two at most), no more than the health left
