@@ -273,6 +273,24 @@ public class JobsCTests : IClassFixture<GameFixture>
         Find<PetTabScript>().eggSlotsButton.SimulateClick();
         Engine.Frames(30);
         Assert.Equal(levels + PetModel.MAX_NUMBER_OF_EGGS, pets.GetUnlockedPetsInfoListByLevel().Sum(p => p.level));
+
+        // the player switches to the first pet, which every player owns; after a restart the server's pet list sets the
+        // pets: the current pet is still owned, and the tab lists only owned pets
+        Singleton<PetController>.instance.SetPet(PetID.Pet1);
+        Engine.Pause(true);
+        game.Boot();
+        bool? synced = null;
+        Singleton<AccountModel>.instance.SyncPlayer(true, r => synced = r.IsSuccess);
+        Assert.True(GameFixture.FramesUntil(() => synced != null, 300));
+        Engine.Frames(60);
+        pets = Singleton<PetModel>.instance;
+        Assert.Equal(PetID.Pet1, pets.currentPet);
+        Assert.True(pets.GetPetInfo(PetID.Pet1).level > 0);
+        Singleton<MenuBar>.instance.SwitchTab(Tab.TabPet, false);
+        Engine.Frames(2);
+        string[] owned = pets.GetUnlockedPetsInfoListByLevel().Select(p => LocalizationModel.GetLocalizedString("PET_NAME_" + p.ID)).OrderBy(n => n).ToArray();
+        Assert.Equal(owned, UnityEngine.Object.FindObjectsOfType<PetListItemScript>().Select(i => i.petName.text).OrderBy(n => n).ToArray());
+        Singleton<MenuBar>.instance.SwitchTab(Tab.Closed, false);
     }
 
     // The panel made by the last click of a button, among those already open.

@@ -252,6 +252,8 @@ public class OnlineTests : IClassFixture<GameFixture>
         Engine.Frame();
         main.clanCreateButton.SimulateClick();
         ClanCreatePanel create = Panel<ClanCreatePanel>();
+        // the player's country, as the server answered it, by its name
+        Assert.DoesNotContain("COUNTRY_NAME_", create.countryText.text);
         create.clanNameInputField.text = name;
         create.descriptionInputField.text = "ours";
         create.createButton.SimulateClick();

@@ -82,9 +82,14 @@ namespace GameServer
 			player.code = NewPlayerCode();
 			player.createdAt = Now();
 			player.lastUsed = player.createdAt;
-			// The real server finds the country from the address; on loopback the machine's own region stands for it.
+			// The real server finds the country from the address; on loopback the machine's own region stands for it where
+			// the game's texts name it (COUNTRY_NAME_<code>), else the first country they name.
+			List<string> named = Table("LocalizationInfo").Select(r => Cell(r, "StringID")).Where(id => id.StartsWith("COUNTRY_NAME_"))
+				.Select(id => id.Substring("COUNTRY_NAME_".Length)).ToList();
 			string region = RegionInfo.CurrentRegion.TwoLetterISORegionName;
-			player.countryCode = region == "IV" ? string.Empty : region;
+			player.countryCode = named.Contains(region) ? region : named.FirstOrDefault() ?? string.Empty;
+			// every player owns the first pet from the start (PetModel gives it "for sure")
+			player.petLevels["Pet1"] = 1;
 			players[player.id] = player;
 			return player;
 		}
