@@ -28,6 +28,7 @@ public static class Program
     // or the game quitting itself.
     public static void Run(TextReader input, TextWriter output)
     {
+        paused = false;
         Boot();
         Frames(2);
         Report(output);
@@ -67,9 +68,11 @@ public static class Program
                     break;
                 case "pause":
                     Engine.Pause(true);
+                    paused = true;
                     break;
                 case "resume":
                     Engine.Pause(false);
+                    paused = false;
                     Frames(1);
                     break;
                 case "quit":
@@ -86,6 +89,9 @@ public static class Program
         Report(output);
     }
 
+    // A paused application runs no frames: its frames' time passes without the game.
+    static bool paused;
+
     // The player's frames come at its frame rate: each takes at least 1/60 s of wall time, so that what the game
     // waits for in real time (the server's answers) comes between them as it would.
     static void Frames(int count)
@@ -93,7 +99,10 @@ public static class Program
         for (int i = 0; i < count && !Engine.quitRequested; i++)
         {
             Stopwatch frameTime = Stopwatch.StartNew();
-            Engine.Frame();
+            if (!paused)
+            {
+                Engine.Frame();
+            }
             TimeSpan left = TimeSpan.FromSeconds(1f / 60f) - frameTime.Elapsed;
             if (left > TimeSpan.Zero)
             {

@@ -278,6 +278,17 @@ public class CombatTests : IClassFixture<GameFixture>
         Dictionary<string, object> capped = inactive.CalculateStageAdvance(ServerVarsModel.offlineCapInSeconds);
         Assert.Equal((double)capped["goldAccumulated"], (double)inactive.CalculateStageAdvance(ServerVarsModel.offlineCapInSeconds * 10)["goldAccumulated"]);
         Assert.True((int)capped["monstersKilled"] <= ServerVarsModel.inactiveGoldMonsterCap);
+
+        // from the host (its next start), a paused game plays no frames: the stage, the kills and the gold stand still
+        // while the frames' time passes
+        Engine.Quit();
+        Engine.Reset();
+        System.IO.StringWriter shown = new System.IO.StringWriter();
+        Program.Run(new System.IO.StringReader("frames 180\npause\nframes 180\nresume\nquit\n"), shown);
+        Engine.quitRequested = false;
+        string[] status = shown.ToString().Split('\n').Where(l => l.StartsWith("status: ")).ToArray();
+        Assert.StartsWith("status: stage ", status[2]);
+        Assert.Equal(status[2], status[3]);
     }
 
     [Fact]
