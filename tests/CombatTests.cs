@@ -82,7 +82,7 @@ public class CombatTests : IClassFixture<GameFixture>
         Engine.Frames(60);
         Dictionary<CoinDroppedItem, double> onGround = UnityEngine.Object.FindObjectsOfType(typeof(CoinDroppedItem)).Cast<CoinDroppedItem>().Where(c => c.IsOnGround()).ToDictionary(c => c, c => c.value);
         CoinDroppedItem coin = onGround.Keys.First();
-        Engine.Tap(GameFixture.ScreenPoint(coin.transform.position));
+        Engine.Tap(Camera.main.WorldToScreenPoint(coin.transform.position));
         Engine.Frames(2);
         Assert.False(coin.IsOnGround());
         double collected = onGround.Where(c => !c.Key.IsOnGround()).Sum(c => c.Value);
@@ -281,12 +281,8 @@ public class CombatTests : IClassFixture<GameFixture>
 
         // from the host (its next start), a paused game plays no frames: the stage, the kills and the gold stand still
         // while the frames' time passes
-        Engine.Quit();
-        Engine.Reset();
-        System.IO.StringWriter shown = new System.IO.StringWriter();
-        Program.Run(new System.IO.StringReader("frames 180\npause\nframes 180\nresume\nquit\n"), shown);
-        Engine.quitRequested = false;
-        string[] status = shown.ToString().Split('\n').Where(l => l.StartsWith("status: ")).ToArray();
+        string shown = GameFixture.PlayFromHost("frames 180\npause\nframes 180\nresume\nquit\n");
+        string[] status = shown.Split('\n').Where(l => l.StartsWith("status: ")).ToArray();
         Assert.StartsWith("status: stage ", status[2]);
         Assert.Equal(status[2], status[3]);
     }

@@ -60,12 +60,41 @@ public class GameFixture : IDisposable
         Engine.Frames(2);
     }
 
-    // Where a world position shows on the screen, through the (orthographic, unturned) main camera.
-    public static Vector2 ScreenPoint(Vector3 iWorld)
+    // A sync with the server, as the game's sync loop makes it: whether it succeeded, once it has answered.
+    public static bool Sync()
     {
-        Camera camera = Camera.main;
-        Vector3 offset = iWorld - camera.transform.position;
-        return new Vector2((offset.x / (camera.orthographicSize * camera.aspect) + 1) / 2 * Screen.width, (offset.y / camera.orthographicSize + 1) / 2 * Screen.height);
+        bool? synced = null;
+        AccountModel.instance.SyncPlayer(true, r => synced = r.IsSuccess);
+        Assert.True(FramesUntil(() => synced != null, 300));
+        return synced == true;
+    }
+
+    // The game started again from the host, which plays the script's lines; what the host printed.
+    public static string PlayFromHost(string script)
+    {
+        Engine.Quit();
+        Engine.Reset();
+        StringWriter shown = new StringWriter();
+        Program.Run(new StringReader(script), shown);
+        Engine.quitRequested = false;
+        return shown.ToString();
+    }
+
+    // The player's steps, with no exception logged on the way.
+    public static void AssertNoExceptionLogged(Action steps)
+    {
+        int exceptions = 0;
+        Application.LogCallback count = (condition, stackTrace, type) => exceptions += type == LogType.Exception ? 1 : 0;
+        Application.logMessageReceived += count;
+        try
+        {
+            steps();
+        }
+        finally
+        {
+            Application.logMessageReceived -= count;
+        }
+        Assert.Equal(0, exceptions);
     }
 
     public static bool FramesUntil(Func<bool> done, int maxFrames)

@@ -143,12 +143,8 @@ public class JobsCTests : IClassFixture<GameFixture>
         EquipmentDropScript chest = Find<EquipmentDropScript>();
         Assert.True(GameFixture.FramesUntil(() => chest.lwfSprite.currentAnimation == EquipmentDropAnimations.Idle, 300));
         // the player taps it from the host, whose next start drops it again at the stage
-        Engine.Quit();
-        Engine.Reset();
-        System.IO.StringWriter shown = new System.IO.StringWriter();
-        Program.Run(new System.IO.StringReader("frames 60\nlook\ntap EquipmentDropPrefab(Clone)/touchableButton\nquit\n"), shown);
-        Engine.quitRequested = false;
-        Assert.Contains("tappable: EquipmentDropPrefab(Clone)/touchableButton", shown.ToString());
+        string shown = GameFixture.PlayFromHost("frames 60\nlook\ntap EquipmentDropPrefab(Clone)/touchableButton\nquit\n");
+        Assert.Contains("tappable: EquipmentDropPrefab(Clone)/touchableButton", shown);
         equipment = Singleton<EquipmentModel>.instance;
         player = Singleton<PlayerModel>.instance;
         Assert.True(GameFixture.FramesUntil(() => equipment.GetBackpackCount() > before, 300));
@@ -211,16 +207,14 @@ public class JobsCTests : IClassFixture<GameFixture>
 
         // a skill fairy's chest lands, casts its skill and shows its icon; then the fairy and its chest are gone, with
         // nothing thrown on the way
-        int exceptions = 0;
-        Application.LogCallback count = (condition, stackTrace, type) => exceptions += type == LogType.Exception ? 1 : 0;
-        Application.logMessageReceived += count;
-        fairy = SpawnFairy(FairyReward.ActiveSkillCritBoost);
-        ChestLWFSprite chest = fairy.chestLWFSprite;
-        Assert.True(GameFixture.FramesUntil(() => { fairy.fairyButton.SimulateClick(); return chest.gameObject.activeSelf; }, 600));
-        Assert.True(GameFixture.FramesUntil(() => Singleton<ActiveSkillModel>.instance.IsSkillActive(ActiveSkillID.CritBoost), 600));
-        Assert.True(GameFixture.FramesUntil(() => fairy == null && chest == null, 600));
-        Application.logMessageReceived -= count;
-        Assert.Equal(0, exceptions);
+        GameFixture.AssertNoExceptionLogged(() =>
+        {
+            fairy = SpawnFairy(FairyReward.ActiveSkillCritBoost);
+            ChestLWFSprite chest = fairy.chestLWFSprite;
+            Assert.True(GameFixture.FramesUntil(() => { fairy.fairyButton.SimulateClick(); return chest.gameObject.activeSelf; }, 600));
+            Assert.True(GameFixture.FramesUntil(() => Singleton<ActiveSkillModel>.instance.IsSkillActive(ActiveSkillID.CritBoost), 600));
+            Assert.True(GameFixture.FramesUntil(() => fairy == null && chest == null, 600));
+        });
     }
 
     // Eggs come every few hours: the server's clock runs nine more hours ahead for two, and the pet model counts them
@@ -279,9 +273,7 @@ public class JobsCTests : IClassFixture<GameFixture>
         Singleton<PetController>.instance.SetPet(PetID.Pet1);
         Engine.Pause(true);
         game.Boot();
-        bool? synced = null;
-        Singleton<AccountModel>.instance.SyncPlayer(true, r => synced = r.IsSuccess);
-        Assert.True(GameFixture.FramesUntil(() => synced != null, 300));
+        GameFixture.Sync();
         Engine.Frames(60);
         pets = Singleton<PetModel>.instance;
         Assert.Equal(PetID.Pet1, pets.currentPet);

@@ -192,9 +192,7 @@ public class OnlineTests : IClassFixture<GameFixture>
         // its progress: the hero's level from its save and the prestige the server counted, which the next sync agrees with
         Assert.Equal(7, PlayerModel.instance.level);
         Assert.Equal(1, PlayerModel.instance.GetPrestigeCount());
-        bool? synced = null;
-        AccountModel.instance.SyncPlayer(true, r => synced = r.IsSuccess);
-        Assert.True(GameFixture.FramesUntil(() => synced != null, 300));
+        GameFixture.Sync();
         Engine.Frames(10);
         Assert.DoesNotContain(Debug.logLines, l => l.Contains("Prestige count off sync"));
         CloseAllPanels();
@@ -310,7 +308,7 @@ public class OnlineTests : IClassFixture<GameFixture>
         Assert.True(GameFixture.FramesUntil(() => (crate = (CrateButtonScript)UnityEngine.Object.FindObjectOfType(typeof(CrateButtonScript))) != null, 300));
         Assert.Equal(diamonds - PerkModel.instance.GetPerkCost(PerkID.ClanMakeItRain), PlayerModel.instance.Diamonds);
         double gold = PlayerModel.instance.gold;
-        Engine.Tap(GameFixture.ScreenPoint(crate.button.transform.position));
+        Engine.Tap(Camera.main.WorldToScreenPoint(crate.button.transform.position));
         Assert.True(GameFixture.FramesUntil(() => PlayerModel.instance.gold >= gold + PerkModel.instance.GetTotalClanMakeItRainAmount() * 0.99, 2400));
         ClanMember info = null;
         ClanController.instance.GetClanMemberInfoNonClan(friend, m => info = m);
@@ -520,10 +518,8 @@ public class OnlineTests : IClassFixture<GameFixture>
             Assert.Equal(StageType.ClanDungeon, StageLogicController.instance.currentStageType);
             ClanDungeonScript dungeon = UnityEngine.Object.FindObjectsOfType<ClanDungeonScript>().Single();
             string dealt = null;
-            int exceptions = 0, taps = 2;
-            Application.LogCallback count = (condition, stackTrace, type) => exceptions += type == LogType.Exception ? 1 : 0;
-            Application.logMessageReceived += count;
-            Assert.True(GameFixture.FramesUntil(() =>
+            int taps = 2;
+            GameFixture.AssertNoExceptionLogged(() => Assert.True(GameFixture.FramesUntil(() =>
             {
                 if (dungeon == null) return true;
                 dealt = dungeon.didXDamageText.text;
@@ -531,9 +527,7 @@ public class OnlineTests : IClassFixture<GameFixture>
                 bool running = int.TryParse(dungeon.timerText.text, out int left) && left < ServerVarsModel.clanDungoenPlayTime;
                 if (ended || running && taps-- > 0) GameFixture.TapScreen();
                 return false;
-            }, 60 * (int)(ServerVarsModel.clanDungoenPlayTime + 20)));
-            Application.logMessageReceived -= count;
-            Assert.Equal(0, exceptions);
+            }, 60 * (int)(ServerVarsModel.clanDungoenPlayTime + 20))));
             Assert.Equal(StageType.Main, StageLogicController.instance.currentStageType);
             Assert.True(GameFixture.FramesUntil(() => Panel<ClanDungeonPanel>() != null, 300));
             return dealt;
@@ -552,15 +546,9 @@ public class OnlineTests : IClassFixture<GameFixture>
         // before the next free fight, the panel, opened again with the clan's members, plays for the diamonds it shows, with
         // the member's hero beside the player: the two taps and the hero's play finish the boss; the diamonds stay spent
         // after a restart
-        void Sync()
-        {
-            bool? synced = null;
-            AccountModel.instance.SyncPlayer(true, r => synced = r.IsSuccess);
-            Assert.True(GameFixture.FramesUntil(() => synced != null, 300));
-        }
         // (the counts first settled with the server's: a sync drops a reward's diamonds that an earlier test's reward
         // animation added after the server had counted them)
-        Sync();
+        GameFixture.Sync();
         int cost = (int)(long)after["dungeon_diamond_cost"];
         PlayerModel.instance.AddDiamonds(cost, DiamondTransactionType.Local);
         int diamonds = PlayerModel.instance.Diamonds;
@@ -573,7 +561,7 @@ public class OnlineTests : IClassFixture<GameFixture>
         Assert.True(GameFixture.FramesUntil(() => PlayerModel.instance.Diamonds == diamonds - cost, 300));
         Engine.Pause(true);
         game.Boot();
-        Sync();
+        GameFixture.Sync();
         Assert.Equal(diamonds - cost, PlayerModel.instance.Diamonds);
         LeaveClan();
     }
@@ -604,10 +592,7 @@ public class OnlineTests : IClassFixture<GameFixture>
         // the game restarts: the old scene's OnDestroy handlers unsubscribe from the singletons destroyed before them
         Assert.DoesNotContain(Debug.logLines.Skip(logged), l => l.Contains("NullReferenceException"));
         Assert.Equal(playerID, AccountModel.instance.playerID);
-        bool? synced = null;
-        AccountModel.instance.SyncPlayer(true, r => synced = r.IsSuccess);
-        Assert.True(GameFixture.FramesUntil(() => synced != null, 300));
-        Assert.True(synced);
+        Assert.True(GameFixture.Sync());
         CloseAllPanels();
     }
 }
