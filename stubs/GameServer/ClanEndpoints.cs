@@ -534,10 +534,7 @@ namespace GameServer
 			}
 			else
 			{
-				int cost = (int)CellNumber(FindRow("PerkInfo", "PerkID", "ClanMakeItRain"), "BaseCost");
-				if (Diamonds(player) < cost)
-					throw new ServerError(409, "Not enough diamonds");
-				player.diamondSpentServer += cost;
+				SpendDiamonds(player, (int)CellNumber(FindRow("PerkInfo", "PerkID", "ClanMakeItRain"), "BaseCost"));
 			}
 			player.cratesShared++;
 			PostClanMessage(clan, player, "MakeItRain", string.Empty);
@@ -622,9 +619,7 @@ namespace GameServer
 			if (iRequest.GetBool("use_diamonds"))
 			{
 				// the game spends the fight's cost as server spending once this answers (ClanDungeonScript.ContributeCallBack)
-				if (Diamonds(player) < dungeonDiamondCost)
-					throw new ServerError(409, "Not enough diamonds");
-				player.diamondSpentServer += dungeonDiamondCost;
+				SpendDiamonds(player, dungeonDiamondCost);
 			}
 			else if ((now - player.lastDungeonContribution).TotalMinutes < dungeonFreePlayMinutes)
 				throw new ServerError(406, "No free attack yet");

@@ -49,6 +49,16 @@ namespace GameServer
 				+ iPlayer.diamondReceivedServer + iPlayer.diamondReceivedFairy - iPlayer.diamondSpentServer;
 		}
 
+		/// <summary>
+		/// A diamond spend the server counts, refused when the player's diamonds do not cover it.
+		/// </summary>
+		private static void SpendDiamonds(Player iPlayer, int iCost)
+		{
+			if (Diamonds(iPlayer) < iCost)
+				throw new ServerError(409, "Not enough diamonds");
+			iPlayer.diamondSpentServer += iCost;
+		}
+
 		private static void AddDiamondFields(Player iPlayer, Dictionary<string, object> iAnswer)
 		{
 			iAnswer["diamond_received_server"] = iPlayer.diamondReceivedServer;
@@ -179,10 +189,8 @@ namespace GameServer
 			double b = ArtifactCostBase();
 			double totalRelicsSpent = (n * Math.Pow(b, n) + (n + 1) * Math.Pow(b, n + 1)) * (float)Var("artifactSalvageCostBaseScale", 10);
 			int cost = Math.Min(Convert.ToInt32(Math.Pow((float)Var("artifactSalvagePowerBase", 3.2), Math.Log(totalRelicsSpent, (float)Var("artifactSalvageLogBase", 8)))) + (int)Var("minimumSalvageCost", 43), (int)Var("maximumSalvageCost", 5000));
-			if (Diamonds(player) < cost)
-				throw new ServerError(409, "Not enough diamonds");
+			SpendDiamonds(player, cost);
 			double relics = Math.Floor(n * Math.Pow(b, n)) + artifact.relicsSpent;
-			player.diamondSpentServer += cost;
 			player.relics += relics;
 			player.artifacts.Remove(artifact.id);
 			Dictionary<string, object> answer = new Dictionary<string, object> {
@@ -469,9 +477,7 @@ namespace GameServer
 		{
 			Player player = GetPlayer(iRequest);
 			int cost = player.skillPointsSpent * 5 + maxTalents;
-			if (Diamonds(player) < cost)
-				throw new ServerError(409, "Not enough diamonds");
-			player.diamondSpentServer += cost;
+			SpendDiamonds(player, cost);
 			player.skillPointsSpent = 0;
 			player.skillLevels.Clear();
 			Dictionary<string, object> answer = SkillPointFields(player);

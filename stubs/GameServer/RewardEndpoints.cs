@@ -194,9 +194,7 @@ namespace GameServer
 				throw new ServerError(404, "Not in today's shop: " + shopId);
 			if (slot.countLeft <= 0)
 				throw new ServerError(406, "Sold out");
-			if (Diamonds(player) < slot.cost)
-				throw new ServerError(409, "Not enough diamonds");
-			player.diamondSpentServer += slot.cost;
+			SpendDiamonds(player, slot.cost);
 			slot.countLeft--;
 			List<int> salvage = SalvageList(iRequest);
 			List<object> rewards = new List<object>();
@@ -242,9 +240,7 @@ namespace GameServer
 		{
 			Player player = GetPlayer(iRequest);
 			int cost = (int)Var("goldenEggDiamondCost", 500);
-			if (Diamonds(player) < cost)
-				throw new ServerError(409, "Not enough diamonds");
-			player.diamondSpentServer += cost;
+			SpendDiamonds(player, cost);
 			Dictionary<string, object> answer = new Dictionary<string, object> {
 				{ "did_purchase", true },
 				{ "rewards", new List<object> { RewardItem("pet", GivePet(player, RandomPet(), 1)) } }
