@@ -215,13 +215,17 @@ public static class Program
         }
         else if (singleton is HUD hud)
         {
-            hud.dailyRewardButtonScript.dailyRewardButton.gameObject.AddComponent<UILocationInfo>();
+            // the daily reward button that the HUD scales and places is the DailyRewardButton's own
+            UnityEngine.Object.Destroy(hud.dailyRewardButton.gameObject);
+            hud.dailyRewardButton = hud.dailyRewardButtonScript.dailyRewardButton;
             // the buttons that the HUD slides in and out; the offline and cheater gold buttons wait outside
             foreach (tk2dUIItem button in new[] { hud.tournamentButton, hud.dailyRewardButton, hud.inactiveGoldButton, hud.cheaterGoldButton, hud.eggsButton, hud.announcementButton })
             {
                 button.gameObject.AddComponent<UILocationInfo>().moveInOnStart = button != hud.inactiveGoldButton && button != hud.cheaterGoldButton;
             }
             hud.cheaterGoldButton.gameObject.AddComponent<CheaterGoldButtonScript>();
+            // shown by ShowCheaterGoldButton only
+            hud.cheaterGoldButton.gameObject.SetActive(false);
             // the script of the eggs button, which hatches the waiting eggs, and the Valentine's event's button
             hud.eggsButton.gameObject.AddComponent<EggsButton>();
             Child<ValentinesButtonScript>(hud.transform, "ValentinesButton");
@@ -229,6 +233,11 @@ public static class Program
             {
                 Child<ActiveSkillButton>(hud.activeSkillButtonsGO.transform, "ActiveSkillButton" + id).activeSkillID = id;
             }
+        }
+        else if (singleton is ArtifactListScript artifactList)
+        {
+            // an artifact's multi-buy button, shown after quick upgrades
+            artifactList.listItemPrefab.GetComponent<ArtifactListItemScript>().multiBuyButton.gameObject.SetActive(false);
         }
         else if (singleton is BossButtonScript bossButton)
         {
@@ -394,8 +403,13 @@ public static class Program
         prestige.infoButton.sendMessageTarget = prestige.gameObject;
         prestige.infoButton.SendMessageOnClickMethodName = "InfoButtonHandler";
 
-        // the fairy's video panel stays open through the video: its code closes it on No or on Collect (FairyScript)
-        Resources.Load<FairyPanelScript>("Prefabs/FairyPanelPrefab").pressButtonDestroyPanel = false;
+        // the fairy's video panel stays open through the video: its code closes it on No or on Collect (FairyScript), its
+        // only ways out, so it has no close buttons
+        FairyPanelScript fairyPanel = Resources.Load<FairyPanelScript>("Prefabs/FairyPanelPrefab");
+        fairyPanel.pressButtonDestroyPanel = false;
+        UnityEngine.Object.Destroy(fairyPanel.smallCloseButton.gameObject);
+        UnityEngine.Object.Destroy(fairyPanel.bigCloseButton.gameObject);
+        fairyPanel.smallCloseButton = fairyPanel.bigCloseButton = null;
 
         // the script a prefab holds where the code makes the panel from its path and never asks for it by its type
         Resources.Load<AccountVerifyPanelScript>("Prefabs/AccountVerifyPanelPrefab");
@@ -439,6 +453,19 @@ public static class Program
         clanCreate.stageRequirementText = clanCreate.selectedStageText;
         ClanMessageListItem clanMessage = Resources.Load<ClanChatPanel>("Prefabs/ClanPrefabs/ClanChatPanel").messageListItemPrefab.GetComponent<ClanMessageListItem>();
         clanMessage.clanChatViewProfilePanelButtonBoxCollider = clanMessage.clanChatViewProfilePanelButton.gameObject.AddComponent<BoxCollider>();
+        // the create panel's two switches, public or private and global or country; the pass code's text, button and icon,
+        // shown for a private clan, and with them the clan code's text, shown in the settings
+        clanCreate.privacyToggle.selectionCount = clanCreate.visibilityToggle.selectionCount = 2;
+        foreach (Component part in new Component[] { clanCreate.passCodeText, clanCreate.refreshPassCodeButton, clanCreate.refreshPassCodeIcon })
+        {
+            part.transform.SetParent(clanCreate.passCode.transform, false);
+        }
+        clanCreate.passCode.transform.SetParent(clanCreate.codes.transform, false);
+        clanCreate.clanCodeText.transform.SetParent(clanCreate.codes.transform, false);
+        // the icon chooser's icon holds no create panel (the create panel is a panel of its own)
+        ClanChooseIconListItem clanIcon = Resources.Load<ClanChooseIconPanelScript>("Prefabs/ClanPrefabs/ClanChooseIconPanel").listItemPrefab.GetComponent<ClanChooseIconListItem>();
+        UnityEngine.Object.Destroy(clanIcon.clanCreatePanel.gameObject);
+        clanIcon.clanCreatePanel = null;
         // the clan boss fight: its two health bars, a shadow hero for each sailor, and the heroes' texture that their equipment
         // is drawn on; the clan member info's hero is one of them
         ClanMemberInfoPanel memberInfo = Resources.Load<ClanMemberInfoPanel>("Prefabs/ClanPrefabs/ClanMemberInfoPanel");
@@ -468,8 +495,14 @@ public static class Program
             lightning.EndObject = Child<Transform>(lightning.transform, "EndObject").gameObject;
         }
 
-        // the equipment look panel's rows, of eight looks each (EquipmentInfoPanel.InitLookPanel)
-        EquipmentLookRowScript lookRow = Resources.Load<EquipmentSalvagePanel>("Prefabs/EquipmentSalvagePanel").lookPanel.lookRowPrefab.GetComponent<EquipmentLookRowScript>();
+        // the equipment look panel, shown by InitLookPanel, whose container of looks and closing blocker ClosePanel hides;
+        // its rows, of eight looks each
+        EquipmentInfoPanel lookPanel = Resources.Load<EquipmentSalvagePanel>("Prefabs/EquipmentSalvagePanel").lookPanel;
+        lookPanel.lookPanel.SetActive(false);
+        lookPanel.panelContainer.transform.SetParent(lookPanel.lookPanel.transform, false);
+        lookPanel.closingBlocker.transform.SetParent(lookPanel.panelContainer.transform, false);
+        lookPanel.container.SetParent(lookPanel.panelContainer.transform, false);
+        EquipmentLookRowScript lookRow = lookPanel.lookRowPrefab.GetComponent<EquipmentLookRowScript>();
         lookRow.iconList = Children<EquipmentLookIconScript>(lookRow, "icon", 8).ToList();
     }
 

@@ -170,9 +170,13 @@ public class JobsCTests : IClassFixture<GameFixture>
         panel = Singleton<PanelModel>.instance.CreateEquipmentSalvagePanel();
         panel.InitPanel(worn);
         Assert.False(panel.yesButton.gameObject.activeSelf);
-        // its morph button opens the looks to choose for it
+        // its morph button opens the looks to choose for it; closed, they give the panel back
+        Assert.False(panel.lookPanel.closingBlocker.gameObject.activeInHierarchy);
         panel.morphButton.SimulateClick();
         Assert.Contains(panel.lookPanel.container.GetComponentsInChildren<EquipmentLookIconScript>(), i => i.applyButton.enabled);
+        panel.lookPanel.closingBlocker.SimulateClick();
+        Assert.True(panel.panelGO.activeInHierarchy);
+        Assert.False(panel.lookPanel.closingBlocker.gameObject.activeInHierarchy);
         panel.bigCloseButton.SimulateClick();
         Singleton<EquipmentController>.instance.FeedEquipment(worn);
         Engine.Frames(30);

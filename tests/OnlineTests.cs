@@ -254,12 +254,20 @@ public class OnlineTests : IClassFixture<GameFixture>
         Assert.DoesNotContain("COUNTRY_NAME_", create.countryText.text);
         create.clanNameInputField.text = name;
         create.descriptionInputField.text = "ours";
+        // switched to private and to the player's country; the clan's codes show only in its settings
+        Assert.False(create.refreshPassCodeButton.gameObject.activeInHierarchy);
+        create.privateButton.SimulateClick();
+        create.countryButton.SimulateClick();
         create.createButton.SimulateClick();
         Panel<AlertPanelScript>().yesButton.SimulateClick();
         Assert.True(GameFixture.FramesUntil(() => ClanModel.instance.myClan != null, 300));
         Clan mine = ClanModel.instance.myClan;
         Assert.Equal(name, mine.name);
         Assert.Equal(0, mine.stageRequirement);
+        Assert.NotEmpty(mine.passCode);
+        var founded = OtherPlayerCall(OtherPlayer(), "/clan/info", new Dictionary<string, object> { { "clan_code", mine.clanID } });
+        Assert.True((bool)founded["private"]);
+        Assert.Equal(AccountModel.instance.countryCode, founded["country_code"]);
         Assert.Equal(diamonds - ServerVarsModel.createClanCost, PlayerModel.instance.Diamonds);
         Assert.True(GameFixture.FramesUntil(() => Panel<ClanChatPanel>() != null, 60));
 
@@ -268,14 +276,14 @@ public class OnlineTests : IClassFixture<GameFixture>
         OtherPlayerCall(other, "/player/change_name", new Dictionary<string, object> { { "display_name", "Friend" } });
         string otherClan = "Other" + Guid.NewGuid().ToString("N").Substring(0, 8);
         var founder = OtherPlayer();
-        OtherPlayerCall(founder, "/clan/create", new Dictionary<string, object> { { "name", otherClan }, { "description", "theirs" } });
+        string otherCode = (string)OtherPlayerCall(founder, "/clan/create", new Dictionary<string, object> { { "name", otherClan }, { "description", "theirs" } })["clan_code"];
         List<Clan> found = null;
         ClanController.instance.ClanSearch(list => found = list);
         Assert.True(GameFixture.FramesUntil(() => found != null, 300));
         Assert.Contains(found, c => c.name == otherClan);
         Assert.DoesNotContain(found, c => c.clanID == mine.clanID);
 
-        OtherPlayerCall(other, "/clan/join", new Dictionary<string, object> { { "clan_code", mine.clanID } });
+        OtherPlayerCall(other, "/clan/join", new Dictionary<string, object> { { "clan_code", mine.clanID }, { "password", mine.passCode } });
         OtherPlayerCall(other, "/clan/forum/post_message", new Dictionary<string, object> { { "message", "hi from friend" } });
         bool? posted = null;
         ClanController.instance.ClanPostMessage("hello clan", ok => posted = ok);
@@ -340,6 +348,31 @@ public class OnlineTests : IClassFixture<GameFixture>
         ClanController.instance.ClanLeaderboard((above, same, below, topTen) => top = topTen, true);
         Assert.True(GameFixture.FramesUntil(() => top != null, 300));
         Assert.Contains(top, c => c.name == name);
+
+        // the member list, opened from the chat, leaves the clan: the chat is still open
+        GameFixture.AssertNoExceptionLogged(() =>
+        {
+            Panel<ClanChatPanel>().clanMemberButton.SimulateClick();
+            Assert.True(GameFixture.FramesUntil(() => Panel<ClanMemberListPanelScript>() != null, 300));
+            Panel<ClanMemberListPanelScript>().leaveClanButton.SimulateClick();
+            Panel<AlertPanelScript>().yesButton.SimulateClick();
+            Assert.True(GameFixture.FramesUntil(() => AlertShown("CLAN_MEMBER_LIST_SUCCESSFUL_LEAVE"), 300));
+        });
+        Assert.Null(ClanModel.instance.myClan);
+        CloseAllPanels();
+        // the next clan's chat holds its own messages only
+        OtherPlayerCall(founder, "/clan/forum/post_message", new Dictionary<string, object> { { "message", "welcome" } });
+        bool? joined = null;
+        ClanController.instance.ClanJoin(otherCode, ok => joined = ok, found.First(c => c.name == otherClan));
+        Assert.True(GameFixture.FramesUntil(() => joined != null, 300));
+        messages = null;
+        ClanController.instance.ClanGetNewMessages(list => messages = list);
+        Assert.True(GameFixture.FramesUntil(() => messages != null, 300));
+        PanelModel.instance.CreateClanChatPanel(false, DateTime.MinValue, DateTime.MinValue);
+        Engine.Frames(2);
+        List<string> shown = UnityEngine.Object.FindObjectsOfType<ClanMessageListItem>().Select(i => i.chatMsgText.text).ToList();
+        Assert.Contains("welcome", shown);
+        Assert.DoesNotContain(shown, t => t == "hello clan" || t == "hi from friend");
         LeaveClan();
     }
 

@@ -72,7 +72,7 @@ public class ClanModel : Singleton<ClanModel>, ISavable<ISavableGlobal>, IServer
 		{
 			ClanChangedDelegate(myClan);
 		}
-		if (CurrClanMemberNumberChanged != null)
+		if (CurrClanMemberNumberChanged != null && clan != null)
         {
 			if (myClan == null)
             {
