@@ -305,7 +305,7 @@ namespace UnityEngine
 		}
 
 		// Serialized fields as the engine's loader leaves them: a missing component reference gets the object's own
-		// component of that type, or else (like a GameObject reference) a blank child object (up to WireDepth
+		// component of that type, or else (like a GameObject reference) a blank child object, or blank prefab (up to WireDepth
 		// levels); a null string is "", a null array or list is empty, a null serializable class of the game gets
 		// a new instance.
 		static void Wire(MonoBehaviour mb, int depth)
@@ -328,8 +328,10 @@ namespace UnityEngine
 					if (own != null) { f.SetValue(mb, own); continue; }
 					if (depth >= WireDepth) continue;
 					if (ft != typeof(GameObject) && (ft.IsAssignableFrom(type) || (!typeof(Transform).IsAssignableFrom(ft) && OnChain(mb.owner, ft)))) continue;
-					GameObject child = new GameObject(f.Name);
-					child.xf.SetParent(mb.owner.xf, false);
+					// a field named ...Prefab holds a prefab: an asset outside the scene, which Instantiate copies
+					bool prefab = f.Name.EndsWith("Prefab", StringComparison.Ordinal);
+					GameObject child = new GameObject(f.Name, prefab);
+					if (!prefab) child.xf.SetParent(mb.owner.xf, false);
 					child.blank = true;
 					value = ft == typeof(GameObject) ? child : (object)AddComponent(child, ft, depth + 1, false);
 				}
