@@ -495,9 +495,15 @@ public static class Program
             lightning.EndObject = Child<Transform>(lightning.transform, "EndObject").gameObject;
         }
 
-        // the equipment look panel, shown by InitLookPanel, whose container of looks and closing blocker ClosePanel hides;
+        // the equipment salvage panel's own parts, under its body, which InitLookPanel hides while the looks are shown
+        EquipmentSalvagePanel salvagePanel = Resources.Load<EquipmentSalvagePanel>("Prefabs/EquipmentSalvagePanel");
+        foreach (Component part in new Component[] { salvagePanel.title, salvagePanel.description, salvagePanel.yesButtonText, salvagePanel.noButtonText, salvagePanel.levelText, salvagePanel.bonusText, salvagePanel.diamondText, salvagePanel.yesButton, salvagePanel.noButton, salvagePanel.morphButton, salvagePanel.smallCloseButton, salvagePanel.bigCloseButton })
+        {
+            part.transform.SetParent(salvagePanel.panelGO.transform, false);
+        }
+        // beside them the look panel, shown by InitLookPanel, whose container of looks and closing blocker ClosePanel hides;
         // its rows, of eight looks each
-        EquipmentInfoPanel lookPanel = Resources.Load<EquipmentSalvagePanel>("Prefabs/EquipmentSalvagePanel").lookPanel;
+        EquipmentInfoPanel lookPanel = salvagePanel.lookPanel;
         lookPanel.lookPanel.SetActive(false);
         lookPanel.panelContainer.transform.SetParent(lookPanel.lookPanel.transform, false);
         lookPanel.closingBlocker.transform.SetParent(lookPanel.panelContainer.transform, false);

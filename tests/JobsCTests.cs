@@ -174,8 +174,9 @@ public class JobsCTests : IClassFixture<GameFixture>
         Assert.False(panel.lookPanel.closingBlocker.gameObject.activeInHierarchy);
         panel.morphButton.SimulateClick();
         Assert.Contains(panel.lookPanel.container.GetComponentsInChildren<EquipmentLookIconScript>(), i => i.applyButton.enabled);
+        Assert.False(panel.morphButton.gameObject.activeInHierarchy || panel.smallCloseButton.gameObject.activeInHierarchy);
         panel.lookPanel.closingBlocker.SimulateClick();
-        Assert.True(panel.panelGO.activeInHierarchy);
+        Assert.True(panel.morphButton.gameObject.activeInHierarchy && panel.smallCloseButton.gameObject.activeInHierarchy);
         Assert.False(panel.lookPanel.closingBlocker.gameObject.activeInHierarchy);
         panel.bigCloseButton.SimulateClick();
         Singleton<EquipmentController>.instance.FeedEquipment(worn);
