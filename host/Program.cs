@@ -146,6 +146,13 @@ public static class Program
             InstanceController.RegisterInstance(singleton);
             sceneObjects.Add(go);
         }
+        // the list whose rows the equipment controller animates is the equipment tab's, a scene object of its own
+        if (sceneName != "LoadingScene")
+        {
+            EquipmentController equipmentController = (EquipmentController)InstanceController.GetInstance(typeof(EquipmentController));
+            UnityEngine.Object.Destroy(equipmentController.scrollList.gameObject);
+            equipmentController.scrollList = (EquipmentScrollListScript)InstanceController.GetInstance(typeof(EquipmentScrollListScript));
+        }
         foreach (GameObject go in sceneObjects)
         {
             go.SetActive(true);

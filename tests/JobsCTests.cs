@@ -150,6 +150,8 @@ public class JobsCTests : IClassFixture<GameFixture>
         Assert.True(GameFixture.FramesUntil(() => equipment.GetBackpackCount() > before, 300));
         CollectRewards();
         Assert.Equal(0, equipment.GetUncollectedEquipments());
+        // the equipment tab shows a row for each piece
+        Assert.Equal(equipment.GetBackpackCount(), UnityEngine.Object.FindObjectsOfType<EquipmentListItemScript>().Count(i => i.currentEquipment != null));
 
         EquipmentInfo worn = equipment.GetBackpackEquipment().Last();
         Singleton<EquipmentController>.instance.EquipEquipment(worn);
