@@ -326,9 +326,15 @@ public class OnlineTests : IClassFixture<GameFixture>
         Panel<ClanChatPanel>().clanMemberButton.SimulateClick();
         Func<ClanMemberInfoPanel> friendInfo = () =>
         {
-            Assert.True(GameFixture.FramesUntil(() => UnityEngine.Object.FindObjectsOfType<ClanMemberListItemScript>().Any(i => i.nameText.text == "Friend"), 300));
-            Engine.Frame();
-            UnityEngine.Object.FindObjectsOfType<ClanMemberListItemScript>().First(i => i.nameText.text == "Friend").infoButton.SimulateClick();
+            // (a row takes clicks from its Start, a frame after it is made: the list may be made again meanwhile)
+            Assert.True(GameFixture.FramesUntil(() =>
+            {
+                if (Panel<ClanMemberInfoPanel>() == null)
+                {
+                    UnityEngine.Object.FindObjectsOfType<ClanMemberListItemScript>().FirstOrDefault(i => i.nameText.text == "Friend")?.infoButton.SimulateClick();
+                }
+                return Panel<ClanMemberInfoPanel>() != null;
+            }, 300));
             return Panel<ClanMemberInfoPanel>();
         };
         ClanMemberInfoPanel memberInfo = friendInfo();
@@ -352,8 +358,11 @@ public class OnlineTests : IClassFixture<GameFixture>
         // the member list, opened from the chat, leaves the clan: the chat is still open
         GameFixture.AssertNoExceptionLogged(() =>
         {
+            // (the list opened before is still open) a new list, whose leave button takes clicks from its Start
+            ClanMemberListPanelScript[] opened = UnityEngine.Object.FindObjectsOfType<ClanMemberListPanelScript>();
             Panel<ClanChatPanel>().clanMemberButton.SimulateClick();
-            Assert.True(GameFixture.FramesUntil(() => Panel<ClanMemberListPanelScript>() != null, 300));
+            Assert.True(GameFixture.FramesUntil(() => !opened.Contains(Panel<ClanMemberListPanelScript>()), 300));
+            Engine.Frame();
             Panel<ClanMemberListPanelScript>().leaveClanButton.SimulateClick();
             Panel<AlertPanelScript>().yesButton.SimulateClick();
             Assert.True(GameFixture.FramesUntil(() => AlertShown("CLAN_MEMBER_LIST_SUCCESSFUL_LEAVE"), 300));
