@@ -124,10 +124,10 @@ public class AssetBundleController : Singleton<AssetBundleController>
 				object obj = request.asset;
 				asset = (T)obj;
 			}
-			if (callback != null)
-			{
-				callback(asset);
-			}
+		}
+		if (callback != null)
+		{
+			callback(asset);
 		}
 		yield return null;
 	}
