@@ -30,12 +30,13 @@ public class TranslateScript : MonoBehaviour
 	void OnEnable()
 	{
 		Timing.KillCoroutines("Translate");
-		Timing.RunCoroutine(this.Translate());
+		Timing.RunCoroutine(this.Translate(), "Translate");
 	}
 
 	IEnumerator<float> Translate()
 	{
-		while(repeat){
+		if (translations.Length == 0) yield break;
+		do{
 
 			foreach(Translation currTranslation in translations){
 
@@ -53,7 +54,7 @@ public class TranslateScript : MonoBehaviour
 					if(this != null)
 					{
 						if (isLocal) {
-							gameObject.transform.localPosition = startingPos + Vector3.up * UnityEngine.Random.Range(-currTranslation.translateDist_Y, currTranslation.translateDist_Y) + Vector3.right * UnityEngine.Random.Range(-currTranslation.translateDist_X, currTranslation.translateDist_X);
+							gameObject.transform.localPosition = (transform.parent != null ? transform.parent.InverseTransformPoint(startingPos) : startingPos) + Vector3.up * UnityEngine.Random.Range(-currTranslation.translateDist_Y, currTranslation.translateDist_Y) + Vector3.right * UnityEngine.Random.Range(-currTranslation.translateDist_X, currTranslation.translateDist_X);
 						} else {
 							gameObject.transform.position = startingPos + Vector3.up * UnityEngine.Random.Range(-currTranslation.translateDist_Y, currTranslation.translateDist_Y) + Vector3.right * UnityEngine.Random.Range(-currTranslation.translateDist_X, currTranslation.translateDist_X);
 						}
@@ -69,7 +70,7 @@ public class TranslateScript : MonoBehaviour
 					}
 				}
 			}
-		}
+		} while(repeat);
 	}
 
 	public void DisableTranslation()
