@@ -180,6 +180,17 @@ public class JobsCTests : IClassFixture<GameFixture>
         panel.lookPanel.closingBlocker.SimulateClick();
         Assert.True(panel.morphButton.gameObject.activeInHierarchy && panel.smallCloseButton.gameObject.activeInHierarchy);
         Assert.False(panel.lookPanel.closingBlocker.gameObject.activeInHierarchy);
+        // a look chosen is sent as the looks close, and so is the first look, chosen back once they are open again
+        int sent = Debug.logLines.Count(l => l.StartsWith("[Server Request:") && l.Contains("/equipment/customize?"));
+        for (int change = 1; change <= 2; change++)
+        {
+            panel.morphButton.SimulateClick();
+            Engine.Frame();
+            EquipmentLookIconScript[] looks = panel.lookPanel.container.GetComponentsInChildren<EquipmentLookIconScript>().Where(i => i.applyButton.enabled).ToArray();
+            looks.First(i => !i.current.activeSelf && (i == looks[0] || i.original.activeSelf)).applyButton.SimulateClick();
+            panel.lookPanel.closingBlocker.SimulateClick();
+            Assert.True(GameFixture.FramesUntil(() => Debug.logLines.Count(l => l.StartsWith("[Server Request:") && l.Contains("/equipment/customize?")) == sent + change, 60));
+        }
         panel.bigCloseButton.SimulateClick();
         Singleton<EquipmentController>.instance.FeedEquipment(worn);
         Engine.Frames(30);

@@ -57,6 +57,7 @@ public class EquipmentInfoPanel : MonoBehaviour
 			salvagePanelGO = salvagePanel;
 			salvagePanelGO.SetActive(false);
 			lookPanel.SetActive(true);
+			panelContainer.SetActive(true);
 			currentCategory = category;
 			canvas.worldCamera = Singleton<HUD>.instance.HUDCamera;
 
@@ -162,6 +163,7 @@ public class EquipmentInfoPanel : MonoBehaviour
 	void ClosePanel()
 	{
 		CallServer();
+		isInit = false;
 
 		panelContainer.SetActive(false);
 		salvagePanelGO.SetActive(true);
@@ -173,12 +175,17 @@ public class EquipmentInfoPanel : MonoBehaviour
 		EquipmentCategory previousCategory = currentCategory;
 		if (originalLook != finalLook)
 		{
+			EquipmentID sentLook = finalLook;
 			ServerAPI.EquipmentChangeLook(originalEquipmentInfo.uniqueID, finalLook.ToString(), (ServerResponse result) =>
 			{
 				if (!result.IsSuccess)
 				{
 					//Error
 					Singleton<EquipmentModel>.instance.UpdateEquippedEquipmentLook(previousCategory, originalLook);
+				}
+				else
+				{
+					originalLook = sentLook;
 				}
 			}, null);
 		}
