@@ -54,17 +54,22 @@ public class EquipmentListItemScript : MonoBehaviour
 
 		UpdateLanguage(LocalizationModel.currentLanguage);
 
-		Singleton<EquipmentModel>.instance.EquipmentModifierChangedDelegate += (int _uniqueID, EquipmentInfo _info)=>{
-			if(currentEquipment != null && currentEquipment.uniqueID == _uniqueID)
-			{
-				Init(_info);
-			}
-		};
+		Singleton<EquipmentModel>.instance.EquipmentModifierChangedDelegate += EquipmentModifierChanged;
 	}//Start
+
+	private void EquipmentModifierChanged(int _uniqueID, EquipmentInfo _info)
+	{
+		if(currentEquipment != null && currentEquipment.uniqueID == _uniqueID)
+		{
+			Init(_info);
+		}
+	}//EquipmentModifierChanged
 
 	void OnDestroy()
 	{
 		Singleton<EquipmentModel>.instance.UpdatedLook -= UpdatedLook;
+		Singleton<LocalizationModel>.instance.LanguageChangedDelegate -= UpdateLanguage;
+		Singleton<EquipmentModel>.instance.EquipmentModifierChangedDelegate -= EquipmentModifierChanged;
 	}//OnDestroy
 
 	void UpdatedLook(EquipmentCategory category, EquipmentID newLookID)
