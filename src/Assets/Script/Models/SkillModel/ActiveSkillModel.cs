@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 public class ActiveSkillModel : Singleton<ActiveSkillModel>, ISavable<ISavableGlobal>, ISavableGlobal
@@ -57,7 +58,7 @@ public class ActiveSkillModel : Singleton<ActiveSkillModel>, ISavable<ISavableGl
                 skillInfo.amounts = new List<double>(amounts.Length);
                 for (int j = 0; j < amounts.Length; ++j)
                 {
-                    skillInfo.amounts.Add(double.Parse(amounts[j]));
+                    skillInfo.amounts.Add(double.Parse(amounts[j], CultureInfo.InvariantCulture));
                 }
             }
 
@@ -67,7 +68,7 @@ public class ActiveSkillModel : Singleton<ActiveSkillModel>, ISavable<ISavableGl
                 skillInfo.costs = new List<double>(costs.Length);
                 for (int j = 0; j < costs.Length; ++j)
                 {
-                    skillInfo.costs.Add(double.Parse(costs[j]));
+                    skillInfo.costs.Add(double.Parse(costs[j], CultureInfo.InvariantCulture));
                 }
             }
 
@@ -77,7 +78,7 @@ public class ActiveSkillModel : Singleton<ActiveSkillModel>, ISavable<ISavableGl
                 skillInfo.amountsFairy = new List<double>(amounts.Length);
                 for (int j = 0; j < amounts.Length; ++j)
                 {
-                    skillInfo.amountsFairy.Add(double.Parse(amounts[j]));
+                    skillInfo.amountsFairy.Add(double.Parse(amounts[j], CultureInfo.InvariantCulture));
                 }
             }
 
@@ -100,7 +101,7 @@ public class ActiveSkillModel : Singleton<ActiveSkillModel>, ISavable<ISavableGl
                 skillInfo.manaCosts = new List<double>(costs.Length);
                 for (int j = 0; j < costs.Length; ++j)
                 {
-                    skillInfo.manaCosts.Add(double.Parse(costs[j]));
+                    skillInfo.manaCosts.Add(double.Parse(costs[j], CultureInfo.InvariantCulture));
                 }
             }
             doc.TryGetCell<bool>(i, "RunWhileInactive", out skillInfo.runWhileInactive);
