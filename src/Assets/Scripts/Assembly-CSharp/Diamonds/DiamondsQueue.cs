@@ -48,7 +48,8 @@ public class DiamondsQueue : DroppedItemQueue {
                 DiamondType diamondType = droppedDiamond.GetComponent<DiamondType>();
                 diamondType.diamondTransactionType = diamondTransactionType;
                 droppedDiamond.gameObject.layer = 8;
-                droppedDiamond.InitAndFly(amountPerItem, beginPos, flyPos, DroppedItemType.diamond, instance);
+                double itemAmount = totalAmount > 5 ? System.Math.Floor(totalAmount * (i + 1) / itemsToSpawn) - System.Math.Floor(totalAmount * i / itemsToSpawn) : amountPerItem;
+                droppedDiamond.InitAndFly(itemAmount, beginPos, flyPos, DroppedItemType.diamond, instance);
             }
         }
     }
@@ -71,7 +72,8 @@ public class DiamondsQueue : DroppedItemQueue {
                 DiamondType diamondType = droppedObj.GetComponent<DiamondType>();
                 diamondType.diamondTransactionType = diamondTransactionType;
                 droppedObj.gameObject.layer = 0;
-                droppedObj.InitAndDrop(amountPerItem, spawnPos, targetPos, DroppedItemType.diamond, instance);
+                double itemAmount = totalAmount > 5 ? System.Math.Floor(totalAmount * (i + 1) / itemsToSpawn) - System.Math.Floor(totalAmount * i / itemsToSpawn) : amountPerItem;
+                droppedObj.InitAndDrop(itemAmount, spawnPos, targetPos, DroppedItemType.diamond, instance);
             }
         }
     }
