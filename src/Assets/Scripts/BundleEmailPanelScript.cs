@@ -65,7 +65,7 @@ public class BundleEmailPanelScript : PanelScript {
 	}
 	
 	protected bool ValidateEmail(string checkString) {
-		bool b = Regex.IsMatch(checkString, @"^([\w-\.]+)@((\[[0-9]{1,3}\.[0-9]{1,3}\.[0-9]{1,3}\.)|(([\w-]+\.)+))([a-zA-Z]{2,4}|[0-9]{1,3})(\]?)$");
+		bool b = Regex.IsMatch(checkString, @"^([\w-\.]+)@((\[[0-9]{1,3}\.[0-9]{1,3}\.[0-9]{1,3}\.)|(([\w-]+\.)+))([a-zA-Z]{2,}|[0-9]{1,3})(\]?)$");
 		if (!b) { 
 			Singleton<PanelModel>.instance.CreateAlertPanel("ERROR", "INVALID_EMAIL");
 		}
