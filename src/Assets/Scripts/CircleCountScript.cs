@@ -34,7 +34,6 @@ public class CircleCountScript : MonoBehaviour {
 	
 	public void ShowExclamation() {
 		numberText.SetText("!");
-		UpdateText ();
 	}
 	
 	public void UpdateText () { 
