@@ -303,7 +303,7 @@ public class ClanMemberInfoPanel : PanelScript
 						Singleton<ClanController>.instance.ClanPromoteMember(playerData.playerID, PromoteAction);
 					}, (a) =>
 					{
-						DestroyPanel();
+						a.DestroyPanel();
 					}, null); 
 				}
 				else if (playerData.clanRole == ClanRole.CoLeader)
@@ -314,7 +314,7 @@ public class ClanMemberInfoPanel : PanelScript
 						Singleton<ClanController>.instance.ClanPromoteMember(playerData.playerID, PromoteAction);
 					}, (a) =>
 					{
-						DestroyPanel();
+						a.DestroyPanel();
 					}, null);
 				}
 				else
