@@ -61,6 +61,7 @@ public class MonsterController : Singleton<MonsterController> {
 	private int previousStageLevel = -1;
 
 	private Queue<LWFSprite> midasPotQueue = new Queue<LWFSprite>();
+	private List<Coroutine> deathFadeCoroutines = new List<Coroutine>();
 	public LWFSprite currentMidasPot;
 
 	#endregion
@@ -442,7 +443,7 @@ public class MonsterController : Singleton<MonsterController> {
 				
 				monLWFs[j].UseCombinedMeshRenderer();
 				
-				StartCoroutine(WhiteAndFade(monLWFs[j].gameObject, ((i == 0) ? callback : null)));
+				deathFadeCoroutines.Add(StartCoroutine(WhiteAndFade(monLWFs[j].gameObject, ((i == 0) ? callback : null))));
 			}
 		}
 	}
@@ -538,6 +539,10 @@ public class MonsterController : Singleton<MonsterController> {
 	public void ClearDeathAnimationCallback()
 	{
 		StopCoroutine("WhiteAndFade");
+		for (int i = 0; i < deathFadeCoroutines.Count; i++) {
+			if (deathFadeCoroutines[i] != null) StopCoroutine(deathFadeCoroutines[i]);
+		}
+		deathFadeCoroutines.Clear();
 	}
 	
 	public void StartDamagedAnimation()
