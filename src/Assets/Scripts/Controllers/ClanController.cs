@@ -211,12 +211,13 @@ public class ClanController : Singleton<ClanController> {
 				ClanRole oldRole = ClanModel.instance.player.clanRole;
 				if (members.ContainsKey(AccountModel.instance.supportCode) && members[AccountModel.instance.supportCode] != null) {
 					ClanRole newRole = members[AccountModel.instance.supportCode].clanRole;
-					if(oldRole <= ClanRole.CoLeaderAdmin && newRole == ClanRole.CoLeaderAdmin) {
+					if(oldRole < ClanRole.CoLeaderAdmin && newRole == ClanRole.CoLeaderAdmin) {
 						ClanModel.instance.shouldShowCoLeaderAdminPromotedPanel = true;
 					}
 				}
 			}
-			ClanModel.instance.myClan.SetMembers(members);
+			if (ClanModel.instance.myClan != null)
+				ClanModel.instance.myClan.SetMembers(members);
 			if(response.IsSuccess) {
 				ClanModel.instance.clanMemberCacheInvalid = false;
 			}
