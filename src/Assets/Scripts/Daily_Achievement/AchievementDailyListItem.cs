@@ -100,6 +100,8 @@ public void UpdateListItem() {
         InvokeRepeating("UpdateTimer", 0, 0.2f);
 
         rewardAmountText.text = "<sprite=\"textSprites\" index=0>" + aMod.GetDailyRewardAmount();
+        collectButton.gameObject.SetActive(true);
+        rewardAmountText.gameObject.SetActive(true);
         if (collected) {
             collectButton.gameObject.SetActive(false);
             bigCompleteText.gameObject.SetActive(true);
