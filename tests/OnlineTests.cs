@@ -462,6 +462,10 @@ public class OnlineTests : IClassFixture<GameFixture>
         Assert.True(GameFixture.FramesUntil(() => panel.contentParent[1].GetComponentsInChildren<AnnouncementListItem>().Length > 0, 300));
         var got = OtherPlayerCall(member, "/announcements/get", new Dictionary<string, object>());
         Assert.Contains((List<object>)got["announcements"], a => (string)((Dictionary<string, object>)a)["Description"] == "Raid at noon");
+        // the panel opened again from the HUD pulls first, and opens with no new news too
+        CloseAllPanels();
+        HUD.instance.announcementButton.SimulateClick();
+        Assert.True(GameFixture.FramesUntil(() => Panel<AnnouncementPanelScript>() != null, 300));
         LeaveClan();
     }
 

@@ -414,6 +414,10 @@ public class AnnouncementModel : Singleton<AnnouncementModel>, ISavable<ISavable
                 }
             });
         }
+        else if (iOpenPanel)
+        {
+            CreateAnnouncementPanel();
+        }
     }
 
     /*** Persistence Code Start ***/
