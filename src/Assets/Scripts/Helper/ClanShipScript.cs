@@ -52,6 +52,15 @@ public class ClanShipScript : MonoBehaviour
     StartCoroutine("BobShipUpAndDown");
   }
 
+  void OnEnable()
+  {
+    if (cratesLeft.Count > 0)
+    {
+      spawningCrate = false;
+      StartCoroutine("SpawnCrates");
+    }
+  }
+
   public void EnterClanShip()
   {
     switch (state)
