@@ -235,6 +235,7 @@ public partial class Helper : MonoBehaviour
 		{
 			touchBox.enabled = false;
 			CancelInvoke("EndQTEHandler");
+			CancelInvoke("EndActivatedQTE");
 			Invoke("EndActivatedQTE", ServerVarsModel.helperQTEDuration);
 			Invoke("PlayShrinkSound", 10f);//play shrink back sfx
 			Singleton<AudioController>.instance.PlaySound(SoundEnum.HelperGrowQTE, AudioGroupEnum.SoundEffects, 1f);
