@@ -83,7 +83,7 @@ public class GameModel : Singleton<GameModel>, ISavable<ISavableGlobal>, ISavabl
 			AnalyticsModel.instance.LogCurrentVersion();
 		}
 		
-		StartCoroutine("CheckBetaWipeSoon", 0.5f);
+		Invoke("CheckBetaWipeSoon", 0.5f);
 	}
 
 	void CheckIfNeedToWipeSaveFiles(string savedVersionString, string serverVersionString) {
