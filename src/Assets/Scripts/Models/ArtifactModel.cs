@@ -137,6 +137,7 @@ public class ArtifactModel : Singleton<ArtifactModel>, ISavable<ISavableGlobal>,
           Dictionary<string, object> artInfo = artList[i] as Dictionary<string, object>;
           ArtifactID artifactID = GHTool.GetValueOrDefault<ArtifactID>("artifact_id", artInfo, ArtifactID.None);
           ArtifactInfo artifactInfo = GetArtifactInfo(artifactID);
+          if (artifactInfo == null) continue;
           artifactInfo.LoadSaveDict(artInfo);
           artifactInfo.RefreshInfo();
           if (artifactInfo.isUnlocked)
