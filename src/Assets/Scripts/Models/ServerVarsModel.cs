@@ -264,7 +264,7 @@ public class ServerVarsModel : Singleton<ServerVarsModel>
             {
                 whichColumn = "Amazon";
             }
-            else
+            else if (UnityEngine.Application.platform != UnityEngine.RuntimePlatform.IPhonePlayer)
             {
                 whichColumn = "Google";
             }
