@@ -430,7 +430,7 @@ public class ServerAPI {
         ServerRequest request = new ServerRequest("/pet/collect");
         request.AddData("ad_id", adID);
         request.AddData("player_id", playerID);
-        request.AddData("first_collect", firstCollect.ToString("yyyy-MM-ddTHH:mm:ssZ"));
+        request.AddData("first_collect", firstCollect.ToString("yyyy-MM-ddTHH:mm:ssZ", System.Globalization.CultureInfo.InvariantCulture));
         request.Send(callback, sender: sender);
     }
 
@@ -869,7 +869,7 @@ public class ServerAPI {
         ServerRequest request = new ServerRequest("/announcements/get");
         request.AddData("ad_id", AccountModel.instance.adID);
         request.AddData("player_id", AccountModel.instance.playerID);
-        request.AddData("last_seen_time", lastGotTime.ToString("yyyy-MM-ddTHH:mm:ssZ"));
+        request.AddData("last_seen_time", lastGotTime.ToString("yyyy-MM-ddTHH:mm:ssZ", System.Globalization.CultureInfo.InvariantCulture));
         request.AddData("last_seen_id", lastGotID);
         request.Send(callback, sender: sender);
     }
