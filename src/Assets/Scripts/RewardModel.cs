@@ -241,6 +241,10 @@ public class RewardModel : Singleton<RewardModel>
 				RewardCoinsAndDiamondsAfterAnimation(totalRewardDiamonds, totalEquipmentSalvagedDiamonds, totalMonsterGoldAmount);
 			});
 		}
+		else
+		{
+			RewardCoinsAndDiamondsAfterAnimation(totalRewardDiamonds, totalEquipmentSalvagedDiamonds, totalMonsterGoldAmount);
+		}
 	}
 
 	private void RewardCoinsAndDiamondsAfterAnimation(int totalRewardDiamonds, int totalEquipmentSalvagedDiamonds, double goldAmount)
