@@ -35,10 +35,10 @@ public class SalvageEquipmentListItem : MonoBehaviour
 				categoryText.text = LocalizationModel.GetLocalizedString(currentEquipment.category.ToString());
 				break;
 			case 2:
-				categoryText.text = "<#5F8EED>" + GHTool.Format(LocalizationModel.GetLocalizedString("RARE"), currentEquipment.category + "</color>");
+				categoryText.text = "<#5F8EED>" + GHTool.Format(LocalizationModel.GetLocalizedString("RARE"), LocalizationModel.GetLocalizedString(currentEquipment.category.ToString()) + "</color>");
 				break;
 			case 3:
-				categoryText.text = "<#F9D224>" + GHTool.Format(LocalizationModel.GetLocalizedString("LEGENDARY"), currentEquipment.category + "</color>");
+				categoryText.text = "<#F9D224>" + GHTool.Format(LocalizationModel.GetLocalizedString("LEGENDARY"), LocalizationModel.GetLocalizedString(currentEquipment.category.ToString()) + "</color>");
 				break;
 		}
 
