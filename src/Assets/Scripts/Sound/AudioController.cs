@@ -20,6 +20,8 @@ public class AudioController : Singleton<AudioController>
     private AudioSource musicSource;
     private Dictionary<AudioGroupEnum, List<AudioSource>> groupSources = new Dictionary<AudioGroupEnum, List<AudioSource>>();
     private Dictionary<AudioSource, SoundEnum> sourceSounds = new Dictionary<AudioSource, SoundEnum>();
+    //volume each source was asked to play at, before the group volume
+    private Dictionary<AudioSource, float> sourceVolumes = new Dictionary<AudioSource, float>();
     //the mixer: how loud each group is heard (0 is silent)
     private Dictionary<AudioGroupEnum, float> groupMixerVolumes = new Dictionary<AudioGroupEnum, float>();
     private float musicMixerVolume = 1f;
@@ -62,7 +64,8 @@ public class AudioController : Singleton<AudioController>
         sourceSounds[source] = iSound;
         source.loop = false;
         source.pitch = 1f;
-        source.volume = iVolume;
+        sourceVolumes[source] = iVolume;
+        source.volume = iVolume * GetGroupVolume(iGroup);
         source.mute = GetGroupVolume(iGroup) <= 0f;
         source.Play();
         return source;
@@ -286,10 +289,14 @@ public class AudioController : Singleton<AudioController>
     {
         foreach (KeyValuePair<AudioGroupEnum, List<AudioSource>> pair in groupSources)
         {
-            bool mute = GetGroupVolume(pair.Key) <= 0f;
+            float groupVolume = GetGroupVolume(pair.Key);
+            bool mute = groupVolume <= 0f;
             for (int i = 0; i < pair.Value.Count; i++)
             {
                 pair.Value[i].mute = mute;
+                float requested;
+                if (sourceVolumes.TryGetValue(pair.Value[i], out requested))
+                    pair.Value[i].volume = requested * groupVolume;
             }
         }
     }
