@@ -41,7 +41,7 @@ public class TournamentStageLogic : StageLogic
 	public override void AdvanceStage()
 	{
 		// we must go verify through with either the server or the client
-		if (lastStageBlocked >= TournamentModel.instance.GetReportedScore())
+		if (lastStageBlocked > TournamentModel.instance.GetReportedScore())
 		{
 			SpawnMonster ();
 			return;
