@@ -85,6 +85,9 @@ public class PlayerTabScript : Singleton<PlayerTabScript> {
         achievementsButton.OnClick -= AchievementsButtonClick;
         announcementButton.OnClick -= AnnouncementButtonClick;
 
+        Singleton<AchievementModel>.instance.UpdatedAchievementDelegate -= AchievementUpdatedHandler;
+        Singleton<AchievementModel>.instance.UpdatedDailyAchievementDelegate -= DailyAchievementUpdatedHandler;
+
         Singleton<AvatarModel>.instance.AvatarModelLoadedDelegate -= AvatarModelLoadedhandler;
         Singleton<AvatarModel>.instance.AvatarUnlockedDelegate -= AvatarUnlockedHandler;
         Singleton<AvatarModel>.instance.AvatarsSeenDelegate -= AvatarsSeenHandler;
@@ -92,6 +95,7 @@ public class PlayerTabScript : Singleton<PlayerTabScript> {
         Singleton<OptionsController>.instance.UpgradeAmountChangedDelegate -= SetMultiplierBar;
 
         Singleton<PlayerModel>.instance.GoldChangedDelegate -= GoldChangedHandler;
+        Singleton<PlayerModel>.instance.SkillPointChangedDelegate -= SkillPointsChanged;
 
         Singleton<LocalizationModel>.instance.LanguageChangedDelegate -= LanguageChanged;
     }
