@@ -63,6 +63,7 @@ public abstract class StateHandler : MonoBehaviour
     {
         interruptSkip = skipCallback;
         actionQueue.Clear();
+        StopCoroutine("WaitForFrames");
         waitingForAction = false;
     }
 
@@ -173,6 +174,7 @@ public abstract class StateHandler : MonoBehaviour
 
                 // Move onto next state in queue
                 SetupNextState();
+                yield return null;
             }
             
             // Execute next state action
@@ -180,13 +182,13 @@ public abstract class StateHandler : MonoBehaviour
             if(actionQueue.Count > 0)
             {
                 var action = actionQueue.Dequeue();
+                waitingForAction = true;
                 actionNeedsToWait = action();
             }
 
             // Need to wait for something to finish
             if(actionNeedsToWait)
             {
-                waitingForAction = true;
                 yield return StartCoroutine(WaitForActionToComplete());
             }
         }
