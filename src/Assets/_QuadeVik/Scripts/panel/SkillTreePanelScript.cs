@@ -156,6 +156,8 @@ public class SkillTreePanelScript : PanelScript
             if (Singleton<PlayerModel>.instance.CheckEnoughDiamondsShowPanel(diamondCost, PurchaseType.SkillTreeReset))
             {
                 StopAllCoroutines();
+                canCallServer = true;
+                isWaiting = false;
                 int screenBlockerID = ScreenBlocker.Add(30);
                 ServerAPI.ResetSkillTree((response) => {
                     ScreenBlocker.Remove(screenBlockerID);
@@ -327,7 +329,7 @@ public class SkillTreePanelScript : PanelScript
                 TalentInfoItem skillTreeInfo = Singleton<SkillTreeModel>.instance.idToSkillDict[currentSelectedSkill.skillTreeID].upgradeInfoList[currentLevelIndex];
                 if (skillTreeInfo.unlockCost == -1) { UpdateBottomPanel(); return; }    // 已经满级的情况
 
-                if (Singleton<PlayerModel>.instance.SpendSkillPoints(skillTreeInfo.unlockCost) && !Singleton<SkillTreeModel>.instance.GetSkillCapped(currentSelectedSkill.skillTreeID))
+                if (!Singleton<SkillTreeModel>.instance.GetSkillCapped(currentSelectedSkill.skillTreeID) && Singleton<PlayerModel>.instance.SpendSkillPoints(skillTreeInfo.unlockCost))
                 {
                     spentPointsServer += skillTreeInfo.unlockCost;
 
