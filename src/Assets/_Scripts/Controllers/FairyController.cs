@@ -90,7 +90,7 @@ public class FairyController : Singleton<FairyController>, ISavable<ISavableGlob
                 float rand = UnityEngine.Random.value;
                 if (rand < chance)
                 {
-                    Invoke("SpawnFairy", 0.5f*(i+1));
+                    Invoke("SpawnExtraFairy", 0.5f*(i+1));
                     chance /= 2;
                 }
                 else
@@ -118,7 +118,7 @@ public class FairyController : Singleton<FairyController>, ISavable<ISavableGlob
             float rand = UnityEngine.Random.value;
             if (rand < chance)
             {
-                Invoke("SpawnFairy", 0.5f*(i+1));
+                Invoke("SpawnExtraFairy", 0.5f*(i+1));
                 chance /= 2;
             }
             else
@@ -180,6 +180,11 @@ public class FairyController : Singleton<FairyController>, ISavable<ISavableGlob
     void SpawnMakeItRainFairy()
     {
         SpawnFairy(FairyReward.MakeItRainFairy, 10, false);
+    }
+
+    private void SpawnExtraFairy()
+    {
+        SpawnFairy();
     }
 
     public void FlyAwayAllFaires()
