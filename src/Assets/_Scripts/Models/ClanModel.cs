@@ -332,7 +332,7 @@ public class Clan : IComparer<Clan>
     public List<string> GetTopTen()    {
         var topTen = new List<string>();
 
-        int topTenCount = MemberCount >= 10 ? 10 : MemberCount;
+        int topTenCount = clanMembers.Count >= 10 ? 10 : clanMembers.Count;
         string topTenMemberCode = string.Empty;
         float topTenScore = -1;
 
