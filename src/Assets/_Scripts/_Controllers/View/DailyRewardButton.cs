@@ -5,6 +5,7 @@ public class DailyRewardButton : MonoBehaviour
     public tk2dUIItem dailyRewardButton;
 
     bool startedDailyRewardTimer;
+    bool? buttonMovedIn;
 
 
     #region Starting Functions
@@ -72,6 +73,12 @@ public class DailyRewardButton : MonoBehaviour
 
     void MoveDailyRewardButton(bool moveIn)
     {
+        if (buttonMovedIn == moveIn)
+        {
+            return;
+        }
+        buttonMovedIn = moveIn;
+
         GHTool.MoveUI(dailyRewardButton.gameObject, moveIn, true);
 
         if (GameController.isGameLoaded)
