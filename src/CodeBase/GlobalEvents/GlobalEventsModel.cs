@@ -210,7 +210,8 @@ public class GlobalEventsModel : Singleton<GlobalEventsModel>, ISavable<ISavable
 	{
 		if (globalEventToLogicDict.ContainsKey(eventType))
 		{
-			return globalEventToLogicDict[eventType].GetProgress(taskType);
+			if (globalEventToLogicDict[eventType] != null)
+				return globalEventToLogicDict[eventType].GetProgress(taskType);
 		}
 		Debug.LogError(eventType + " does not exist");
 		return -1;
@@ -345,7 +346,7 @@ public class GlobalEventsModel : Singleton<GlobalEventsModel>, ISavable<ISavable
 	{
 		for(int i = 0; i < activeEvents.Count; i++)
 		{
-			if (globalEventToInfoDict.ContainsKey(activeEvents[i]))
+			if (globalEventToInfoDict.ContainsKey(activeEvents[i]) && globalEventToInfoDict[activeEvents[i]].globalEventLogic != null)
 			{
 				globalEventToInfoDict[activeEvents[i]].globalEventLogic.ResetTasks();
 			}
