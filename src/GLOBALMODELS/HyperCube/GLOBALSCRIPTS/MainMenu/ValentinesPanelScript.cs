@@ -124,6 +124,13 @@ public class ValentinesPanelScript : PanelScript
             .Replace("{1}", "</color>");
     }
 
+    protected override void OnDestroy()
+    {
+        base.OnDestroy();
+        Singleton<GlobalEventsController>.instance.GlobalEventContributionDelegate -= UpdateContribution;
+        Singleton<GlobalEventsController>.instance.GlobalEventRewardCollectedDelegate -= RewardCollected;
+    }
+
     private void UpdateLocalization()
     {
         Singleton<LocalizationModel>.instance.SetFont(goal1Label);
