@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 public class PetLWFSprite : LWFSprite<PetAnimations>
@@ -61,10 +62,10 @@ public class PetLWFSprite : LWFSprite<PetAnimations>
 		{
 			if(row.Trim() == string.Empty) continue;
 			string[] values = GHTool.ParseRow(row);
-			int index = Convert.ToInt32(values[0]);
-			float posX = (float)Convert.ToDouble(values[1]);
-			float posY = (float)Convert.ToDouble(values[2]);
-			float rotZ = (float)Convert.ToDouble(values[3]);
+			int index = Convert.ToInt32(values[0], CultureInfo.InvariantCulture);
+			float posX = (float)Convert.ToDouble(values[1], CultureInfo.InvariantCulture);
+			float posY = (float)Convert.ToDouble(values[2], CultureInfo.InvariantCulture);
+			float rotZ = (float)Convert.ToDouble(values[3], CultureInfo.InvariantCulture);
 			
 			allTrackedPositions[trackerID][index] = new Vector3(posX, posY, 0.0f);
 			allTrackedRotations[trackerID][index] = (Vector3.forward * rotZ * Mathf.Rad2Deg);
