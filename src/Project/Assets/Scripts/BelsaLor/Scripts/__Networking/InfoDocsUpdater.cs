@@ -51,14 +51,22 @@ public class InfoDocsUpdater
 				bool success = (response != null && response.IsSuccess
 				                && GHEncryption.Md5Sum(response.DataAsText) == this.serverHash);
 				if (success) {
-					string encryptedData = GHEncryption.SimpleEncrypt(response.DataAsText);
-					string path = string.Format(infoDocPathFormat, this.encryptedName);
-					Stream stream = File.Open (path, FileMode.Create, FileAccess.Write);
-					using (StreamWriter writer = new StreamWriter (stream)) {
-						writer.Write (encryptedData);
-						writer.Flush ();
+					try {
+						string encryptedData = GHEncryption.SimpleEncrypt(response.DataAsText);
+						string path = string.Format(infoDocPathFormat, this.encryptedName);
+						Stream stream = File.Open (path, FileMode.Create, FileAccess.Write);
+						using (StreamWriter writer = new StreamWriter (stream)) {
+							writer.Write (encryptedData);
+							writer.Flush ();
+						}
+						this.OnUpdated ();
+					} catch (IOException e) {
+						Debug.LogError(this.name + " could not be written: " + e.Message);
+						success = false;
+					} catch (UnauthorizedAccessException e) {
+						Debug.LogError(this.name + " could not be written: " + e.Message);
+						success = false;
 					}
-					this.OnUpdated ();
 				}
 				if (callback != null) {
 					callback (success);
