@@ -147,6 +147,7 @@ public class TypedSaveFile<ISavableDerivedType> : SaveFile where ISavableDerived
                 e = e.InnerException;
             }
             Singleton<ExceptionHandlerScript>.instance.HandleException(e.Message, e.StackTrace, LogType.Exception);
+            return saveString;
         }
 
         fsData json;
@@ -185,6 +186,7 @@ public class TypedSaveFile<ISavableDerivedType> : SaveFile where ISavableDerived
             }
             Singleton<ExceptionHandlerScript>.instance.HandleException(e.Message, e.StackTrace, LogType.Exception);
             GHDebug.LogError("Failed to load save file: " + e.Message);
+            throw;
         }
     }
 
