@@ -88,6 +88,15 @@ public class OnlineTests : IClassFixture<GameFixture>
         game.Boot();
         Assert.Equal(gold, PlayerModel.instance.gold);
         Assert.DoesNotContain(Debug.logLines, l => l.Contains("hash check failed") || l.Contains("Failed to load save"));
+
+        // a save asked for within the minimum interval after the last one is written once the interval is over
+        string path = Path.Combine(GameFixture.dataPath, "ISavableGlobal.adat");
+        Singleton<SaveModel>.instance.Save(true);
+        byte[] saved = File.ReadAllBytes(path);
+        PlayerModel.instance.AddGold(777);
+        Singleton<SaveModel>.instance.Save();
+        Assert.Equal(saved, File.ReadAllBytes(path));
+        Assert.True(GameFixture.FramesUntil(() => !saved.SequenceEqual(File.ReadAllBytes(path)), 300));
     }
 
     [Fact]

@@ -100,8 +100,8 @@ public class SaveModel : Singleton<SaveModel>
         //if save timer is ticking count down
         if (!forceSave && saveTimer > 0)
         {
-            CancelInvoke("Save");
-            Invoke("Save", MIN_SAVE_INTERVAL);
+            CancelInvoke("DeferredSave");
+            Invoke("DeferredSave", MIN_SAVE_INTERVAL);
             return;
         }
 
@@ -109,6 +109,11 @@ public class SaveModel : Singleton<SaveModel>
         {
             SaveMethod();
         }
+    }
+
+    private void DeferredSave()
+    {
+        Save(false);
     }
 
     private void SaveMethod()
@@ -381,6 +386,7 @@ public class SaveModel : Singleton<SaveModel>
             if (System.IO.File.Exists(path) || System.IO.File.Exists(backupPath))
             {
                 byte[] saveData = new byte[0];
+                bool readBackup = false;
 
                 if (System.IO.File.Exists(path))
                 {
@@ -390,6 +396,7 @@ public class SaveModel : Singleton<SaveModel>
                 if (saveData.Length == 0 && System.IO.File.Exists(backupPath))
                 {
                     saveData = File.ReadAllBytes(backupPath);
+                    readBackup = true;
                 }
 
                 //Decrypt it first into jSonString
@@ -400,6 +407,16 @@ public class SaveModel : Singleton<SaveModel>
                 if (result.Succeeded)
                 {
                     result = serializer.TryDeserialize(json, ref saveFile);
+                }
+
+                if ((result.Failed || result.HasWarnings) && !readBackup && System.IO.File.Exists(backupPath))
+                {
+                    fileMirror = Singleton<CryptoController>.instance.DecryptFromBytes(File.ReadAllBytes(backupPath));
+                    result = fsJsonParser.Parse(fileMirror, out json);
+                    if (result.Succeeded)
+                    {
+                        result = serializer.TryDeserialize(json, ref saveFile);
+                    }
                 }
 
                 if (result.Failed || result.HasWarnings)
