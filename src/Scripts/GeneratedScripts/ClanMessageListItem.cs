@@ -154,7 +154,7 @@ public class ClanMessageListItem : MonoBehaviour {
 
         float offsetValue = 0.2f;
         backgroundImage.transform.position = new Vector3(isMe ? offsetValue : -offsetValue, backgroundImage.transform.position.y , backgroundImage.transform.position.z);
-        chatMsgGO.transform.position = new Vector3(isMe ? offsetValue : -offsetValue, chatMsgGO.transform.right.y , chatMsgGO.transform.right.z);
+        chatMsgGO.transform.position = new Vector3(isMe ? offsetValue : -offsetValue, chatMsgGO.transform.position.y , chatMsgGO.transform.position.z);
 
         timeStampText.text = GHTool.GetTimePassedString(timeStamp);
 
