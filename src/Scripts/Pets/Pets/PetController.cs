@@ -408,8 +408,8 @@ public class PetController : Singleton<PetController>
 	
 	void OnQTEReady(QTEType type)
 	{
-		if(!Singleton<QTEModel>.instance.IsQTEUnlocked(type) &&
-		    petObject != null && petObject.gameObject.activeInHierarchy)
+		if(!Singleton<QTEModel>.instance.IsQTEUnlocked(type) ||
+		    petObject == null || !petObject.gameObject.activeInHierarchy)
 			return;
 		
 		switch(type)
