@@ -70,7 +70,7 @@ public delegate void OnEndpointUnavailableDelegate(string message);
 		public ServerRequest (string endointPath, HTTPMethods httpMethod)
 			: this (endointPath)
 		{
-			this.requestMethod = HTTPMethods.Get;
+			this.requestMethod = httpMethod;
 		}
 
 		/// <summary>
