@@ -259,7 +259,7 @@ using UnityEngine;
 				if (!string.IsNullOrEmpty(response.DataAsText))
 				{
 					try {
-						dic = Json.Deserialize(response.DataAsText) as Dictionary<string, System.Object>;
+						dic = (Json.Deserialize(response.DataAsText) as Dictionary<string, System.Object>) ?? dic;
 					} catch {}
 				}
 			}
