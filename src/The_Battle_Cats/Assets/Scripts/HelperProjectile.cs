@@ -68,7 +68,7 @@ public class HelperProjectile : MonoBehaviour
 
     protected virtual void OnTriggerEnter(Collider hitCollider)
     {
-        if (hitCollider.tag == "enemy")
+        if (!hasCollided && hitCollider.tag == "enemy")
         {
             hasCollided = true;
             DoDamageToMonster();
