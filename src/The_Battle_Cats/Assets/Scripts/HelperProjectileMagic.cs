@@ -35,6 +35,7 @@ public class HelperProjectileMagic : HelperProjectile
 
         if (!useWave)
         {
+            transform.position = new Vector3(initialTransform.position.x, initialTransform.position.y, 3f);
             GHTool.Move(gameObject, gameObject.transform.position, targetPosition, travelTime, 0f, LeanTweenType.linear, null, null);
             if (lookAtDestinaton)
             {
@@ -47,7 +48,6 @@ public class HelperProjectileMagic : HelperProjectile
             {
                 projectileSprite.transform.rotation = initialTransform.rotation;
             }
-            transform.position = new Vector3(initialTransform.position.x, initialTransform.position.y, 3f);
         }       
         yCurve = 0;
 
@@ -106,7 +106,7 @@ public class HelperProjectileMagic : HelperProjectile
 
     protected override void OnTriggerEnter(Collider hitCollider)
     {
-        if (hitCollider.tag == "enemy")
+        if (hitCollider.tag == "enemy" && !hasCollided)
         {
             hasCollided = true;
             if (trailPS != null)
