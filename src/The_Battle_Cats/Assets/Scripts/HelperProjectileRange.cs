@@ -109,7 +109,7 @@ public class HelperProjectileRange : HelperProjectile
 
     protected override void OnTriggerEnter(Collider hitCollider)
     {
-        if (hitCollider.tag == "enemy")
+        if (hitCollider.tag == "enemy" && !hasCollided)
         {
             hasCollided = true;          
             DoDamageToMonster();         
