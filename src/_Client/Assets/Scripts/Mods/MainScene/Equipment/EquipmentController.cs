@@ -49,7 +49,16 @@ public class EquipmentController : Singleton<EquipmentController> {
 		feedingLine.Add(iEquipment.uniqueID);
 
 		this.scrollList.FeedAnim(iEquipment, true);
-		ServerAPI.EquipmentFeed(iEquipment.uniqueID, new RequestFinishedDelegate(FeedCallBack));
+		ServerAPI.EquipmentFeed(iEquipment.uniqueID, new RequestFinishedDelegate((ServerResponse result) =>
+		{
+			if(!result.IsSuccess)
+			{
+				iEquipment.Feeding(false);
+				feedingLine.Remove(iEquipment.uniqueID);
+				this.scrollList.FeedAnim(iEquipment, false);
+			}
+			FeedCallBack(result);
+		}));
 	}
 
 	public void AddCallBack(ServerResponse result) 
