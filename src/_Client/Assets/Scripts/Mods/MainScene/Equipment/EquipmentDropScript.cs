@@ -79,6 +79,14 @@ public class EquipmentDropScript : UnityEngine.MonoBehaviour
 		StageLogicController.instance.StageChangedDelegate += StageChangeHandler;
 	}
 
+	private void OnDestroy()
+	{
+		if(StageLogicController.instance != null)
+		{
+			StageLogicController.instance.StageChangedDelegate -= StageChangeHandler;
+		}
+	}
+
 	private void OnClickHandler()
 	{
 		if(lwfSprite.currentAnimation != EquipmentDropAnimations.Idle)
