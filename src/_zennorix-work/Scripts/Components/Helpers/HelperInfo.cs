@@ -523,7 +523,12 @@ public class HelperInfo : ParsedHelperInfo
 
     public float GetHelperImprovementAmount()
     {
-        return HelperModel.instance.improvementAmounts[improvementIndex];
+        if (improvementIndex < HelperModel.instance.improvementAmounts.Count)
+        {
+            return HelperModel.instance.improvementAmounts[improvementIndex];
+        }
+
+        return 1f;
     }
 
     public double GetHelperUpgradeBase()
