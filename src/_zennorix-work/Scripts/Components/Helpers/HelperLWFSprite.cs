@@ -96,6 +96,7 @@ public class HelperLWFSprite : LWFSprite
             if (newComponent == null)
             {
                 Debug.LogError(component.Key);
+                continue;
             }
 
             if (component.Value.rotated)
