@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 
@@ -309,9 +310,9 @@ public class LWFSprite : LWFObject {
 			}
 			var cols = GHTool.ParseRow(rowString);
 			var frame = Convert.ToInt32(cols[0]);
-			var x = (float)Convert.ToDouble(cols[1]);
-			var y = (float)Convert.ToDouble(cols[2]);
-			var rot = (float)Convert.ToDouble(cols[3]);
+			var x = (float)Convert.ToDouble(cols[1], CultureInfo.InvariantCulture);
+			var y = (float)Convert.ToDouble(cols[2], CultureInfo.InvariantCulture);
+			var rot = (float)Convert.ToDouble(cols[3], CultureInfo.InvariantCulture);
 
 			allTrackedPositions[id][frame] = new Vector3(x, y, 0.0f);
 			allTrackedRotations[id][frame] = (Vector3.forward * rot) * Mathf.Rad2Deg;
