@@ -141,6 +141,9 @@ public class ShopPanelItemScript : MonoBehaviour {
 
 			if(thisItemInfo.itemsLeft > 0){
                 costText.text = "<sprite=\"textSprites\" index=0>" + thisItemInfo.cost;
+                itemIcon.color = Color.white;
+                chest.Dim(Color.white);
+                itemBuyButton.enabled = true;
             }
 			else {
 				Color col = new Color(0.35294117647f, 0.35294117647f, 0.35294117647f);
