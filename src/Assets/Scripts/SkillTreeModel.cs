@@ -122,7 +122,7 @@ public class SkillTreeModel : Singleton<SkillTreeModel>, ISavable<ISavableGlobal
                     if (str == null || str == string.Empty)
                         item2.amount = 0.0;
                     else
-                        double.TryParse(str, out item2.amount);
+                        double.TryParse(str, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out item2.amount);
                     upgradeInfoList.Add(item2);
                 }
 

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 public class DungeonMonsterLWFSprite : LWFSprite<DungeonMonsterAnimations> {
 	private ClanDungeonScript currentClanDungeonScript;
 	public LWFAsset[] trackFlagsAssetDM;
@@ -84,9 +85,9 @@ public class DungeonMonsterLWFSprite : LWFSprite<DungeonMonsterAnimations> {
 			if (line.Trim() == string.Empty) continue;
 			var fields = GHTool.ParseRow(line);
 			int frame = Convert.ToInt32(fields[0]);
-			float xPos = (float)Convert.ToDouble(fields[1]);
-			float yPos = (float)Convert.ToDouble(fields[2]);
-			float dir = (float)Convert.ToDouble(fields[3]);
+			float xPos = (float)Convert.ToDouble(fields[1], CultureInfo.InvariantCulture);
+			float yPos = (float)Convert.ToDouble(fields[2], CultureInfo.InvariantCulture);
+			float dir = (float)Convert.ToDouble(fields[3], CultureInfo.InvariantCulture);
 			allTrackedPositions[trackID][frame] = new Vector3(xPos, yPos, 0);
 			allTrackedRotations[trackID][frame] = Vector3.forward * dir * Mathf.Rad2Deg;
 		}

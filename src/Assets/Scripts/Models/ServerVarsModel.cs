@@ -578,7 +578,7 @@ public class ServerVarsModel : Singleton<ServerVarsModel>
                 }
                 else
                 {
-                    variable = (T)System.Convert.ChangeType(allServerVars[key], typeof(T));
+                    variable = (T)System.Convert.ChangeType(allServerVars[key], typeof(T), System.Globalization.CultureInfo.InvariantCulture);
                 }
             }
             catch (Exception ex)

@@ -365,7 +365,7 @@ public class AnnouncementModel : Singleton<AnnouncementModel>, ISavable<ISavable
                         if (index >= 0)
                         {
                             reward = GHTool.GetEnum<RewardID>(rewardData.Substring(0, index));
-                            rewardAmount = float.Parse(rewardData.Substring(index + 1));
+                            rewardAmount = float.Parse(rewardData.Substring(index + 1), System.Globalization.CultureInfo.InvariantCulture);
                         }
                     }
 
