@@ -257,7 +257,7 @@ public class ClanMemberListPanelScript : PanelScript {
 					}
 				}
 				
-				GameObject itemGo = GameObject.Instantiate(listItemPrefab) as GameObject;
+				GameObject itemGo = GameObject.Instantiate(listItemPrefab);
 				ClanMemberListItemScript item = itemGo.GetComponent<ClanMemberListItemScript>();
 				
 				item.Init(m, (i % 2) == 1, showKickPromoteDemoteButtons, disableProfileClanButton);

@@ -640,7 +640,7 @@ public class HUD : Singleton<HUD> {
 	}
 	
 	public void SpawnManaBottle(Vector3 startPosition) {
-		GameObject dropGO = Instantiate (manaPotionPrefab) as GameObject;
+		GameObject dropGO = Instantiate (manaPotionPrefab);
 		ManaBottleDroppedItem manaBottle = dropGO.GetComponent<ManaBottleDroppedItem>();
 		manaBottle.Fly(startPosition, Singleton<MenuBar>.instance.tab6TabButton.transform.position);
 	}
@@ -651,7 +651,7 @@ public class HUD : Singleton<HUD> {
 			manaStripsToSpawn = Mathf.Clamp(manaStripsToSpawn, 3, 15);
 			
 			for (int i = 0; i < manaStripsToSpawn; i ++) {
-				GameObject dropGO = Instantiate (manaStripPrefab) as GameObject;
+				GameObject dropGO = Instantiate (manaStripPrefab);
 				ManaStripDroppedItem manaStrip = dropGO.GetComponent<ManaStripDroppedItem>();
 				
 				manaStrip.Init(amount/manaStripsToSpawn);

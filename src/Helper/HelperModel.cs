@@ -757,8 +757,8 @@ public class HelperModel : Singleton<HelperModel>, ISavable<ISavableGlobal>, ISa
                         width = height;
                         height = temp;
                     }
-                    Vector2 position = new Vector2((float)x, (float)y);
-                    Vector2 size = new Vector2((float)width, (float)height);
+                    Vector2 position = new Vector2(x, y);
+                    Vector2 size = new Vector2(width, height);
                     HelperLayout helperLayout = new HelperLayout(name, position, size, isRotated);
 
                     string helperName = name.Substring(0,name.IndexOf("-"));

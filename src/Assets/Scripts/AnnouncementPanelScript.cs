@@ -87,7 +87,7 @@ public class AnnouncementPanelScript : PanelScript
 						madeNewAnnouncementLine[0] = true;
 					}
 
-					newAnnouncement = Instantiate(listItemPrefab, contentParent[0].position, Quaternion.identity, contentParent[0]) as GameObject;
+					newAnnouncement = Instantiate(listItemPrefab, contentParent[0].position, Quaternion.identity, contentParent[0]);
 					if(firstItem[0])
 						firstItem[0] = false;
 				}
@@ -106,7 +106,7 @@ public class AnnouncementPanelScript : PanelScript
 						madeNewAnnouncementLine[1] = true;
 					}
 
-					newAnnouncement = Instantiate(listItemPrefab, contentParent[1].position, Quaternion.identity, contentParent[1]) as GameObject;
+					newAnnouncement = Instantiate(listItemPrefab, contentParent[1].position, Quaternion.identity, contentParent[1]);
 
 					if(info.announcementID > newLastSeenID)
 					{
@@ -321,7 +321,7 @@ public class AnnouncementPanelScript : PanelScript
 		AnnouncementInfo announcementInfo = new AnnouncementInfo(-1, GHTime.currentTimeUTC, AnnouncementCategory.Clan, aMod.GetYourAnnouncementTitle(), announcement, string.Empty, RewardID.None, 0);
 
 		GameObject newAnnouncement = null;
-		newAnnouncement = Instantiate(listItemPrefab, contentParent[1].position, Quaternion.identity, contentParent[1]) as GameObject;
+		newAnnouncement = Instantiate(listItemPrefab, contentParent[1].position, Quaternion.identity, contentParent[1]);
 
 		//force at beginning of list
 		newAnnouncement.GetComponent<RectTransform>().SetAsFirstSibling();

@@ -172,7 +172,7 @@ public class GHTime : Singleton<GHTime>, ISavable<ISavableGlobal>, ISavableGloba
                         {
                             if ((maxDateTime - serverTime).TotalDays > ServerVarsModel.inactiveGoldMinSyncDays)
                             {
-                                maxDateTime = serverTime.AddDays((double)ServerVarsModel.inactiveGoldMinSyncDays);
+                                maxDateTime = serverTime.AddDays(ServerVarsModel.inactiveGoldMinSyncDays);
                             }
 
                             serverOffset = serverTime - DateTime.UtcNow - TimeSpan.FromMilliseconds(syncRequestTime.TotalMilliseconds / 2.0);

@@ -625,10 +625,9 @@ public class PlayerAnimationStateHandler : StateHandler
                 break;
 
             case States.Doom:
-                (BossTimerScript.instance as MonoBehaviour).gameObject.SetActive( false );
+                BossTimerScript.instance.gameObject.SetActive( false );
                 // BAM
-                var doomPrefab = Instantiate(  Resources.Load("Prefabs/DoomLWF") as GameObject, new Vector3( 0, -0.77f, -10 ), Quaternion.identity )
-                    as GameObject;
+                var doomPrefab = Instantiate(  Resources.Load("Prefabs/DoomLWF") as GameObject, new Vector3( 0, -0.77f, -10 ), Quaternion.identity );
                 var doomPS = doomPrefab.GetComponentInChildren<ParticleSystem>( );
                 doomLWF = doomPrefab.GetComponent<LWFSprite>( );
                 PlayAnimationImmediatelyWithoutQueueing(PlayerAnimations.DoomStart);
@@ -653,7 +652,7 @@ public class PlayerAnimationStateHandler : StateHandler
                     {
                         if( StageLogicController.instance.isBossBattle )
                         {
-                            (BossTimerScript.instance as MonoBehaviour).gameObject.SetActive( true );
+                            BossTimerScript.instance.gameObject.SetActive( true );
                         }
                         StageLogicController.instance.currentStageLogic.AttackMonsterWithDoom( );
                         doomPS.Play( );

@@ -45,7 +45,7 @@ public class RewardAnimationController : Singleton<RewardAnimationController>
 
     private GameObject CreateScreen(GameObject iPrefab)
     {
-        GameObject screenGO = Instantiate(iPrefab) as GameObject;
+        GameObject screenGO = Instantiate(iPrefab);
         if (Singleton<HUD>.instance != null)
         {
             screenGO.transform.SetParent(Singleton<HUD>.instance.transform, false);

@@ -53,7 +53,7 @@ public class SalvageEquipmentPanelScript : PanelScript
 			EquipmentInfo item = equipmentModel.GetBackpackInfo(equipmentModel.GetBackpackIndex(iRemoveList[i]));
 			totalDiamonds += item.GetDiamondsForFeeding();
 
-			GameObject prefab = (GameObject)Instantiate(listItem, scrollListParent.position, Quaternion.identity, scrollListParent);
+			GameObject prefab = Instantiate(listItem, scrollListParent.position, Quaternion.identity, scrollListParent);
 			prefab.GetComponent<SalvageEquipmentListItem>().Init(item);
 		}
 

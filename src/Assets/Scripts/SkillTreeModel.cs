@@ -269,7 +269,7 @@ public class SkillTreeModel : Singleton<SkillTreeModel>, ISavable<ISavableGlobal
             return talentInfoItem.amount;
         }
 
-        GHDebug.LogError(talentID + " this id was not found.", (Object) null);
+        GHDebug.LogError(talentID + " this id was not found.");
         return 0.0;
     }
 
@@ -281,7 +281,7 @@ public class SkillTreeModel : Singleton<SkillTreeModel>, ISavable<ISavableGlobal
             return talentInfoItem.amount;
         }
 
-        GHDebug.LogError(talentID + " this id was not found.", (Object) null);
+        GHDebug.LogError(talentID + " this id was not found.");
         return 0.0;
     }
 
@@ -293,7 +293,7 @@ public class SkillTreeModel : Singleton<SkillTreeModel>, ISavable<ISavableGlobal
             return talentInfoItem.unlockCost;
         }
 
-        GHDebug.LogError(talentID + " this id was not found.", (Object) null);
+        GHDebug.LogError(talentID + " this id was not found.");
         return 99999.0;
     }
 
@@ -302,7 +302,7 @@ public class SkillTreeModel : Singleton<SkillTreeModel>, ISavable<ISavableGlobal
         if (idToSkillDict.ContainsKey(talentID))
             return idToLevelDict[talentID] >= MAX_TALENTS;
 
-        GHDebug.LogError(talentID + " this id was not found.", (Object) null);
+        GHDebug.LogError(talentID + " this id was not found.");
         return true;
     }
 
@@ -316,7 +316,7 @@ public class SkillTreeModel : Singleton<SkillTreeModel>, ISavable<ISavableGlobal
             return achievmentInfo.progress >= stageRequirement;
         }
 
-        GHDebug.LogError(talentID + " this id was not found.", (Object) null);
+        GHDebug.LogError(talentID + " this id was not found.");
         return true;
     }
 
@@ -356,15 +356,15 @@ public class SkillTreeModel : Singleton<SkillTreeModel>, ISavable<ISavableGlobal
                 if (idToLevelDict.ContainsKey(talentId))
                     idToLevelDict[talentId] = GHTool.GetValueOrDefault("level", dictionary, idToLevelDict[talentId]);
                 else
-                    GHDebug.LogError("Cannot find " + talentId + " in dict while syncing", (Object) null);
+                    GHDebug.LogError("Cannot find " + talentId + " in dict while syncing");
             }
 
-            GHDebug.LogError("Syncing skill tree", (Object) null);
+            GHDebug.LogError("Syncing skill tree");
             ApplyAllBonuses();
         }
         catch (Exception ex)
         {
-            GHDebug.LogError(ex.StackTrace, (Object) null);
+            GHDebug.LogError(ex.StackTrace);
         }
     }
 

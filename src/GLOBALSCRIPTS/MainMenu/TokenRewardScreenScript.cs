@@ -204,7 +204,7 @@ public class TokenRewardScreenScript : BaseAnimation
     private IEnumerator RewardChestSpawn()
     {
         mysteryChestHolder.SetActive(false);
-        GameObject rewardChestGO = (GameObject)Instantiate(chestPrefab, rewardChestAnchor.transform);
+        GameObject rewardChestGO = Instantiate(chestPrefab, rewardChestAnchor.transform);
         rewardChestGO.transform.localPosition = Vector3.zero;
         ChestPrefabScript script = rewardChestGO.GetComponent<ChestPrefabScript>();
         script.OpenChest(chestString, true, true);

@@ -58,7 +58,7 @@ public class PetObject : MonoBehaviour
         if (petPrefab.petTrail != null)
         {
             Destroy(petTrail);
-            petTrail = (GameObject)Instantiate(petPrefab.petTrail, transform.position + Vector3.forward * 0.5f, Quaternion.identity);
+            petTrail = Instantiate(petPrefab.petTrail, transform.position + Vector3.forward * 0.5f, Quaternion.identity);
             petTrail.transform.SetParent(transform);
             petTrail.SetActive(false);
         }
@@ -66,7 +66,7 @@ public class PetObject : MonoBehaviour
         if (petPrefab.petAttackGO != null)
         {
             Destroy(petAttackGO);
-            petAttackGO = (GameObject)Instantiate(petPrefab.petAttackGO, transform.position, Quaternion.identity);
+            petAttackGO = Instantiate(petPrefab.petAttackGO, transform.position, Quaternion.identity);
             petAttackGO.transform.SetParent(transform);
             petAttackGO.SetActive(false);
         }
@@ -74,7 +74,7 @@ public class PetObject : MonoBehaviour
         if (petPrefab.bossQTEIndicator != null)
         {
             Destroy(bossQTEIndicator);
-            bossQTEIndicator = (GameObject)Instantiate(petPrefab.bossQTEIndicator, bossQTEIndicator.transform.position, Quaternion.identity);
+            bossQTEIndicator = Instantiate(petPrefab.bossQTEIndicator, bossQTEIndicator.transform.position, Quaternion.identity);
             bossQTEIndicator.transform.SetParent(bossQTEContainer.transform);
             bossQTEIndicator.SetActive(false);
         }
@@ -82,7 +82,7 @@ public class PetObject : MonoBehaviour
         if (petPrefab.bossQTEAttackGO != null)
         {
             Destroy(bossQTEAttackGO);
-            bossQTEAttackGO = (GameObject)Instantiate(petPrefab.bossQTEAttackGO, bossQTEAttackGO.transform.position, Quaternion.identity);
+            bossQTEAttackGO = Instantiate(petPrefab.bossQTEAttackGO, bossQTEAttackGO.transform.position, Quaternion.identity);
             bossQTEAttackGO.transform.SetParent(bossQTEContainer.transform);
             bossQTEAttackGO.SetActive(false);
         }
@@ -90,7 +90,7 @@ public class PetObject : MonoBehaviour
         if (petPrefab.bossQTEBurstGO != null)
         {
             Destroy(bossQTEBurstGO);
-            bossQTEBurstGO = (GameObject)Instantiate(petPrefab.bossQTEBurstGO, bossQTEBurstGO.transform.position, Quaternion.identity);
+            bossQTEBurstGO = Instantiate(petPrefab.bossQTEBurstGO, bossQTEBurstGO.transform.position, Quaternion.identity);
             bossQTEBurstGO.transform.SetParent(bossQTEContainer.transform);
             bossQTEBurstGO.SetActive(false);
         }
@@ -102,7 +102,7 @@ public class PetObject : MonoBehaviour
         if (petPrefab.mashQTEBurstGO != null)
         {
             Destroy(mashQTEBurstGO);
-            mashQTEBurstGO = (GameObject)Instantiate(petPrefab.mashQTEBurstGO, mashQTEBurstGO.transform.position, Quaternion.identity);
+            mashQTEBurstGO = Instantiate(petPrefab.mashQTEBurstGO, mashQTEBurstGO.transform.position, Quaternion.identity);
             mashQTEBurstGO.transform.SetParent(mashQTEContainer.transform);
             mashQTEBurstGO.SetActive(false);
         }
@@ -112,7 +112,7 @@ public class PetObject : MonoBehaviour
         if (petPrefab.goldQTEActivePS)
         {
             Destroy(goldQTEActivePS);
-            goldQTEActivePS = (GameObject)Instantiate(petPrefab.goldQTEActivePS, petAttackGO.transform.position, Quaternion.identity);
+            goldQTEActivePS = Instantiate(petPrefab.goldQTEActivePS, petAttackGO.transform.position, Quaternion.identity);
             goldQTEActivePS.transform.SetParent(goldQTEContainer.transform);
             goldQTEActivePS.SetActive(false);
         }
@@ -120,7 +120,7 @@ public class PetObject : MonoBehaviour
         if (petPrefab.goldQTECollectPS != null)
         {
             Destroy(goldQTECollectPS);
-            goldQTECollectPS = (GameObject)Instantiate(petPrefab.goldQTECollectPS, petAttackGO.transform.position, Quaternion.identity);
+            goldQTECollectPS = Instantiate(petPrefab.goldQTECollectPS, petAttackGO.transform.position, Quaternion.identity);
             goldQTECollectPS.transform.SetParent(goldQTEContainer.transform);
             goldQTECollectPS.SetActive(false);
         }
@@ -277,7 +277,7 @@ public class PetObject : MonoBehaviour
         petLwfSprite.QueueAnimation(PetAnimations.Idle.ToString(), LWFAnimationClipType.Loop);
         if (petAttackGO != null)
         {
-            GameObject newAttackPS = (GameObject)Instantiate(petAttackGO, transform.position, Quaternion.identity);
+            GameObject newAttackPS = Instantiate(petAttackGO, transform.position, Quaternion.identity);
             newAttackPS.transform.SetParent(Singleton<PetController>.instance.transform);
             newAttackPS.transform.position = transform.position + Vector3.forward * -1;
             newAttackPS.gameObject.SetActive(true);
@@ -365,7 +365,7 @@ public class PetObject : MonoBehaviour
 
         if (mashQTEBurstGO != null)
         {
-            GameObject newAttackPS = (GameObject)Instantiate(mashQTEBurstGO, transform.position, Quaternion.identity);
+            GameObject newAttackPS = Instantiate(mashQTEBurstGO, transform.position, Quaternion.identity);
             newAttackPS.transform.SetParent(Singleton<PetController>.instance.transform);
             newAttackPS.transform.position += Vector3.forward * -1;
         }
@@ -417,7 +417,7 @@ public class PetObject : MonoBehaviour
         yield return new WaitForSeconds(duration / 2);
         if (bossQTEAttackGO != null)
         {
-            GameObject newAttackPS = (GameObject)Instantiate(bossQTEAttackGO, transform.position, Quaternion.identity);
+            GameObject newAttackPS = Instantiate(bossQTEAttackGO, transform.position, Quaternion.identity);
             newAttackPS.transform.SetParent(Singleton<PetController>.instance.transform);
             newAttackPS.transform.position += Vector3.forward * -1;
         }
@@ -444,7 +444,7 @@ public class PetObject : MonoBehaviour
 
         if (bossQTEBurstGO != null)
         {
-            GameObject newAttackPS = (GameObject)Instantiate(bossQTEBurstGO, transform.position, Quaternion.identity);
+            GameObject newAttackPS = Instantiate(bossQTEBurstGO, transform.position, Quaternion.identity);
             newAttackPS.transform.SetParent(Singleton<PetController>.instance.transform);
             newAttackPS.transform.position += Vector3.forward * -1;
         }

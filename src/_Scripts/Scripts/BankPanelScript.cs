@@ -69,7 +69,7 @@ public class BankPanelScript : PanelScript
 
 	private void AddIAPListItem(IAPItem iapItem, int count)
 	{
-		GameObject newIAPListitem = Object.Instantiate(bankIAPListItemPrefab) as GameObject;
+		GameObject newIAPListitem = Object.Instantiate(bankIAPListItemPrefab);
 		newIAPListitem.transform.SetParent(bankListItemsContainer.transform, false);
 		newIAPListitem.transform.localPosition = new Vector3(0f, count * -1.7f, -0.2f);
 

@@ -134,7 +134,7 @@ public class EquipmentInfo {
 	{
 		if (saveDict.ContainsKey("equipmentID"))
 		{
-			equipmentID = GHTool.GetEnum<EquipmentID>((string)saveDict["equipmentID"].ToString());
+			equipmentID = GHTool.GetEnum<EquipmentID>(saveDict["equipmentID"].ToString());
 			if (equipmentID == EquipmentID.None)
 			{
 				return false;

@@ -31,7 +31,7 @@ public class EquipmentScrollListScript : Singleton<EquipmentScrollListScript>
 
 		while (listItems.Count < backpack.Count)
 		{
-			GameObject itemObject = Instantiate(listItemPrefab, container) as GameObject;
+			GameObject itemObject = Instantiate(listItemPrefab, container);
 			itemObject.transform.localPosition = Vector3.down * itemSpacing * listItems.Count;
 			listItems.Add(itemObject.GetComponent<EquipmentListItemScript>());
 		}

@@ -24,7 +24,7 @@ public class ScrollListTestPanelScript : PanelScript
 	{
 		for (int count = 0; count < 10; count++)
 		{
-			GameObject listItem = (GameObject)Object.Instantiate(this.listItemPrefab);
+			GameObject listItem = Object.Instantiate(this.listItemPrefab);
 			
 			listItem.transform.SetParent(this.scrollListContent, false);
 			

@@ -97,7 +97,7 @@ public class AchievementListItem : MonoBehaviour {
 
         Vector3 tempPos = progressBar.transform.localPosition;
         tempPos.z += 0.05f;
-        tempPos.x += (float)tempdim.x / 100;
+        tempPos.x += tempdim.x / 100;
         progressLine.transform.localPosition = tempPos;
 
         for (int i = 0; i < star.Length; i++) {

@@ -326,12 +326,12 @@ public class AchievementModel : Singleton<AchievementModel>, ISavable<ISavableGl
         PanelScript panelScript = panelObject.GetComponent<PanelScript>();
 
         if (allDailyAchievementInfos.Count > 0) {
-            GameObject dailyItem = Instantiate((GameObject)Resources.Load("Prefabs/AchievementDailyListItem"), panelObject.transform.position, Quaternion.identity, panelObject.transform) as GameObject;
+            GameObject dailyItem = Instantiate((GameObject)Resources.Load("Prefabs/AchievementDailyListItem"), panelObject.transform.position, Quaternion.identity, panelObject.transform);
             dailyItem.GetComponent<AchievementDailyListItem>().InitListItem();
         }
 
         foreach (AchievementType type in allAchievementInfos.Keys) {
-            GameObject item = Instantiate((GameObject)Resources.Load("Prefabs/AchievementListItem"), panelObject.transform.position, Quaternion.identity, panelObject.transform) as GameObject;
+            GameObject item = Instantiate((GameObject)Resources.Load("Prefabs/AchievementListItem"), panelObject.transform.position, Quaternion.identity, panelObject.transform);
             item.GetComponent<AchievementListItem>().InitListItem(type);
         }
 

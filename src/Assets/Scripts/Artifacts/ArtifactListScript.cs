@@ -73,7 +73,7 @@ public class ArtifactListScript : Singleton<ArtifactListScript>
         {
             for (int i = 0; i < unlockedInfos.Count; i++)
             {
-                GameObject go = Instantiate(listItemPrefab, scrollListParent.position, Quaternion.identity) as GameObject;
+                GameObject go = Instantiate(listItemPrefab, scrollListParent.position, Quaternion.identity);
                 go.transform.SetParent(scrollListParent);
                 ArtifactListItemScript itemScript = go.GetComponent<ArtifactListItemScript>();
                 itemScript.Init(unlockedInfos[i]);
@@ -102,7 +102,7 @@ public class ArtifactListScript : Singleton<ArtifactListScript>
 
     protected void AddArtifactListItem(ArtifactInfo iUnlocked)
     {
-        GameObject go = Instantiate(listItemPrefab, scrollListParent.position, Quaternion.identity) as GameObject;
+        GameObject go = Instantiate(listItemPrefab, scrollListParent.position, Quaternion.identity);
         go.transform.SetParent(scrollListParent);
         ArtifactListItemScript itemScript = go.GetComponent<ArtifactListItemScript>();
         itemScript.Init(iUnlocked);

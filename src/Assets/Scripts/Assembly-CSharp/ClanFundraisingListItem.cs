@@ -11,6 +11,6 @@ public class ClanFundraisingListItem : MonoBehaviour
     {
         this.numberText.text = rank.ToString();
         this.nameText.text = name;
-        this.contributionText.text = GHTool.ShowDoubleInShortString((double) contribution, true);
+        this.contributionText.text = GHTool.ShowDoubleInShortString(contribution, true);
     }
 }

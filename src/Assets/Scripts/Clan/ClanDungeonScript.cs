@@ -563,7 +563,7 @@ public class ClanDungeonScript : MonoBehaviour
         if (newPos != Vector3.zero)
         {
             
-            GameObject instance = Instantiate(brakeOffPS, monster.gameObject.transform) as GameObject;
+            GameObject instance = Instantiate(brakeOffPS, monster.gameObject.transform);
             instance.transform.localPosition = newPos;
         }
 
@@ -671,7 +671,7 @@ public class ClanDungeonScript : MonoBehaviour
                 if ((int)timeLeft < lastNumber)
                 {
                     lastNumber = (int)timeLeft;
-                    GameObject startTimeGO = Instantiate(startTimeText, transform) as GameObject;
+                    GameObject startTimeGO = Instantiate(startTimeText, transform);
                     startTimeGO.SetActive(true);
                     ClanDungeonStartTimeScript startTIme = startTimeGO.GetComponent<ClanDungeonStartTimeScript>();
                     startTIme.Init(lastNumber);
@@ -682,7 +682,7 @@ public class ClanDungeonScript : MonoBehaviour
             else if ((int)timeLeft < lastNumber)
             {
                 lastNumber = (int)timeLeft;
-                GameObject startTimeGO = Instantiate(startTimeText, transform) as GameObject;
+                GameObject startTimeGO = Instantiate(startTimeText, transform);
                 startTimeGO.SetActive(true);
                 ClanDungeonStartTimeScript startTIme = startTimeGO.GetComponent<ClanDungeonStartTimeScript>();
                 startTIme.Init("GO");

@@ -148,7 +148,7 @@ public class ClanDungeonPanel : PanelScript {
                         if (clanMembers.ContainsKey(id)) {
                             clanMembers.Remove(id);
                         }
-                        GameObject go = Instantiate(contributionPrefab, scrollListParent.position, Quaternion.identity, scrollListParent.transform) as GameObject;
+                        GameObject go = Instantiate(contributionPrefab, scrollListParent.position, Quaternion.identity, scrollListParent.transform);
                         go.GetComponent<ContributionListItemScript>().Init(count, name, score, id);
                         count++;
                         contributorGO.Add(go);
@@ -156,14 +156,14 @@ public class ClanDungeonPanel : PanelScript {
                 }
 
                 foreach(KeyValuePair<string,ClanMember> pair in clanMembers) {
-                    GameObject go = Instantiate(contributionPrefab, scrollListParent.position, Quaternion.identity, scrollListParent.transform) as GameObject;
+                    GameObject go = Instantiate(contributionPrefab, scrollListParent.position, Quaternion.identity, scrollListParent.transform);
                     go.GetComponent<ContributionListItemScript>().Init(count, pair.Value.playerName, 0, pair.Value.playerID);
                     count++;
                     contributorGO.Add(go);
                 }
 
                 for (int i = count; i < 6; i++) {
-                    GameObject go = Instantiate(contributionPrefab, scrollListParent.position, Quaternion.identity, scrollListParent.transform) as GameObject;
+                    GameObject go = Instantiate(contributionPrefab, scrollListParent.position, Quaternion.identity, scrollListParent.transform);
                     go.GetComponent<ContributionListItemScript>().Init(i, string.Empty, 0, string.Empty);
                     contributorGO.Add(go);
                 }

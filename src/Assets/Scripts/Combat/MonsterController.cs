@@ -205,7 +205,7 @@ public class MonsterController : Singleton<MonsterController> {
 			float finalScale = overrideScale == 1f ? currentMonsterScale * GHTool.ConvertBaseOnAspect(1f, ServerVarsModel.monsterScaleFactorIPad) : overrideScale;
 			currentExplosionScale = finalScale;
 
-			if ((int) position != 0) {
+			if (position != MonsterPosition.Main) {
 				finalScale *= 0.5f;
 			}
 
@@ -381,7 +381,7 @@ public class MonsterController : Singleton<MonsterController> {
 					Resources.Load<GameObject>("Prefabs/MonsterPrefabs/" + monsterType.ToString() + "MonsterPrefab");
 				
 				if(monsterPrefab != null){
-					GameObject monsterObject = Instantiate(monsterPrefab) as GameObject;
+					GameObject monsterObject = Instantiate(monsterPrefab);
 					
 					loadedMonsterDictList[i].Add(monsterType, monsterObject);
 					

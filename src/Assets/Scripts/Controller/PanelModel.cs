@@ -25,7 +25,7 @@ public class PanelModel : Singleton<PanelModel> {
 
 		if(Singleton<HUD>.instance != null) position += Singleton<HUD>.instance.transform.position;
 
-		GameObject panelObject = Instantiate(iPanelPrefab, position, Quaternion.identity) as GameObject;
+		GameObject panelObject = Instantiate(iPanelPrefab, position, Quaternion.identity);
 
         if (Singleton<HUD>.instance != null)
         {

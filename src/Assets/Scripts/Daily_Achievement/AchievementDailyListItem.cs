@@ -91,7 +91,7 @@ public void UpdateListItem() {
 
         Vector3 tempPos = progressBar.transform.localPosition;
         tempPos.z += 0.05f;
-        tempPos.x += (float)tempdim.x / 100;
+        tempPos.x += tempdim.x / 100;
         progressLine.transform.localPosition = tempPos;
         
         localizedTimerText = collected ? LocalizationModel.GetLocalizedString("NEXT_QUEST") : LocalizationModel.GetLocalizedString("DAILY_TIME");

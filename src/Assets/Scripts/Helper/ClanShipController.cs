@@ -104,7 +104,7 @@ public class ClanShipController : Singleton<ClanShipController>, ISavable<ISavab
   {
     if (clanShipInstance == null)
     {
-      clanShipInstance = ((GameObject)GameObject.Instantiate((GameObject)Resources.Load("Prefabs/ClanShip"), Vector3.zero, Quaternion.identity)).GetComponent<ClanShipScript>();
+      clanShipInstance = GameObject.Instantiate((GameObject)Resources.Load("Prefabs/ClanShip"), Vector3.zero, Quaternion.identity).GetComponent<ClanShipScript>();
       clanShipInstance.transform.position = clanShipInstance.offScreenPoint;
       clanShipInstance.shipCenter = clanShipInstance.offScreenPoint;
       clanShipInstance.EnterClanShip();

@@ -143,7 +143,7 @@ public class ClanShipScript : MonoBehaviour
 
   void SpawnCrate(bool fromClan, string userName)
   {
-    CrateButtonScript button = ((GameObject)GameObject.Instantiate(cratePrefab, new Vector3(Random.Range(-1f, 1f), 0, -14.5f - ClanShipController.instance.cratesOnScreen.Count * 0.1f), Quaternion.identity)).GetComponent<CrateButtonScript>();
+    CrateButtonScript button = GameObject.Instantiate(cratePrefab, new Vector3(Random.Range(-1f, 1f), 0, -14.5f - ClanShipController.instance.cratesOnScreen.Count * 0.1f), Quaternion.identity).GetComponent<CrateButtonScript>();
     button.cannon = cannon.gameObject;
     StartCoroutine("Recoil");
     button.LaunchCrate();
@@ -341,7 +341,7 @@ public class ClanShipScript : MonoBehaviour
     }
     else
     {
-      GameObject projectObj = GameObject.Instantiate(shipProjectile.gameObject, projectPos, shipProjectile.transform.rotation) as GameObject;
+      GameObject projectObj = GameObject.Instantiate(shipProjectile.gameObject, projectPos, shipProjectile.transform.rotation);
       projectile = projectObj.GetComponent<HelperProjectile>();
       projectObj.transform.SetParent(HelperController.instance.projectileParent);
     }

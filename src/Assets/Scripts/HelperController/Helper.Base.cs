@@ -137,7 +137,7 @@ public partial class Helper : MonoBehaviour
 		double dmg = helperInfo.currentDPS * (Time.time - lastAttackTime);
 		if (customProjectile != null)
 		{
-			GameObject go = Instantiate(customProjectile.gameObject, spawnPosition, Quaternion.identity) as GameObject;
+			GameObject go = Instantiate(customProjectile.gameObject, spawnPosition, Quaternion.identity);
 			projectile = go.GetComponent<HelperProjectile>();
 			go.transform.SetParent(Singleton<HelperController>.instance.projectileParent);	
 		}
@@ -175,7 +175,7 @@ public partial class Helper : MonoBehaviour
 		}
 		else
 		{
-			GameObject go = Instantiate(helperProjectile.gameObject, spawnPosition, helperProjectile.transform.rotation) as GameObject;
+			GameObject go = Instantiate(helperProjectile.gameObject, spawnPosition, helperProjectile.transform.rotation);
 			projectile = go.GetComponent<HelperProjectile>();
 			go.transform.SetParent(Singleton<HelperController>.instance.projectileParent);	
 		}

@@ -135,7 +135,7 @@ public class FairyController : Singleton<FairyController>, ISavable<ISavableGlob
 
     public void SpawnFairy (FairyReward reward, float time, bool playSound = true)
     {
-        GameObject fairyGO = (GameObject)GameObject.Instantiate (fairyPrefab);
+        GameObject fairyGO = GameObject.Instantiate (fairyPrefab);
         float random = 1.0f;
    
         if (UnityEngine.Random.value < 0.5f)
@@ -200,7 +200,7 @@ public class FairyController : Singleton<FairyController>, ISavable<ISavableGlob
     {
         if (fairyReward == FairyReward.None) return;
 
-        GameObject fairyRewardBarGO = (GameObject)GameObject.Instantiate (Singleton<FairyController>.instance.fairyRewardBarPrefab);
+        GameObject fairyRewardBarGO = GameObject.Instantiate (Singleton<FairyController>.instance.fairyRewardBarPrefab);
         FairyRewardBarScript fairyRewardBarScript = fairyRewardBarGO.GetComponent<FairyRewardBarScript>();
         fairyRewardBarGO.transform.SetParent(fairyRewardBarLayoutGroup.transform);
 

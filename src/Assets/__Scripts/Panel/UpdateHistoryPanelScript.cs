@@ -30,7 +30,7 @@ public class UpdateHistoryPanelScript : PanelScript {
         yesButtonText.text = LocalizationModel.GetLocalizedString("OKAY");
 
         foreach (KeyValuePair<string,string> update in Singleton<UpdateHistoryModel>.instance.allUpdates) {
-            GameObject clone = Instantiate(listItemPrefab, contentParent.position, Quaternion.identity, contentParent) as GameObject;
+            GameObject clone = Instantiate(listItemPrefab, contentParent.position, Quaternion.identity, contentParent);
             clone.GetComponent<UpdateHistoryItemScript>().Init(update.Key, update.Value);
         }
         scrollRect.verticalNormalizedPosition = 1;

@@ -443,7 +443,7 @@ public class HelperInfo : ParsedHelperInfo
 
         for (int i = improvementIndex; i < HelperModel.instance.improvementLevels.Count; ++i)
         {
-            if (level >= (int)HelperModel.instance.improvementLevels[i])
+            if (level >= HelperModel.instance.improvementLevels[i])
             {
                 improvementIndex = i + 1;
                 improvementBonus *= HelperModel.instance.improvementAmounts[i];

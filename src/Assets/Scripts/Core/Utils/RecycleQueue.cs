@@ -40,7 +40,7 @@ public class RecycleQueue<T> : MonoBehaviour where T : Recyclable
 				return null;
 			}
 
-			GameObject newGO = Instantiate(prefab.gameObject, transform.position, transform.rotation) as GameObject;
+			GameObject newGO = Instantiate(prefab.gameObject, transform.position, transform.rotation);
 			newGO.transform.SetParent(transform, true);
 			newGO.name = prefab.gameObject.name;
 			recycled = newGO.GetComponent<T>();

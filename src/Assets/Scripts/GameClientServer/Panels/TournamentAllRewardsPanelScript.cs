@@ -18,7 +18,7 @@ public class TournamentAllRewardsPanelScript : PanelScript
         List<PrizeInfo> prizes = Singleton<TournamentModel>.instance.GetAllTournamentPrizes();
         for (int i = 0; i < prizes.Count; i++)
         {
-            GameObject itemObject = Instantiate(rewardItemPrefab, rewardItemContainer.transform) as GameObject;
+            GameObject itemObject = Instantiate(rewardItemPrefab, rewardItemContainer.transform);
             itemObject.transform.localPosition = Vector3.down * rewardItemSpacing * i;
 
             string ranks = prizes[i].startRank == prizes[i].endRank ? prizes[i].startRank.ToString() : prizes[i].startRank + " - " + prizes[i].endRank;

@@ -245,7 +245,7 @@ public class ClanChatPanel : PanelScript
 	
 	private void CreateMessage(ClanMessage clanMessage)
 	{
-		GameObject obj = (GameObject)GameObject.Instantiate(messageListItemPrefab, Vector3.forward*-1.2f, Quaternion.identity);
+		GameObject obj = GameObject.Instantiate(messageListItemPrefab, Vector3.forward*-1.2f, Quaternion.identity);
 		obj.transform.SetParent(messageContainer.transform);
 		ClanMessageListItem msgListItem = obj.GetComponent<ClanMessageListItem>();
 		msgListItem.Init(clanMessage.clanMessageType, clanMessage.message, clanMessage.memberPlayerId, 
@@ -258,7 +258,7 @@ public class ClanChatPanel : PanelScript
 	
 	private void CreateNewMessagesDivider()
 	{
-		GameObject obj = (GameObject)GameObject.Instantiate(newMessagesDividerPrefab, Vector3.forward*-1.2f, Quaternion.identity);
+		GameObject obj = GameObject.Instantiate(newMessagesDividerPrefab, Vector3.forward*-1.2f, Quaternion.identity);
 		obj.transform.SetParent(messageContainer.transform);
 		obj.transform.localScale = Vector3.one;
 		obj.transform.localPosition = Vector3.forward * -1.2f;

@@ -35,7 +35,7 @@ public class ClanChooseIconPanelScript : PanelScript
 		// Skip Test icon
 		for (int i = 1; i < clanIconIDs.Length; i++)
 		{
-			GameObject instance = GameObject.Instantiate(listItemPrefab) as GameObject;
+			GameObject instance = GameObject.Instantiate(listItemPrefab);
 			
 			instance.transform.SetParent(scrollListContent, false);
 			Vector3 pos = instance.transform.localPosition;

@@ -57,7 +57,7 @@ public class CrateButtonScript : MonoBehaviour {
             Singleton<AudioController>.instance.PlaySound(SoundEnum.ClanCrateOpen, AudioGroupEnum.SoundEffects, 1);
             Singleton<AudioController>.instance.PlaySound(SoundEnum.CollectCoin2, AudioGroupEnum.SoundEffects, 1);
             lwf.PlayAnimation("Explode", LWFAnimationClipType.PlayOnce, 0, AnimationStart, AnimationEnd);
-            GameObject t = (GameObject)Instantiate(EventPS, new Vector3(0, 0, 0), Quaternion.identity);
+            GameObject t = Instantiate(EventPS, new Vector3(0, 0, 0), Quaternion.identity);
             t.transform.position = new Vector3(gameObject.transform.position.x + 2.5f, gameObject.transform.position.y, gameObject.transform.position.z);
             foreach(GlobalEventType t1 in Singleton<GlobalEventsModel>.instance.GetActiveInEffectGlobalEvents())
             {

@@ -72,7 +72,7 @@ public class HelperTabScript : Singleton<HelperTabScript>
 		List<HelperInfo> helperInfos = Singleton<HelperModel>.instance.GetAllHelperInfosSorted();
 		for (int i = 0; i < helperInfos.Count; i++)
 		{
-			GameObject go = Instantiate(listItemPrefab, scrollListParent.position, Quaternion.identity) as GameObject;
+			GameObject go = Instantiate(listItemPrefab, scrollListParent.position, Quaternion.identity);
 			go.transform.SetParent(scrollListParent);
 			HelperPanelListItem itemScript = go.GetComponent<HelperPanelListItem>();
 			itemScript.Initialize(helperInfos[i].ID);

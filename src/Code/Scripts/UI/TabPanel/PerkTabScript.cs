@@ -40,7 +40,7 @@ public class PerkTabScript : MonoBehaviour {
 		}
 	}
 	private void AddIAPListItem(IAPItem iapItem) {
-		GameObject iapObj = Instantiate(IAPPanelListItemPrefab) as GameObject;
+		GameObject iapObj = Instantiate(IAPPanelListItemPrefab);
 		iapObj.transform.SetParent(contentPerk.transform, false);
 		iapObj.transform.localPosition = new Vector3(iapObj.transform.localPosition.x, iapObj.transform.localPosition.y, 0);
 		IAPPanelSlotScript iapPanelSlotScript = iapObj.GetComponent<IAPPanelSlotScript>();

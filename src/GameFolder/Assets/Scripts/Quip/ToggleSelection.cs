@@ -14,7 +14,7 @@ public class ToggleSelection : MonoBehaviour
 	
 	void Awake()
 	{
-		xWidth = 1f / (float) selectionCount;		
+		xWidth = 1f / selectionCount;		
 		SetSelection(0, false);
 	}
 	

@@ -127,7 +127,7 @@ public class TutorialModel : Singleton<TutorialModel>, ISavable<ISavableGlobal>,
 	
 	public TutorialFingerScript CreateTutorialFinger(Vector3 position, Vector3 rotation, bool inverted = false, bool onHUD = false, Transform parent = null)
 	{
-		GameObject newObj = Instantiate(tutorialFingerPrefab, position, Quaternion.identity) as GameObject;
+		GameObject newObj = Instantiate(tutorialFingerPrefab, position, Quaternion.identity);
 		newObj.transform.rotation = Quaternion.Euler(rotation);
 		if(inverted)
 		{

@@ -22,17 +22,17 @@ public class StatsPanelScript : PanelScript{
         description.text = LocalizationModel.GetLocalizedString("STATS_DESCRIPTION");
 
         // Empty for spacing
-        GameObject level = Instantiate(ContentListItemPrefab, scrollListParent.position, Quaternion.identity, scrollListParent.transform) as GameObject;
+        GameObject level = Instantiate(ContentListItemPrefab, scrollListParent.position, Quaternion.identity, scrollListParent.transform);
         level.GetComponent<StatsListItemScript>().Init("", "");
         level.GetComponent<UnityEngine.UI.LayoutElement>().preferredHeight = .1f;
         level.GetComponent<UnityEngine.UI.LayoutElement>().minHeight = .1f;
 
-        GameObject statsTitleGO = Instantiate(TitleListItemPrefab, scrollListParent.position, Quaternion.identity, scrollListParent.transform) as GameObject;
+        GameObject statsTitleGO = Instantiate(TitleListItemPrefab, scrollListParent.position, Quaternion.identity, scrollListParent.transform);
         statsTitleGO.GetComponent<StatsListItemScript>().Init(LocalizationModel.GetLocalizedString("CURRENT_STATS"));
 
         for (int i = 0; i < totalListEntries; i++)
         {
-            statsListObjects[i] = Instantiate(ContentListItemPrefab, scrollListParent.position, Quaternion.identity, scrollListParent.transform) as GameObject;
+            statsListObjects[i] = Instantiate(ContentListItemPrefab, scrollListParent.position, Quaternion.identity, scrollListParent.transform);
         }
 
         statsListObjects[0].GetComponent<StatsListItemScript>().Init(LocalizationModel.GetLocalizedString("TOTAL_HELPER_LEVEL") + ":", Singleton<HelperModel>.instance.GetTotalHelperLevels());
@@ -73,13 +73,13 @@ public class StatsPanelScript : PanelScript{
         statsListObjects[12].GetComponent<StatsListItemScript>().Init(LocalizationModel.GetLocalizedString("STATS_CLAN_SHIP_DAMAGE") + ":", GHTool.ShowDoubleInShortString(Singleton<ClanModel>.instance.GetClanShipAttackDamage(), true));
         statsListObjects[totalListEntries - 1].GetComponent<StatsListItemScript>().Init(LocalizationModel.GetLocalizedString("CLAN_DAMAGE_BONUS") + ":", GHTool.ShowDoubleInShortString((Singleton<BonusModel>.instance.GetBonus(Singleton<ClanModel>.instance.DAMAGE_STRING, BonusType.None) - 1) * 100, true) + "%");
 
-        GameObject careerStatsTitleGO = Instantiate(TitleListItemPrefab, scrollListParent.position, Quaternion.identity, scrollListParent.transform) as GameObject;
+        GameObject careerStatsTitleGO = Instantiate(TitleListItemPrefab, scrollListParent.position, Quaternion.identity, scrollListParent.transform);
         careerStatsTitleGO.GetComponent<StatsListItemScript>().Init(LocalizationModel.GetLocalizedString("CAREER_STATS"));
 
         statsListObjects = new GameObject[totalListEntriesII];
         for (int i = 0; i < totalListEntriesII; i++)
         {
-            statsListObjects[i] = Instantiate(ContentListItemPrefab, scrollListParent.position, Quaternion.identity, scrollListParent.transform) as GameObject;
+            statsListObjects[i] = Instantiate(ContentListItemPrefab, scrollListParent.position, Quaternion.identity, scrollListParent.transform);
         }
 
         AchievementModel am = Singleton<AchievementModel>.instance;

@@ -93,7 +93,7 @@ public class LoreBookScript : PanelScript {
         int currentRow = 0;
         int itemPerRow = 10;
 
-        helperButtonRowObjects[currentRow] = Instantiate(HelperButtonRowPrefab, bottomScrollListParent.position,  Quaternion.identity, bottomScrollListParent.transform) as GameObject;
+        helperButtonRowObjects[currentRow] = Instantiate(HelperButtonRowPrefab, bottomScrollListParent.position,  Quaternion.identity, bottomScrollListParent.transform);
         var itemParent = helperButtonRowObjects[currentRow].transform.GetChild(0);
 
         LoreBookScript loreBook = gameObject.GetComponent<LoreBookScript>();
@@ -103,7 +103,7 @@ public class LoreBookScript : PanelScript {
             if (orangHelperCount >= itemPerRow)
             {
                 currentRow++;
-                helperButtonRowObjects[currentRow] = Instantiate(HelperButtonRowPrefab, bottomScrollListParent.position,  Quaternion.identity, bottomScrollListParent.transform) as GameObject;
+                helperButtonRowObjects[currentRow] = Instantiate(HelperButtonRowPrefab, bottomScrollListParent.position,  Quaternion.identity, bottomScrollListParent.transform);
                 itemParent = helperButtonRowObjects[currentRow].transform.GetChild(0);
 
                 orangHelperCount = 0;
@@ -124,12 +124,12 @@ public class LoreBookScript : PanelScript {
             
             if (((helperStoryKey != string.Empty && i == 0) || (HelperModel.instance.helperStoryUnlocked != null && HelperModel.instance.helperStoryUnlocked.Contains(helperID)) || helperInfos[j].isUnlocked))
             {
-                helperButtonObjects[i] = Instantiate(HelperButtonPrefab, itemParent.position,  Quaternion.identity, itemParent) as GameObject;
+                helperButtonObjects[i] = Instantiate(HelperButtonPrefab, itemParent.position,  Quaternion.identity, itemParent);
                 
                 LoreBookHelperButton button = helperButtonObjects[i].GetComponent<LoreBookHelperButton>();
                 button.Initialize(loreBook, helperID, helperButtonBorder, helperInfos[Mathf.Clamp(j, 0, 99999)].evolvedLevel, helperStoryKey);
 
-                bookListObjects[i] = Instantiate(LoreBookItem, scrollListParent.position,  Quaternion.identity, scrollListParent.transform) as GameObject;
+                bookListObjects[i] = Instantiate(LoreBookItem, scrollListParent.position,  Quaternion.identity, scrollListParent.transform);
                 
                 string name;
                 string storyDescription;

@@ -21,7 +21,7 @@ public class AvatarSelectRowScript : MonoBehaviour
 		for (int i = 0; i < iAvatarIDs.Count; i++)
 		{
 			AvatarID avatarID = iAvatarIDs[i];
-			GameObject slotObject = Instantiate(avatarSlotPrefab, transform) as GameObject;
+			GameObject slotObject = Instantiate(avatarSlotPrefab, transform);
 			slotObject.transform.localPosition = Vector3.right * slotSpacing * (i - (NUMBER_OF_ITEMS - 1) * 0.5f);
 			slotObject.GetComponent<tk2dSprite>().SetSprite(AvatarModel.GetAvatarSpriteString(avatarID));
 			slotObject.GetComponent<tk2dUIItem>().OnClick += () => {

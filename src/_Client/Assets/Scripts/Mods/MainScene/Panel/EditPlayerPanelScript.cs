@@ -170,7 +170,7 @@ public class EditPlayerPanelScript : PanelScript
 
 		for(int i = 0; i < minNoOfRow; i++)
 		{
-			UnityEngine.GameObject rowObject = UnityEngine.Object.Instantiate(avatarSelectRowPrefab) as UnityEngine.GameObject;
+			UnityEngine.GameObject rowObject = UnityEngine.Object.Instantiate(avatarSelectRowPrefab);
 			rowObject.transform.SetParent(container);
 			rowObject.transform.localPosition = UnityEngine.Vector3.zero;
 			rowObject.transform.localScale = UnityEngine.Vector3.one;

@@ -17,7 +17,7 @@ public class ManaStripDroppedItem : DroppedItem
     {
         PlayerModel.instance.AddMana(manaStripAmount);
 
-        GameObject psGameObject = (GameObject) Instantiate(collectedPS.gameObject, transform.position, Quaternion.identity);
+        GameObject psGameObject = Instantiate(collectedPS.gameObject, transform.position, Quaternion.identity);
         psGameObject.SetActive(true);
 
         GetComponent<MeshRenderer>().enabled = false;
