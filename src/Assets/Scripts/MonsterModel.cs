@@ -78,8 +78,7 @@ public class MonsterModel : Singleton<MonsterModel> {
 	}
 	
 	public double GetMonsterMana() {
-		double mana = SkillTreeModel.instance.GetCurrentTalentAmount(TalentID.ManaMonster);
-		return mana;
+		return SkillTreeModel.instance.GetCurrentTalentAmount(TalentID.ManaMonster);
 	}
 
     public string GetMonsterCurrentName() {

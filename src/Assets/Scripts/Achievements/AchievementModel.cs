@@ -137,8 +137,7 @@ public class AchievementInfo {
     public string GetProgressString() {
         double req = GetCurrentTierRequirement();
         double progress = GetProgress();
-        string result = string.Empty + progress + "/" + req;
-        return result;
+        return progress + "/" + req;
     }
 
     public int GetDiamondsCollected() {

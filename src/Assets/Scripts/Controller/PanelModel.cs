@@ -162,18 +162,14 @@ public class PanelModel : Singleton<PanelModel> {
 	{
         GameObject panelObject = CreatePanel(Resources.Load("Prefabs/OptionsPanelPrefab") as GameObject, default(Vector2), "OPTIONS");
 				
-		OptionsPanelScript panelScript = panelObject.GetComponent<OptionsPanelScript>();
-		
-		return panelScript;
+		return panelObject.GetComponent<OptionsPanelScript>();
 	}
 
     public SupportPanelScript CreateSupportPanel()
     {
 		GameObject panelObject = CreatePanel(Resources.Load("Prefabs/SupportPanelPrefab") as GameObject, default(Vector2), "SUPPORT", "SUPPORT_DESC");
 		
-		SupportPanelScript panelScript = panelObject.GetComponent<SupportPanelScript>();
-		
-		return panelScript;
+		return panelObject.GetComponent<SupportPanelScript>();
 	}
 
 
@@ -192,54 +188,42 @@ public class PanelModel : Singleton<PanelModel> {
     {
         GameObject panelObject = CreatePanel(Resources.Load("Prefabs/PromptAccountPanelPrefab") as GameObject, default(Vector2), "PROMPT_ACCOUNT_TITLE", "PROMPT_ACCOUNT_DESC");
 
-        PromptAccountPanelScript panelScript = panelObject.GetComponent<PromptAccountPanelScript>();
-
-        return panelScript;
+        return panelObject.GetComponent<PromptAccountPanelScript>();
     }
 
     public MerchPanelScript CreateMerchPanel()
     {
         GameObject panelObject = CreatePanel(Resources.Load("Prefabs/MerchPanelPrefab") as GameObject);
 
-        MerchPanelScript panelScript = panelObject.GetComponent<MerchPanelScript>();
-
-        return panelScript;
+        return panelObject.GetComponent<MerchPanelScript>();
     }
 	
 	public RequestSupportPanelScript CreateRequestSupportPanel()
 	{
         GameObject panelObject = CreatePanel(Resources.Load("Prefabs/RequestSupportPanelPrefab") as GameObject, default(Vector2), "REQUEST_SUPPORT", "REQUEST_SUPPORT_DESC");
 		
-		RequestSupportPanelScript panelScript = panelObject.GetComponent<RequestSupportPanelScript>();
-		
-		return panelScript;
+		return panelObject.GetComponent<RequestSupportPanelScript>();
 	}
 	
 	public LanguageSelectPanelScript CreateLanguageSelectPanel()
 	{
         GameObject panelObject = CreatePanel(Resources.Load("Prefabs/LanguageSelectPanelPrefab") as GameObject, default(Vector2), "LANGUAGE");
 		
-		LanguageSelectPanelScript panelScript = panelObject.GetComponent<LanguageSelectPanelScript>();
-		
-		return panelScript;
+		return panelObject.GetComponent<LanguageSelectPanelScript>();
 	}
 
     public RateGamePanelScript CreateRateGamePanel()
     {
 		GameObject panelObject = CreatePanel(Resources.Load("Prefabs/RateGamePanelPrefab") as GameObject, default(Vector2), "RATE");
 		
-		RateGamePanelScript panelScript = panelObject.GetComponent<RateGamePanelScript>();
-		
-		return panelScript;
+		return panelObject.GetComponent<RateGamePanelScript>();
 	}
 	
 	public TutorialPanelScript CreateTutorialPanel()
 	{
         GameObject panelObject = CreatePanel(Resources.Load("Prefabs/TutorialPanelPrefab") as GameObject, default(Vector2), "TUTORIAL");
 		
-		TutorialPanelScript panelScript = panelObject.GetComponent<TutorialPanelScript>();
-		
-		return panelScript;
+		return panelObject.GetComponent<TutorialPanelScript>();
 	}
 
     public void CreateUpdateHistoryPanel()
@@ -266,9 +250,7 @@ public class PanelModel : Singleton<PanelModel> {
     {
         GameObject panelObject = CreatePanel(Resources.Load("Prefabs/StartupMessagePanelPrefab") as GameObject);
 
-        StartupMessagePanelScript panelScript = panelObject.GetComponent<StartupMessagePanelScript>();
-
-        return panelScript;
+        return panelObject.GetComponent<StartupMessagePanelScript>();
     }
 
     public HelperInfoPanel CreateHelperInfoPanel(HelperID ID, Action<PanelScript> iCloseButtonDelegate = null)
@@ -284,9 +266,7 @@ public class PanelModel : Singleton<PanelModel> {
     public ConfirmDiscoverArtifactPanelScript CreateConfirmDiscoverArtifactPanel(Action<PanelScript> iCloseButtonDelegate = null)
     {
         GameObject panelObject = CreatePanel((GameObject)Resources.Load("Prefabs/ConfirmDiscoverArtifactPanelPrefab"), default(Vector2), "ARTIFACTS", string.Empty, null, null, iCloseButtonDelegate);
-        ConfirmDiscoverArtifactPanelScript panelScript = panelObject.GetComponent<ConfirmDiscoverArtifactPanelScript>();
-
-        return panelScript;
+        return panelObject.GetComponent<ConfirmDiscoverArtifactPanelScript>();
     }
 
     public ArtifactInfoPanel CreateArtifactInfoPanel(ArtifactID ID, Action<PanelScript> iCloseButtonDelegate = null)
@@ -302,17 +282,13 @@ public class PanelModel : Singleton<PanelModel> {
 	public EquipmentSalvagePanel CreateEquipmentSalvagePanel(Action<PanelScript> iCloseButtonDelegate = null)
 	{
 		GameObject panelObject = CreatePanel((GameObject)Resources.Load("Prefabs/EquipmentSalvagePanel"), default(Vector2), string.Empty, string.Empty, null, null, iCloseButtonDelegate);
-		EquipmentSalvagePanel panelScript = panelObject.GetComponent<EquipmentSalvagePanel>();
-		
-		return panelScript;
+		return panelObject.GetComponent<EquipmentSalvagePanel>();
 	}
 
     public SalvageEquipmentPanelScript CreateSalvageEquipmentPanel(Action<PanelScript> iCloseButtonDelegate = null)
     {
         GameObject panelObject = CreatePanel((GameObject)Resources.Load("Prefabs/SalvageEquipmentPanelPrefab"), default(Vector2), string.Empty, string.Empty, null, null, iCloseButtonDelegate);
-        SalvageEquipmentPanelScript panelScript = panelObject.GetComponent<SalvageEquipmentPanelScript>();
-
-        return panelScript;
+        return panelObject.GetComponent<SalvageEquipmentPanelScript>();
     }
 
     public FundingPanelScript CreateFundingPanel(int amountNeeded, PurchaseType purchaseType, string itemName)
@@ -385,9 +361,7 @@ public class PanelModel : Singleton<PanelModel> {
 	public ClanMainPanelScript CreateClanMainPanel()
 	{
 		GameObject panelObject = CreatePanel((GameObject)Resources.Load("Prefabs/ClanPrefabs/ClanMainPanel"), Vector3.zero, string.Empty, string.Empty, null, null, null);
-		ClanMainPanelScript panelScript = panelObject.GetComponent<ClanMainPanelScript>();
-		
-		return panelScript;
+		return panelObject.GetComponent<ClanMainPanelScript>();
 	}
 
 	public ClanInfoPanel CreateClanInfoPanel(Clan clan, bool disableProfileClanButton = false)
@@ -464,9 +438,7 @@ public class PanelModel : Singleton<PanelModel> {
 	public ClanFindPanel CreateClanFindPanel()
 	{
 		GameObject panelObject = CreatePanel((GameObject)Resources.Load("Prefabs/ClanPrefabs/ClanFindPanel"), Vector3.zero, string.Empty, string.Empty, null, null, null);
-		ClanFindPanel panelScript = panelObject.GetComponent<ClanFindPanel>();
-		
-		return panelScript;
+		return panelObject.GetComponent<ClanFindPanel>();
 	}
 
     public ClanChatPanel CreateClanChatPanel(bool iCanPlay = false, DateTime iLastContribute = default(DateTime), DateTime iStartTime = default(DateTime))
@@ -495,41 +467,31 @@ public class PanelModel : Singleton<PanelModel> {
 	public ClanChooseIconPanelScript CreateClanChooseIconPanel()
 	{
 		GameObject panelObject = CreatePanel((GameObject)Resources.Load("Prefabs/ClanPrefabs/ClanChooseIconPanel"), Vector3.zero, string.Empty, string.Empty, null, null, null);
-		ClanChooseIconPanelScript panelScript = panelObject.GetComponent<ClanChooseIconPanelScript>();
-		
-		return panelScript;
+		return panelObject.GetComponent<ClanChooseIconPanelScript>();
 	}
 	
     public PanelScript CreateClanMessagePanel()
     {
         GameObject panelObject = CreatePanel((GameObject)Resources.Load("Prefabs/ClanPrefabs/ClanMessagePanel"), Vector3.zero, string.Empty, string.Empty, null, null, null);
-        PanelScript panelScript = panelObject.GetComponent<PanelScript>();
-
-        return panelScript;
+        return panelObject.GetComponent<PanelScript>();
     }
 
     public PanelScript CreateClanPasswordPanel()
     {
         GameObject panelObject = CreatePanel((GameObject)Resources.Load("Prefabs/ClanPrefabs/ClanPasswordPanel"), Vector3.zero, string.Empty, string.Empty, null, null, null);
-        PanelScript panelScript = panelObject.GetComponent<PanelScript>();
-
-        return panelScript;
+        return panelObject.GetComponent<PanelScript>();
     }
 
     public TournamentJoinPanelScript CreateTournamentJoinPanel()
     {
         GameObject panelObject = CreatePanel((GameObject)Resources.Load("Prefabs/TournamentJoinPanelPrefab"), Vector3.zero, string.Empty, string.Empty, null, null, null);
-        TournamentJoinPanelScript panelScript = panelObject.GetComponent<TournamentJoinPanelScript>();
-
-        return panelScript;
+        return panelObject.GetComponent<TournamentJoinPanelScript>();
     }
 
     public TournamentLeaderboardPanelScript CreateTournamentLoaderboardPanel()
     {
         GameObject panelObject = CreatePanel((GameObject)Resources.Load("Prefabs/TournamentLeaderboardPanelPrefab"), Vector3.zero, string.Empty, string.Empty, null, null, null);
-        TournamentLeaderboardPanelScript panelScript = panelObject.GetComponent<TournamentLeaderboardPanelScript>();
-
-        return panelScript;
+        return panelObject.GetComponent<TournamentLeaderboardPanelScript>();
     }
 	
 	public TournamentAllRewardsPanelScript CreateTournamentAllRewardsPanel(Action<PanelScript> onPanelClose = null)
@@ -586,17 +548,13 @@ public class PanelModel : Singleton<PanelModel> {
     public PrestigePanelScript CreatePrestigePanel()
     {
         GameObject panelObject = CreatePanel((GameObject)Resources.Load("Prefabs/PrestigePanelPrefab"), default(Vector2));
-        PrestigePanelScript panelScript = panelObject.GetComponent<PrestigePanelScript>();
-
-        return panelScript;
+        return panelObject.GetComponent<PrestigePanelScript>();
     }
 
     public PrestigeWarningPanelScript CreatePrestigeWarningPanel()
     {
         GameObject panelObject = CreatePanel((GameObject)Resources.Load("Prefabs/PrestigeWarningPanelPrefab"), default(Vector2));
-        PrestigeWarningPanelScript panelScript = panelObject.GetComponent<PrestigeWarningPanelScript>();
-
-        return panelScript;
+        return panelObject.GetComponent<PrestigeWarningPanelScript>();
     }
 
     public AlertPanelScript CreateBossBattleFailedPanel(Action<PanelScript> iCloseButtonDelegate = null)

@@ -475,8 +475,7 @@ public class HelperInfo : ParsedHelperInfo
 
     public override string ToString()
     {
-        string text = "[" + ID + "] L:" + level + ", DPS:" + currentDPS + ", Imp:" + improvementIndex + "/" + improvementBonus;
-        return text;
+        return "[" + ID + "] L:" + level + ", DPS:" + currentDPS + ", Imp:" + improvementIndex + "/" + improvementBonus;
     }
 
     public List<HelperSkillInfo> GetListOfBuyableSkills()

@@ -150,7 +150,6 @@ public class TutorialModel : Singleton<TutorialModel>, ISavable<ISavableGlobal>,
 			newObj.transform.SetParent(parent);
 		}
 
-		TutorialFingerScript finger = newObj.GetComponent<TutorialFingerScript>();
-		return finger;
+		return newObj.GetComponent<TutorialFingerScript>();
 	}
 }

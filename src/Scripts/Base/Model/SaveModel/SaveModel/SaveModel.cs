@@ -445,9 +445,7 @@ public class SaveModel : Singleton<SaveModel>
     /// <param name="iSavableDerivedType">I savable type.</param>
     private static string GetSaveFileName(Type iSavableDerivedType)
     {
-        string saveFileName = iSavableDerivedType.ToString() + ".adat";
-
-        return saveFileName;
+        return iSavableDerivedType.ToString() + ".adat";
     }
 
     /// <summary>
