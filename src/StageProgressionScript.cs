@@ -191,7 +191,7 @@ public class StageProgressionScript : Singleton<StageProgressionScript>
 
         int prevPrevBg = (int)bgModel.GetBackgroundThemeByLevel(level - 1, CharacterType.SwordMaster);
         int prevBg = (int)bgModel.GetBackgroundThemeByLevel(level, CharacterType.SwordMaster);
-        bool bossLvl = level % 5 == 0;
+        bool bossLvl = level % BackgroundModel.BIG_BOSS_STAGE_DELTA == 0;
         BackgroundType nextBgType = bgModel.GetBackgroundThemeByLevel(level + 1, CharacterType.SwordMaster,
             Singleton<BackgroundModel>.instance.lockedWaitingForBossDefeat && bossLvl);
         int nextBg = (int)nextBgType;

@@ -51,7 +51,7 @@ public class BackgroundModel : Singleton<BackgroundModel>, ISavable<ISavableGlob
         {
             if (obj.monsterClass == MonsterClass.Boss && OptionsController.instance.lockBackground)
             {
-                int determinantStage = (int)StageLogicController.instance.currentStage % 5;
+                int determinantStage = (int)StageLogicController.instance.currentStage % BIG_BOSS_STAGE_DELTA;
                 if (determinantStage == 0)
                 {
                     LockBackground();

@@ -193,7 +193,7 @@ public class PetTabScript : MonoBehaviour {
       this.eggSlotIcon1.color = new Color(1.0f, 1.0f, 1.0f, 1.0f);
       this.eggSlotIcon2.color = new Color(1.0f, 1.0f, 1.0f, 0.25f);
       this.eggSlotsTweenItem.onDownScale = new Vector3(0.9f, 0.9f, 0.9f);
-    } else if (Singleton<PetModel>.instance.NumberOfEggs >= 2) {
+    } else if (Singleton<PetModel>.instance.NumberOfEggs >= PetModel.MAX_NUMBER_OF_EGGS) {
       this.eggSlotIcon1.color = new Color(1.0f, 1.0f, 1.0f, 1.0f);
       this.eggSlotIcon2.color = new Color(1.0f, 1.0f, 1.0f, 1.0f);
       this.eggSlotsTweenItem.onDownScale = new Vector3(0.9f, 0.9f, 0.9f);

@@ -625,7 +625,7 @@ public class PetModel : Singleton<PetModel>, ISavable<ISavableGlobal>, IServerSa
 		if (success)
 		{
 			DateTime lastCollected = response.GetValueOrDefault<DateTime>("last_collected", DateTime.MinValue);
-			if (lastCollected != DateTime.MinValue && NumberOfEggs == 2)
+			if (lastCollected != DateTime.MinValue && NumberOfEggs == MAX_NUMBER_OF_EGGS)
 			{
 				//only set when its basically full capacity, otherwise we set eggnumber to 0 and the time we lose is the sync onwards
 				lastEggCollectionTime = lastCollected;

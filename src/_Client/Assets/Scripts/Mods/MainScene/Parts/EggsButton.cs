@@ -33,7 +33,7 @@ public class EggsButton : UnityEngine.MonoBehaviour
 
 	public void UpdateEggsButtonUI()
 	{
-		if(PetModel.instance.NumberOfEggs == 2)
+		if(PetModel.instance.NumberOfEggs == PetModel.MAX_NUMBER_OF_EGGS)
 		{
 			eggsNumberGO.SetActive(true);
 			LocalizationModel.instance.SetFont(eggsNumberText, LocalizationModel.currentLanguage);
