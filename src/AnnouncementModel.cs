@@ -69,9 +69,9 @@ public class AnnouncementListItem : MonoBehaviour
 
         if (rewardType != RewardID.None)
         {
-            Vector3 dim = desc.gameObject.transform.localPosition;
-            dim.y += collectBuffer;
-            desc.gameObject.transform.localPosition = dim;
+            Vector3 descPosition = desc.gameObject.transform.localPosition;
+            descPosition.y += collectBuffer;
+            desc.gameObject.transform.localPosition = descPosition;
 
             collectBG.gameObject.SetActive(true);
 

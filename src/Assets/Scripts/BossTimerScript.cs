@@ -70,9 +70,9 @@ public class BossTimerScript : Singleton<BossTimerScript> {
 			// prevent divide by zero
 			if(duration > 0) {
 				// set the width
-				Vector2 fblUVs = barFill.dimensions;
-				fblUVs.x = (timer / duration) * TOTAL_BAR_WIDTH;
-				barFill.dimensions = fblUVs;
+				Vector2 fillDimensions = barFill.dimensions;
+				fillDimensions.x = (timer / duration) * TOTAL_BAR_WIDTH;
+				barFill.dimensions = fillDimensions;
 			}
 		}
 	}

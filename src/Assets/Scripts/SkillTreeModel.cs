@@ -29,9 +29,9 @@ public class SkillTreeModel : Singleton<SkillTreeModel>, ISavable<ISavableGlobal
         var enums = Enum.GetNames(typeof(TalentID));
         for (var i = 0; i < enums.Length; i++)
         {
-            var num = (TalentID) Enum.Parse(typeof(TalentID), enums[i]);
-            if (num != TalentID.None)
-                idToLevelDict.Add(num, 0);
+            var talentId = (TalentID) Enum.Parse(typeof(TalentID), enums[i]);
+            if (talentId != TalentID.None)
+                idToLevelDict.Add(talentId, 0);
         }
 
         talentToBonusIdDict.Add(TalentID.AutoAdvance,

@@ -208,12 +208,12 @@ public class ArtifactListScript : Singleton<ArtifactListScript>
             }
         }
 
-        Language langz = LocalizationModel.currentLanguage;
-        LocalizationModel.instance.SetFont(discoverTilteText, langz);
-        LocalizationModel.instance.SetFont(discoverDescText, langz);
-        LocalizationModel.instance.SetFont(discoverButtonText, langz);
-        LocalizationModel.instance.SetFont(discoverButtonCostText, langz);
-        LocalizationModel.instance.SetFont(relicHeaderText, langz);
+        Language language = LocalizationModel.currentLanguage;
+        LocalizationModel.instance.SetFont(discoverTilteText, language);
+        LocalizationModel.instance.SetFont(discoverDescText, language);
+        LocalizationModel.instance.SetFont(discoverButtonText, language);
+        LocalizationModel.instance.SetFont(discoverButtonCostText, language);
+        LocalizationModel.instance.SetFont(relicHeaderText, language);
         UpdateAllDamageText();
     }
 

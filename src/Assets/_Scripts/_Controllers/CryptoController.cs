@@ -124,17 +124,17 @@ public class CryptoController : Singleton<CryptoController> {
         if (string.IsNullOrEmpty(stringToEncrypt)) return new byte[0];
         var bytesToEncrypt = System.Text.Encoding.UTF8.GetBytes(stringToEncrypt);
 
-        using (DESCryptoServiceProvider tdsp = new DESCryptoServiceProvider())
+        using (DESCryptoServiceProvider des = new DESCryptoServiceProvider())
         {
-            tdsp.Key = bytes1;
-            tdsp.Mode = CipherMode.CBC;
-            tdsp.Padding = PaddingMode.PKCS7;
+            des.Key = bytes1;
+            des.Mode = CipherMode.CBC;
+            des.Padding = PaddingMode.PKCS7;
 
             using (MemoryStream msEncrypt = new MemoryStream())
             {
-                msEncrypt.Write(tdsp.IV, 0, tdsp.IV.Length);
+                msEncrypt.Write(des.IV, 0, des.IV.Length);
 
-                using (var cryptoTransform = tdsp.CreateEncryptor())
+                using (var cryptoTransform = des.CreateEncryptor())
                 {
                     var buffer = cryptoTransform.TransformFinalBlock(bytesToEncrypt, 0, bytesToEncrypt.Length);
                     msEncrypt.Write(buffer, 0, buffer.Length);
@@ -157,20 +157,20 @@ public class CryptoController : Singleton<CryptoController> {
 
         // Create a DESCryptoServiceProvider object
         // with the specified key.
-        using (DESCryptoServiceProvider tdsp = new DESCryptoServiceProvider())
+        using (DESCryptoServiceProvider des = new DESCryptoServiceProvider())
         {
-            tdsp.Key = bytes1;
-            tdsp.Mode = CipherMode.CBC;
-            tdsp.Padding = PaddingMode.PKCS7;
+            des.Key = bytes1;
+            des.Mode = CipherMode.CBC;
+            des.Padding = PaddingMode.PKCS7;
 
             // obtaining IV from bytes
-            var IV = new byte[tdsp.IV.Length];
+            var IV = new byte[des.IV.Length];
             Array.Copy(encryptedBytes, 0, IV, 0, IV.Length);
-            tdsp.IV = IV;
+            des.IV = IV;
 
-            using (var cryptoTransform = tdsp.CreateDecryptor())
+            using (var cryptoTransform = des.CreateDecryptor())
             {
-                var bytes = cryptoTransform.TransformFinalBlock(encryptedBytes, tdsp.IV.Length, encryptedBytes.Length - tdsp.IV.Length);
+                var bytes = cryptoTransform.TransformFinalBlock(encryptedBytes, des.IV.Length, encryptedBytes.Length - des.IV.Length);
                 return System.Text.Encoding.UTF8.GetString(bytes);
             }
         }

@@ -57,9 +57,9 @@ public class AccountCreatePanelScript : PanelScript
 		var fb_pos = createAccountFBButton.gameObject.transform.localPosition;
 		var email_pos = createAccountEmailButton.gameObject.transform.localPosition;
 
-		var y_move = fb_pos.y;
-		fb_pos.y = y_move + 1.45f;
-		email_pos.y = y_move - 1.45f;
+		var baseY = fb_pos.y;
+		fb_pos.y = baseY + 1.45f;
+		email_pos.y = baseY - 1.45f;
 
 		createAccountFBButton.gameObject.transform.localPosition = fb_pos;
 		createAccountEmailButton.gameObject.transform.localPosition = email_pos;
