@@ -11,10 +11,10 @@ public class StatsPanelScript : PanelScript{
 
     public void InitPanel()
     {
-        int totalListEntries = 14;
-        int totalListEntriesII = 16;
+        int currentStatCount = 14;
+        int careerStatCount = 16;
 
-        statsListObjects = new GameObject[totalListEntries];
+        statsListObjects = new GameObject[currentStatCount];
 
         canvas.worldCamera = Singleton<HUD>.instance.HUDCamera;
 
@@ -30,7 +30,7 @@ public class StatsPanelScript : PanelScript{
         GameObject statsTitleGO = Instantiate(TitleListItemPrefab, scrollListParent.position, Quaternion.identity, scrollListParent.transform);
         statsTitleGO.GetComponent<StatsListItemScript>().Init(LocalizationModel.GetLocalizedString("CURRENT_STATS"));
 
-        for (int i = 0; i < totalListEntries; i++)
+        for (int i = 0; i < currentStatCount; i++)
         {
             statsListObjects[i] = Instantiate(ContentListItemPrefab, scrollListParent.position, Quaternion.identity, scrollListParent.transform);
         }
@@ -71,13 +71,13 @@ public class StatsPanelScript : PanelScript{
 
         statsListObjects[11].GetComponent<StatsListItemScript>().Init(LocalizationModel.GetLocalizedString("TIME_SINCE_LAST_PRESTIGE") + ":", timeSincePrestige);
         statsListObjects[12].GetComponent<StatsListItemScript>().Init(LocalizationModel.GetLocalizedString("STATS_CLAN_SHIP_DAMAGE") + ":", GHTool.ShowDoubleInShortString(Singleton<ClanModel>.instance.GetClanShipAttackDamage(), true));
-        statsListObjects[totalListEntries - 1].GetComponent<StatsListItemScript>().Init(LocalizationModel.GetLocalizedString("CLAN_DAMAGE_BONUS") + ":", GHTool.ShowDoubleInShortString((Singleton<BonusModel>.instance.GetBonus(Singleton<ClanModel>.instance.DAMAGE_STRING, BonusType.None) - 1) * 100, true) + "%");
+        statsListObjects[currentStatCount - 1].GetComponent<StatsListItemScript>().Init(LocalizationModel.GetLocalizedString("CLAN_DAMAGE_BONUS") + ":", GHTool.ShowDoubleInShortString((Singleton<BonusModel>.instance.GetBonus(Singleton<ClanModel>.instance.DAMAGE_STRING, BonusType.None) - 1) * 100, true) + "%");
 
         GameObject careerStatsTitleGO = Instantiate(TitleListItemPrefab, scrollListParent.position, Quaternion.identity, scrollListParent.transform);
         careerStatsTitleGO.GetComponent<StatsListItemScript>().Init(LocalizationModel.GetLocalizedString("CAREER_STATS"));
 
-        statsListObjects = new GameObject[totalListEntriesII];
-        for (int i = 0; i < totalListEntriesII; i++)
+        statsListObjects = new GameObject[careerStatCount];
+        for (int i = 0; i < careerStatCount; i++)
         {
             statsListObjects[i] = Instantiate(ContentListItemPrefab, scrollListParent.position, Quaternion.identity, scrollListParent.transform);
         }
@@ -99,6 +99,6 @@ public class StatsPanelScript : PanelScript{
         statsListObjects[12].GetComponent<StatsListItemScript>().Init(LocalizationModel.GetLocalizedString("RELICS_EARNED") + ":", GHTool.ShowDoubleInShortString(am.GetAchievmentInfo(AchievementType.CollectRelics).progress, true));
         statsListObjects[13].GetComponent<StatsListItemScript>().Init(LocalizationModel.GetLocalizedString("GOLD_MULTIPLIER") + ":", GHTool.ShowDoubleInShortString(am.GetAchievmentInfo(AchievementType.FairyCount).progress, true));
         statsListObjects[14].GetComponent<StatsListItemScript>().Init(LocalizationModel.GetLocalizedString("DAILY_ACHIEVEMENT_COUNT") + ":", GHTool.ShowDoubleInShortString(am.dailyAchievementCollectedCount, true));
-        statsListObjects[totalListEntriesII - 1].GetComponent<StatsListItemScript>().Init(LocalizationModel.GetLocalizedString("TITAN_POINTS") + ":", GHTool.ShowDoubleInShortString(Singleton<PlayerModel>.instance.titanPoints, true));
+        statsListObjects[careerStatCount - 1].GetComponent<StatsListItemScript>().Init(LocalizationModel.GetLocalizedString("TITAN_POINTS") + ":", GHTool.ShowDoubleInShortString(Singleton<PlayerModel>.instance.titanPoints, true));
     }
 }
