@@ -175,17 +175,12 @@ public class EquipmentInfoPanel : MonoBehaviour
 		EquipmentCategory previousCategory = currentCategory;
 		if (originalLook != finalLook)
 		{
-			EquipmentID sentLook = finalLook;
 			ServerAPI.EquipmentChangeLook(originalEquipmentInfo.uniqueID, finalLook.ToString(), (ServerResponse result) =>
 			{
 				if (!result.IsSuccess)
 				{
 					//Error
 					Singleton<EquipmentModel>.instance.UpdateEquippedEquipmentLook(previousCategory, originalLook);
-				}
-				else
-				{
-					originalLook = sentLook;
 				}
 			}, null);
 		}
