@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -67,6 +68,12 @@ public class GameFixture : IDisposable
         AccountModel.instance.SyncPlayer(true, r => synced = r.IsSuccess);
         Assert.True(FramesUntil(() => synced != null, 300));
         return synced == true;
+    }
+
+    // How many requests the game sent to this endpoint so far.
+    public static int Requests(string iPath)
+    {
+        return Debug.logLines.Count(l => l.StartsWith("[Server Request:") && l.Contains(iPath + "?"));
     }
 
     // The game started again from the host, which plays the script's lines; what the host printed.

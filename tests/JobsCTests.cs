@@ -181,7 +181,7 @@ public class JobsCTests : IClassFixture<GameFixture>
         Assert.True(panel.morphButton.gameObject.activeInHierarchy && panel.smallCloseButton.gameObject.activeInHierarchy);
         Assert.False(panel.lookPanel.closingBlocker.gameObject.activeInHierarchy);
         // a look chosen is sent as the looks close, and so is the first look, chosen back once they are open again
-        int sent = Debug.logLines.Count(l => l.StartsWith("[Server Request:") && l.Contains("/equipment/customize?"));
+        int sent = GameFixture.Requests("/equipment/customize");
         for (int change = 1; change <= 2; change++)
         {
             panel.morphButton.SimulateClick();
@@ -189,7 +189,7 @@ public class JobsCTests : IClassFixture<GameFixture>
             EquipmentLookIconScript[] looks = panel.lookPanel.container.GetComponentsInChildren<EquipmentLookIconScript>().Where(i => i.applyButton.enabled).ToArray();
             looks.First(i => !i.current.activeSelf && (i == looks[0] || i.original.activeSelf)).applyButton.SimulateClick();
             panel.lookPanel.closingBlocker.SimulateClick();
-            Assert.True(GameFixture.FramesUntil(() => Debug.logLines.Count(l => l.StartsWith("[Server Request:") && l.Contains("/equipment/customize?")) == sent + change, 60));
+            Assert.True(GameFixture.FramesUntil(() => GameFixture.Requests("/equipment/customize") == sent + change, 60));
         }
         panel.bigCloseButton.SimulateClick();
         Singleton<EquipmentController>.instance.FeedEquipment(worn);

@@ -24,12 +24,6 @@ public class RewardShopTests : IClassFixture<GameFixture>
         return (T)Object.FindObjectOfType(typeof(T));
     }
 
-    // How many requests the game sent to this endpoint so far.
-    static int Requests(string iPath)
-    {
-        return Debug.logLines.Count(l => l.StartsWith("[Server Request:") && l.Contains(iPath + "?"));
-    }
-
     // How many answers to this endpoint the game received so far.
     static int Responses(string iPath)
     {
@@ -129,14 +123,14 @@ public class RewardShopTests : IClassFixture<GameFixture>
 
         // not done yet: nothing is asked of the server
         int diamonds = player.Diamonds;
-        int requests = Requests("/rewards/daily_achievement");
+        int requests = GameFixture.Requests("/rewards/daily_achievement");
         int left = (int)(achievements.currentDailyAchievementTotal - achievements.currentDailyAchievementProgress);
         if (left > 1)
         {
             achievements.AddToDailyAchievement(today, left - 1);
             item.collectButton.SimulateClick();
             Engine.Frames(30);
-            Assert.Equal(requests, Requests("/rewards/daily_achievement"));
+            Assert.Equal(requests, GameFixture.Requests("/rewards/daily_achievement"));
         }
         Assert.False(achievements.dailyAchievementCollected);
 
@@ -214,7 +208,7 @@ public class RewardShopTests : IClassFixture<GameFixture>
         Assert.NotEqual(ShopItemID.Chests, offer.shopItemID);
         player.SpendDiamonds(player.Diamonds, DiamondTransactionType.Local);
         player.AddDiamonds(offer.cost - 1, DiamondTransactionType.Local);
-        int purchases = Requests("/shop/purchase");
+        int purchases = GameFixture.Requests("/shop/purchase");
 
         // one diamond short: no purchase, the panel to buy diamonds instead
         shop.shopPanelItems[3].itemBuyButton.SimulateClick();
@@ -224,7 +218,7 @@ public class RewardShopTests : IClassFixture<GameFixture>
         Engine.Frames(30);
         Assert.NotNull(Find<FundingPanelScript>());
         Assert.Equal(offer.cost - 1, player.Diamonds);
-        Assert.Equal(purchases, Requests("/shop/purchase"));
+        Assert.Equal(purchases, GameFixture.Requests("/shop/purchase"));
         Assert.Equal(1, Singleton<ShopModel>.instance.shopItemInfoList[3].itemsLeft);
         CloseAll<FundingPanelScript>();
 
@@ -263,11 +257,11 @@ public class RewardShopTests : IClassFixture<GameFixture>
         string product = GHTool.GetEnumString(pack.iapItem);
 
         // the store answers that nothing was paid
-        int validations = Requests("/purchase/validate");
+        int validations = GameFixture.Requests("/purchase/validate");
         AlertPanelScript alert = BuyPackAndSeeAlert(pack.buyButton);
         Assert.NotNull(alert);
         Assert.False(Stores.StoreBilling.purchases.Last().paid);
-        Assert.Equal(validations, Requests("/purchase/validate"));
+        Assert.Equal(validations, GameFixture.Requests("/purchase/validate"));
         Assert.Equal(diamonds, player.Diamonds);
         alert.yesButton.SimulateClick();
 
@@ -276,7 +270,7 @@ public class RewardShopTests : IClassFixture<GameFixture>
         alert = BuyPackAndSeeAlert(pack.buyButton);
         Assert.NotNull(alert);
         Assert.True(Stores.StoreBilling.purchases.Last().paid);
-        Assert.Equal(validations + 1, Requests("/purchase/validate"));
+        Assert.Equal(validations + 1, GameFixture.Requests("/purchase/validate"));
         Assert.Equal(diamonds, player.Diamonds);
         Assert.Equal(PayerStatus.Cheap, Singleton<IAPModel>.instance.payerStatus);
         Assert.False(Singleton<ScreenBlocker>.instance.dimBlocker.activeSelf);
@@ -326,7 +320,7 @@ public class RewardShopTests : IClassFixture<GameFixture>
         AvatarID avatar = AvatarModel.instance.currentAvatar;
         EditPlayerPanelScript panel = Singleton<PanelModel>.instance.CreateEditPlayerPanel();
         Engine.Frames(2);
-        int renames = Requests("/player/change_name");
+        int renames = GameFixture.Requests("/player/change_name");
         foreach (string bad in new[] { "A", "   ", "ABCDEFGHIJKLMNOPQ" })
         {
             int alerts = Object.FindObjectsOfType<AlertPanelScript>().Length;
@@ -337,7 +331,7 @@ public class RewardShopTests : IClassFixture<GameFixture>
             Assert.Equal(name, AccountModel.instance.displayName);
             CloseAll<AlertPanelScript>();
         }
-        Assert.Equal(renames, Requests("/player/change_name"));
+        Assert.Equal(renames, GameFixture.Requests("/player/change_name"));
         Assert.NotNull(Find<EditPlayerPanelScript>());
 
         panel.avatarSelectButton.SimulateClick();
