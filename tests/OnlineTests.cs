@@ -444,6 +444,13 @@ public class OnlineTests : IClassFixture<GameFixture>
         AnnouncementListItem item = panel.contentParent[0].GetComponentsInChildren<AnnouncementListItem>().FirstOrDefault();
         Assert.NotNull(item);
         int diamonds = PlayerModel.instance.Diamonds;
+        // a collect that finds no server leaves the reward to collect
+        string serverUrl = Environment.GetEnvironmentVariable("GAME_SERVER_URL");
+        Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://localhost:1");
+        AnnouncementModel.instance.CollectAnnouncementReward(news, item);
+        Environment.SetEnvironmentVariable("GAME_SERVER_URL", serverUrl);
+        Assert.True(GameFixture.FramesUntil(() => Debug.logLines.Any(l => l.Contains("ServerResponse: url=http://localhost:1/announcements/collect")), 300));
+        Assert.DoesNotContain(news, AnnouncementModel.instance.allNewsCollected);
         AnnouncementModel.instance.CollectAnnouncementReward(news, item);
         Assert.True(GameFixture.FramesUntil(() => AnnouncementModel.instance.allNewsCollected.Contains(news), 300));
         // the player taps through the reward screen

@@ -743,7 +743,7 @@ public class AnnouncementModel : Singleton<AnnouncementModel>, ISavable<ISavable
 	                    allNewsCollected.Add(iAnnouncement);
 	                    item.CollectCallBack();
 	                }
-	                else
+	                else if (result.ErrorCode == "406")
 	                {
 	                    // Says message already collected, which means we can safely remove it.
 	                    Singleton<NotificationModel>.instance.ShowNotification(LocalizationModel.GetLocalizedString("ANNOUNCEMENT_ALREADY_COLLECTED"), 5f);
