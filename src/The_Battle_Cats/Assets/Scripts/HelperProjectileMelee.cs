@@ -16,6 +16,11 @@ public class HelperProjectileMelee : HelperProjectile
             creationPS.Play();
         }        
 
+        if (projectileSprite != null)
+        {
+            projectileSprite.gameObject.SetActive(true);
+        }
+
         GHTool.Move(gameObject, gameObject.transform.position, targetPosition, travelTime, 0f, LeanTweenType.linear, null, null);
 
         AudioSource audioSource = Singleton<AudioController>.instance.PlaySound(SoundEnum.HeroSlash, AudioGroupEnum.Helpers, 1f);
