@@ -176,6 +176,8 @@ public class RewardShopTests : IClassFixture<GameFixture>
     {
         PlayerModel player = Singleton<PlayerModel>.instance;
         ShopPanelScript shop = OpenShop();
+        Assert.Equal("Shop", shop.title.text);
+        Assert.Equal("New items every day!", shop.description.text);
         ShopItemInfo offer = Singleton<ShopModel>.instance.shopItemInfoList[0];
         Assert.Equal(ShopItemID.Chests, offer.shopItemID);
         Assert.Equal(1, offer.itemsLeft);

@@ -118,7 +118,7 @@ public class ShopPanelScript : PanelScript
     public void Init()
     {
         SetTitle("SHOP_TITLE");
-        SetTitle("SHOP_DESC");
+        SetDescription("SHOP_DESC");
 
         shopContentGO.SetActive(false);
 
