@@ -97,7 +97,7 @@ public class StatsPanelScript : PanelScript{
         statsListObjects[10].GetComponent<StatsListItemScript>().Init(LocalizationModel.GetLocalizedString("DAYS_SINCE_INSTALL") + ":", (int)System.TimeSpan.FromSeconds(GHTime.totalGameTime).TotalDays);
         statsListObjects[11].GetComponent<StatsListItemScript>().Init(LocalizationModel.GetLocalizedString("PLAY_TIME") + ":", GHTool.ShowTimeSpan(System.TimeSpan.FromSeconds(GHTime.totalActiveGameTime)));
         statsListObjects[12].GetComponent<StatsListItemScript>().Init(LocalizationModel.GetLocalizedString("RELICS_EARNED") + ":", GHTool.ShowDoubleInShortString(am.GetAchievmentInfo(AchievementType.CollectRelics).progress, true));
-        statsListObjects[13].GetComponent<StatsListItemScript>().Init(LocalizationModel.GetLocalizedString("GOLD_MULTIPLIER") + ":", GHTool.ShowDoubleInShortString(am.GetAchievmentInfo(AchievementType.FairyCount).progress, true));
+        statsListObjects[13].GetComponent<StatsListItemScript>().Init(LocalizationModel.GetLocalizedString("FAIRIES_TAPPED") + ":", GHTool.ShowDoubleInShortString(am.GetAchievmentInfo(AchievementType.FairyCount).progress, true));
         statsListObjects[14].GetComponent<StatsListItemScript>().Init(LocalizationModel.GetLocalizedString("DAILY_ACHIEVEMENT_COUNT") + ":", GHTool.ShowDoubleInShortString(am.dailyAchievementCollectedCount, true));
         statsListObjects[careerStatCount - 1].GetComponent<StatsListItemScript>().Init(LocalizationModel.GetLocalizedString("TITAN_POINTS") + ":", GHTool.ShowDoubleInShortString(Singleton<PlayerModel>.instance.titanPoints, true));
     }
