@@ -196,7 +196,14 @@ public class AssetBundleController : Singleton<AssetBundleController>
 		if (url.Contains(Application.streamingAssetsPath) && !AssetBundleController.IsBundleCached(bundleID))
 		{
 			WWW www = WWW.LoadFromCacheOrDownload(url, bundleInfo.bundleVersion, bundleInfo.bundleCRC);
-			yield return www;
+			if (loadAsync)
+			{
+				yield return www;
+			}
+			else
+			{
+				while (!www.isDone) { }
+			}
 			assetBundle = www.assetBundle;
 			www.Dispose();
 		}
