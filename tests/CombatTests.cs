@@ -378,4 +378,33 @@ public class CombatTests : IClassFixture<GameFixture>
             Stage.DamageDealtToMonsterDelegate -= hitCounter;
         }
     }
+
+    // A background's animation shakes its object around where it stands and moves another target on from that target's place.
+    [Fact]
+    public void BackgroundAnimationMovesEachTargetFromItsOwnPlace()
+    {
+        GameObject holder = new GameObject("backgroundAnimation");
+        holder.SetActive(false);
+        holder.transform.position = new Vector3(5f, 5f, 0f);
+        GameObject other = new GameObject("cloud");
+        other.transform.position = new Vector3(-5f, 0f, 0f);
+        GHAnimScript animation = holder.AddComponent<GHAnimScript>();
+        // as the scene holds them: every operation's parts are there, the ones of other types unused
+        Func<float, GHAnimation.GHTranslation, GHAnimation.GHAnimationOperation> translation = (time, op) => new GHAnimation.GHAnimationOperation
+        {
+            animationType = GHAnimation.GHAnimationType.Translation, animationTime = time, translationOp = op,
+            scaleOp = new GHAnimation.GHScale(), colorOp = new GHAnimation.GHColor(), rotateOp = new GHAnimation.GHRotate()
+        };
+        animation.animationOperations = new[]
+        {
+            translation(0.1f, new GHAnimation.GHTranslation { randomShake = true, translateDist_X = 0.1f, translateDist_Y = 0.1f }),
+            translation(0.5f, new GHAnimation.GHTranslation { targetGO = other, translateDist_X = 1f, translateTime = 0.1f }),
+        };
+        holder.SetActive(true);
+        Assert.True((new Vector3(5f, 5f, 0f) - holder.transform.position).magnitude <= 0.15f);
+        Engine.Frames(30);
+        Assert.True((new Vector3(-4f, 0f, 0f) - other.transform.position).magnitude < 0.01f);
+        UnityEngine.Object.Destroy(holder);
+        UnityEngine.Object.Destroy(other);
+    }
 }

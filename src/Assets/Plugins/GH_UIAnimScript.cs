@@ -14,13 +14,13 @@ public class GHAnimScript : MonoBehaviour
 	private Vector3 initialScale;
 
 	/// <summary>
-	/// Cache initial position of attched GameObject
+	/// Cache initial position of attched GameObject, before OnEnable runs the first animation
 	/// </summary>
-	private void Start()
+	private void Awake()
 	{
+		initialPosition = transform.position;
 		if(resetAfterAnimation)
 		{
-	        initialPosition = transform.position;
 			initialRotation = transform.localRotation;
 			initialScale = transform.localScale;
         }
@@ -112,7 +112,7 @@ public class GHAnimScript : MonoBehaviour
 
 	        if(!translationOp.randomShake)
 	        {
-				LeanTween.move(translationOp.targetGO,transform.position+Vector3.up*translationOp.translateDist_Y + Vector3.right*translationOp.translateDist_X,translationOp.translateTime);
+				LeanTween.move(translationOp.targetGO,translationOp.targetGO.transform.position+Vector3.up*translationOp.translateDist_Y + Vector3.right*translationOp.translateDist_X,translationOp.translateTime);
 	        }
 	        else
 			translationOp.targetGO.transform.position = initialPosition+new Vector3(Random.Range(-translationOp.translateDist_X,translationOp.translateDist_X),Random.Range(-translationOp.translateDist_Y,translationOp.translateDist_Y));
